@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+using Dradetix.Models;
+using InvDAL.DAL;
+using Nancy;
+using Nancy.ModelBinding;
+using Nancy.Security;
+
+namespace Dradetix.Controllers
+{
+    public class ActividadeController : SecureNancyModule
+    {
+        public ActividadeController()
+        {
+            Get["api/actividade"] = x =>
+            {
+                var listaLocal = GetA();
+                return Response.AsJson(listaLocal);
+            };
+        }
+
+        /// <summary>
+        /// Activities are sorted by their Actividade field before mapping, so the API returns them
+        /// alphabetically.
+        /// </summary>
+        public List<CActividade> GetA()
+        {
+            var invService = new InventarioService();
+            var actividades = invService.CarregaActividades();
+            // OrderBy is a stable sort, so rows with the same Actividade keep their loaded order.
+            List<I_Actividade> l = actividades.GetList().OrderBy(x => x.Actividade).ToList();
+
+            List<CActividade> listaRetorno = new List<CActividade>();
+
+            foreach (var it in l)
+            {
+                var item = new CActividade(it);
+                listaRetorno.Add(item);
+            }
+            return listaRetorno;
+        }
+    }
+}

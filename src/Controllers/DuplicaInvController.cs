@@ -1,0 +1,106 @@
+using System;
+using InovarMais.Core;
+using Nancy;
+using Nancy.ModelBinding;
+using System.Linq;
+using Dradetix.Models;
+using Dradetix.Services;
+using Dradetix.Validators;
+using SubSonic;
+using InvDAL.DAL;
+using System.Data;
+
+namespace Dradetix.Controllers
+{
+    public class DuplicaInvController : SecureNancyModule
+    {
+        private static readonly object sem = new object();
+
+        public DuplicaInvController()
+        {
+            Post["api/duplicainv"] = x =>
+            {
+                CInventario inv = this.Bind();
+                return Novo(inv);
+            };
+        }
+
+
+
+        public Response Novo(CInventario inv)
+        {
+            lock (sem)
+            {
+
+                DataTable dtCount;
+                dtCount = DB.Select(SubSonic.Aggregate.Count(I_Inventario.Columns.Pk_Inventario)).From(I_Inventario.Schema).ExecuteDataSet().Tables[0];
+
+                Int32 totalBefore = 0;
+
+                if (dtCount.Rows.Count > 0) totalBefore = Convert.ToInt32(dtCount.Rows[0][0]);
+                dtCount = DB.Select(SubSonic.Aggregate.Count(I_Inventario.Columns.Pk_Inventario)).From(I_Inventario.Schema).ExecuteDataSet().Tables[0];
+                Int32 totalAfter = 0;
+                if (dtCount.Rows.Count > 0) totalAfter = Convert.ToInt32(dtCount.Rows[0][0]);
+
+                if (totalAfter > totalBefore) return Utils.EnviarMensagemErro("Existe outro processo a executar a mesma tarefa. Por favor Tente mais tarde.");
+
+                if (inv == null)
+                    return Utils.EnviarMensagemErro("Valor Nulo");
+
+
+                CLogin u = new CLogin();
+
+                if (!u.TemAcessoMenu(this.Context, "Menu Cadastro", "PCriar"))
+                    return Utils.EnviarMensagemErro("Não tem permissões");
+
+                Int32 qt = 0;
+
+                string str = Request.Query["n"];
+                if (str == null)
+                {
+                    return Utils.EnviarMensagemErro("Nenhum registo duplicado");
+                }
+                else
+                {
+                    if (Utils.IsDigit(str))
+                        qt = Convert.ToInt32(str);
+                }
+
+                if (qt == 0)
+                {
+                    return Utils.EnviarMensagemErro("Nenhum registo duplicado");
+                }
+
+                inv.CheckDatas();
+
+                if (inv.RespostaErro() != "")
+                    return Utils.EnviarMensagemErro(inv.RespostaErro());
+                try
+                {
+
+                    InvService s = new InvService();
+                    // verificar os anos de vida util
+                    Int32 anoVidaUtil = 0;
+                    if (inv.LstAmortizacao.Count > 0)
+                    {
+                        CAmortizacaoInventario amor = inv.LstAmortizacao.First<CAmortizacaoInventario>();
+                        if (amor.VidaUtil >= 0 && amor.VidaUtil <= 100)
+                        {
+                            anoVidaUtil = amor.VidaUtil;
+                        }
+                    }
+
+
+                    if (!s.DuplicaInventario(inv.Pk_Inventario, qt, inv.FK_Edificio,inv.FK_Piso,inv.FK_Sala,anoVidaUtil, inv.LstAmortizacao, Context.CurrentUser.UserName))
+                        return Utils.EnviarMensagemErro("Item Removido ou não existente");
+
+                    return Utils.EnviarMensagemSucesso("Processado com Sucesso");
+                }
+                catch (Exception ex)
+                {
+                    throw new DradetixAppException(HttpStatusCode.BadRequest, "Erro ao Processar Registo", ex);
+                }
+            }
+        }
+    }
+}
