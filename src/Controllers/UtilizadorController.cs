@@ -187,7 +187,7 @@ namespace Dradetix.Controllers
 
              if (ut.RespostaErroActualizar() != "")
              {
-                 if (ut.RespostaErroActualizar() == "401" && u.PK_Utilizador == ut.PK_Utilizador)
+                 if (ut.RespostaErroActualizar() == "401" && ul.PK_Utilizador == ut.PK_Utilizador)
                  {
                      if (canEditCredentials)
                      {
@@ -201,7 +201,7 @@ namespace Dradetix.Controllers
                      return Utils.EnviarMensagemErro(ut.Login + " agora é um utilizador sem perfis.", null, HttpStatusCode.Unauthorized);
                  }
                  if (ut.RespostaErroActualizar() != "401")
-                     return Utils.EnviarMensagemErro(ut.RespostaErro(), null, HttpStatusCode.BadRequest);
+                     return Utils.EnviarMensagemErro(ut.RespostaErroActualizar(), null, HttpStatusCode.BadRequest);
              }
 
             try
@@ -234,7 +234,7 @@ namespace Dradetix.Controllers
             if (!u.TemAcessoMenu(Context, "Menu Utilizadores", "PApagar"))
                 return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest); 
 
-            if (u.PK_Utilizador == id)
+            if (u.Valido(Context).PK_Utilizador == id)
                 return Utils.EnviarMensagemErro("Não Pode Remover o seu Próprio Utilizador", null, HttpStatusCode.BadRequest);
 
             try
@@ -250,7 +250,6 @@ namespace Dradetix.Controllers
            
            
                 MembershipUser usr = InovarMembership.GetUser(id);
-                var cID = Context.CurrentUser.UserIdentifier;
                 InovarMembership.DeleteUser(id);
                 InovarMembership.ApagarNome(id);
 

@@ -2,8 +2,10 @@ using InovarMais.Core;
 using InovarMais.Core.Shared;
 using InvDAL.Dto;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Web.Security;
 
@@ -44,6 +46,96 @@ namespace InvDAL
                 "SELECT PasswordHash FROM Utilizadores WHERE lower(Login) = lower(@Login) AND Ativo = 1",
                 SQL.Parameter("Login", userName));
             return dt.Rows.Count == 1 && VerificaPassword(password, dt.Rows[0][0] as string);
+        }
+
+        public static MembershipUserCollection GetAllUsers()
+        {
+            var todos = new MembershipUserCollection();
+            DataTable dt = SQL.Q(BdItem.AccessControl,
+                "SELECT PK_Utilizador, Login, Email, Nome, CriadoEm FROM Utilizadores WHERE Ativo = 1 ORDER BY Login", SQL.EmptyParam);
+            foreach (DataRow r in dt.Rows)
+                todos.Add(LerUtilizador(r));
+            return todos;
+        }
+
+        /// <summary>PK_Utilizador → the person's name.</summary>
+        public static Dictionary<int, string> GetAllUserNames()
+        {
+            DataTable dt = SQL.Q(BdItem.AccessControl, "SELECT PK_Utilizador, Nome FROM Utilizadores", SQL.EmptyParam);
+            return dt.Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r[0]), r => r[1] as string ?? "");
+        }
+
+        public static string GetNome(int pkUtilizador)
+        {
+            string nome;
+            return GetAllUserNames().TryGetValue(pkUtilizador, out nome) ? nome : "";
+        }
+
+        /// <summary>
+        /// The profile links of the application: PK_UtilizadorNoPerfil → { FK_Utilizador, FK_PerfilDaAplicacao }.
+        /// </summary>
+        public static Dictionary<int, int[]> GetPerfisUtilizadoresAplicacao(string aplicacao)
+        {
+            DataTable dt = SQL.Q(BdItem.AccessControl,
+                "SELECT up.PK_UtilizadorNoPerfil, up.FK_Utilizador, up.FK_PerfilDaAplicacao FROM UtilizadoresNoPerfil up " +
+                "INNER JOIN AplicacoesPerfis p ON p.PK_PerfilDaAplicacao = up.FK_PerfilDaAplicacao WHERE p.Aplicacao = @Aplicacao",
+                SQL.Parameter("Aplicacao", aplicacao));
+            return dt.Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r[0]), r => new[] { Convert.ToInt32(r[1]), Convert.ToInt32(r[2]) });
+        }
+
+        public static MembershipUser CreateUser(string login, string password, string email)
+        {
+            SQL.X(BdItem.AccessControl,
+                "INSERT INTO Utilizadores (Login, PasswordHash, Email, Nome, CriadoEm, Ativo) VALUES (@Login, @Hash, @Email, '', now(), 1)",
+                SQL.Parameter("Login", login), SQL.Parameter("Hash", HashPassword(password)), SQL.Parameter("Email", email ?? ""));
+            return GetUser(login);
+        }
+
+        public static void ChangePassword(string userName, string password)
+        {
+            SQL.X(BdItem.AccessControl, "UPDATE Utilizadores SET PasswordHash = @Hash WHERE lower(Login) = lower(@Login)",
+                SQL.Parameter("Hash", HashPassword(password)), SQL.Parameter("Login", userName));
+        }
+
+        public static void UpdateUser(MembershipUser user)
+        {
+            SQL.X(BdItem.AccessControl, "UPDATE Utilizadores SET Email = @Email WHERE PK_Utilizador = @Pk",
+                SQL.Parameter("Email", user.Email ?? ""), SQL.Parameter("Pk", (int)user.ProviderUserKey));
+        }
+
+        public static void InserirNome(int pkUtilizador, string nome)
+        {
+            UpdateNome(pkUtilizador, nome);
+        }
+
+        public static void UpdateNome(int pkUtilizador, string nome)
+        {
+            SQL.X(BdItem.AccessControl, "UPDATE Utilizadores SET Nome = @Nome WHERE PK_Utilizador = @Pk",
+                SQL.Parameter("Nome", nome ?? ""), SQL.Parameter("Pk", pkUtilizador));
+        }
+
+        public static void ApagarNome(int pkUtilizador)
+        {
+            UpdateNome(pkUtilizador, "");
+        }
+
+        /// <summary>
+        /// The administrator and unknown accounts cannot be deleted; erro says why.
+        /// </summary>
+        public static bool PodeApagarUser(int pkUtilizador, ref string erro, out bool sendMensagem)
+        {
+            sendMensagem = false;
+            if (pkUtilizador == PK_ADMIN)
+                erro = "Não pode apagar o administrador";
+            else if (GetUser(pkUtilizador) == null)
+                erro = "Utilizador inválido";
+            return erro == "";
+        }
+
+        public static void DeleteUser(int pkUtilizador)
+        {
+            SQL.X(BdItem.AccessControl, "DELETE FROM UtilizadoresNoPerfil WHERE FK_Utilizador = @Pk", SQL.Parameter("Pk", pkUtilizador));
+            SQL.X(BdItem.AccessControl, "DELETE FROM Utilizadores WHERE PK_Utilizador = @Pk", SQL.Parameter("Pk", pkUtilizador));
         }
 
         /// <summary>
@@ -107,9 +199,11 @@ namespace InvDAL
 
         private static DTOLoginUtilizador LerUtilizador(DataTable dt)
         {
-            if (dt.Rows.Count == 0)
-                return null;
-            DataRow r = dt.Rows[0];
+            return dt.Rows.Count == 0 ? null : LerUtilizador(dt.Rows[0]);
+        }
+
+        private static DTOLoginUtilizador LerUtilizador(DataRow r)
+        {
             return new DTOLoginUtilizador(Convert.ToInt32(r["PK_Utilizador"]), (string)r["Login"],
                 r["Email"] as string ?? "", r["Nome"] as string ?? "", r["CriadoEm"] == DBNull.Value ? DateTime.MinValue : (DateTime)r["CriadoEm"]);
         }

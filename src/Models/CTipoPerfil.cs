@@ -32,5 +32,19 @@ namespace Dradetix.Models
         {
             Acessos = AcessoMenus.AcessosPerfil(NomePerfil, null, todos).Select(a => new CConfiguracaoAcesso(a)).ToList();
         }
+
+        public bool NomeValido()
+        {
+            return !string.IsNullOrWhiteSpace(NomePerfil) && NomePerfil.Trim().Length <= 100;
+        }
+
+        /// <summary>
+        /// Gives this profile's access entries the profile's current name.
+        /// </summary>
+        public void ActualizarNomePerfilAcessos()
+        {
+            foreach (var a in Acessos ?? new List<CConfiguracaoAcesso>())
+                a.NomePerfil = NomePerfil;
+        }
     }
 }

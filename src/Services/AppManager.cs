@@ -11,18 +11,12 @@ using InovarMais.Core.Extensions.Numeric;
 using SkiaSharp;
 
 using i9.SingleSession;
-using Amortizacoes.BLL;
-using Amortizacoes.Common;
 using InvDAL;
 using InvDAL.DAL;
 
 using Dradetix.Models;
 
 using RestSharp;
-using Relatorios.Inventario.BLL.Business;
-using Relatorios.Inventario.BLL.DB;
-using Relatorios.Inventario.BLL.Shared;
-using ContabilidadeDAL.DAL;
 using InovarMais.Core.ManageEntities;
 using InovarMais.Core.Common;
 
@@ -40,7 +34,7 @@ namespace Dradetix.Services {
             List<AppMenuItem> apps = new List<AppMenuItem>();
             // This application is left out of its own menu; AddToList skips the entry equal to
             // currentApp.
-            AppItem currentApp = AppItem.BPM;
+            AppItem currentApp = AppItem.DRADETIX;
 
             // Menu order follows these calls; apps with no configured address or a blank URL are
             // dropped silently.

@@ -148,14 +148,11 @@ namespace Dradetix.Services
         }
 
         /// <summary>
-        /// Gives each named profile the menu with full rights, unless it already has it.
+        /// Gives each named profile full rights on the menu.
         /// </summary>
         public static void AdicionaMenuPerfis(int idMenu, string nomeMenu, List<string> perfis)
         {
-            var config = LerConfiguracaoMenus();
-            foreach (var perfil in perfis.Where(p => !config.Any(a => a.IdMenu == idMenu && MesmoNome(a.NomePerfil, p))))
-                config.Add(new configuracaodeAcesso { NomePerfil = perfil, IdMenu = idMenu, NomeMenu = nomeMenu, PCriar = true, PEditar = true, PApagar = true });
-            ModelPersistence.SerializeModel(config, AcessoMenus.CHAVE_CONFIGURACAO);
+            AtualizaAcessosMenuPerfil(idMenu, nomeMenu, perfis, true, true, true, false);
         }
 
         /// <summary>

@@ -1,10 +1,12 @@
 using InovarMais.Core;
 using InovarMais.Core.Shared;
 using InvDAL;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Data;
 using System.Net.Http;
+using System.Text;
 
 namespace Dradetix.Tests
 {
@@ -34,6 +36,14 @@ namespace Dradetix.Tests
         public static HttpResponseMessage Get(this HttpClient c, string url)
         {
             return c.GetAsync(url).Result;
+        }
+
+        public static HttpResponseMessage Enviar(this HttpClient c, string metodo, string url, object corpo = null)
+        {
+            var m = new HttpRequestMessage(new HttpMethod(metodo), url);
+            if (corpo != null)
+                m.Content = new StringContent(JsonConvert.SerializeObject(corpo), Encoding.UTF8, "application/json");
+            return c.SendAsync(m).Result;
         }
 
         /// <summary>Signs in with Basic credentials and returns the token.</summary>

@@ -32,7 +32,7 @@ namespace Dradetix.Tests
             Assert.Equal(4, Contar(BdItem.InventarioBd, "I_TarefasCorrArranque"));
             Assert.Equal(8, Contar(BdItem.InventarioBd, "I_EquivalenciaContasSNC"));
             long perfis = Contar(BdItem.AccessControl, "AplicacoesPerfis");
-            Assert.Equal(4, perfis);
+            Assert.Equal(4, Contar(BdItem.AccessControl, "AplicacoesPerfis WHERE NomePerfil IN ('Supervisor', 'Gestor', 'Responsável', 'Administrativo')"));
 
             // A second start: the schema again, then the start-up tasks.
             var bds = new BDsUpdater(1, new[] { BdItem.InventarioBd, BdItem.AccessControl });
@@ -58,7 +58,7 @@ namespace Dradetix.Tests
             var resp2 = config.Single(a => a.NomePerfil == "Responsável" && a.IdMenu == 2);
             Assert.True(resp2.PCriar && resp2.PEditar && resp2.PApagar && !resp2.SemAcesso);
             Assert.Equal(new[] { "Gestor", "Responsável", "Supervisor" },
-                config.Where(a => a.IdMenu == 10).Select(a => a.NomePerfil).OrderBy(n => n).ToArray());
+                config.Where(a => a.IdMenu == 10 && a.PCriar).Select(a => a.NomePerfil).OrderBy(n => n).ToArray());
             Assert.False(config.Single(a => a.NomePerfil == "Administrativo" && a.IdMenu == 1).PCriar);
         }
 

@@ -15,7 +15,7 @@ namespace InvDAL.AcessoMenusAlunos
         /// <summary>Key of the stored menu configuration of DRADETIX.</summary>
         public const string CHAVE_CONFIGURACAO = "ConfigMenuDRADETIX";
 
-        /// <summary>The nine menus every profile has rights on; start-up tasks add ids 10 and 11.</summary>
+        /// <summary>The menus every profile has rights on.</summary>
         public static readonly Dictionary<int, string> Menus = new Dictionary<int, string>
         {
             { 1, "Menu Cadastro" },
@@ -27,6 +27,8 @@ namespace InvDAL.AcessoMenusAlunos
             { 7, "Menu Configurações" },
             { 8, "Acesso Menus" },
             { 9, "Menu Mapas" },
+            { 10, "Menu gestão" },
+            { 11, "Menu manutenção" },
         };
 
         /// <summary>
@@ -67,6 +69,34 @@ namespace InvDAL.AcessoMenusAlunos
             return SQL.X(BdItem.AccessControl,
                 "INSERT INTO AplicacoesPerfis (Aplicacao, NomePerfil) VALUES (@Aplicacao, @Nome)",
                 SQL.Parameter("Aplicacao", aplicacao), SQL.Parameter("Nome", nomePerfil)) == 1;
+        }
+    
+        public string DevolveNomePerfil(int id)
+        {
+            DataTable dt = SQL.Q(BdItem.AccessControl, "SELECT NomePerfil FROM AplicacoesPerfis WHERE PK_PerfilDaAplicacao = @Id",
+                SQL.Parameter("Id", id));
+            return dt.Rows.Count == 0 ? "" : (string)dt.Rows[0][0];
+        }
+
+        public bool TemUtilizadoresAssociados(string nomePerfil)
+        {
+            return SQL.Q(BdItem.AccessControl,
+                "SELECT 1 FROM UtilizadoresNoPerfil up INNER JOIN AplicacoesPerfis p ON p.PK_PerfilDaAplicacao = up.FK_PerfilDaAplicacao " +
+                "WHERE p.Aplicacao = 'DRADETIX' AND lower(p.NomePerfil) = lower(@Nome)",
+                SQL.Parameter("Nome", nomePerfil)).Rows.Count > 0;
+        }
+
+        public bool RemoverPerfil(string aplicacao, int id)
+        {
+            SQL.X(BdItem.AccessControl, "DELETE FROM UtilizadoresNoPerfil WHERE FK_PerfilDaAplicacao = @Id", SQL.Parameter("Id", id));
+            return SQL.X(BdItem.AccessControl, "DELETE FROM AplicacoesPerfis WHERE Aplicacao = @Aplicacao AND PK_PerfilDaAplicacao = @Id",
+                SQL.Parameter("Aplicacao", aplicacao), SQL.Parameter("Id", id)) == 1;
+        }
+
+        public bool ActualizarPerfil(string aplicacao, int id, string nomePerfil)
+        {
+            return SQL.X(BdItem.AccessControl, "UPDATE AplicacoesPerfis SET NomePerfil = @Nome WHERE Aplicacao = @Aplicacao AND PK_PerfilDaAplicacao = @Id",
+                SQL.Parameter("Nome", nomePerfil), SQL.Parameter("Aplicacao", aplicacao), SQL.Parameter("Id", id)) == 1;
         }
     }
 }

@@ -1,0 +1,145 @@
+using Dradetix.Models;
+using InovarMais.Core;
+using InovarMais.Core.Shared;
+using InvDAL;
+using InvDAL.SubSonicHelper.ConnString;
+using Nancy;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace Dradetix.Services
+{
+    public static partial class Utils
+    {
+        public enum TipoFicheiro { PDF, Excel, OctetStream, Zip }
+
+        /// <summary>Connection string of the users database.</summary>
+        public static string CnnStrUt
+        {
+            get { return SubsonicProviderHelpers.BuildConnectionUtilizadores(); }
+        }
+
+        /// <summary>
+        /// The file as a download under the given name.
+        /// </summary>
+        public static Response SendFile(string caminho, string nomeFicheiro, TipoFicheiro tipo)
+        {
+            byte[] bytes = File.ReadAllBytes(caminho);
+            string contentType = tipo == TipoFicheiro.PDF ? "application/pdf"
+                : tipo == TipoFicheiro.Excel ? "application/vnd.ms-excel"
+                : tipo == TipoFicheiro.Zip ? "application/zip" : "application/octet-stream";
+            var r = new Response { ContentType = contentType, Contents = s => s.Write(bytes, 0, bytes.Length) };
+            r.AsAttachment(nomeFicheiro, contentType);
+            return r;
+        }
+
+        public static bool CheckDataFormatYYYY_MM_dd(this string data)
+        {
+            DateTime d;
+            return DateTime.TryParseExact(data, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
+        }
+
+        public static DateTime getDataFromYYYY_MM_dd(this string data)
+        {
+            return DateTime.ParseExact(data, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
+        public static string SQLEscapeString(string valor)
+        {
+            return valor == null ? null : valor.Replace("'", "''");
+        }
+
+        public static void ChangePassword(string userName, string password)
+        {
+            InovarMembership.ChangePassword(userName, password);
+        }
+
+        public static Uri AddOrUpdateParameters(Uri uri, Dictionary<string, string> parametros)
+        {
+            // System.Web's HttpUtility is not used: under Mono it replaces the program's
+            // configuration with web.config's.
+            var query = uri.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
+                .Where(p => !parametros.ContainsKey(Uri.UnescapeDataString(p.Split('=')[0]))).ToList();
+            query.AddRange(parametros.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? "")));
+            return new UriBuilder(uri) { Query = string.Join("&", query) }.Uri;
+        }
+
+        /// <summary>
+        /// Sign-ins since the date, newest first. Sign-ins of platform users (no local account)
+        /// are listed only for a platform caller.
+        /// </summary>
+        public static List<ControloAcessos> GetListagemAcessos(DateTime desde, bool chamadorInovar)
+        {
+            DataTable dt = SQL.Q(BdItem.InventarioBd,
+                "SELECT Pk_Sessao, Fk_Utilizador, LoginInovar, IP, DataEntrada FROM I_RegistoEntradas " +
+                "WHERE DataEntrada >= @Desde AND (Fk_Utilizador <> 0 OR @Inovar = 1) ORDER BY DataEntrada DESC",
+                SQL.Parameter("Desde", desde.Date), SQL.Parameter("Inovar", chamadorInovar));
+            var nomes = InovarMembership.GetAllUserNames();
+            var logins = InovarMembership.GetAllUsers().Cast<System.Web.Security.MembershipUser>()
+                .ToDictionary(u => (int)u.ProviderUserKey, u => u.UserName);
+            var lista = new List<ControloAcessos>();
+            foreach (DataRow r in dt.Rows)
+            {
+                int pk = Convert.ToInt32(r["Fk_Utilizador"]);
+                string login, nome;
+                var data = (DateTime)r["DataEntrada"];
+                lista.Add(new ControloAcessos
+                {
+                    PK_Sessao = Convert.ToInt32(r["Pk_Sessao"]),
+                    PK_Utilizador = pk,
+                    UtilizadorInovar = pk == 0,
+                    Login = pk == 0 ? r["LoginInovar"] as string : (logins.TryGetValue(pk, out login) ? login : ""),
+                    Nome = nomes.TryGetValue(pk, out nome) ? nome : "",
+                    IP = r["IP"] as string,
+                    DataEntrada = data,
+                    DataEntradaStr = data.ToString("dd/MM/yyyy HH:mm")
+                });
+            }
+            return lista;
+        }
+
+        /// <summary>
+        /// Writes the access log since the date to an Excel file and returns its path.
+        /// </summary>
+        public static string GetListagemAcessosUtilizadoresExcel(DateTime desde, bool chamadorInovar)
+        {
+            var wb = new HSSFWorkbook();
+            ISheet folha = wb.CreateSheet("Acessos");
+            string[] titulos = { "Login", "Nome", "Utilizador Inovar", "IP", "Data" };
+            IRow cab = folha.CreateRow(0);
+            for (int i = 0; i < titulos.Length; i++)
+                cab.CreateCell(i).SetCellValue(titulos[i]);
+            int linha = 1;
+            foreach (var a in GetListagemAcessos(desde, chamadorInovar))
+            {
+                IRow row = folha.CreateRow(linha++);
+                row.CreateCell(0).SetCellValue(a.Login);
+                row.CreateCell(1).SetCellValue(a.Nome);
+                row.CreateCell(2).SetCellValue(a.UtilizadorInovar ? "Sim" : "Não");
+                row.CreateCell(3).SetCellValue(a.IP);
+                row.CreateCell(4).SetCellValue(a.DataEntradaStr);
+            }
+            for (int i = 0; i < titulos.Length; i++)
+                folha.AutoSizeColumn(i);
+            string caminho = Path.Combine(Path.GetTempPath(), "AcessosUtilizadores_" + Guid.NewGuid().ToString("N") + ".xls");
+            using (var f = File.Create(caminho))
+                wb.Write(f);
+            return caminho;
+        }
+    }
+
+    public class UtilService
+    {
+        /// <summary>Passwords and accounts can be edited here unless they come from LDAP.</summary>
+        public bool CanEditCredentials()
+        {
+            return !InovarMembership.IsLDAP();
+        }
+    }
+}
