@@ -10,7 +10,8 @@ namespace InvDAL
 {
     /// <summary>
     /// Brings each database's tables up to date at start. InventarioBd gets the scripts in
-    /// InvDAL/Schema (embedded in this assembly), AccessControl the users database's own schema.
+    /// InvDAL/Schema (embedded in this assembly) and then the accounting program's tables (the same
+    /// database here), AccessControl the users database's own schema.
     /// Every script can run again on a database that already has its tables.
     /// </summary>
     public class BDsUpdater
@@ -34,6 +35,7 @@ namespace InvDAL
                 foreach (var nome in asm.GetManifestResourceNames().Where(n => n.Contains(".Schema.") && n.EndsWith(".sql")).OrderBy(n => n))
                     using (var r = new StreamReader(asm.GetManifestResourceStream(nome)))
                         lista.Add(r.ReadToEnd());
+                lista.Add(ContabilidadeDAL.Esquema.Sql());
             }
             else if (bd == BdItem.AccessControl)
                 lista.Add(MembershipRolesProfiles.Esquema.Sql());

@@ -82,5 +82,8 @@ namespace InvDAL.DAL
         public string CO5 { get { return GetColumnValue<string>(Columns.CO5); } set { SetColumnValue(Columns.CO5, value); } }
         public string ModifiedBy { get { return GetColumnValue<string>(Columns.ModifiedBy); } set { SetColumnValue(Columns.ModifiedBy, value); } }
         public DateTime? ModifiedOn { get { return GetColumnValue<DateTime?>(Columns.ModifiedOn); } set { SetColumnValue(Columns.ModifiedOn, value); } }
+
+        /// <summary>EndPointContab under the name ContabilidadeService.8.cs reads it by.</summary>
+        public string EPointContab { get { return EndPointContab; } set { EndPointContab = value; } }
     }
 }
