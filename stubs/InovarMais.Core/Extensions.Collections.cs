@@ -1,5 +1,5 @@
 // Stands in for the maker's InovarMais.Core library (InovarMais.Core.Extensions.Collections):
-// dictionary look-ups with a fallback.
+// dictionary look-ups with a fallback, and whether a text is one of several.
 using System.Collections.Generic;
 
 namespace InovarMais.Core.Extensions.Collections
@@ -17,6 +17,15 @@ namespace InovarMais.Core.Extensions.Collections
         public static TValue Try<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
         {
             return Try(dictionary, key, default(TValue));
+        }
+    }
+
+    public static class Strings
+    {
+        /// <summary>True when the text equals one of the values (case kept); false for a null text.</summary>
+        public static bool IsIn(this string valor, params string[] valores)
+        {
+            return valor != null && valores != null && System.Array.IndexOf(valores, valor) >= 0;
         }
     }
 }
