@@ -381,7 +381,7 @@ namespace Dradetix
                         if (ProximaAmortizacao.VidaUtil >= 0 && ProximaAmortizacao.VidaUtil <= 100)
                         {
                             VidaUtil = ProximaAmortizacao.VidaUtil;
-                            srvInv.SaveVidaUtilInventario(inv.Pk_Inventario, ProximaAmortizacao.VidaUtil, Context.CurrentUser.UserName);
+                            srvInv.SaveVidaUtilInventario(ret.Pk_Inventario, ProximaAmortizacao.VidaUtil, Context.CurrentUser.UserName);
                             srvInv.GravarAmortizacoes(Context.CurrentUser.UserName, inv.LstAmortizacao, null);
                         }
                     }

@@ -5,7 +5,6 @@ using Nancy.ModelBinding;
 using System.Linq;
 using Dradetix.Models;
 using Dradetix.Services;
-using Dradetix.Validators;
 using SubSonic;
 using InvDAL.DAL;
 using System.Data;

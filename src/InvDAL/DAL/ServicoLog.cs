@@ -15,5 +15,11 @@ namespace InvDAL.DAL
                 SQL.Parameter("Accao", accao), SQL.Parameter("Id", id), SQL.Parameter("Descricao", descricao),
                 SQL.Parameter("Detalhe", detalhe), SQL.Parameter("Utilizador", utilizador), SQL.Parameter("Origem", origem));
         }
+
+        /// <summary>A log entry whose detail is a key and its value (such as "LstIds" and "[1,2]"); origem 0 is none.</summary>
+        public void RegistarLog(int origem, string accao, int id, string chave, string valor, string utilizador)
+        {
+            RegistarLog(accao, id, chave, valor, utilizador, origem == 0 ? null : origem.ToString());
+        }
     }
 }

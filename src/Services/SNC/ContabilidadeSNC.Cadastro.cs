@@ -1,0 +1,94 @@
+using Dradetix.Models;
+using InovarMais.Core;
+using InovarMais.Core.Extensions.Data;
+using InovarMais.Core.Shared;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace Dradetix.Services.SNC
+{
+    public partial class ContabilidadeSNC
+    {
+        /// <summary>An account of the SNC chart of a year, with the useful life (years) its assets take.</summary>
+        public class PlanoSNC
+        {
+            public int Pk_Conta { get; set; }
+            public int AnoEconomico { get; set; }
+            public string ContaSNC { get; set; }
+            public string Descricao { get; set; }
+            public bool Ativa { get; set; }
+            public int VidaUtilControlo { get; set; }
+        }
+
+        /// <summary>The fixed-asset accounts (class 4) of the year's chart (D_ContasPOC), by code.</summary>
+        public List<PlanoSNC> CarregaPlanoSNC(int ano)
+        {
+            var dt = SQL.Q(BdItem.ContabilidadeBd,
+                "SELECT PK_ContaPOC, AnoCivil, CodigoConta, Descricao, Ativa, VidaUtilInventario FROM D_ContasPOC " +
+                "WHERE AnoCivil = @Ano AND COALESCE(Deleted, 0) = 0 AND CodigoConta LIKE '4%' ORDER BY CodigoConta",
+                SQL.Parameter("Ano", ano));
+            return dt.Rows.Cast<DataRow>().Select(r => new PlanoSNC
+            {
+                Pk_Conta = r.Try("PK_ContaPOC", 0),
+                AnoEconomico = r.Try("AnoCivil", 0),
+                ContaSNC = r.Try("CodigoConta", ""),
+                Descricao = r.Try("Descricao", ""),
+                Ativa = r.Try("Ativa", false),
+                VidaUtilControlo = (int)Math.Round(r.Try("VidaUtilInventario", 0.0))
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The SNC account that takes the place of the class 42 account of a classification such as
+        /// "42.6.1 Equipamento administrativo" (I_EquivalenciaContasSNC, longest match first); ""
+        /// when there is none.
+        /// </summary>
+        public string GetContaSNCPorClassificacaoDRADETIX(string classificacao)
+        {
+            if (string.IsNullOrWhiteSpace(classificacao))
+                return "";
+            string codigo = classificacao.Trim().Split(' ')[0].Replace(".", "");
+            var dt = SQL.Q(BdItem.InventarioBd, "SELECT Classe42, ContaSNC FROM I_EquivalenciaContasSNC");
+            var eq = dt.Rows.Cast<DataRow>().Select(r => new { Classe = r.Try("Classe42", "").Replace(".", ""), Conta = r.Try("ContaSNC", "") })
+                .Where(x => x.Classe.Length > 0 && codigo.StartsWith(x.Classe)).OrderByDescending(x => x.Classe.Length).FirstOrDefault();
+            return eq == null ? "" : eq.Conta;
+        }
+
+        /// <summary>
+        /// The assets disposed of in the year whose saved depreciation does not end with their
+        /// disposal: the disposal line is missing, or lines charge depreciation from the disposal
+        /// month on. LstAm holds the lines that put it right (worked out again), each marked Gravar
+        /// and carrying the key of the saved line of the same day it replaces.
+        /// </summary>
+        public List<InventarioErrosAmortizacao> GetValidacaoErrosAbatesAmortizacoes(int ano)
+        {
+            var lista = new List<InventarioErrosAmortizacao>();
+            var dt = SQL.Q(BdItem.InventarioBd,
+                "SELECT i.Pk_Inventario, i.NumInventario, ab.Data FROM I_Inventario i INNER JOIN I_InventarioAbate ab ON ab.Fk_Inventario = i.Pk_Inventario " +
+                "WHERE ab.Fk_CodAbate > 0 AND YEAR(ab.Data) = @Ano ORDER BY i.NumInventario", SQL.Parameter("Ano", ano));
+            var srv = new InvService();
+            foreach (DataRow r in dt.Rows)
+            {
+                int pk = r.Try("Pk_Inventario", 0);
+                DateTime data = r.Try("Data", DateTime.MinValue);
+                var inicioMes = new DateTime(data.Year, data.Month, 1);
+                var gravadas = srv.GetAmortizacoes(pk, false);
+                string erro = !gravadas.Exists(x => x.Tipo == "Abate") ? "Não tem a linha de abate gravada"
+                    : gravadas.Exists(x => x.Tipo != "Abate" && x.Data >= inicioMes && x.ValorAmortizacao != 0) ? "Tem amortizações gravadas depois do abate" : "";
+                if (erro == "")
+                    continue;
+                var corretas = srv.GetAmortizacoes(pk, true).FindAll(x => x.Data >= inicioMes);
+                foreach (var l in corretas)
+                {
+                    var g = gravadas.Find(x => x.Data == l.Data && x.Tipo == l.Tipo);
+                    l.Pk_Amortizacao = g == null ? 0 : g.Pk_Amortizacao;
+                    l.Gravar = true;
+                }
+                lista.Add(new InventarioErrosAmortizacao { IdInventario = pk, NumInventario = r.Try("NumInventario", 0), Erro = erro, LstAm = corretas });
+            }
+            return lista;
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Dradetix.Services
+{
+    public static partial class Utils
+    {
+        /// <summary>True for a non-empty text of digits only.</summary>
+        public static bool IsDigit(string valor)
+        {
+            return !string.IsNullOrEmpty(valor) && valor.All(char.IsDigit);
+        }
+
+        /// <summary>True for a whole number, with an optional sign.</summary>
+        public static bool IsNumber(string valor)
+        {
+            long n;
+            return long.TryParse(valor, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out n);
+        }
+
+        public static bool IsBoolean(string valor)
+        {
+            bool b;
+            return bool.TryParse(valor, out b);
+        }
+
+        /// <summary>True when the text begins with a date in that format (a time part may follow, as in "2024-05-01T00:00:00").</summary>
+        public static bool IsDate(string valor, string formato)
+        {
+            DateTime d;
+            return valor != null && valor.Length >= formato.Length
+                && DateTime.TryParseExact(valor.Substring(0, formato.Length), formato, CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
+        }
+
+        /// <summary>Rounded to cents, halves away from zero (1.005 → 1.01).</summary>
+        public static double Arrendonda2casas(this double valor)
+        {
+            return (double)Math.Round((decimal)valor, 2, MidpointRounding.AwayFromZero);
+        }
+
+        public static decimal Arrendonda2casas(this decimal valor)
+        {
+            return Math.Round(valor, 2, MidpointRounding.AwayFromZero);
+        }
+
+        /// <summary>The day, without its time.</summary>
+        public static DateTime ToDate(DateTime data)
+        {
+            return data.Date;
+        }
+
+        /// <summary>Calendar months from the month of inicio to the month of fim (negative when fim is earlier).</summary>
+        public static int GetMonthsBetween(DateTime inicio, DateTime fim)
+        {
+            return (fim.Year - inicio.Year) * 12 + fim.Month - inicio.Month;
+        }
+
+        /// <summary>The last day of the month before that month.</summary>
+        public static DateTime DevDataFinalMesAnterior(int ano, int mes)
+        {
+            return new DateTime(ano, mes, 1).AddDays(-1);
+        }
+
+        /// <summary>
+        /// The maker's daily password for its maintenance routes. Its rule is the maker's and is not
+        /// here, so no password is accepted.
+        /// </summary>
+        public static bool PassDiariaValida(string pass)
+        {
+            return false;
+        }
+
+        /// <summary>An SQL IN list of the numbers: "(1,2,3)"; "(0)" for none, which matches no key.</summary>
+        public static string BuildIN(IEnumerable<int> valores)
+        {
+            var lista = valores == null ? new List<int>() : valores.ToList();
+            return "(" + (lista.Count == 0 ? "0" : string.Join(",", lista)) + ")";
+        }
+
+        /// <summary>The items in consecutive lists of at most tamanho items.</summary>
+        public static IEnumerable<List<T>> GetSplittedList<T>(this IEnumerable<T> origem, int tamanho)
+        {
+            var lista = origem.ToList();
+            for (int i = 0; i < lista.Count; i += tamanho)
+                yield return lista.GetRange(i, Math.Min(tamanho, lista.Count - i));
+        }
+    }
+}
