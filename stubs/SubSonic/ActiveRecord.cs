@@ -43,6 +43,15 @@ namespace SubSonic
             IsNew = false;
         }
 
+        /// <summary>Takes the values of a row already read (a query's result); the record is then not new.</summary>
+        public void Load(DataRow row)
+        {
+            values.Clear();
+            dirty.Clear();
+            foreach (DataColumn c in row.Table.Columns) values[c.ColumnName] = row[c];
+            IsNew = false;
+        }
+
         /// <summary>The column's value as TV; default(TV) when missing, NULL or not convertible.</summary>
         public TV GetColumnValue<TV>(string columnName)
         {

@@ -2,6 +2,7 @@
 // constraints): builds SQL Server-style text and runs it through SqlServer.Executor on the
 // connection of the FROM table's provider.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -49,6 +50,11 @@ namespace SubSonic
             return this;
         }
 
+        private readonly List<string> orderBy = new List<string>();
+
+        /// <summary>ORDER BY the columns, ascending, after the WHERE.</summary>
+        public SqlQuery OrderAsc(params string[] columnNames) { orderBy.AddRange(columnNames); return this; }
+
         public Constraint Where(string columnName) { return new Constraint(this, columnName); }
 
         public Constraint And(string columnName) { return new Constraint(this, columnName); }
@@ -78,6 +84,23 @@ namespace SubSonic
             return ds;
         }
 
+        /// <summary>Runs the query and fills a table class's collection (a BindingListEx of the table class) with its rows.</summary>
+        public TList ExecuteAsCollection<TList>() where TList : IList, new()
+        {
+            var list = new TList();
+            var t = typeof(TList);
+            while (!(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(BindingListEx<>))) t = t.BaseType;
+            var item = t.GetGenericArguments()[0];
+            var load = item.GetMethod("Load", new[] { typeof(DataRow) });
+            foreach (DataRow r in ExecuteDataSet().Tables[0].Rows)
+            {
+                var record = Activator.CreateInstance(item);
+                load.Invoke(record, new object[] { r });
+                list.Add(record);
+            }
+            return list;
+        }
+
         private static readonly Regex Prefix = new Regex(@"^\s*((?:(?:TOP\s+(?:\(\s*\S+?\s*\)|\S+)|DISTINCT)\s+)*)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         private string Build(out List<IDataParameter> parameters)
@@ -103,6 +126,8 @@ namespace SubSonic
                 }
                 sql += (i == 0 ? " WHERE " : " AND ") + cond + nl;
             }
+            if (orderBy.Count > 0)
+                sql += " ORDER BY " + string.Join(", ", orderBy.Select(c => Qualify(c) ?? c)) + nl;
             return sql;
         }
 
