@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using Dradetix.Controllers;
 using Dradetix.Services;
 using Nancy.ModelBinding;
-using Telerik.Reporting;
 
 namespace Dradetix.Controllers
 {

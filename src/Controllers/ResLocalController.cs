@@ -4,7 +4,6 @@ using Nancy;
 using Dradetix.Models;
 using Nancy.ModelBinding;
 using Dradetix.Services;
-using MilaLia.Core;
 using InvDAL.DAL;
 
 namespace Dradetix.Controllers

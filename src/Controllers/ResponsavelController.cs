@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using CsQuery.ExtensionMethods;
-using InovarMais.Reporting.Common;
 using InvDAL.DAL;
 using Dradetix.Services;
 using Dradetix.Models;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using CsQuery.ExtensionMethods;
-using InovarMais.Reporting.Common;
 using InvDAL.DAL;
 using Dradetix.Services;
 using Dradetix.Models;

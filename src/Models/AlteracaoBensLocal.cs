@@ -8,7 +8,7 @@ namespace Dradetix.Models
     /// </summary>
     public class AlteracaoBensLocal
     {
-        public List<int> LstIdsInv { get; set; }
+        public List<int> LstIdsInv { get; set; } = new List<int>();
         public int IdEdificio { get; set; }
         public int IdPiso { get; set; }
         public int IdSala { get; set; }

@@ -1,4 +1,3 @@
-using MilaLia.Data;
 using System.Collections.Generic;
 using System.Web;
 

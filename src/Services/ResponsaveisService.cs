@@ -78,7 +78,8 @@ namespace Dradetix.Services
         public bool ExisteResponsavelComIdUtilizador(int IdUtilizador)
         {
             var Resp = new I_Responsavel(I_Responsavel.Columns.Fk_Utilizador, IdUtilizador);
-            return !Resp.IsNew;
+            // 0 is no user account: managers without one do not clash.
+            return IdUtilizador > 0 && !Resp.IsNew;
         }
 
         /// <summary>
@@ -88,7 +89,7 @@ namespace Dradetix.Services
         public bool ExisteResponsavelComIdUtilizador(int IdResponsavel, int IdUtilizador)
         {
             DataSet Ds = DB.Select("TOP 1 " + I_Responsavel.Columns.Pk_Responsavel).From(I_Responsavel.Schema).Where(I_Responsavel.Columns.Fk_Utilizador).IsEqualTo(IdUtilizador).And(I_Responsavel.Columns.Pk_Responsavel).IsNotEqualTo(IdResponsavel).ExecuteDataSet();
-            return Ds.Tables[0].Rows.Count > 0;
+            return IdUtilizador > 0 && Ds.Tables[0].Rows.Count > 0;
         }
 
         public List<CResponsavel> GetResponsaveisComoUtilizador()
