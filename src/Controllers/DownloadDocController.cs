@@ -1,5 +1,5 @@
 using Dradetix.Models;
-using Dradetix.Models.PlanoIntervencoes;
+using static Dradetix.Models.PlanoIntervencoes;
 using Dradetix.Services;
 using Nancy;
 

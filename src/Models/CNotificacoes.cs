@@ -48,7 +48,7 @@ namespace Dradetix.Models
         /// <summary>
         /// EncSASE sets EncargoASE.
         /// </summary>
-        public CNotificacoes(TiposNotificacao TipoNotificacao, string Descricao, string NomeAccao, int IdTabela, bool EncSASE, bool OpcaoIgnorar, string IdUtilizador)
+        public CNotificacoes(TiposNotificacao TipoNotificacao, string Descricao, string NomeAccao, int IdTabela, bool EncSASE, bool OpcaoIgnorar, string IdUtilizador = null)
         {
             this.TipoNotificacao = TipoNotificacao;
             this.Descricao = Descricao;

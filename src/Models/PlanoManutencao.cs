@@ -1,4 +1,3 @@
-using MilaLia.Data;
 using System;
 using System.Collections.Generic;
 

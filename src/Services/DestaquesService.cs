@@ -5,7 +5,7 @@ using InovarMais.Core.Extensions.Data;
 using Dradetix.Models;
 using InvDAL.DAL;
 using SubSonic;
-using HtmlSanitizer = Ganss.XSS.HtmlSanitizer;
+using HtmlSanitizer = Ganss.Xss.HtmlSanitizer;
 
 namespace Dradetix.Services
 {

@@ -1,5 +1,5 @@
 using Dradetix.Models;
-using Dradetix.Models.PlanoManutencao;
+using static Dradetix.Models.PlanoManutencao;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +56,7 @@ namespace Dradetix.Services
         {
             List<CNotificacoes> Lista = new List<CNotificacoes>();
             InvDAL.DAL.InventarioService inv = new InvDAL.DAL.InventarioService();
-            T_Configuracao Config = inv.DaConfiguracao(); 
+            I_Configuracao Config = inv.DaConfiguracao(); 
             if(Config.NIF == "600084035")
             {
                 return Lista;

@@ -10,7 +10,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
-using Utils = Dradetix.Models.Utils;
 
 namespace Dradetix.Services
 {

@@ -10,7 +10,7 @@ namespace InvDAL.AcessoMenusAlunos
     /// <summary>
     /// Profiles of an application in the users database, and the menus their rights refer to.
     /// </summary>
-    public class AcessoMenus
+    public partial class AcessoMenus
     {
         /// <summary>Key of the stored menu configuration of DRADETIX.</summary>
         public const string CHAVE_CONFIGURACAO = "ConfigMenuDRADETIX";

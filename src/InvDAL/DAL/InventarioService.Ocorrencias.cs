@@ -1,0 +1,89 @@
+using InovarMais.Core.Extensions.Data;
+using System.Collections.Generic;
+using System.Data;
+
+namespace InvDAL.DAL
+{
+    public partial class InventarioService
+    {
+        /// <summary>Every manager: Pk_Responsavel → Nome.</summary>
+        public Dictionary<int, string> DevDcIdResponsavelNome()
+        {
+            var dc = new Dictionary<int, string>();
+            foreach (DataRow r in DB.Select(I_Responsavel.Columns.Pk_Responsavel, I_Responsavel.Columns.Nome).From(I_Responsavel.Schema).ExecuteDataSet().Tables[0].Rows)
+                dc[r.Try(I_Responsavel.Columns.Pk_Responsavel, 0)] = r.Try(I_Responsavel.Columns.Nome, "");
+            return dc;
+        }
+
+        /// <summary>The manager's name, "" when there is none with that key.</summary>
+        public string DevolveNomeResponsavel(int pkResponsavel)
+        {
+            return new I_Responsavel(pkResponsavel).Nome ?? "";
+        }
+
+        /// <summary>The floor's name, "" when there is none with that key.</summary>
+        public string DevolveNomePiso(int pkPiso)
+        {
+            return new I_Piso(pkPiso).Descricao ?? "";
+        }
+
+        /// <summary>The room's name, "" when there is none with that key.</summary>
+        public string DevolveNomeSala(int pkSala)
+        {
+            return new I_Sala(pkSala).Descricao ?? "";
+        }
+
+        /// <summary>The school's configuration (row 1); an empty one when it was never saved.</summary>
+        public I_Configuracao DaConfiguracao()
+        {
+            return new I_Configuracao(1);
+        }
+
+        /// <summary>The documents of one part of an asset's record.</summary>
+        public I_DocumentoCollection DaDocumentos(int idInventario, string parte)
+        {
+            var lista = new I_DocumentoCollection();
+            DataTable dt = DB.Select(I_Documento.Columns.Pk_Documento).From(I_Documento.Schema)
+                .Where(I_Documento.Columns.Fk_Inventario).IsEqualTo(idInventario)
+                .And(I_Documento.Columns.SubParteInventario).IsEqualTo(parte)
+                .ExecuteDataSet().Tables[0];
+            foreach (DataRow r in dt.Rows)
+                lista.Add(new I_Documento(r.Try(I_Documento.Columns.Pk_Documento, 0)));
+            return lista;
+        }
+
+        /// <summary>The document with that key; throws when there is none.</summary>
+        public I_Documento CarregaDocumentoPk(int pkDocumento)
+        {
+            var doc = new I_Documento(pkDocumento);
+            if (doc.IsNew)
+                throw new KeyNotFoundException("O documento " + pkDocumento + " não existe");
+            return doc;
+        }
+
+        public void ApagaDocumento(int pkDocumento)
+        {
+            I_Documento.Delete(pkDocumento);
+        }
+
+        public void GravaDocumento(int idInventario, byte[] documento, string nome, string parte, string utilizador)
+        {
+            var doc = new I_Documento();
+            doc.Fk_Inventario = idInventario;
+            doc.SubParteInventario = parte;
+            doc.NomeDocumento = nome;
+            doc.Documento = documento;
+            doc.Save(utilizador);
+        }
+
+        /// <summary>Creates (pk 0) or updates a manager.</summary>
+        public void GravaResponsavel(int pk, string nome, string nif, int idUtilizador, string utilizador)
+        {
+            var resp = new I_Responsavel(pk);
+            resp.Nome = nome;
+            resp.NIF = nif;
+            resp.Fk_Utilizador = idUtilizador;
+            resp.Save(utilizador);
+        }
+    }
+}
