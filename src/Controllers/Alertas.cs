@@ -77,8 +77,8 @@ namespace Dradetix.Controllers
         {
             try
             {
-                // Restores the notifications this user has ignored, matched by the identity's user
-                // name.
+                // Restores every dismissed notification, of all users; the identity's user name
+                // is recorded as who did it.
                 var N = (UserIdentity)this.Context.CurrentUser;
                 var s = new NotificacoesService();
                 s.ReativarNotificacoesIgnoradas(N.UserName);

@@ -843,14 +843,13 @@ namespace Dradetix.Controllers
                 Dados.Data = DateTime.Now;
                 Dados.DataHora = Dados.Data.ToString("HH:mm:ss");
                 Dados.Emissor = NomeEmissor;
-                o.SaveDetalheOcorrencia(Dados, base.Context.CurrentUser.UserName);
-
                 I_Ocorrencia Ocorr = o.EncerraOcorrencia(Dados.FkOcorrencia, this.Context.CurrentUser.UserName);
 
                 if (Ocorr == null)
                 {
                     return Utils.EnviarMensagemErro("Não foi possivel encerrar a ocorrência", null, HttpStatusCode.BadRequest);
                 }
+                o.SaveDetalheOcorrencia(Dados, base.Context.CurrentUser.UserName);
 
                 ServicoLog Log = new ServicoLog();
                 Log.RegistarLog("OCORRÊNCIA ENCERRADA", Dados.FkOcorrencia, "Descrição:" + Ocorr.Descricao, ", Data: " + Ocorr.Data + ",FkInv: " + Ocorr.FK_Inventario, base.Context.CurrentUser.UserName);

@@ -415,17 +415,14 @@ namespace Dradetix.Services
                 DateTime DataDetalhe = Row.Try(I_DetalhesOcorrencia.Columns.DataHora, data);
                 string Assunto = Row.Try(I_DetalhesOcorrencia.Columns.Assunto, "");
                 string TextoNota = Row.Try(I_DetalhesOcorrencia.Columns.TextoNota, "");
-                // Manager names and the location are looked up only once, from the first row, and
-                // then reused on every row. All rows share the same item. The forwarded manager's
-                // name, however, is taken from that first row only.
+                // The item's manager and location are looked up only once, from the first row, and
+                // then reused on every row: all rows share the same item. The forwarded manager is
+                // each incident's own.
+                NomeGestorEncaminhado = FkGestor > 0 ? ServiceInventario.DevolveNomeResponsavel(FkGestor) : "";
                 if (DevSolNomeGestorResp == false)
                 {
                     DevSolNomeGestorResp = true;                  
                     int IdRespInv = Fk_Resp;
-                    if (FkGestor > 0)
-                    {
-                        NomeGestorEncaminhado = ServiceInventario.DevolveNomeResponsavel(FkGestor);
-                    }
                     NomeGestor = ServiceInventario.DevolveNomeResponsavel(IdRespInv);
                     string NomePiso = ServiceInventario.DevolveNomePiso(FkPiso);
                     string NomeSala = ServiceInventario.DevolveNomeSala(FkSala);
@@ -453,7 +450,7 @@ namespace Dradetix.Services
                                                      I_Estado.DescricaoColumn.QualifiedName+" AS DescEstado"
                                                      })
                                         .From(I_Ocorrencia.Schema)
-                                        .InnerJoin(I_Inventario.Pk_InventarioColumn, I_Ocorrencia.FK_InventarioColumn)
+                                        .LeftOuterJoin(I_Inventario.Pk_InventarioColumn, I_Ocorrencia.FK_InventarioColumn)
                                         .InnerJoin(I_Estado.PK_EstadoColumn, I_Ocorrencia.Fk_EstadoColumn)
                                         .LeftOuterJoin(I_OcorrenciaGestor.Fk_OcorrenciaColumn, I_Ocorrencia.PK_OcorrenciaColumn)
                                         .Where(I_Ocorrencia.Columns.PK_Ocorrencia).IsEqualTo(IdOcorrencia).ExecuteDataSet().Tables[0];

@@ -162,7 +162,8 @@ namespace SqlServer
         ///  3. SELECT [DISTINCT] TOP n … → SELECT [DISTINCT] … LIMIT n, at the end of that SELECT's
         ///     level (its closing parenthesis, or the end of the statement);
         ///  4. UPDATE t SET t.c = … FROM t [a] JOIN u ON x WHERE y → UPDATE t [a] SET c = … FROM u WHERE (x) AND (y),
-        ///     and DELETE a FROM t a JOIN u ON x WHERE y → DELETE FROM t a USING u WHERE (x) AND (y).
+        ///     and DELETE a FROM t a JOIN u ON x WHERE y → DELETE FROM t a USING u WHERE (x) AND (y);
+        ///  5. LIKE → ILIKE, as SQL Server's default (case-insensitive) collation compares.
         /// </summary>
         public static string Rewrite(string sql)
         {
@@ -187,6 +188,8 @@ namespace SqlServer
                 // dbo.name → name
                 if (t.Kind == K.Word && t.Is("dbo") && Next(tk, i) is int dot && tk[dot].Text == "." && (i == 0 || tk[i - 1].Text != "."))
                 { t.Text = ""; tk[dot].Text = ""; continue; }
+                // 5. LIKE → ILIKE (SQL Server's default collation compares case-insensitively)
+                if (t.Kind == K.Word && t.Is("LIKE")) { t.Text = "ILIKE"; continue; }
                 // 2. DATEADD(dd, …) → DATEADD('dd', …)
                 if (t.Kind == K.Word && (t.Is("DATEADD") || t.Is("DATEDIFF") || t.Is("DATEPART") || t.Is("DATENAME"))
                     && Next(tk, i) is int open && tk[open].Text == "(" && Next(tk, open) is int part && tk[part].Kind == K.Word
