@@ -9,7 +9,13 @@ using Npgsql;
 
 namespace SubSonic
 {
-    public abstract class ActiveRecord<T> where T : ActiveRecord<T>, new()
+    /// <summary>A table class's row, as a collection loads it.</summary>
+    public interface IActiveRecord
+    {
+        void Load(DataRow dr);
+    }
+
+    public abstract class ActiveRecord<T> : IActiveRecord where T : ActiveRecord<T>, new()
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly HashSet<string> dirty = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -37,9 +43,15 @@ namespace SubSonic
                          + (pk != null ? " ORDER BY " + pk.ColumnName : "") + " LIMIT 1";
             var dt = SqlServer.Executor.Query(ConnectionOf(schema), sql, isNull ? new IDataParameter[0] : new IDataParameter[] { new NpgsqlParameter("p0", paramValue) });
             if (dt.Rows.Count == 0) return;
+            Load(dt.Rows[0]);
+        }
+
+        /// <summary>Takes the row's values as the record's own (a loaded record: IsNew false).</summary>
+        public void Load(DataRow dr)
+        {
             values.Clear();
             dirty.Clear();
-            foreach (DataColumn c in dt.Columns) values[c.ColumnName] = dt.Rows[0][c];
+            foreach (DataColumn c in dr.Table.Columns) values[c.ColumnName] = dr[c];
             IsNew = false;
         }
 
@@ -138,5 +150,16 @@ namespace SubSonic
     {
         /// <summary>The items as a List (a copy).</summary>
         public List<T> GetList() { return new List<T>(this); }
+
+        /// <summary>Adds one record per row of the table, in its order (T is a table class).</summary>
+        public void Load(DataTable dataTable)
+        {
+            foreach (DataRow dr in dataTable.Rows)
+            {
+                var item = Activator.CreateInstance<T>();
+                ((IActiveRecord)item).Load(dr);
+                Add(item);
+            }
+        }
     }
 }

@@ -147,3 +147,65 @@ CREATE TABLE IF NOT EXISTS M_LancamentosPOC (
     FK_Encargo int,
     FK_EncargoSASE int
 );
+
+-- Economic classifications (code Val1.Val2.Val3, kept whole in Valor).
+CREATE TABLE IF NOT EXISTS D_ClassificacaoEconomica (
+    PK_ClassificacaoEconomica serial PRIMARY KEY,
+    Val1 varchar(10),
+    Val2 varchar(10),
+    Val3 varchar(10),
+    Val4 varchar(10),
+    Val5 varchar(10),
+    Valor varchar(60),
+    Descricao varchar(255),
+    Deleted smallint DEFAULT 0,
+    ModifiedBy varchar(100),
+    ModifiedOn timestamp
+);
+
+-- The economic classifications a school uses in an economic year.
+CREATE TABLE IF NOT EXISTS D_ClassificacaoEconomicaAno (
+    PK_ClassificacaoEconomicaAno serial PRIMARY KEY,
+    FK_ClassificacaoEconomica int,
+    FK_Escola int,
+    AnoEconomico int,
+    Valor varchar(60),
+    Descricao varchar(255),
+    Ativa smallint DEFAULT 1,
+    Deleted smallint DEFAULT 0,
+    CreatedBy varchar(100),
+    ModifiedBy varchar(100),
+    ModifiedOn timestamp,
+    UNIQUE (FK_ClassificacaoEconomica, FK_Escola, AnoEconomico)
+);
+
+-- Rows the code relies on, with fixed keys.
+
+-- The economic classifications the asset screens keep when an accounting program is used: 07.*
+-- and 02.01.* (ClEconomica).
+INSERT INTO D_ClassificacaoEconomica (PK_ClassificacaoEconomica, Val1, Val2, Val3, Valor, Descricao) VALUES
+    (1, '02', '01', '00', '02.01.00', 'Aquisição de bens'),
+    (2, '07', '01', '00', '07.01.00', 'Investimentos')
+ON CONFLICT DO NOTHING;
+
+-- The patrimonial accounts the asset screens offer (ClPatrimonial: 42*, 431, 4321, 4322, 433 and
+-- 435), with the class 42 names of ContabilidadeSNC's equivalence table.
+INSERT INTO D_ContasPOC_Antiga_V4 (PK_ContaPOC, FK_Escola, CodigoConta, Descricao, Ativa) VALUES
+    (1, 1, '421', 'Terrenos e recursos naturais', 1),
+    (2, 1, '422', 'Edifícios e outras construções', 1),
+    (3, 1, '423', 'Equipamento básico', 1),
+    (4, 1, '424', 'Equipamento de transporte', 1),
+    (5, 1, '425', 'Ferramentas e utensílios', 1),
+    (6, 1, '426', 'Equipamento administrativo', 1),
+    (7, 1, '427', 'Taras e vasilhame', 1),
+    (8, 1, '429', 'Outras imobilizações corpóreas', 1),
+    (9, 1, '431', 'Conta 431', 1),
+    (10, 1, '4321', 'Conta 4321', 1),
+    (11, 1, '4322', 'Conta 4322', 1),
+    (12, 1, '433', 'Conta 433', 1),
+    (13, 1, '435', 'Conta 435', 1)
+ON CONFLICT DO NOTHING;
+
+-- New rows of the seeded tables take keys after the fixed ones.
+SELECT setval(pg_get_serial_sequence('d_classificacaoeconomica', 'pk_classificacaoeconomica'), (SELECT COALESCE(MAX(PK_ClassificacaoEconomica), 1) FROM D_ClassificacaoEconomica));
+SELECT setval(pg_get_serial_sequence('d_contaspoc_antiga_v4', 'pk_contapoc'), (SELECT COALESCE(MAX(PK_ContaPOC), 1) FROM D_ContasPOC_Antiga_V4));
