@@ -20,8 +20,8 @@ namespace Dradetix.Controllers
         }
 
         /// <summary>
-        /// Activities are sorted by their Actividade field before mapping, so the API returns them
-        /// alphabetically.
+        /// Activities are sorted by their Actividade field (a numeric code) before mapping, so the API
+        /// returns them in ascending order of code.
         /// </summary>
         public List<CActividade> GetA()
         {

@@ -2,7 +2,7 @@ using Dradetix.Helpers;
 using Dradetix.Services;
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using InvDAL.ClassificacoesService;
+using InvDAL;
 using InvDAL.DAL;
 using Nancy;
 using Nancy.ModelBinding;
@@ -24,7 +24,7 @@ namespace Dradetix.Controllers
             Post["api/cleconomica/gravar"] = x =>
             {
                 Classificacao c = this.Bind();
-                return Response.AsJson(GravaClassificacao(c), HttpStatusCode.OK);
+                return GravaClassificacao(c);
             };
 
         }

@@ -6,7 +6,6 @@ using Nancy.ModelBinding;
 using InvDAL.DAL;
 using Dradetix.Models;
 using Newtonsoft.Json;
-using Dradetix.Json;
 using Dradetix.Services;
 
 namespace Dradetix.Controllers

@@ -80,7 +80,7 @@ namespace Dradetix.Controllers
             Post["api/SNC/contabilidade/plano/gravarConta"] = x =>
             {
                 PlanoSNC bp = this.Bind<PlanoSNC>();
-                return Response.AsJson(GravaConta(bp));
+                return GravaConta(bp);
             };
         }
 
