@@ -77,7 +77,7 @@ namespace Dradetix.Services
                 inv.NomeEdificio = new I_Edificio(row.FK_Edificio).Descricao ?? "";
                 inv.NomePiso = new I_Piso(row.FK_Piso).Descricao ?? "";
                 inv.NomeSala = new I_Sala(row.FK_Sala).Descricao ?? "";
-                inv.Localizacao = InventarioService.NomeLocalizacao(inv.NomeEdificio, inv.NomePiso, inv.NomeSala);
+                inv.Localizacao = DTOInventario.ControiNomeLocalizacao("", inv.NomeEdificio, inv.NomePiso, inv.NomeSala);
                 inv.LocCompleta = row.FK_Edificio > 0 && row.FK_Piso > 0 && row.FK_Sala > 0;
             }
             if (comEntidade)

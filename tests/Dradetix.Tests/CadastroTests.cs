@@ -85,7 +85,7 @@ namespace Dradetix.Tests
 
         private static void AnoAtivo(int ano)
         {
-            int pk = Insere("INSERT INTO I_Ano (Ano) VALUES (@A) RETURNING Pk_Ano", "A", ano);
+            int pk = Insere("INSERT INTO I_Ano (Ano) VALUES (@A) ON CONFLICT (Ano) DO UPDATE SET Bloqueado = 0 RETURNING Pk_Ano", "A", ano);
             SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = @P WHERE Pk_Configuracao = 1", SQL.Parameter("P", pk));
         }
 

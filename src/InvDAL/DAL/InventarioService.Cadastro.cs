@@ -28,13 +28,12 @@ namespace InvDAL.DAL
             DateTime di, DateTime df, bool numExato, int ni, int nf, List<int> idsInventario, List<int> idsResponsavel)
         {
             var param = new List<SqlParameter>();
-            string sql = "SELECT i.Pk_Inventario, i.NumInventario, i.Nome, i.Designacao, i.Data, i.Fk_Responsavel, r.Nome AS NomeResponsavel, " +
+            string sql = "SELECT i.Pk_Inventario, i.NumInventario, i.Nome, i.Designacao, i.Data, i.Fk_Responsavel, " +
                          "i.FK_Edificio, i.FK_Piso, i.FK_Sala, e.Descricao AS NomeEdificio, p.Descricao AS NomePiso, s.Descricao AS NomeSala, " +
-                         "i.ContaSNC, aq.Valor, COALESCE(ab.Fk_CodAbate, 0) AS Fk_CodAbate " +
+                         "COALESCE(ab.Fk_CodAbate, 0) AS Fk_CodAbate " +
                          "FROM I_Inventario i " +
                          "LEFT JOIN I_InventarioAquisicao aq ON aq.Fk_Inventario = i.Pk_Inventario " +
                          "LEFT JOIN I_InventarioAbate ab ON ab.Fk_Inventario = i.Pk_Inventario " +
-                         "LEFT JOIN I_Responsavel r ON r.Pk_Responsavel = i.Fk_Responsavel " +
                          "LEFT JOIN I_Edificio e ON e.PK_Edificio = i.FK_Edificio " +
                          "LEFT JOIN I_Piso p ON p.PK_Piso = i.FK_Piso " +
                          "LEFT JOIN I_Sala s ON s.PK_Sala = i.FK_Sala " +
@@ -92,26 +91,17 @@ namespace InvDAL.DAL
                     Pk_Inventario = r.Try(I_Inventario.Columns.Pk_Inventario, 0),
                     NumInventario = r.Try(I_Inventario.Columns.NumInventario, 0),
                     Nome = r.Try(I_Inventario.Columns.Nome, ""),
-                    Classificacao = r.Try(I_Inventario.Columns.Designacao, ""),
+                    Designacao = r.Try(I_Inventario.Columns.Designacao, ""),
                     Data = r.Try(I_Inventario.Columns.Data, new DateTime(1900, 1, 1)),
-                    Valor = r.Try(I_InventarioAquisicao.Columns.Valor, 0.0),
                     Fk_Responsavel = r.Try(I_Inventario.Columns.Fk_Responsavel, 0),
-                    NomeResponsavel = r.Try("NomeResponsavel", ""),
                     FK_Edificio = r.Try(I_Inventario.Columns.FK_Edificio, 0),
                     FK_Piso = r.Try(I_Inventario.Columns.FK_Piso, 0),
                     FK_Sala = r.Try(I_Inventario.Columns.FK_Sala, 0),
-                    Localizacao = NomeLocalizacao(r.Try("NomeEdificio", ""), r.Try("NomePiso", ""), r.Try("NomeSala", "")),
-                    ContaSNC = r.Try(I_Inventario.Columns.ContaSNC, ""),
+                    Localizacao = DTOInventario.ControiNomeLocalizacao("", r.Try("NomeEdificio", ""), r.Try("NomePiso", ""), r.Try("NomeSala", "")),
                     TemAbate = r.Try(I_InventarioAbate.Columns.Fk_CodAbate, 0) > 0
                 });
             }
             return lista;
-        }
-
-        /// <summary>"Building - Floor - Room", leaving out the parts not given.</summary>
-        public static string NomeLocalizacao(string edificio, string piso, string sala)
-        {
-            return string.Join(" - ", new[] { edificio, piso, sala }.Where(x => !string.IsNullOrEmpty(x)));
         }
 
         /// <summary>The highest inventory number in use, 0 when there is none.</summary>
@@ -279,28 +269,6 @@ namespace InvDAL.DAL
             ab.ClassificacaoReceita = classificacaoReceita;
             ab.Fk_MotivoAbate = fkMotivoAbate;
             ab.Save(utilizador);
-        }
-
-        /// <summary>The selected civil year (I_Configuracao.Fk_Ano), or null when none is selected.</summary>
-        public DTOAno CarregaAnoSelecionado()
-        {
-            var conf = new I_Configuracao(1);
-            if (conf.IsNew)
-                return null;
-            var ano = new I_Ano(conf.Fk_Ano);
-            if (ano.IsNew)
-                return null;
-            return new DTOAno { Pk_Ano = ano.Pk_Ano, Ano = ano.Ano, Fk_AnoLog = ano.Fk_AnoLog, Bloqueado = ano.Bloqueado };
-        }
-
-        public I_CodAbateCollection CarregaCodigoAbate()
-        {
-            return Carrega<I_CodAbate, I_CodAbateCollection>("SELECT Pk_CodAbate FROM I_CodAbate ORDER BY Codigo");
-        }
-
-        public I_CodAlteracaoCollection CarregaCodigoAlteracao()
-        {
-            return Carrega<I_CodAlteracao, I_CodAlteracaoCollection>("SELECT Pk_CodAlteracao FROM I_CodAlteracao ORDER BY Pk_CodAlteracao");
         }
 
         /// <summary>The asset's value changes in date order.</summary>

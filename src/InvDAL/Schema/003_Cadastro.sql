@@ -39,10 +39,3 @@ CREATE TABLE IF NOT EXISTS I_Amortizacao (
 );
 CREATE INDEX IF NOT EXISTS IX_I_Amortizacao_FkInventario ON I_Amortizacao (FkInventario, Data);
 
--- The civil (economic) years; the selected one is I_Configuracao.Fk_Ano.
-CREATE TABLE IF NOT EXISTS I_Ano (
-    Pk_Ano serial PRIMARY KEY,
-    Ano int,
-    Fk_AnoLog varchar(50),
-    Bloqueado smallint DEFAULT 0
-);

@@ -11,35 +11,6 @@ namespace Dradetix.Services.SNC
 {
     public partial class ContabilidadeSNC
     {
-        /// <summary>An account of the SNC chart of a year, with the useful life (years) its assets take.</summary>
-        public class PlanoSNC
-        {
-            public int Pk_Conta { get; set; }
-            public int AnoEconomico { get; set; }
-            public string ContaSNC { get; set; }
-            public string Descricao { get; set; }
-            public bool Ativa { get; set; }
-            public int VidaUtilControlo { get; set; }
-        }
-
-        /// <summary>The fixed-asset accounts (class 4) of the year's chart (D_ContasPOC), by code.</summary>
-        public List<PlanoSNC> CarregaPlanoSNC(int ano)
-        {
-            var dt = SQL.Q(BdItem.ContabilidadeBd,
-                "SELECT PK_ContaPOC, AnoCivil, CodigoConta, Descricao, Ativa, VidaUtilInventario FROM D_ContasPOC " +
-                "WHERE AnoCivil = @Ano AND COALESCE(Deleted, 0) = 0 AND CodigoConta LIKE '4%' ORDER BY CodigoConta",
-                SQL.Parameter("Ano", ano));
-            return dt.Rows.Cast<DataRow>().Select(r => new PlanoSNC
-            {
-                Pk_Conta = r.Try("PK_ContaPOC", 0),
-                AnoEconomico = r.Try("AnoCivil", 0),
-                ContaSNC = r.Try("CodigoConta", ""),
-                Descricao = r.Try("Descricao", ""),
-                Ativa = r.Try("Ativa", false),
-                VidaUtilControlo = (int)Math.Round(r.Try("VidaUtilInventario", 0.0))
-            }).ToList();
-        }
-
         /// <summary>
         /// The SNC account that takes the place of the class 42 account of a classification such as
         /// "42.6.1 Equipamento administrativo" (I_EquivalenciaContasSNC, longest match first); ""
