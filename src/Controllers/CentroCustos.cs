@@ -9,12 +9,10 @@ using Dradetix.Models;
 using Dradetix.Helpers;
 using Dradetix.Services;
 using Nancy.Elmah;
-using Dradetix.Services.Dradetix;
 using ContabilidadeDAL.DALDTOs;
 using InvDAL.DAL;
 using Dradetix.Services.SNC;
 using ContabilidadeDAL.DAL;
-using Dradetix.Services.Dradetix.Patrimonial;
 
 namespace Dradetix.Controllers
 {

@@ -5,7 +5,6 @@ using Dradetix.Models;
 using Dradetix.Services;
 using Nancy;
 using InvDAL.DAL;
-using Dradetix.Services.Exceptions;
 using System;
 using Dradetix.Models.SNC;
 using Dradetix.Services.SNC;

@@ -1,4 +1,3 @@
-using Amortizacoes.Common;
 using Dradetix.Models;
 using InovarMais.Core;
 using InovarMais.Core.Extensions.Data;

@@ -1,13 +1,10 @@
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using ContabilidadeDAL.DTOs;
 using Dradetix.Models;
 using InovarMais.Core.Shared;
-using InovarMais.Reporting;
 using InvDAL.DAL;
 using InvDAL.Dto;
 using NPOI.HSSF.Util;
-using ManageExcel;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using Dradetix.Models;
 using InovarMais.Core.Extensions;
+using InovarMais.Core.Extensions.Collections;
+using InovarMais.Core.Extensions.Data;
 using InvDAL;
 using InvDAL.DAL;
 using InvDAL.Dto;

@@ -1,8 +1,10 @@
 using Dradetix.Models;
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALContab;
+using Tables = ContabilidadeDAL.DALContab.Tables;
 using ContabilidadeDAL.DALDTOs;
 using InovarMais.Core;
+using InovarMais.Core.Shared;
 using InovarMais.Core.Extensions.Data;
 using InovarMais.Core.Misc;
 using InovarMais.Core.Support.SubSonic;
@@ -662,7 +664,7 @@ namespace Dradetix.Services
             List<CInventario> LstInv = S.CarregaInventario(true, DataAmort, false, false, false, auxInv);
             Dictionary<int, CInventario> DcInv = S.ConverteParaDicionario(LstInv);
 
-            Dictionary<string, ContasPOC> DcClPatrim = GetContas(DataAmort.Year, 2, "42");
+            Dictionary<string, ContasPOC> DcClPatrim = GetContas(DataAmort.Year, 2, "42", true);
 
             MapasService M = new MapasService();
             // The depreciation checked is the previous month's. E.g. DataAmort 15-01-2018 checks

@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using MilaLia.Core;
-using MilaLia.Core.Shared;
+using InovarMais.Core;
+using InovarMais.Core.Shared;
 using System.Linq;
 using ContabilidadeDAL.DAL;
 using InvDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using MilaLia.Core.Extensions.Data;
+using InovarMais.Core.Extensions.Data;
 using Dradetix.Models;
 using ContabilidadeDAL.DALContab;
 using DALContab = ContabilidadeDAL.DALContab;
+using DB = InvDAL.DAL.DB;
 
 namespace Dradetix.Services
 {

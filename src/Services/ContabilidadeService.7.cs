@@ -3,17 +3,13 @@ using Dradetix.Services.SNC;
 using ContabilidadeDAL;
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using MilaLia.Core;
-using MilaLia.Core.Shared;
-using MilaLia.Core.Extensions._System.Collections.Generic.List;
-using MilaLia.Core.Extensions.Data;
-using MilaLia.Core.Extensions.System.DateTime;
-using MilaLia.Core.Extensions.System.Tuple;
+using DALContab = ContabilidadeDAL.DALContab;
+using InovarMais.Core;
+using InovarMais.Core.Shared;
+using InovarMais.Core.Extensions.Collections;
+using InovarMais.Core.Extensions.Data;
+using InovarMais.Core.Extensions.DateTime;
 using InvDAL.DAL;
-using NPOI.SS.Formula.Functions;
-using NPOI.Util.Collections;
-using Relatorios.Inventario.EntradaBens.Stocks;
-using Shared.Combos;
 using SubSonic;
 using System;
 using System.Collections.Generic;
@@ -160,8 +156,8 @@ namespace Dradetix.Services
             // With the descending order, when one asset id appears under several inventory
             // numbers, tmp2 keeps the row with the highest number.
             sql += "ORDER BY D_POCEAmortizacoesValores.NumInventario Desc";
-            var dt = MilaLia.Core.SQL.Q(BdItem.Contabilidade, sql, MilaLia.Core.SQL.Parameter("AnoEconomico", AnoEconomico),
-                MilaLia.Core.SQL.Parameter("MesInicial", MesInicial), MilaLia.Core.SQL.Parameter("MesFinal", MesFinal));
+            var dt = SQL.Q(BdItem.Contabilidade, sql, SQL.Parameter("AnoEconomico", AnoEconomico),
+                SQL.Parameter("MesInicial", MesInicial), SQL.Parameter("MesFinal", MesFinal));
 
             double amortCor = 0;
             Dictionary<Tuple<int, int>, AmortizacaoCorrente> tmp2 = new Dictionary<Tuple<int, int>, AmortizacaoCorrente>();

@@ -5,6 +5,7 @@ using System.Linq;
 using Dradetix.Models;
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALContab;
+using DB = ContabilidadeDAL.DALContab.DB;
 using InovarMais.Core;
 using InovarMais.Core.Shared;
 using InovarMais.Core.Extensions.Data;
@@ -127,7 +128,7 @@ namespace Dradetix.Services
         {
             InventarioService inventarioService = new InventarioService();
 
-            PRM dados = inventarioService.CarregaConfiguracoes();
+            I_Configuracao dados = inventarioService.CarregaConfiguracoes();
 
             return dados.EPointContab;
         }

@@ -1,7 +1,5 @@
 using Amortizacoes;
-using Amortizacoes.Logica;
 using Dradetix.Models;
-using Dradetix.Models.SDMais;
 using Dradetix.Services.SNC;
 using ContabilidadeDAL;
 using ContabilidadeDAL.DAL;
@@ -10,7 +8,6 @@ using InovarMais.Core;
 using InovarMais.Core.Extensions.Data;
 using InvDAL.DAL;
 using InvDAL.Dto;
-using ManageExcel;
 using Newtonsoft.Json.Linq;
 using Nancy;
 using SubSonic;
@@ -19,7 +16,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using static ContabilidadeDAL.DALContab;
+using ContabilidadeDAL.DALContab;
+using DALContab = ContabilidadeDAL.DALContab;
+using DB = InvDAL.DAL.DB;
 
 namespace Dradetix.Services
 {

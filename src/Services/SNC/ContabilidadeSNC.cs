@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Data;
 using InovarMais.Core;
+using InovarMais.Core.Extensions.Data;
 using InovarMais.Core.Shared;
 
 namespace Dradetix.Services.SNC
@@ -29,6 +32,25 @@ namespace Dradetix.Services.SNC
         /// Builds the table of equivalences between the DRADETIX class 42 accounts and the SNC
         /// accounts (I_EquivalenciaContasSNC). Running it again rewrites the same rows.
         /// </summary>
+        /// <summary>
+        /// The equivalences of I_EquivalenciaContasSNC keyed by class 42 account (built first when the
+        /// table is empty).
+        /// </summary>
+        public Dictionary<string, ContabilidadeService.ClasseAmortizacoes> CarregaDcEquivalenciasContas()
+        {
+            DataTable dt = SQL.Q(BdItem.InventarioBd, "SELECT Classe42, Descricao, ContaSNC, Classe6, Classe48 FROM I_EquivalenciaContasSNC ORDER BY Classe42");
+            if (dt.Rows.Count == 0)
+            {
+                ProcessaEquivalenciaDRADETIX_SNC();
+                dt = SQL.Q(BdItem.InventarioBd, "SELECT Classe42, Descricao, ContaSNC, Classe6, Classe48 FROM I_EquivalenciaContasSNC ORDER BY Classe42");
+            }
+            var dc = new Dictionary<string, ContabilidadeService.ClasseAmortizacoes>();
+            foreach (DataRow r in dt.Rows)
+                dc[r.Try("Classe42", "")] = new ContabilidadeService.ClasseAmortizacoes(r.Try("Descricao", ""), r.Try("Classe42", ""),
+                    r.Try("Classe6", ""), r.Try("Classe48", ""), r.Try("ContaSNC", ""));
+            return dc;
+        }
+
         public void ProcessaEquivalenciaDRADETIX_SNC()
         {
             for (int i = 0; i < EquivalenciasDRADETIX_SNC.GetLength(0); i++)
