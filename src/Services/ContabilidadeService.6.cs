@@ -497,8 +497,13 @@ namespace Dradetix.Services
                 {
                     dictInv[classPatrconta] += zValor;
                 }
+            }
 
-                // Verifica se a conta no inventario existe na contabilidade e se existe vê se o valor bate certo...
+            // Verifica se a conta no inventario existe na contabilidade e se existe vê se o valor bate certo...
+            // Compared once per account, on the account's total over all its classifications.
+            foreach (var classPatrconta in dictInv.Keys)
+            {
+                var zValor = dictInv[classPatrconta];
                 if (dictPOC.ContainsKey(classPatrconta))
                 {
                     // Values are compared as text rounded to four decimals, so differences past
