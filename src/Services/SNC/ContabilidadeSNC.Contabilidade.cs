@@ -29,6 +29,9 @@ namespace Dradetix.Services.SNC
             { "01", "6872" }, { "02", "594" }, { "03", "6873" }, { "04", "6873" }, { "07", "6873" }, { "05", "6874" }, { "06", "6878" }, { "08", "6878" }
         };
 
+        /// <summary>The equivalences, read once per instance (DevClasseContaSNC).</summary>
+        private Dictionary<string, ContabilidadeService.ClasseAmortizacoes> equivalencias;
+
         /// <summary>
         /// The equivalence of an SNC asset account: the one whose SNC account is the longest start of
         /// it (empty when none).
@@ -36,7 +39,9 @@ namespace Dradetix.Services.SNC
         public ContabilidadeService.ClasseAmortizacoes DevClasseContaSNC(string ContaSNC)
         {
             string conta = (ContaSNC ?? "").Replace(".", "");
-            return CarregaDcEquivalenciasContas().Values.Where(x => x.ContaSNC != "" && conta.StartsWith(x.ContaSNC))
+            if (equivalencias == null)
+                equivalencias = CarregaDcEquivalenciasContas();
+            return equivalencias.Values.Where(x => x.ContaSNC != "" && conta.StartsWith(x.ContaSNC))
                 .OrderByDescending(x => x.ContaSNC.Length).FirstOrDefault() ?? new ContabilidadeService.ClasseAmortizacoes();
         }
 
