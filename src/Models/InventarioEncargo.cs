@@ -3,8 +3,8 @@ using System;
 namespace Dradetix.Models
 {
     /// <summary>
-    /// An accounting commitment whose assets are not yet in the register: the asset to fill in
-    /// (Inv), the charge (IdEncargo, a school social services one when RegistoASE) and a message.
+    /// An accounting commitment (encargo) not yet registered as an asset, with the asset it would
+    /// become. RegistoASE says whether the commitment is of the school's social services (SASE).
     /// </summary>
     public class InventarioEncargo
     {
@@ -15,14 +15,14 @@ namespace Dradetix.Models
         public string Msg { get; set; }
         public bool RegistoASE { get; set; }
 
-        public InventarioEncargo(CInventario Inv, DateTime DataRDF, int IdEncargo, double Valor, string Msg, bool RegistoASE)
+        public InventarioEncargo(CInventario Inv, DateTime DataRDF, int IdEncargo, double Valor, string Msg, bool EncargoDoSASE)
         {
             this.Inv = Inv;
             this.DataRDF = DataRDF;
             this.IdEncargo = IdEncargo;
             this.Valor = Valor;
             this.Msg = Msg;
-            this.RegistoASE = RegistoASE;
+            this.RegistoASE = EncargoDoSASE;
         }
     }
 }

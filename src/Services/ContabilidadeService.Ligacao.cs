@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ContabilidadeDAL.DALDTOs;
-using Dradetix.Helpers;
 using Dradetix.Models;
 using Dradetix.Services.SNC;
 using InovarMais.Core;
@@ -15,12 +14,6 @@ namespace Dradetix.Services
 {
     public partial class ContabilidadeService
     {
-        /// <summary>Whether the accounting program (and its database) is in use.</summary>
-        public bool TemContabilidade()
-        {
-            return ApplicationHelper.UsaProgramaContabilidade();
-        }
-
         /// <summary>The assets acquired in the month (by their date), with their acquisition value and accounts.</summary>
         public List<CInventarioResumido> GetAquisicaoBens(int Ano, int Mes)
         {

@@ -8,6 +8,7 @@ using InovarMais.Core;
 using InovarMais.Core.Extensions.Data;
 using InvDAL.DAL;
 using InvDAL.Dto;
+using ManageExcel;
 using Newtonsoft.Json.Linq;
 using Nancy;
 using SubSonic;

@@ -7,20 +7,9 @@ namespace Dradetix.Services
     public static partial class Utils
     {
         /// <summary>Rounded to 2 decimal places, halves away from zero (money).</summary>
-        public static double Arrendonda2casas(this double valor)
-        {
-            return Math.Round(valor, 2, MidpointRounding.AwayFromZero);
-        }
-
         public static decimal Arrendonda2casas(this decimal valor)
         {
             return Math.Round(valor, 2, MidpointRounding.AwayFromZero);
-        }
-
-        /// <summary>An SQL IN list of the ids: "(1,2,3)".</summary>
-        public static string BuildIN(this List<int> ids)
-        {
-            return "(" + string.Join(",", ids) + ")";
         }
 
         /// <summary>The date without its time of day.</summary>

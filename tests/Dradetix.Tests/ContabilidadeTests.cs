@@ -31,6 +31,8 @@ namespace Dradetix.Tests
         public ContabilidadeTests(ServidorTeste s)
         {
             this.s = s;
+            // The accounting program counts as linked once its database holds an economic year.
+            SQL.X(BdItem.ContabilidadeBd, "INSERT INTO D_AnoEconomico (Ano, Ativo) SELECT 2046, 1 WHERE NOT EXISTS (SELECT 1 FROM D_AnoEconomico)");
         }
 
         // ---- test data, written straight to the tables ----
@@ -320,7 +322,10 @@ namespace Dradetix.Tests
         {
             // 1000.00 bought 05-2012 over 5 years (yearly before 2016): 200.00 each 31 December
             // from 2012 to 2015 gives 800.00 by 31-12-2015.
-            int classe = Convert.ToInt32(SQL.Q(BdItem.InventarioBd, "INSERT INTO I_ClassificacaoInventario (Designacao, VidaUtil) VALUES ('Teste 5 anos', 5) RETURNING Pk_ClassificacaoInventario").Rows[0][0]);
+            int classe = Convert.ToInt32(SQL.Q(BdItem.InventarioBd,
+                "INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, Classificacao, TaxaAmortizacao, VidaUtil) VALUES " +
+                "('S5', '00', '00', 'Equipamento', 'S5.00.00', 0, 0), ('S5', '01', '00', 'Informático', 'S5.01.00', 0, 0), " +
+                "('S5', '01', '01', 'Servidores', 'S5.01.01', 20, 5) RETURNING Pk_ClassificacaoInventario").Rows[2][0]);
             int pk = Bem("2012-05-01", 1000, "", "42.6.1 Equipamento informático");
             SQL.X(BdItem.InventarioBd, "UPDATE I_Inventario SET Fk_ClassificacaoInventario = @C WHERE Pk_Inventario = @Pk", SQL.Parameter("C", classe), SQL.Parameter("Pk", pk));
             var saldo = DoBem(Get("api/saldosiniciais/2016"), pk).Single();

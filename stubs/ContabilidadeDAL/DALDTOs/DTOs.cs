@@ -32,49 +32,6 @@ namespace ContabilidadeDAL.DALDTOs
         public double _ValorCredito;
     }
 
-    /// <summary>An account of the chart (POC up to 2016, SNC from 2017).</summary>
-    public class DTOContas
-    {
-        public int _PK_Conta;
-        public string _CodigoConta;
-        public string _DescricaoConta;
-        public bool _ContaAtiva;
-        public bool _Apagada;
-        public string _Classificacao;
-        public string _ClassificacaoAA;
-        public string _ContaSugerida;
-        public string _ContaSugeridaClassificacaoAA;
-        public double _VidaUtil;
-        public string _TipoContaReceitaDespesa;
-        public string _RubricaBCL1;
-        public string _RubricaBCL2;
-        public bool _RubricaNegativa;
-        public string _Observacoes;
-        public bool _ContaBaseGerar;
-
-        public DTOContas(int pk, string codigoConta, string descricao, bool ativa, bool apagada, string classificacao, string classificacaoAA,
-            string contaSugerida, string contaSugeridaClassificacaoAA, double vidaUtil, string tipoContaReceitaDespesa, string rubricaBCL1,
-            string rubricaBCL2, bool rubricaNegativa, string observacoes, bool contaBaseGerar)
-        {
-            _PK_Conta = pk;
-            _CodigoConta = codigoConta;
-            _DescricaoConta = descricao;
-            _ContaAtiva = ativa;
-            _Apagada = apagada;
-            _Classificacao = classificacao;
-            _ClassificacaoAA = classificacaoAA;
-            _ContaSugerida = contaSugerida;
-            _ContaSugeridaClassificacaoAA = contaSugeridaClassificacaoAA;
-            _VidaUtil = vidaUtil;
-            _TipoContaReceitaDespesa = tipoContaReceitaDespesa;
-            _RubricaBCL1 = rubricaBCL1;
-            _RubricaBCL2 = rubricaBCL2;
-            _RubricaNegativa = rubricaNegativa;
-            _Observacoes = observacoes;
-            _ContaBaseGerar = contaBaseGerar;
-        }
-    }
-
     /// <summary>An account of the SNC chart of a year, as the inventory reads it.</summary>
     public class DTOPlanoSNCInventario
     {
