@@ -1,6 +1,5 @@
 using ContabilidadeDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using ContabilidadeDAL.DTOs;
 using Dradetix.Models;
 using InovarMais.Core.Shared;
 using InovarMais.Reporting;

@@ -1,16 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using MilaLia.Core;
-using MilaLia.Core.Shared;
+using InovarMais.Core;
+using InovarMais.Core.Shared;
 using System.Linq;
 using ContabilidadeDAL.DAL;
 using InvDAL.DAL;
 using ContabilidadeDAL.DALDTOs;
-using MilaLia.Core.Extensions.Data;
+using InovarMais.Core.Extensions.Data;
 using Dradetix.Models;
 using ContabilidadeDAL.DALContab;
 using DALContab = ContabilidadeDAL.DALContab;
+using DB = InvDAL.DAL.DB;
 
 namespace Dradetix.Services
 {
@@ -496,8 +497,13 @@ namespace Dradetix.Services
                 {
                     dictInv[classPatrconta] += zValor;
                 }
+            }
 
-                // Verifica se a conta no inventario existe na contabilidade e se existe vê se o valor bate certo...
+            // Verifica se a conta no inventario existe na contabilidade e se existe vê se o valor bate certo...
+            // Compared once per account, on the account's total over all its classifications.
+            foreach (var classPatrconta in dictInv.Keys)
+            {
+                var zValor = dictInv[classPatrconta];
                 if (dictPOC.ContainsKey(classPatrconta))
                 {
                     // Values are compared as text rounded to four decimals, so differences past

@@ -25,19 +25,5 @@ namespace Dradetix.Services
                 return false;
             }
         }
-
-        // The two members below are written in ContabilidadeService.4.cs and .6.cs, which the
-        // accounting issue brings into the build; until then the alerts read no accounting
-        // commitments and no invalid patrimonial classes. They go when those files come in.
-
-        public List<InventarioEncargo> GetBensPorRegistarDaContabilidade()
-        {
-            return new List<InventarioEncargo>();
-        }
-
-        public List<CInfo> GetBensComClassPatrimonialInvalidas()
-        {
-            return new List<CInfo>();
-        }
     }
 }

@@ -27,7 +27,7 @@ namespace Dradetix.Services
         }
 
         /// <summary>The day, without its time.</summary>
-        public static DateTime ToDate(DateTime data)
+        public static DateTime ToDate(this DateTime data)
         {
             return data.Date;
         }

@@ -140,7 +140,7 @@ namespace InvDAL.DAL
             string modelo, string cor, double comprimento, double largura, double altura, string observacao, int fkFornecedor,
             int fkImagem, int fkSala, int fkEdificio, int fkPiso, string nome, string numFactura, int fkResponsavel, string numInvInicial,
             ref string erro, string utilizador, string outrosElementos, string notasAdicionais, double valor, int fkMotivoAbate,
-            string contaSNC, int fkCodAquisicao, string rdf, int fkTipoDespesaAquisicao, DateTime? dataAmortizTotal, string nSerie)
+            string contaSNC, int fkCodAquisicao, string rdf, int fkTipoDespesaAquisicao, DateTime? dataAmortizTotal = null, string nSerie = null)
         {
             var inv = pk > 0 ? new I_Inventario(pk) : new I_Inventario();
             if (pk > 0 && inv.IsNew)
