@@ -18,7 +18,7 @@ namespace Dradetix.Controllers
         /// <summary>
         /// Allowed upload types, compared against the lower-cased extension of the uploaded name.
         /// </summary>
-        static string[] uploadExtensions = { ".pdf", ".rtf", ".txt", ".doc", ".csv", ".csvx", ".docx", ".xls" };
+        static string[] uploadExtensions = { ".pdf", ".rtf", ".txt", ".doc", ".csv", ".xlsx", ".docx", ".xls" };
         public Documentos()
         {
             Get["api/documentos"] = x =>

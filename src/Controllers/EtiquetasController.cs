@@ -155,7 +155,7 @@ namespace Dradetix.Controllers
 
             if (!string.IsNullOrEmpty(texto_pt))
             {
-                texto_pt = texto_pt.Replace(".",",");
+                texto_pt = texto_pt.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             }
 
 
@@ -459,11 +459,6 @@ namespace Dradetix.Controllers
 
                 long sizeMax = 1 * 1024; //1Mb
 
-                // The image is decoded before the size and extension checks because its width is
-                // needed to cap the resize.
-                Image img = Image.FromStream(f.Value);
-                
-
                 if (size > sizeMax)
                 {
                     messages.Add("Erro: O limite máximo para a imagem é de 1Mb");
@@ -474,6 +469,8 @@ namespace Dradetix.Controllers
                 }
                 else
                 {
+                    // The image is decoded only now: its width caps the resize.
+                    Image img = Image.FromStream(f.Value);
                     // The width is capped at 640 px and never enlarged: a 300 px image stays 300,
                     // and a 2000 px image becomes 640.
                     byte[] imgResize = f.Value.ResizeAs(Math.Min(640, img.Width), 0);

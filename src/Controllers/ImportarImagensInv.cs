@@ -60,9 +60,6 @@ namespace Dradetix.Controllers
                 // over the limit.
                 long length = postedFile.Value.Length / 1024;
                 long maxContentLength = 1024 * 2; // Size = 2 MB
-                // The stream is decoded before the size and extension checks, so a non-image file
-                // throws and aborts the whole request.
-                var img = System.Drawing.Image.FromStream(postedFile.Value);
                 if (length > maxContentLength)
                 {
                     listaresp.Add(postedFile.Name + " - O limite máximo para a imagem é de 2Mb");
@@ -73,6 +70,7 @@ namespace Dradetix.Controllers
                 }
                 else
                 {
+                    var img = System.Drawing.Image.FromStream(postedFile.Value);
                     // Resized to at most 200 px wide; narrower images keep their width, e.g. 150
                     // stays 150.
                     var bytes = InovarMais.Core.Extensions.Images.ResizeAs(postedFile.Value, Math.Min(200, img.Width));

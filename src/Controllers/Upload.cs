@@ -52,7 +52,6 @@ namespace Dradetix.Controllers
                 FileInfo fi = new FileInfo(file.Name);
                 long size = file.Value.Length / 1024;
                 long maxKilobyteSize = 2048;
-                Image img = Image.FromStream(file.Value);
                 if (size > maxKilobyteSize)
                 {
                     opera.Add("Erro: O limite máximo para a imagem é de 2Mb");
@@ -64,6 +63,7 @@ namespace Dradetix.Controllers
                     continue;
                 }
 
+                Image img = Image.FromStream(file.Value);
                 byte[] dest = file.Value.ResizeAs(Math.Min(200, img.Width));
                 if (GuardarImagem(Imagem, Inv, dest))
                 {
