@@ -15,21 +15,6 @@ namespace InvDAL.DAL
     /// </summary>
     public partial class InventarioService
     {
-        // ---- Entities and configuration (the catalogues write these too) ----
-
-        public List<I_Entidade> CarregaEntidades()
-        {
-            return DB.Select().From(I_Entidade.Schema).OrderAsc(I_Entidade.Columns.NomeEntidade).ExecuteAsCollection<I_EntidadeCollection>().GetList();
-        }
-
-        /// <summary>
-        /// The school's configuration (row 1).
-        /// </summary>
-        public I_Configuracao DaConfiguracao()
-        {
-            return new I_Configuracao(1);
-        }
-
         // ---- Buildings ----
 
         public List<I_Edificio> CarregaEdificios()
