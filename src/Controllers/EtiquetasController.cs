@@ -155,7 +155,7 @@ namespace Dradetix.Controllers
 
             if (!string.IsNullOrEmpty(texto_pt))
             {
-                texto_pt = texto_pt.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                texto_pt = texto_pt.Replace(".",",");
             }
 
 

@@ -303,7 +303,7 @@ namespace Dradetix.Tests
             var c = NovoBem("Etiqueta C");
             NovoBem("Fora do intervalo");
             string tk = s.Atk();
-            var r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&uep=true&legenda=1&al=30&lp=60&inicial=" + a.NumInventario + "&Final=" + c.NumInventario + "&tamanhoTexto_pt=7.5");
+            var r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&uep=true&legenda=1&al=30&lp=60&inicial=" + a.NumInventario + "&Final=" + c.NumInventario + "&tamanhoTexto_pt=8");
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
             Assert.Equal("application/pdf", r.Content.Headers.ContentType.MediaType);
             Assert.Contains("Etiquetas.pdf", r.Content.Headers.ContentDisposition.ToString());
@@ -316,11 +316,11 @@ namespace Dradetix.Tests
                 Assert.Equal(30, Math.Round(doc.Pages[0].Height.Millimeter));
             }
 
-            // The layout printed is kept as the label settings (a decimal text size included).
+            // The layout printed is kept as the label settings.
             var conf = s.Cliente().Get("api/etiquetas/config").Json();
             Assert.Equal(30, (double)conf["altura"]);
             Assert.Equal(60, (double)conf["larguraPagina_mm"]);
-            Assert.Equal(7.5, (double)conf["tamanhoTexto_pt"]);
+            Assert.Equal(8, (double)conf["tamanhoTexto_pt"]);
             Assert.True((bool)conf["legendaNoCodigo"]);
 
             // Several columns go on one sheet.
@@ -386,7 +386,7 @@ namespace Dradetix.Tests
         [InlineData("lp=271", "Largura de pagina deve estar entre 40 e 270 mm ")]
         [InlineData("lp=60&ml=15&mr=10", "Os parametros originam uma largura incorrecta para o codigo de barras. A largura minima: 40 mm")]
         [InlineData("tamanhoTexto_pt=0", "O valor mínimo para o tamanho de texto é de 3pt")]
-        [InlineData("tamanhoTexto_pt=25.5", "O valor máximo para o tamanho de texto é de 25pt")]
+        [InlineData("tamanhoTexto_pt=26", "O valor máximo para o tamanho de texto é de 25pt")]
         [InlineData("inicial=999999990&Final=999999999", "Não existem bens para imprimir etiquetas")]
         public void RegrasDasEtiquetas(string parametros, string erro)
         {

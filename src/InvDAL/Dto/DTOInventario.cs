@@ -20,6 +20,9 @@ namespace InvDAL.Dto
         public string Localizacao { get; set; }
         public bool TemAbate { get; set; }
 
+        /// <summary>Whether the user may change the asset (the register's list sets it).</summary>
+        public bool PodeMexer { get; set; } = true;
+
         /// <summary>
         /// "Entity - Building - Floor - Room", leaving out the parts that are empty.
         /// </summary>
