@@ -236,8 +236,8 @@ namespace Dradetix.Tests
         }
 
         /// <summary>
-        /// The SNC chart behind api/SNC/contabilidade/plano (its module waits for the accounting
-        /// service): accounts saved per year, found by code, and edited under their key.
+        /// The SNC chart of api/SNC/contabilidade/plano: accounts saved per year, found by code, and
+        /// edited under their key.
         /// </summary>
         [Fact]
         public void PlanoSNCPorAno()
@@ -257,6 +257,16 @@ namespace Dradetix.Tests
             conta = snc.CarregaPlanoSNC(2031).Single();
             Assert.Equal("Informática", conta.Descricao);
             Assert.False(conta.Ativa);
+
+            // Through the routes: the chart of a year open in the accounting program, without the
+            // accounts that program keeps itself; a year not open there; saving is refused.
+            snc.CriaContaNoPlano(2031, new DTOContas(0, "4381", "Depreciações acumuladas", true, false, "", "", "", "", 0, "", "", "", false, "", false), "admin");
+            SQL.X(BdItem.Contabilidade, "INSERT INTO D_AnoEconomico (Ano, Ativo) VALUES (2031, 1)", SQL.EmptyParam);
+            var c = s.Cliente(s.Atk());
+            Assert.Equal(new[] { "43311" }, c.Get("api/SNC/contabilidade/plano/ano/2031").Json().Select(x => (string)x["contaSNC"]).ToArray());
+            Assert.StartsWith("O ano económico 2032 ainda não está aberto", c.Get("api/SNC/contabilidade/plano/ano/2032").Texto());
+            Assert.Equal("Não tem permisões para executar esta operação",
+                c.Enviar("POST", "api/SNC/contabilidade/plano/gravarConta", new { AnoEconomico = 2031, ContaSNC = "43312", Descricao = "X" }).Texto());
         }
 
         [Fact]
