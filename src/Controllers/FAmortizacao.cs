@@ -1,6 +1,5 @@
 using InovarMais.Core.Security;
 using InovarMais.Reporting;
-using InvDAL.Database;
 using InvDAL.DAL;
 using Nancy;
 using Nancy.Responses;

@@ -65,9 +65,9 @@ namespace Dradetix.Controllers
             if (IsDigit(_ano))
                 _ano2 = Convert.ToInt32(_ano);
 
-            // This check rejects a request only when no year was parsed and the inventory id is
-            // negative. A missing or non-numeric year arrives here as zero.
-            if (_ano2 == 0 && _Pk_Inventario < 0)
+            // A sheet per asset of a location needs the year: with no asset id, a missing or
+            // non-numeric year (zero here) is rejected.
+            if (_ano2 == 0 && _Pk_Inventario <= 0)
             {
                 return Utils.EnviarMensagemErro("Erro. Ano Inválido", null, HttpStatusCode.BadRequest);
             }

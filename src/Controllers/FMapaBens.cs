@@ -7,12 +7,9 @@ using Dradetix.Services;
 using InovarMais.Core;
 using Dradetix.Models;
 using System.Text;
-using Dradetix.AttributeRequiringAuthentication;
 using InovarMais.Reporting;
-using Dradetix.DRADETIX_Repositories;
 using InvDAL.DAL;
 using Dradetix.Helpers;
-using Utilities;
 using Relatorios.Inventario;
 using MembershipRolesProfiles;
 
@@ -40,7 +37,7 @@ namespace Dradetix.Controllers
             string sAnoDoc = Context.Request.Query.ano;
             string sNumInv = Context.Request.Query.numinv;
 
-            UtilizadorService user = Utils.VerificaAuthToken(sTK);
+            var user = Utils.VerificaAuthToken(sTK);
             if (user == null)
             {
                 return Utils.EnviarMensagemErro("Requer autenticação", null, HttpStatusCode.Unauthorized);
@@ -181,13 +178,13 @@ namespace Dradetix.Controllers
             if (bNumInv)
             {
                 Lbytes = ProcessaComNumInv(iANO, bImpWord);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
+                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
                 bZip = true;
             }
             else
             {
                 Lbytes = Processa(iANO, bImpWord);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
+                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
                 bZip = true;
             }
 

@@ -8,7 +8,6 @@ using Nancy.Authentication.Stateless;
 using Nancy.Security;
 
 using Dradetix.Models;
-using Contabilidade.Models;
 using Dradetix.Services;
 
 using Nancy;
@@ -139,7 +138,7 @@ namespace Dradetix.Controllers
             // school name and dados are not used in the output that is built here.
             if (Nent > 0)
             {
-                I_GR_Entidade entidade = svcInv.CarregaEntidadePorPk(Nent);
+                I_Entidade entidade = svcInv.CarregaEntidadePorPk(Nent);
                 nomeEntidade = entidade.NomeEntidade;
             }
 

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Telerik.Reporting.Drawing;
 
 namespace Dradetix.Controllers
 {

@@ -17,14 +17,5 @@ namespace Dradetix.Services
                 dc[r.Try(I_Entidade.Columns.PK_Entidade, 0)] = r.Try(I_Entidade.Columns.NomeEntidade, "");
             return dc;
         }
-
-        /// <summary>
-        /// The monthly depreciation map is the reports issue's, on the asset register's
-        /// depreciation engine; until it lands there is no map to compare with.
-        /// </summary>
-        public List<CFAmort> FichaAmortizacoesMensal(int Ano, int Mes, int Tipo, int Nent, string ClassPatri, int Ninv)
-        {
-            throw new NotImplementedException("O mapa de amortizações mensal ainda não está disponível");
-        }
     }
 }

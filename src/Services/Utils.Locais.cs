@@ -10,7 +10,7 @@ namespace Dradetix.Services
         /// <summary>
         /// True when the text is not empty and every character is a digit (null gives false).
         /// </summary>
-        public static bool IsDigit(this string valor)
+        public static bool IsDigit(string valor)
         {
             if (string.IsNullOrEmpty(valor))
                 return false;

@@ -1,5 +1,5 @@
 // Stands in for the maker's InovarMais.Core library (InovarMais.Core.Extensions.Collections):
-// dictionary look-ups with a fallback, and whether a text is one of several.
+// dictionary look-ups with a fallback, whether a text is one of several, and whether it is all digits.
 using System.Collections.Generic;
 
 namespace InovarMais.Core.Extensions.Collections
@@ -26,6 +26,15 @@ namespace InovarMais.Core.Extensions.Collections
         public static bool IsIn(this string valor, params string[] valores)
         {
             return valor != null && valores != null && System.Array.IndexOf(valores, valor) >= 0;
+        }
+
+        /// <summary>True when the text is not empty and every character is a digit (null gives false).</summary>
+        public static bool IsDigit(this string valor)
+        {
+            if (string.IsNullOrEmpty(valor)) return false;
+            foreach (char c in valor)
+                if (!char.IsDigit(c)) return false;
+            return true;
         }
     }
 }

@@ -20,7 +20,8 @@ namespace InvDAL.DAL
             new TableSchema.TableColumn(Columns.FK_Sala, typeof(int)),
             new TableSchema.TableColumn(Columns.Local, typeof(string)),
             new TableSchema.TableColumn(Columns.Verificacoes, typeof(string)),
-            new TableSchema.TableColumn(Columns.Trancado, typeof(bool)));
+            new TableSchema.TableColumn(Columns.Trancado, typeof(bool)),
+            new TableSchema.TableColumn(Columns.ModifiedOn, typeof(System.DateTime)));
         protected override TableSchema.Table GetSchema() { return Schema; }
 
         public static TableSchema.TableColumn PK_ConferenciasLogColumn { get { return Schema.GetColumn(Columns.PK_ConferenciasLog); } }
@@ -44,6 +45,7 @@ namespace InvDAL.DAL
             public static string Local = "Local";
             public static string Verificacoes = "Verificacoes";
             public static string Trancado = "Trancado";
+            public static string ModifiedOn = "ModifiedOn";
         }
 
         public int PK_ConferenciasLog { get { return GetColumnValue<int>(Columns.PK_ConferenciasLog); } set { SetColumnValue(Columns.PK_ConferenciasLog, value); } }
@@ -55,6 +57,7 @@ namespace InvDAL.DAL
         public string Local { get { return GetColumnValue<string>(Columns.Local); } set { SetColumnValue(Columns.Local, value); } }
         public string Verificacoes { get { return GetColumnValue<string>(Columns.Verificacoes); } set { SetColumnValue(Columns.Verificacoes, value); } }
         public bool Trancado { get { return GetColumnValue<bool>(Columns.Trancado); } set { SetColumnValue(Columns.Trancado, value); } }
+        public System.DateTime ModifiedOn { get { return GetColumnValue<System.DateTime>(Columns.ModifiedOn); } set { SetColumnValue(Columns.ModifiedOn, value); } }
     }
 
     public class I_ConferenciasLogCollection : BindingListEx<I_ConferenciasLog> { }

@@ -17,5 +17,24 @@ namespace InvDAL.Dto
         public int Fk_CodigoAquisicao { get; set; }
         public string Tipo { get; set; }
         public double ValorBruto { get; set; }
+
+        public DTOAmortizacao() { }
+
+        /// <summary>
+        /// Settings given in full; the asset sheets pass zeros (and 1 January 1900) for an asset
+        /// that has none. Of the ints after the life and after the rate nothing is read, so they
+        /// are not kept.
+        /// </summary>
+        public DTOAmortizacao(int Pk_amortizacao, int IdInventario, int Fk_CodigoAquisicao, DateTime Data, string Tipo, int Vida, int naoUsado1,
+            double Taxa, int naoUsado2, int naoUsado3)
+        {
+            this.Pk_amortizacao = Pk_amortizacao;
+            this.IdInventario = IdInventario;
+            this.Fk_CodigoAquisicao = Fk_CodigoAquisicao;
+            this.Data = Data;
+            this.Tipo = Tipo;
+            this.Vida = Vida;
+            this.Taxa = Taxa;
+        }
     }
 }
