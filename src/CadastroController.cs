@@ -1295,7 +1295,7 @@ namespace Dradetix
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             if (user.TipoUtilizador != "Inovar")
             {
-                return Utils.EnviarMensagemSucesso("Não tem permisões para executar esta operação", HttpStatusCode.OK);
+                return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             try
             {
@@ -1328,7 +1328,7 @@ namespace Dradetix
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             if (user.TipoUtilizador != "Inovar")
             {
-                return Utils.EnviarMensagemSucesso("Não tem permisões para executar esta operação", HttpStatusCode.OK);
+                return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             try
             {
@@ -1354,7 +1354,7 @@ namespace Dradetix
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             if (user.TipoUtilizador != "Inovar")
             {
-                return Utils.EnviarMensagemSucesso("Não tem permisões para executar esta operação", HttpStatusCode.OK);
+                return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             try
             {

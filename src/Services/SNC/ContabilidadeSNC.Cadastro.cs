@@ -31,7 +31,8 @@ namespace Dradetix.Services.SNC
         /// The assets disposed of in the year whose saved depreciation does not end with their
         /// disposal: the disposal line is missing, or lines charge depreciation from the disposal
         /// month on. LstAm holds the lines that put it right (worked out again), each marked Gravar
-        /// and carrying the key of the saved line of the same day it replaces.
+        /// and carrying the key of the saved line of the same day it replaces, and the saved charges
+        /// past the disposal turned into lines of no charge.
         /// </summary>
         public List<InventarioErrosAmortizacao> GetValidacaoErrosAbatesAmortizacoes(int ano)
         {
@@ -50,13 +51,26 @@ namespace Dradetix.Services.SNC
                     : gravadas.Exists(x => x.Tipo != "Abate" && x.Data >= inicioMes && x.ValorAmortizacao != 0) ? "Tem amortizações gravadas depois do abate" : "";
                 if (erro == "")
                     continue;
-                var corretas = srv.GetAmortizacoes(pk, true).FindAll(x => x.Data >= inicioMes);
+                var calculadas = srv.GetAmortizacoes(pk, true);
+                var abate = calculadas.FindLast(x => x.Tipo == "Abate");
+                var corretas = calculadas.FindAll(x => x.Data >= inicioMes);
                 foreach (var l in corretas)
                 {
                     var g = gravadas.Find(x => x.Data == l.Data && x.Tipo == l.Tipo);
                     l.Pk_Amortizacao = g == null ? 0 : g.Pk_Amortizacao;
                     l.Gravar = true;
                 }
+                // A saved charge the schedule no longer has (from the disposal month on) is put right
+                // as a line of no charge at the disposal's net value: saving the lines cannot delete.
+                foreach (var g in gravadas.FindAll(x => x.Tipo != "Abate" && x.Data >= inicioMes && x.ValorAmortizacao != 0
+                    && !corretas.Exists(c => c.Pk_Amortizacao == x.Pk_Amortizacao)))
+                {
+                    g.ValorLiquido = abate != null ? abate.ValorLiquido : g.ValorLiquido + g.ValorAmortizacao;
+                    g.ValorAmortizacao = 0;
+                    g.Gravar = true;
+                    corretas.Add(g);
+                }
+                corretas = corretas.OrderBy(x => x.Data).ToList();
                 lista.Add(new InventarioErrosAmortizacao { IdInventario = pk, NumInventario = r.Try("NumInventario", 0), Erro = erro, LstAm = corretas });
             }
             return lista;
