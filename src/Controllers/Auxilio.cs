@@ -89,7 +89,7 @@ namespace Dradetix.Controllers
                 // unvalidated and are also written to the log as the old and new values.
                 var ContaInicial = (string)x.vinicial;
                 var ContaFinal = (string)x.vfinal;
-                return Response.AsJson(AlteraContaPatrimonial(ContaInicial, ContaFinal));
+                return AlteraContaPatrimonial(ContaInicial, ContaFinal);
             };
 
             this.Post["api/auxilio/equiv/contasSNC"] = x =>

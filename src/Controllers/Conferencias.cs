@@ -55,7 +55,7 @@ namespace Dradetix.Controllers
             Delete["api/conferencias/erros/{id}"] = x =>
             {
                 int Id = x.id;
-                return Response.AsJson(RemoverErro(Id));
+                return RemoverErro(Id);
             };
         }
 

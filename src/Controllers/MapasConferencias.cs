@@ -1,10 +1,6 @@
-using Dradetix.DataAccess;
 using Dradetix.Models;
-using Dradetix.Relatorios.REI_003;
 using Dradetix.Services;
 using System;
-using Telerik.Reporting;
-using Telerik.Reporting.Processing;
 using static Dradetix.Services.Utils;
 
 namespace Dradetix.Controllers

@@ -6,7 +6,7 @@ namespace InvDAL.Dto
     /// <summary>
     /// An asset as the lists show it: its number, name, where it is and whether it was written off.
     /// </summary>
-    public class DTOInventario
+    public partial class DTOInventario
     {
         public int Pk_Inventario { get; set; }
         public int NumInventario { get; set; }
