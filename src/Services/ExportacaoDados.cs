@@ -36,7 +36,7 @@ namespace Dradetix.Services
             {
                 // The objects in LstBens are changed in place. The routing loop below and every
                 // sheet read this stripped value, not the stored one.
-                objInv.Classificacao = objInv.Classificacao.Replace(".", "");
+                objInv.Classificacao = objInv.Classificacao?.Replace(".", "");
                 objInv.Classificacao = Utils.StrLeft(objInv.Classificacao, 7);
                 // Depreciation rows dated after the chosen month are dropped. The sheets then take
                 // the remaining first row as the initial life and rate, and the remaining last row

@@ -25,7 +25,7 @@ namespace Dradetix.Services
             var verificados = JsonConvert.DeserializeObject<List<CVerificadosConf>>(log.Verificacoes ?? "") ?? new List<CVerificadosConf>();
             if (!log.Trancado)
                 verificados = ins.ListarInventarioLocalizacaoFixa(log.FK_Edificio, log.FK_Piso, log.FK_Sala, -1, 0).FindAll(x => !x.TemAbate)
-                    .Select(b => verificados.Find(v => v.NumInv == b.NumInventario) ?? new CVerificadosConf { NumInv = b.NumInventario, Desc = b.Nome }).ToList();
+                    .Select(b => new CVerificadosConf { NumInv = b.NumInventario, Desc = b.Nome, Conf = verificados.Exists(v => v.NumInv == b.NumInventario && v.Conf) }).ToList();
             return new CInfoConferencia
             {
                 EstaTrancado = log.Trancado,
