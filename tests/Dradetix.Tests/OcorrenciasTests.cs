@@ -149,7 +149,7 @@ namespace Dradetix.Tests
         {
             var admin = Admin();
             int bem = NovoBem(0);
-            string marca = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string marca = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int o1 = NovaOcorrencia(admin, bem, "Cadeira partida " + marca);
             int o2 = NovaOcorrencia(admin, bem, "Mesa riscada " + marca);
             Assert.Equal(new[] { o2, o1 }, Ids(admin.Enviar("POST", "api/ocorrencia/lista", new { TextoProcura = marca }).Json(), "pkOcorrencia"));
