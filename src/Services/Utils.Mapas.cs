@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
+using System.Linq;
 
 namespace Dradetix.Services
 {
@@ -14,18 +14,7 @@ namespace Dradetix.Services
         {
             if (ficheiros == null || ficheiros.Count == 0)
                 return null;
-            using (var ms = new MemoryStream())
-            {
-                using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                {
-                    for (int i = 0; i < ficheiros.Count; i++)
-                    {
-                        using (var s = zip.CreateEntry(nome + "_" + (i + 1) + "." + ext).Open())
-                            s.Write(ficheiros[i], 0, ficheiros[i].Length);
-                    }
-                }
-                return ms.ToArray();
-            }
+            return ZipFiles(ficheiros.Select((f, i) => new { f, i }).ToDictionary(x => nome + "_" + (x.i + 1), x => x.f), ext);
         }
 
         /// <summary>The pages of every PDF, in list order, in one PDF.</summary>
