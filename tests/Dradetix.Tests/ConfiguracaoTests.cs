@@ -41,7 +41,13 @@ namespace Dradetix.Tests
         public void LerEGravarConfiguracao()
         {
             var admin = s.Cliente(s.Atk());
-            var r = Put(admin, "{\"pk_Configuaracao\":1,\"nomeEscola\":\"Escola Básica de Teste\",\"nIF\":\"500000000\",\"anoLetivo\":2025,\"co1\":\"Linha 1\"}");
+            // As the front end does: the configuration read, changed and sent back whole.
+            var conf = s.Cliente().Get("api/configuracao").Json();
+            conf["nomeEscola"] = "Escola Básica de Teste";
+            conf["nIF"] = "500000000";
+            conf["anoLetivo"] = 2025;
+            conf["co1"] = "Linha 1";
+            var r = Put(admin, conf.ToString());
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
             var j = s.Cliente().Get("api/configuracao").Json();
             Assert.Equal("Escola Básica de Teste", (string)j["nomeEscola"]);
