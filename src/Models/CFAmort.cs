@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
+using System.Linq;
+using Dradetix.Services;
 
 namespace Dradetix.Models
 {
@@ -37,34 +36,14 @@ namespace Dradetix.Models
         /// <summary>The lines as one .xls sheet: a header row, then one row per line, amounts as numbers.</summary>
         public static byte[] CriarExcel(List<CFAmort> Lista)
         {
-            var wb = new HSSFWorkbook();
-            ISheet folha = wb.CreateSheet("Ficha de Amortizações");
             string[] titulos = { "Cód. Atividade", "Classe", "Tipo", "Bem", "Nº Inventário", "Descrição", "Data Facto Patrimonial", "Tipo Aquisição",
                 "Valor Aquisição", "Tipo Variação", "Valor Variação", "Valor Patrimonial Atualizado", "Vida Esperada", "Amort. Anos Anteriores",
                 "Taxa", "Amort. do Ano", "Amort. Acumuladas", "Valor Patrimonial Líquido", "Cl. Patrimonial", "Conta SNC" };
-            IRow cab = folha.CreateRow(0);
-            for (int i = 0; i < titulos.Length; i++)
-                cab.CreateCell(i).SetCellValue(titulos[i]);
-            int n = 1;
-            foreach (var f in Lista ?? new List<CFAmort>())
-            {
-                IRow r = folha.CreateRow(n++);
-                object[] valores = { f.CodActividade, f.Classe, f.TipoBem, f.Bem, f.NumInventario, f.Descricao, f.DataFatoPatrimonial.ToString("dd-MM-yyyy"),
-                    f.TipoAquisicao, f.ValorAquisicao, f.TipoVariacao, f.ValorVariacao, f.ValorActualizado, f.VidaEsperada, f.AmortAnosAnteriores,
-                    f.AmortTaxas, f.AmortDoAno, f.AmortAcumulados, f.ValorLiquido, f.ContaPat, f.ContaSNC };
-                for (int i = 0; i < valores.Length; i++)
-                {
-                    if (valores[i] is double || valores[i] is int)
-                        r.CreateCell(i).SetCellValue(Math.Round(Convert.ToDouble(valores[i]), 2));
-                    else
-                        r.CreateCell(i).SetCellValue((string)valores[i] ?? "");
-                }
-            }
-            using (var ms = new MemoryStream())
-            {
-                wb.Write(ms);
-                return ms.ToArray();
-            }
+            return Utils.CriaFolhaExcel("Ficha de Amortizações", titulos, (Lista ?? new List<CFAmort>()).Select(f => new object[] {
+                f.CodActividade ?? "", f.Classe ?? "", f.TipoBem ?? "", f.Bem ?? "", f.NumInventario, f.Descricao ?? "", f.DataFatoPatrimonial.ToString("dd-MM-yyyy"),
+                f.TipoAquisicao ?? "", Math.Round(f.ValorAquisicao, 2), f.TipoVariacao ?? "", Math.Round(f.ValorVariacao, 2), Math.Round(f.ValorActualizado, 2),
+                f.VidaEsperada, Math.Round(f.AmortAnosAnteriores, 2), Math.Round(f.AmortTaxas, 2), Math.Round(f.AmortDoAno, 2), Math.Round(f.AmortAcumulados, 2),
+                Math.Round(f.ValorLiquido, 2), f.ContaPat ?? "", f.ContaSNC ?? "" }));
         }
     }
 }

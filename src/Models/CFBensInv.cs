@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
+using System.Linq;
+using Dradetix.Services;
 
 namespace Dradetix.Models
 {
@@ -38,35 +37,15 @@ namespace Dradetix.Models
         /// <summary>The lines as one .xls sheet: a header row, then one row per asset, amounts as numbers.</summary>
         public static byte[] CriarExcel(List<CFBensInv> Lista)
         {
-            var wb = new HSSFWorkbook();
-            ISheet folha = wb.CreateSheet("Mapa de Bens Inventariados");
             string[] titulos = { "Classe", "Tipo", "Bem", "Designação", "Nº Inventário", "Património Inicial Bruto", "Património Inicial Líquido",
                 "Acrésc. Aquisições", "Acrésc. Reavaliações/Outras Alterações", "Acrésc. Grandes Reparações", "Acrésc. Total",
                 "Dimin. Amort. do Exercício", "Dimin. Amort. Acumuladas", "Dimin. Abates", "Dimin. Desvalorizações", "Dimin. Total",
                 "Património Final Bruto", "Património Final Líquido", "Variação Patrimonial Bruto", "Variação Patrimonial Líquido" };
-            IRow cab = folha.CreateRow(0);
-            for (int i = 0; i < titulos.Length; i++)
-                cab.CreateCell(i).SetCellValue(titulos[i]);
-            int n = 1;
-            foreach (var b in Lista ?? new List<CFBensInv>())
-            {
-                IRow r = folha.CreateRow(n++);
-                r.CreateCell(0).SetCellValue(b.Classe ?? "");
-                r.CreateCell(1).SetCellValue(b.TipoBem ?? "");
-                r.CreateCell(2).SetCellValue(b.Bem ?? "");
-                r.CreateCell(3).SetCellValue(b.Descricao ?? "");
-                r.CreateCell(4).SetCellValue(b.NumInventario);
-                double[] valores = { b.PatrimonioInicialBruto, b.PatrimonioInicialLiquido, b.AcresAquisicoes, b.AcresReavalicoes, b.AcresGrandesReparacoes,
-                    b.AcresTotal, b.DiminAmortExercicio, b.DiminAmortAcumul, b.DiminAbates, b.DiminDesvalorizacoes, b.DiminTotal, b.PatriFinalBruto,
-                    b.PatriFinalLiquido, b.VarPatriFinalBruto, b.VarPatriLiquido };
-                for (int i = 0; i < valores.Length; i++)
-                    r.CreateCell(5 + i).SetCellValue(Math.Round(valores[i], 2));
-            }
-            using (var ms = new MemoryStream())
-            {
-                wb.Write(ms);
-                return ms.ToArray();
-            }
+            return Utils.CriaFolhaExcel("Mapa de Bens Inventariados", titulos, (Lista ?? new List<CFBensInv>()).Select(b => new object[] {
+                b.Classe ?? "", b.TipoBem ?? "", b.Bem ?? "", b.Descricao ?? "", b.NumInventario }.Concat(new[] { b.PatrimonioInicialBruto,
+                b.PatrimonioInicialLiquido, b.AcresAquisicoes, b.AcresReavalicoes, b.AcresGrandesReparacoes, b.AcresTotal, b.DiminAmortExercicio,
+                b.DiminAmortAcumul, b.DiminAbates, b.DiminDesvalorizacoes, b.DiminTotal, b.PatriFinalBruto, b.PatriFinalLiquido, b.VarPatriFinalBruto,
+                b.VarPatriLiquido }.Select(v => (object)Math.Round(v, 2))).ToArray()));
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Dradetix.Services
             var linhas = LinhasValoresContas(Lista);
             if (linhas == null)
                 return null;
-            return MapasService.Excel(ContasSNC ? "Contas Financeiras" : "Contas Patrimoniais",
+            return Utils.CriaFolhaExcel(ContasSNC ? "Contas Financeiras" : "Contas Patrimoniais",
                 new[] { "Conta", "Descrição", "Nº Bens", "Valor", "Amortizações Acumuladas", "Valor Líquido" }, linhas);
         }
 
@@ -262,14 +262,14 @@ namespace Dradetix.Services
                 "SELECT NumInventario, Nome, Designacao, Data FROM I_Inventario WHERE COALESCE(Fk_ClassificacaoInventario, 0) = 0 ORDER BY NumInventario");
             var linhas = dt.Rows.Cast<DataRow>().Select(r => new object[] { r.Try("NumInventario", 0), r.Try("Nome", ""), r.Try("Designacao", ""),
                 r.Try("Data", DateTime.MinValue).ToString("dd-MM-yyyy") }).ToList();
-            return MapasService.Excel("Classificações Inválidas", new[] { "Nº Inventário", "Designação", "Classificação", "Data Aquisição" }, linhas);
+            return Utils.CriaFolhaExcel("Classificações Inválidas", new[] { "Nº Inventário", "Designação", "Classificação", "Data Aquisição" }, linhas);
         }
 
         /// <summary>The assets from 2018 on whose SNC account is missing or not in the accounting's chart, as an .xls sheet.</summary>
         public byte[] ExportaExcelContasSNCInvalidas()
         {
             var linhas = new SNC.ContabilidadeSNC().GetBensComContaSNCInvalidas().Select(x => new object[] { x.Valor, x.ValorStr ?? "", x.Msg ?? "" }).ToList();
-            return MapasService.Excel("Contas SNC Inválidas", new[] { "Nº Inventário", "Conta SNC", "Observação" }, linhas);
+            return Utils.CriaFolhaExcel("Contas SNC Inválidas", new[] { "Nº Inventário", "Conta SNC", "Observação" }, linhas);
         }
 
         #endregion

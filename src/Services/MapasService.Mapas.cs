@@ -208,7 +208,7 @@ namespace Dradetix.Services
                     inv.Data.ToString("dd-MM-yyyy"), bruto, amort, liquido });
             }
             linhas.Add(new object[] { "", "Total", "", "", "", "", Utils.Arrendonda2casas(tBruto), Utils.Arrendonda2casas(tAmort), Utils.Arrendonda2casas(tLiquido) });
-            return Excel("Valor Líquido " + Mes.ToString("00") + "-" + Ano, new[] { "Nº Inventário", "Designação", "Classificação", "Cl. Patrimonial",
+            return Utils.CriaFolhaExcel("Valor Líquido " + Mes.ToString("00") + "-" + Ano, new[] { "Nº Inventário", "Designação", "Classificação", "Cl. Patrimonial",
                 "Conta SNC", "Data Aquisição", "Valor Bruto", "Amort. Acumuladas", "Valor Líquido" }, linhas);
         }
 
@@ -221,37 +221,8 @@ namespace Dradetix.Services
         {
             var linhas = new NotificacoesService().ValidaDiferencaEntreMapaF3_Contabilidade(Ano).Select(x => new object[] { x.Ano, x.Mes, x.NumInv,
                 x.ContaPat ?? "", x.ContaSNC ?? "", x.AmortInventario, x.AmortContabilidade, Utils.Arrendonda2casas(x.AmortInventario - x.AmortContabilidade), x.Msg }).ToList();
-            return Excel("Diferenças " + Ano, new[] { "Ano", "Mês", "Nº Inventário", "Cl. Patrimonial", "Conta SNC", "Amort. Inventário",
+            return Utils.CriaFolhaExcel("Diferenças " + Ano, new[] { "Ano", "Mês", "Nº Inventário", "Cl. Patrimonial", "Conta SNC", "Amort. Inventário",
                 "Amort. Contabilidade", "Diferença", "Observação" }, linhas);
-        }
-
-        /// <summary>One .xls sheet: the header row, then the rows; numbers go as numbers, the rest as text.</summary>
-        internal static byte[] Excel(string folha, string[] titulos, List<object[]> linhas)
-        {
-            var wb = new HSSFWorkbook();
-            ISheet s = wb.CreateSheet(NPOI.SS.Util.WorkbookUtil.CreateSafeSheetName(folha));
-            IRow cab = s.CreateRow(0);
-            for (int i = 0; i < titulos.Length; i++)
-                cab.CreateCell(i).SetCellValue(titulos[i]);
-            int n = 1;
-            foreach (var l in linhas)
-            {
-                IRow r = s.CreateRow(n++);
-                for (int i = 0; i < l.Length; i++)
-                {
-                    if (l[i] is double || l[i] is int)
-                        r.CreateCell(i).SetCellValue(Convert.ToDouble(l[i]));
-                    else
-                        r.CreateCell(i).SetCellValue(Convert.ToString(l[i]));
-                }
-            }
-            for (int i = 0; i < titulos.Length; i++)
-                s.AutoSizeColumn(i);
-            using (var ms = new MemoryStream())
-            {
-                wb.Write(ms);
-                return ms.ToArray();
-            }
         }
 
         #endregion

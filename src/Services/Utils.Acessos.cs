@@ -4,8 +4,6 @@ using InovarMais.Core.Shared;
 using InvDAL;
 using InvDAL.SubSonicHelper.ConnString;
 using Nancy;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -109,27 +107,11 @@ namespace Dradetix.Services
         /// </summary>
         public static string GetListagemAcessosUtilizadoresExcel(DateTime desde, bool chamadorInovar)
         {
-            var wb = new HSSFWorkbook();
-            ISheet folha = wb.CreateSheet("Acessos");
             string[] titulos = { "Login", "Nome", "Utilizador Inovar", "IP", "Data" };
-            IRow cab = folha.CreateRow(0);
-            for (int i = 0; i < titulos.Length; i++)
-                cab.CreateCell(i).SetCellValue(titulos[i]);
-            int linha = 1;
-            foreach (var a in GetListagemAcessos(desde, chamadorInovar))
-            {
-                IRow row = folha.CreateRow(linha++);
-                row.CreateCell(0).SetCellValue(a.Login);
-                row.CreateCell(1).SetCellValue(a.Nome);
-                row.CreateCell(2).SetCellValue(a.UtilizadorInovar ? "Sim" : "Não");
-                row.CreateCell(3).SetCellValue(a.IP);
-                row.CreateCell(4).SetCellValue(a.DataEntradaStr);
-            }
-            for (int i = 0; i < titulos.Length; i++)
-                folha.AutoSizeColumn(i);
+            byte[] xls = CriaFolhaExcel("Acessos", titulos, GetListagemAcessos(desde, chamadorInovar)
+                .Select(a => new object[] { a.Login, a.Nome, a.UtilizadorInovar ? "Sim" : "Não", a.IP, a.DataEntradaStr }));
             string caminho = Path.Combine(Path.GetTempPath(), "AcessosUtilizadores_" + Guid.NewGuid().ToString("N") + ".xls");
-            using (var f = File.Create(caminho))
-                wb.Write(f);
+            File.WriteAllBytes(caminho, xls);
             return caminho;
         }
     }
