@@ -28,13 +28,7 @@ namespace Dradetix.Services
         /// </summary>
         public static Response SendFile(string caminho, string nomeFicheiro, TipoFicheiro tipo)
         {
-            byte[] bytes = File.ReadAllBytes(caminho);
-            string contentType = tipo == TipoFicheiro.PDF ? "application/pdf"
-                : tipo == TipoFicheiro.Excel ? "application/vnd.ms-excel"
-                : tipo == TipoFicheiro.Zip ? "application/zip" : "application/octet-stream";
-            var r = new Response { ContentType = contentType, Contents = s => s.Write(bytes, 0, bytes.Length) };
-            r.AsAttachment(nomeFicheiro, contentType);
-            return r;
+            return SendFile(File.ReadAllBytes(caminho), nomeFicheiro, tipo);
         }
 
         public static bool CheckDataFormatYYYY_MM_dd(this string data)
