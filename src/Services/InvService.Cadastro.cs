@@ -62,7 +62,7 @@ namespace Dradetix.Services
             inv.TemAbate = inv.Abate.Fk_CodAbate > 0;
             if (!simples)
             {
-                var codigos = Codigos("Pk_CodAlteracao", "I_CodAlteracao");
+                var codigos = srv.DevDcCodigoAlteracao();
                 foreach (var a in srv.CarregaInventarioAlteracao(row.Pk_Inventario))
                     inv.LstAlteracao.Add(new CInventarioAlteracao(a) { CodigoAlteracao = codigos.ContainsKey(a.Fk_CodAlteracao) ? codigos[a.Fk_CodAlteracao] : "" });
             }
@@ -159,8 +159,9 @@ namespace Dradetix.Services
             if (inv.Aquisicao.Fk_Inventario == 0)
                 inv.Aquisicao.Fk_Inventario = inv.Pk_Inventario;
             var dto = DevAmortizacaoInventario(inv.Pk_Inventario, inv.Data);
-            inv.ProcessaAmortizacaoAnualComMensal(dto, Codigos("Pk_CodAlteracao", "I_CodAlteracao"), Codigos("Pk_CodAbate", "I_CodAbate"),
-                Codigos("Pk_CodAquisicao", "I_CodAquisicao"), inv.LstAlteracao, inv.Abate, inv.Aquisicao, dataFinal);
+            var srv = new InventarioService();
+            inv.ProcessaAmortizacaoAnualComMensal(dto, srv.DevDcCodigoAlteracao(), srv.DevDcCodigoAbate(),
+                srv.DevDcCodigoAquisicao(), inv.LstAlteracao, inv.Abate, inv.Aquisicao, dataFinal);
         }
 
         /// <summary>
@@ -541,15 +542,6 @@ namespace Dradetix.Services
             if (ids != null && ids.Count > 0)
                 return ids;
             return SQL.Q(BdItem.InventarioBd, "SELECT Pk_Inventario FROM I_Inventario ORDER BY NumInventario").ColumnAsList<int>(I_Inventario.Columns.Pk_Inventario);
-        }
-
-        /// <summary>Code of each key of a code table (I_CodAquisicao, I_CodAbate, I_CodAlteracao).</summary>
-        private static Dictionary<int, string> Codigos(string colunaPk, string tabela)
-        {
-            var dc = new Dictionary<int, string>();
-            foreach (DataRow r in SQL.Q(BdItem.InventarioBd, "SELECT " + colunaPk + ", Codigo FROM " + tabela).Rows)
-                dc[r.Try(colunaPk, 0)] = r.Try("Codigo", "");
-            return dc;
         }
     }
 }
