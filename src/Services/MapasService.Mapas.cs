@@ -333,31 +333,31 @@ namespace Dradetix.Services
         /// <summary>The names of the acquisition codes, by key.</summary>
         public Dictionary<int, string> DevDcNomesAquisicao()
         {
-            return DevDcNomes("SELECT Pk_CodAquisicao AS Pk, Designacao AS Nome FROM I_CodAquisicao");
+            return InventarioService.DevDcNomes("SELECT Pk_CodAquisicao AS Pk, Designacao AS Nome FROM I_CodAquisicao");
         }
 
         /// <summary>The suppliers' names, by key.</summary>
         public Dictionary<int, string> DevDcNomesFornecedores()
         {
-            return DevDcNomes("SELECT Pk_Fornecedor AS Pk, Nome FROM I_Fornecedor");
+            return InventarioService.DevDcNomes("SELECT Pk_Fornecedor AS Pk, Nome FROM I_Fornecedor");
         }
 
         /// <summary>The names of the disposal codes, by key.</summary>
         public Dictionary<int, string> DevDcNomesAbate()
         {
-            return DevDcNomes("SELECT Pk_CodAbate AS Pk, Designacao AS Nome FROM I_CodAbate");
+            return InventarioService.DevDcNomes("SELECT Pk_CodAbate AS Pk, Designacao AS Nome FROM I_CodAbate");
         }
 
         /// <summary>The floors' names, by key.</summary>
         public Dictionary<int, string> DevDcNomesPisos()
         {
-            return DevDcNomes("SELECT PK_Piso AS Pk, Descricao AS Nome FROM I_Piso");
+            return InventarioService.DevDcNomes("SELECT PK_Piso AS Pk, Descricao AS Nome FROM I_Piso");
         }
 
         /// <summary>The rooms' names, by key.</summary>
         public Dictionary<int, string> DevDcNomesSalas()
         {
-            return DevDcNomes("SELECT PK_Sala AS Pk, Descricao AS Nome FROM I_Sala");
+            return InventarioService.DevDcNomes("SELECT PK_Sala AS Pk, Descricao AS Nome FROM I_Sala");
         }
 
         /// <summary>The buildings (name and entity), by key.</summary>
@@ -392,14 +392,6 @@ namespace Dradetix.Services
                     Fk_MotivoAbate = r.Try(I_InventarioAbate.Columns.Fk_MotivoAbate, 0)
                 });
             }
-            return dc;
-        }
-
-        private static Dictionary<int, string> DevDcNomes(string sql)
-        {
-            var dc = new Dictionary<int, string>();
-            foreach (DataRow r in SQL.Q(BdItem.Inventario, sql).Rows)
-                dc[r.Try("Pk", 0)] = r.Try("Nome", "");
             return dc;
         }
 

@@ -1,9 +1,5 @@
-using Dradetix.Models;
-using InovarMais.Core.Extensions.Data;
 using InvDAL.DAL;
-using System;
 using System.Collections.Generic;
-using System.Data;
 
 namespace Dradetix.Services
 {
@@ -12,10 +8,7 @@ namespace Dradetix.Services
         /// <summary>Every entity: PK_Entidade → NomeEntidade.</summary>
         public Dictionary<int, string> DevDcNomesEntidades()
         {
-            var dc = new Dictionary<int, string>();
-            foreach (DataRow r in DB.Select(I_Entidade.Columns.PK_Entidade, I_Entidade.Columns.NomeEntidade).From(I_Entidade.Schema).ExecuteDataSet().Tables[0].Rows)
-                dc[r.Try(I_Entidade.Columns.PK_Entidade, 0)] = r.Try(I_Entidade.Columns.NomeEntidade, "");
-            return dc;
+            return InventarioService.DevDcNomes("SELECT PK_Entidade AS Pk, NomeEntidade AS Nome FROM I_Entidade");
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
 using InovarMais.Core;
 using InovarMais.Core.Shared;
 
@@ -27,10 +26,7 @@ namespace InvDAL.DAL
         /// </summary>
         public Dictionary<int, string> DevDcMotivosAbate()
         {
-            var dc = new Dictionary<int, string>();
-            foreach (DataRow r in SQL.Q(BdItem.InventarioBd, "SELECT Pk_MotivoAbate, Descricao FROM I_MotivoAbate ORDER BY Pk_MotivoAbate").Rows)
-                dc.Add(System.Convert.ToInt32(r["Pk_MotivoAbate"]), r["Descricao"] as string ?? "");
-            return dc;
+            return DevDcNomes("SELECT Pk_MotivoAbate AS Pk, Descricao AS Nome FROM I_MotivoAbate ORDER BY Pk_MotivoAbate");
         }
 
         public I_ActividadeCollection CarregaActividades()

@@ -40,32 +40,33 @@ namespace InvDAL.DAL
         /// <summary>Acquisition codes ("01"…) by key.</summary>
         public Dictionary<int, string> DevDcCodigoAquisicao()
         {
-            return DevDcCodigos("SELECT Pk_CodAquisicao AS Pk, Codigo FROM I_CodAquisicao");
+            return DevDcNomes("SELECT Pk_CodAquisicao AS Pk, Codigo AS Nome FROM I_CodAquisicao");
         }
 
         /// <summary>Disposal codes ("01"…) by key.</summary>
         public Dictionary<int, string> DevDcCodigoAbate()
         {
-            return DevDcCodigos("SELECT Pk_CodAbate AS Pk, Codigo FROM I_CodAbate");
+            return DevDcNomes("SELECT Pk_CodAbate AS Pk, Codigo AS Nome FROM I_CodAbate");
         }
 
         /// <summary>Activity codes by key.</summary>
         public Dictionary<int, string> DevDcCodigoAtividade()
         {
-            return DevDcCodigos("SELECT Pk_Actividades AS Pk, Actividade AS Codigo FROM I_Actividade");
+            return DevDcNomes("SELECT Pk_Actividades AS Pk, Actividade AS Nome FROM I_Actividade");
         }
 
         /// <summary>Value-change codes (AV, GR, DE, VE) by key.</summary>
         public Dictionary<int, string> DevDcCodigoAlteracao()
         {
-            return DevDcCodigos("SELECT Pk_CodAlteracao AS Pk, Codigo FROM I_CodAlteracao");
+            return DevDcNomes("SELECT Pk_CodAlteracao AS Pk, Codigo AS Nome FROM I_CodAlteracao");
         }
 
-        private static Dictionary<int, string> DevDcCodigos(string sql)
+        /// <summary>The query's Nome of each Pk, in its order: the name and code lookups of the catalogues.</summary>
+        internal static Dictionary<int, string> DevDcNomes(string sql)
         {
             var dc = new Dictionary<int, string>();
             foreach (DataRow r in SQL.Q(BdItem.InventarioBd, sql).Rows)
-                dc[r.Try("Pk", 0)] = r.Try("Codigo", "");
+                dc[r.Try("Pk", 0)] = r.Try("Nome", "");
             return dc;
         }
 

@@ -9,10 +9,7 @@ namespace InvDAL.DAL
         /// <summary>Every manager: Pk_Responsavel → Nome.</summary>
         public Dictionary<int, string> DevDcIdResponsavelNome()
         {
-            var dc = new Dictionary<int, string>();
-            foreach (DataRow r in DB.Select(I_Responsavel.Columns.Pk_Responsavel, I_Responsavel.Columns.Nome).From(I_Responsavel.Schema).ExecuteDataSet().Tables[0].Rows)
-                dc[r.Try(I_Responsavel.Columns.Pk_Responsavel, 0)] = r.Try(I_Responsavel.Columns.Nome, "");
-            return dc;
+            return DevDcNomes("SELECT Pk_Responsavel AS Pk, Nome FROM I_Responsavel");
         }
 
         /// <summary>The manager's name, "" when there is none with that key.</summary>
