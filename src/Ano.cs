@@ -4,7 +4,6 @@ using InovarMais.Core;
 using InvDAL;
 using InvDAL.DAL;
 using InvDAL.Dto;
-using Nancy;
 using Nancy.ModelBinding;
 using System;
 using System.Collections.Generic;

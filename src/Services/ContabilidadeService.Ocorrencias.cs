@@ -1,8 +1,5 @@
-using Dradetix.Models;
 using InovarMais.Core;
 using InovarMais.Core.Shared;
-using System;
-using System.Collections.Generic;
 
 namespace Dradetix.Services
 {

@@ -6,7 +6,6 @@ using Dradetix.Models;
 using InovarMais.Core;
 using InovarMais.Core.Extensions.Data;
 using InovarMais.Core.Shared;
-using InvDAL.DAL;
 using InvDAL.Dto;
 
 namespace Dradetix.Services

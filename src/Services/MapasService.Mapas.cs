@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using Dradetix.Models;
 using InovarMais.Core;
@@ -10,8 +9,6 @@ using InovarMais.Core.Extensions.Data;
 using InovarMais.Core.Shared;
 using InvDAL.DAL;
 using InvDAL.Dto;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 
 namespace Dradetix.Services
 {

@@ -1,7 +1,3 @@
-using Dradetix.Models;
-using InovarMais.Core;
-using InovarMais.Core.Shared;
-using InvDAL;
 using Nancy;
 using System;
 using System.Collections.Generic;
