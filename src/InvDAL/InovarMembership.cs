@@ -65,10 +65,11 @@ namespace InvDAL
             return dt.Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r[0]), r => r[1] as string ?? "");
         }
 
+        /// <summary>The person's name ("" when there is no account with that key).</summary>
         public static string GetNome(int pkUtilizador)
         {
-            string nome;
-            return GetAllUserNames().TryGetValue(pkUtilizador, out nome) ? nome : "";
+            DataTable dt = SQL.Q(BdItem.AccessControl, "SELECT Nome FROM Utilizadores WHERE PK_Utilizador = @Pk", SQL.Parameter("Pk", pkUtilizador));
+            return dt.Rows.Count == 0 ? "" : dt.Rows[0][0] as string ?? "";
         }
 
         /// <summary>
