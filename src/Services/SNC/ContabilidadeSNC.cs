@@ -29,10 +29,6 @@ namespace Dradetix.Services.SNC
         };
 
         /// <summary>
-        /// Builds the table of equivalences between the DRADETIX class 42 accounts and the SNC
-        /// accounts (I_EquivalenciaContasSNC). Running it again rewrites the same rows.
-        /// </summary>
-        /// <summary>
         /// The equivalences of I_EquivalenciaContasSNC keyed by class 42 account (built first when the
         /// table is empty).
         /// </summary>
@@ -51,6 +47,10 @@ namespace Dradetix.Services.SNC
             return dc;
         }
 
+        /// <summary>
+        /// Builds the table of equivalences between the DRADETIX class 42 accounts and the SNC
+        /// accounts (I_EquivalenciaContasSNC). Running it again rewrites the same rows.
+        /// </summary>
         public void ProcessaEquivalenciaDRADETIX_SNC()
         {
             for (int i = 0; i < EquivalenciasDRADETIX_SNC.GetLength(0); i++)
