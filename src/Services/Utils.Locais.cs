@@ -1,5 +1,6 @@
 using Dradetix.Models;
 using InovarMais.Core;
+using InovarMais.Core.Extensions.Collections;
 using InovarMais.Core.Shared;
 using InvDAL;
 
@@ -12,12 +13,7 @@ namespace Dradetix.Services
         /// </summary>
         public static bool IsDigit(string valor)
         {
-            if (string.IsNullOrEmpty(valor))
-                return false;
-            foreach (char c in valor)
-                if (!char.IsDigit(c))
-                    return false;
-            return true;
+            return valor.IsDigit();
         }
 
         /// <summary>
