@@ -10,6 +10,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -30,21 +31,15 @@ namespace Dradetix.Tests
             this.s = s;
         }
 
-        private static int Insere(BdItem bd, string sql, params object[] nomesValores)
-        {
-            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
-            return Convert.ToInt32(SQL.Q(bd, sql, p).Rows[0][0]);
-        }
-
         /// <summary>An asset of 1200 on an SNC account 435…, life 4, with its schedule saved to the end of 2061.</summary>
         private static int Bem(string data = "2060-01-10")
         {
-            int cl = Insere(BdItem.InventarioBd, "INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', 'Mobiliário', 4, 25) RETURNING Pk_ClassificacaoInventario");
+            int cl = Inteiro("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', 'Mobiliário', 4, 25) RETURNING Pk_ClassificacaoInventario");
             int num = ++numero;
-            int pk = Insere(BdItem.InventarioBd, "INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, ContaSNC, Fk_ClassificacaoInventario) VALUES (@N, 'Mesa', 'Mobiliário', @D, @C, @Cl) RETURNING Pk_Inventario",
+            int pk = Inteiro("INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, ContaSNC, Fk_ClassificacaoInventario) VALUES (@N, 'Mesa', 'Mobiliário', @D, @C, @Cl) RETURNING Pk_Inventario",
                 "N", num, "D", DateTime.Parse(data), "C", "435" + num, "Cl", cl);
-            Insere(BdItem.InventarioBd, "INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@P, 1, 1, 1200) RETURNING Pk_InventarioAquisicao", "P", pk);
-            Insere(BdItem.InventarioBd, "INSERT INTO I_AmortizacaoInventario (Fk_Inventario, VidaUtil, Taxa) VALUES (@P, 4, 25) RETURNING Pk_AmortizacaoInventario", "P", pk);
+            Inteiro("INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@P, 1, 1, 1200) RETURNING Pk_InventarioAquisicao", "P", pk);
+            Inteiro("INSERT INTO I_AmortizacaoInventario (Fk_Inventario, VidaUtil, Taxa) VALUES (@P, 4, 25) RETURNING Pk_AmortizacaoInventario", "P", pk);
             new InvService().GravaNovasAmortizacoes(2061, 12, pk, "teste", "TESTE", null);
             return pk;
         }
@@ -53,11 +48,6 @@ namespace Dradetix.Tests
         {
             SQL.X(BdItem.InventarioBd, "INSERT INTO I_CentroCustos (FK_Inventario, AnoLetivo, Ano, Valor, Percentagem, CodNivel1, CodNivel5, IdEscola) VALUES (@Pk, @AL, @AL, 1200, @P, '1', @C5, 1)",
                 SQL.Parameter("Pk", pk), SQL.Parameter("AL", anoLetivo), SQL.Parameter("P", percentagem), SQL.Parameter("C5", codNivel5));
-        }
-
-        private static int NumInv(int pk)
-        {
-            return Insere(BdItem.InventarioBd, "SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @P", "P", pk);
         }
 
         private JObject Get(string url, string apikey = null)

@@ -3,10 +3,14 @@ using InovarMais.Core.Shared;
 using InvDAL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PdfSharpCore.Pdf.IO;
 using System;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
+using Xunit;
 
 namespace Dradetix.Tests
 {
@@ -61,6 +65,67 @@ namespace Dradetix.Tests
             SQL.X(BdItem.AccessControl,
                 "INSERT INTO UtilizadoresNoPerfil (FK_Utilizador, FK_PerfilDaAplicacao) SELECT @U, PK_PerfilDaAplicacao FROM AplicacoesPerfis WHERE NomePerfil = @P",
                 SQL.Parameter("U", Convert.ToInt32(dt.Rows[0][0])), SQL.Parameter("P", perfil));
+        }
+
+        /// <summary>The name with a unique ending, so that a test finds only what it made.</summary>
+        public static string Unico(string prefixo)
+        {
+            return prefixo + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>Runs SQL on the inventory database with parameters given as name, value, ...; the first column of its first row as a number.</summary>
+        public static int Inteiro(string sql, params object[] nomesValores)
+        {
+            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
+            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
+        }
+
+        /// <summary>The inventory number of the asset.</summary>
+        public static int NumInv(int pk)
+        {
+            return Inteiro("SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @P", "P", pk);
+        }
+
+        /// <summary>A classification of the catalogue with that useful life.</summary>
+        public static int Classe(int vida)
+        {
+            return Inteiro("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', @D, @V, @T) RETURNING Pk_ClassificacaoInventario",
+                "D", Unico("Classe"), "V", vida, "T", 100.0 / vida);
+        }
+
+        /// <summary>
+        /// Runs the action with the year open and selected (value changes go only in the selected
+        /// year), then leaves the years and the selection as they were, for the other tests.
+        /// </summary>
+        public static void NoAnoAtivo(int ano, Action accao)
+        {
+            object antes = SQL.Q(BdItem.InventarioBd, "SELECT Fk_Ano FROM I_Configuracao WHERE Pk_Configuracao = 1").Rows[0][0];
+            bool existia = Inteiro("SELECT COUNT(*) FROM I_Ano WHERE Ano = @A", "A", ano) > 0;
+            int pk = Inteiro("INSERT INTO I_Ano (Ano) VALUES (@A) ON CONFLICT (Ano) DO UPDATE SET Bloqueado = 0 RETURNING Pk_Ano", "A", ano);
+            SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = @P WHERE Pk_Configuracao = 1", SQL.Parameter("P", pk));
+            try
+            {
+                accao();
+            }
+            finally
+            {
+                SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = NULLIF(@P, 0) WHERE Pk_Configuracao = 1", SQL.Parameter("P", antes is DBNull ? 0 : Convert.ToInt32(antes)));
+                if (!existia)
+                    SQL.X(BdItem.InventarioBd, "DELETE FROM I_Ano WHERE Pk_Ano = @P", SQL.Parameter("P", pk));
+            }
+        }
+
+        public static byte[] Bytes(HttpResponseMessage r)
+        {
+            return r.Content.ReadAsByteArrayAsync().Result;
+        }
+
+        /// <summary>The page count of a PDF.</summary>
+        public static int Paginas(byte[] pdf)
+        {
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
+            using (var m = new MemoryStream(pdf))
+                return PdfReader.Open(m, PdfDocumentOpenMode.Import).PageCount;
         }
     }
 }

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -33,12 +34,6 @@ namespace Dradetix.Tests
             admin = s.Cliente(s.Atk());
         }
 
-        private static int Insere(string sql, params object[] nomesValores)
-        {
-            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
-        }
-
         private static object Valor(string sql, params object[] nomesValores)
         {
             var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
@@ -46,19 +41,15 @@ namespace Dradetix.Tests
             return dt.Rows.Count == 0 ? null : dt.Rows[0][0];
         }
 
-        private static string Unico(string nome) { return nome + " " + Guid.NewGuid().ToString("N").Substring(0, 8); }
-
         /// <summary>An asset with its acquisition row; returns its key.</summary>
         private static int Bem(string nome, string data = "2023-05-10", string designacao = "Mobiliário", int sala = 0, int piso = 0, int ed = 0)
         {
-            int pk = Insere("INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, ClassificacaoFuncional, FK_Edificio, FK_Piso, FK_Sala) " +
+            int pk = Inteiro("INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, ClassificacaoFuncional, FK_Edificio, FK_Piso, FK_Sala) " +
                 "VALUES (@N, @Nome, @D, @Data, '0.9.5', @Ed, @P, @S) RETURNING Pk_Inventario",
                 "N", ++numero, "Nome", nome, "D", designacao, "Data", DateTime.Parse(data), "Ed", ed, "P", piso, "S", sala);
-            Insere("INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@P, 1, 1, 80) RETURNING Pk_InventarioAquisicao", "P", pk);
+            Inteiro("INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@P, 1, 1, 80) RETURNING Pk_InventarioAquisicao", "P", pk);
             return pk;
         }
-
-        private static int NumInv(int pk) { return Convert.ToInt32(Valor("SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @P", "P", pk)); }
 
         [Fact]
         public void ContarEReDatarBensIguais()
@@ -90,8 +81,8 @@ namespace Dradetix.Tests
         {
             int a = Bem(Unico("Mesa")), b = Bem(Unico("Mesa"));
             int primeira = Convert.ToInt32(Valor("SELECT Pk_InventarioAquisicao FROM I_InventarioAquisicao WHERE Fk_Inventario = @P", "P", a));
-            Insere("INSERT INTO I_InventarioAquisicao (Fk_Inventario, Valor) VALUES (@P, 999) RETURNING Pk_InventarioAquisicao", "P", a);
-            Insere("INSERT INTO I_InventarioAbate (Fk_Inventario, Fk_CodAbate) VALUES (@P, 0), (@P, 0) RETURNING Pk_InventarioAbate", "P", b);
+            Inteiro("INSERT INTO I_InventarioAquisicao (Fk_Inventario, Valor) VALUES (@P, 999) RETURNING Pk_InventarioAquisicao", "P", a);
+            Inteiro("INSERT INTO I_InventarioAbate (Fk_Inventario, Fk_CodAbate) VALUES (@P, 0), (@P, 0) RETURNING Pk_InventarioAbate", "P", b);
 
             var lista = inovar.Get("api/auxilioInvRepetidos").Json();
             Assert.Equal("NºInv " + NumInv(a) + ", tem 2 registos de aquisição", (string)lista.Single(x => (int)x["id"] == a)["msg"]);
@@ -111,10 +102,10 @@ namespace Dradetix.Tests
         [Fact]
         public void CorrigirLocais()
         {
-            int ent = Insere("INSERT INTO I_Entidade (NomeEntidade) VALUES (@N) RETURNING PK_Entidade", "N", Unico("Escola"));
-            int ed = Insere("INSERT INTO I_Edificio (Descricao, Fk_Entidade) VALUES ('Bloco', @E) RETURNING PK_Edificio", "E", ent);
-            int piso = Insere("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 1', @E) RETURNING PK_Piso", "E", ed);
-            int sala = Insere("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 1', @P) RETURNING PK_Sala", "P", piso);
+            int ent = Inteiro("INSERT INTO I_Entidade (NomeEntidade) VALUES (@N) RETURNING PK_Entidade", "N", Unico("Escola"));
+            int ed = Inteiro("INSERT INTO I_Edificio (Descricao, Fk_Entidade) VALUES ('Bloco', @E) RETURNING PK_Edificio", "E", ent);
+            int piso = Inteiro("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 1', @E) RETURNING PK_Piso", "E", ed);
+            int sala = Inteiro("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 1', @P) RETURNING PK_Sala", "P", piso);
             int semPiso = Bem(Unico("Mesa"), sala: sala), semSala = Bem(Unico("Mesa"), sala: 987654321, piso: piso, ed: ed);
 
             Assert.Equal("Não tem permissões", admin.Enviar("POST", "api/auxilio/corrigirlocais").Texto());
@@ -146,7 +137,7 @@ namespace Dradetix.Tests
         [Fact]
         public void AssociarBensATaxaDeAmortizacao()
         {
-            int cl = Insere("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', 'Mobiliário', 8, 12.5) RETURNING Pk_ClassificacaoInventario");
+            int cl = Inteiro("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', 'Mobiliário', 8, 12.5) RETURNING Pk_ClassificacaoInventario");
             int pk = Bem(Unico("Estante"));
             SQL.X(BdItem.InventarioBd, "UPDATE I_Inventario SET Fk_ClassificacaoInventario = @C WHERE Pk_Inventario = @P", SQL.Parameter("C", cl), SQL.Parameter("P", pk));
             Assert.Contains(new AuxiliosService().DevListaInventarioSemAmortizacao(), x => x.Pk_Inventario == pk);

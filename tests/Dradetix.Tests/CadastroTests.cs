@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -24,24 +25,6 @@ namespace Dradetix.Tests
         {
             this.s = s;
             admin = s.Cliente(s.Atk());
-        }
-
-        private static string Unico(string prefixo)
-        {
-            return prefixo + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
-        private static int Insere(string sql, params object[] nomesValores)
-        {
-            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
-        }
-
-        /// <summary>A classification of the catalogue with that useful life.</summary>
-        private static int Classe(int vida)
-        {
-            return Insere("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', @D, @V, @T) RETURNING Pk_ClassificacaoInventario",
-                "D", Unico("Classe"), "V", vida, "T", 100.0 / vida);
         }
 
         private static JObject Bem(string nome, string data, double valor, int vida = 4)
@@ -83,12 +66,6 @@ namespace Dradetix.Tests
             Assert.Equal(valorLiquido, (double)l["valorLiquido"], 2);
         }
 
-        private static void AnoAtivo(int ano)
-        {
-            int pk = Insere("INSERT INTO I_Ano (Ano) VALUES (@A) ON CONFLICT (Ano) DO UPDATE SET Bloqueado = 0 RETURNING Pk_Ano", "A", ano);
-            SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = @P WHERE Pk_Configuracao = 1", SQL.Parameter("P", pk));
-        }
-
         [Fact]
         public void ListarEPesquisarBens()
         {
@@ -109,7 +86,7 @@ namespace Dradetix.Tests
             string login = "gestor" + Guid.NewGuid().ToString("N").Substring(0, 6), nome = Unico("Gestor");
             Apoio.CriaUtilizador(login, "segredo1", "Gestor");
             int pkUt = Convert.ToInt32(SQL.Q(BdItem.AccessControl, "SELECT PK_Utilizador FROM Utilizadores WHERE Login = @L", SQL.Parameter("L", login)).Rows[0][0]);
-            int resp = Insere("INSERT INTO I_Responsavel (Nome, Fk_Utilizador) VALUES (@N, @U) RETURNING Pk_Responsavel", "N", nome, "U", pkUt);
+            int resp = Inteiro("INSERT INTO I_Responsavel (Nome, Fk_Utilizador) VALUES (@N, @U) RETURNING Pk_Responsavel", "N", nome, "U", pkUt);
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/cadastro/aplicar/responsavel/listabens", new { IdResponsavel = resp, LstIdsInv = new[] { novo } }).StatusCode);
             var doGestor = (JArray)s.Cliente(s.Atk(login, "segredo1")).Get("api/cadastro?search=" + Uri.EscapeDataString(p)).Json();
             Assert.False((bool)doGestor.Single(x => (int)x["pk_Inventario"] == velho)["podeMexer"]);
@@ -120,9 +97,9 @@ namespace Dradetix.Tests
         [Fact]
         public void VerUmBemCompleto()
         {
-            int ed = Insere("INSERT INTO I_Edificio (Descricao) VALUES ('Bloco B') RETURNING PK_Edificio");
-            int piso = Insere("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 0', @E) RETURNING PK_Piso", "E", ed);
-            int sala = Insere("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 0.2', @P) RETURNING PK_Sala", "P", piso);
+            int ed = Inteiro("INSERT INTO I_Edificio (Descricao) VALUES ('Bloco B') RETURNING PK_Edificio");
+            int piso = Inteiro("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 0', @E) RETURNING PK_Piso", "E", ed);
+            int sala = Inteiro("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 0.2', @P) RETURNING PK_Sala", "P", piso);
             var bem = Bem(Unico("Completo"), "2023-01-10", 1200);
             bem["FK_Edificio"] = ed;
             bem["FK_Piso"] = piso;
@@ -157,7 +134,7 @@ namespace Dradetix.Tests
             Assert.Equal(new[] { num, num + 1, num + 2 }, criados.Select(x => (int)x["numInventario"]));
             int pk = (int)criados[0]["pk_Inventario"];
             // The useful life is saved on the new asset itself.
-            Assert.Equal(4, Insere("SELECT VidaUtil FROM I_AmortizacaoInventario WHERE Fk_Inventario = @P", "P", pk));
+            Assert.Equal(4, Inteiro("SELECT VidaUtil FROM I_AmortizacaoInventario WHERE Fk_Inventario = @P", "P", pk));
             Assert.All(criados, c => Confere(Linhas((int)c["pk_Inventario"]), "2023-01-31", 25, 1175));
 
             // A new acquisition value changes the depreciation: refused until asked to recalculate.
@@ -172,7 +149,7 @@ namespace Dradetix.Tests
 
             Assert.Equal("Processado com Sucesso", admin.Enviar("DELETE", "api/cadastro/" + pk).Texto());
             Assert.Equal(2, Lista("search=" + Uri.EscapeDataString(nome)).Count);
-            Assert.Equal(0, Insere("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk));
+            Assert.Equal(0, Inteiro("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk));
         }
 
         [Fact]
@@ -204,9 +181,9 @@ namespace Dradetix.Tests
         [Fact]
         public void AplicarGestorAosBensDoLocal()
         {
-            int ed = Insere("INSERT INTO I_Edificio (Descricao) VALUES ('Bloco C') RETURNING PK_Edificio");
-            int piso = Insere("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 2', @E) RETURNING PK_Piso", "E", ed);
-            int resp = Insere("INSERT INTO I_Responsavel (Nome) VALUES (@N) RETURNING Pk_Responsavel", "N", Unico("Gestor"));
+            int ed = Inteiro("INSERT INTO I_Edificio (Descricao) VALUES ('Bloco C') RETURNING PK_Edificio");
+            int piso = Inteiro("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 2', @E) RETURNING PK_Piso", "E", ed);
+            int resp = Inteiro("INSERT INTO I_Responsavel (Nome) VALUES (@N) RETURNING Pk_Responsavel", "N", Unico("Gestor"));
             string nome = Unico("Local");
             var noLocal = Bem(nome + " no piso", "2023-01-10", 100);
             noLocal["FK_Edificio"] = ed;
@@ -251,7 +228,12 @@ namespace Dradetix.Tests
         [Fact]
         public void AlteracoesDeValorDeUmBem()
         {
-            AnoAtivo(2024);
+            // Value changes go only in the selected year: 2024 for this test, then back to what it was.
+            NoAnoAtivo(2024, AlteracoesDeValor);
+        }
+
+        private void AlteracoesDeValor()
+        {
             int pk = Cria(Bem(Unico("Alteracao"), "2023-01-10", 1200));
             var foraDoAno = new { Fk_Inventario = pk, Fk_CodAlteracao = 1, Data = "2025-03-01", ValorAlteracao = 300, VidaUtil = 1 };
             Assert.Equal("A Ano da Alteração deve ser igual ao Ano Civil Ativo", admin.Enviar("POST", "api/inventarioalteracao", foraDoAno).Texto());

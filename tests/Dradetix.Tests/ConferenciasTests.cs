@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -29,21 +30,15 @@ namespace Dradetix.Tests
             admin = s.Cliente(s.Atk());
         }
 
-        private static int Insere(string sql, params object[] nomesValores)
-        {
-            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
-        }
-
         /// <summary>An entity with one building, one floor and two rooms: { entity, building, floor, room 1, room 2 }.</summary>
         private static int[] CriaLocal()
         {
             string u = Guid.NewGuid().ToString("N").Substring(0, 6);
-            int ent = Insere("INSERT INTO I_Entidade (NomeEntidade) VALUES (@N) RETURNING PK_Entidade", "N", "Escola " + u);
-            int ed = Insere("INSERT INTO I_Edificio (Descricao, Fk_Entidade) VALUES (@N, @E) RETURNING PK_Edificio", "N", "Bloco " + u, "E", ent);
-            int piso = Insere("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 0', @E) RETURNING PK_Piso", "E", ed);
-            int s1 = Insere("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 1', @P) RETURNING PK_Sala", "P", piso);
-            int s2 = Insere("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 2', @P) RETURNING PK_Sala", "P", piso);
+            int ent = Inteiro("INSERT INTO I_Entidade (NomeEntidade) VALUES (@N) RETURNING PK_Entidade", "N", "Escola " + u);
+            int ed = Inteiro("INSERT INTO I_Edificio (Descricao, Fk_Entidade) VALUES (@N, @E) RETURNING PK_Edificio", "N", "Bloco " + u, "E", ent);
+            int piso = Inteiro("INSERT INTO I_Piso (Descricao, FK_Edificio) VALUES ('Piso 0', @E) RETURNING PK_Piso", "E", ed);
+            int s1 = Inteiro("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 1', @P) RETURNING PK_Sala", "P", piso);
+            int s2 = Inteiro("INSERT INTO I_Sala (Descricao, FK_Piso) VALUES ('Sala 2', @P) RETURNING PK_Sala", "P", piso);
             return new[] { ent, ed, piso, s1, s2 };
         }
 
@@ -52,10 +47,10 @@ namespace Dradetix.Tests
         {
             int num;
             lock (Aleatorio) num = Aleatorio.Next(100000000, 999999999);
-            int pk = Insere("INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, FK_Edificio, FK_Piso, FK_Sala) VALUES (@N, @Nome, 'Mobiliário', '2024-01-10', @Ed, @P, @S) RETURNING Pk_Inventario",
+            int pk = Inteiro("INSERT INTO I_Inventario (NumInventario, Nome, Designacao, Data, FK_Edificio, FK_Piso, FK_Sala) VALUES (@N, @Nome, 'Mobiliário', '2024-01-10', @Ed, @P, @S) RETURNING Pk_Inventario",
                 "N", num, "Nome", nome, "Ed", l[1], "P", l[2], "S", sala);
             if (abatido)
-                Insere("INSERT INTO I_InventarioAbate (Fk_Inventario, Fk_CodAbate, Data) VALUES (@I, 1, '2024-06-01') RETURNING Pk_InventarioAbate", "I", pk);
+                Inteiro("INSERT INTO I_InventarioAbate (Fk_Inventario, Fk_CodAbate, Data) VALUES (@I, 1, '2024-06-01') RETURNING Pk_InventarioAbate", "I", pk);
             return num;
         }
 

@@ -13,6 +13,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -52,11 +53,6 @@ namespace Dradetix.Tests
             SQL.X(BdItem.InventarioBd, "INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@Pk, @Cod, 1, @Valor)",
                 SQL.Parameter("Pk", pk), SQL.Parameter("Cod", codAquisicao), SQL.Parameter("Valor", valor));
             return pk;
-        }
-
-        private static int NumInv(int pk)
-        {
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, "SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @Pk", SQL.Parameter("Pk", pk)).Rows[0][0]);
         }
 
         /// <summary>A saved depreciation line.</summary>

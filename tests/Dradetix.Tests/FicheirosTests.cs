@@ -15,6 +15,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -70,18 +71,6 @@ namespace Dradetix.Tests
         private static Tuple<string, byte[]> Ficheiro(string nome, byte[] b)
         {
             return Tuple.Create(nome, b);
-        }
-
-        private static int Paginas(byte[] pdf)
-        {
-            Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
-            using (var m = new MemoryStream(pdf))
-                return PdfReader.Open(m, PdfDocumentOpenMode.Import).PageCount;
-        }
-
-        private static byte[] Bytes(HttpResponseMessage r)
-        {
-            return r.Content.ReadAsByteArrayAsync().Result;
         }
 
         // --- Photos ---

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -20,8 +21,6 @@ namespace Dradetix.Tests
         }
 
         private HttpClient Admin() { return s.Cliente(s.Atk()); }
-
-        private static string Unico(string nome) { return nome + " " + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         /// <summary>A building with two floors, the first with one room and the second with two.</summary>
         private int[] CriaEdificio(string nome, int fkEntidade = 0)

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -36,17 +37,11 @@ namespace Dradetix.Tests
             inovar = s.Cliente(Utils.CriaAuthToken("admin", "Inovar", 5, true, "admin", 0));
         }
 
-        private static int Valor(string sql, params object[] nomesValores)
-        {
-            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
-        }
-
         /// <summary>A new asset of 1200 bought on 2023-01-10, of a class with a life of 4 years; its key and number.</summary>
         private Tuple<int, int> Bem()
         {
-            string nome = "Manutencao " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            int classe = Valor("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', @D, 4, 25) RETURNING Pk_ClassificacaoInventario", "D", nome);
+            string nome = Unico("Manutencao");
+            int classe = Inteiro("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', @D, 4, 25) RETURNING Pk_ClassificacaoInventario", "D", nome);
             var bem = new
             {
                 Nome = nome, Classificacao = "3.1.2 - Mobiliário", Fk_ClassificacaoInventario = classe, DataStr = "2023-01-10",
@@ -68,7 +63,7 @@ namespace Dradetix.Tests
 
         private static int VidaUtil(int pk)
         {
-            return Valor("SELECT VidaUtil FROM I_AmortizacaoInventario WHERE Fk_Inventario = @P", "P", pk);
+            return Inteiro("SELECT VidaUtil FROM I_AmortizacaoInventario WHERE Fk_Inventario = @P", "P", pk);
         }
 
         /// <summary>A one-sheet workbook (.xls or .xlsx) of the rows given, each cell a number or a text.</summary>
@@ -117,14 +112,14 @@ namespace Dradetix.Tests
         public void RecalcularTodasEVerificarSeFicaramGravadas()
         {
             int pk = Bem().Item1;
-            int linhas = Valor("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk);
+            int linhas = Inteiro("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk);
             SQL.X(BdItem.InventarioBd, "DELETE FROM I_Amortizacao WHERE FkInventario = @P", SQL.Parameter("P", pk));
             var r = inovar.Get("api/cadastro/verifica/amortizacoesGravadas");
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.Equal("As amortizações gravadas em massa não foram concluidas com sucesso", r.Texto());
 
             Assert.Equal("Processado com Sucesso", inovar.Enviar("POST", "api/cadastro/recalcular/gravarAmortizacoes/inovar").Texto());
-            Assert.Equal(linhas, Valor("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk));
+            Assert.Equal(linhas, Inteiro("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P", "P", pk));
             Assert.Equal(Tuple.Create(25.0, 825.0), Gravada(pk, "2024-03-31"));
             Assert.Equal("As amortizações gravadas em massa foram concluidas com sucesso", inovar.Get("api/cadastro/verifica/amortizacoesGravadas").Texto());
         }
@@ -223,7 +218,7 @@ namespace Dradetix.Tests
             int id = (int)linha["pk_Amortizacao"];
             Assert.Equal("Processado com Sucesso", inovar.Enviar("DELETE", "api/cadastro/apagaAmortizacao/" + id).Texto());
             Assert.Null(Gravada(pk, "2023-03-31"));
-            Assert.Equal(1, Valor("SELECT COUNT(*) FROM I_Log WHERE Accao = 'AMORT. REMOVIDO' AND Id = @I", "I", id));
+            Assert.Equal(1, Inteiro("SELECT COUNT(*) FROM I_Log WHERE Accao = 'AMORT. REMOVIDO' AND Id = @I", "I", id));
             // A line no longer there is nothing to delete.
             Assert.Equal("Processado com Sucesso", inovar.Enviar("DELETE", "api/cadastro/apagaAmortizacao/" + id).Texto());
         }
@@ -232,20 +227,7 @@ namespace Dradetix.Tests
         public void CorrigirAbatesComAmortizacoesErradas()
         {
             // The check looks at the selected year: 2024 for this test, then back to what it was.
-            object antes = SQL.Q(BdItem.InventarioBd, "SELECT Fk_Ano FROM I_Configuracao WHERE Pk_Configuracao = 1").Rows[0][0];
-            bool havia = Valor("SELECT COUNT(*) FROM I_Ano WHERE Ano = 2024") > 0;
-            int ano = Valor("INSERT INTO I_Ano (Ano) VALUES (2024) ON CONFLICT (Ano) DO UPDATE SET Bloqueado = 0 RETURNING Pk_Ano");
-            SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = @P WHERE Pk_Configuracao = 1", SQL.Parameter("P", ano));
-            try
-            {
-                CorrigeAbates();
-            }
-            finally
-            {
-                SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = NULLIF(@P, 0) WHERE Pk_Configuracao = 1", SQL.Parameter("P", antes is DBNull ? 0 : Convert.ToInt32(antes)));
-                if (!havia)
-                    SQL.X(BdItem.InventarioBd, "DELETE FROM I_Ano WHERE Pk_Ano = @P", SQL.Parameter("P", ano));
-            }
+            NoAnoAtivo(2024, CorrigeAbates);
         }
 
         private void CorrigeAbates()
@@ -286,7 +268,7 @@ namespace Dradetix.Tests
             Assert.Equal("02", CodigoAbate(b.Item1));
             // January 2023 to May 2024 leave 1200 - 17 x 25 = 775; the disposal ends the lines.
             Assert.Equal(Tuple.Create(0.0, 775.0), Gravada(a.Item1, "2024-06-30"));
-            Assert.Equal(0, Valor("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P AND Data > '2024-06-30'", "P", a.Item1));
+            Assert.Equal(0, Inteiro("SELECT COUNT(*) FROM I_Amortizacao WHERE FkInventario = @P AND Data > '2024-06-30'", "P", a.Item1));
 
             Assert.Equal("O Bem nº" + a.Item2 + " já tem abate.",
                 (string)Carrega(inovar, "api/cadastro/carregar/BensAbater/excel", Tuple.Create("abates.xlsx", folha))["message"]);

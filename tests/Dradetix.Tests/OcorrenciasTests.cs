@@ -11,6 +11,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -55,11 +56,6 @@ namespace Dradetix.Tests
             var i = new I_Inventario { NumInventario = Interlocked.Increment(ref numInventario), Nome = "Bem de teste", Fk_Responsavel = fkResponsavel, Data = DateTime.Today };
             i.Save("teste");
             return i.Pk_Inventario;
-        }
-
-        private static int NumInv(int pkInventario)
-        {
-            return new I_Inventario(pkInventario).NumInventario;
         }
 
         private HttpClient Admin()
@@ -125,7 +121,7 @@ namespace Dradetix.Tests
         public void OcorrenciaSemBemAbreSe()
         {
             var admin = Admin();
-            string desc = "Sem bem " + Guid.NewGuid().ToString("N");
+            string desc = Unico("Sem bem");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/ocorrencia/gravar", new { Descricao = desc, IdEstado = 1 }).StatusCode);
             int oc = (int)admin.Enviar("POST", "api/ocorrencia/lista", new { TextoProcura = desc }).Json().Single()["pkOcorrencia"];
             Assert.Equal(desc, (string)admin.Get("api/ocorrencia/oc/" + oc).Json()["descricao"]);
@@ -221,7 +217,7 @@ namespace Dradetix.Tests
         public void ApagarOcorrenciaSoSemNotas()
         {
             var admin = Admin();
-            int oc = NovaOcorrencia(admin, NovoBem(0), "Para apagar " + Guid.NewGuid().ToString("N"));
+            int oc = NovaOcorrencia(admin, NovoBem(0), Unico("Para apagar"));
             Assert.Equal("Não é possivel remover esta ocorrência, porque tem registos associados", admin.Enviar("DELETE", "api/ocorrencia/remove/" + oc).Texto());
             foreach (var n in admin.Get("api/ocorrencia/detalhes/" + oc).Json())
                 Assert.Equal(HttpStatusCode.OK, admin.Enviar("DELETE", "api/ocorrencia/detalhes/remove/" + (int)n["pkDetalhe"]).StatusCode);
@@ -346,7 +342,7 @@ namespace Dradetix.Tests
             Assert.Equal("Titulo inválido", admin.Enviar("POST", "api/planoManutencao/gravar", new { Titulo = "", Descricao = "d", DataInicioStr = "2026-01-01", FkInventario = bem }).Texto());
             Assert.Equal("Não foram selecionados 'Bens' para gravar planos de manutenção",
                 admin.Enviar("POST", "api/planoManutencao/gravar/lista", new { Titulo = "t", Descricao = "d", DataInicioStr = "2026-01-01", LstIdInventario = new int[0] }).Texto());
-            int plano = NovoPlano(admin, "Validação " + Guid.NewGuid().ToString("N"), "2026-01-01", 10, bem);
+            int plano = NovoPlano(admin, Unico("Validação"), "2026-01-01", 10, bem);
             Assert.Equal("Indique o(s) ben(s) que pretende associar a esta intervenção", admin.Enviar("POST", "api/planoManutencao/gravar/intervencoes",
                 new { FkPlano = plano, DataStr = "2026-01-05", Descricao = "d", lstInvIntervencao = new[] { new { FkInventario = bem, Associado = false } } }).Texto());
             Assert.Equal("Data inválida", admin.Enviar("POST", "api/planoManutencao/gravar/intervencoes",
@@ -358,7 +354,7 @@ namespace Dradetix.Tests
         {
             var admin = Admin();
             int bem = NovoBem(0);
-            string titulo = "Revisão " + Guid.NewGuid().ToString("N");
+            string titulo = Unico("Revisão");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/planoManutencao/gravar", new { PkPlano = 0, Titulo = titulo, Descricao = "Anual", DataInicioStr = "2026-01-10", Periodicidade = 365, FkInventario = bem }).StatusCode);
             var p = admin.Get("api/planoManutencao/inv/" + bem).Json().Single();
             Assert.Equal(titulo, (string)p["titulo"]);
@@ -370,7 +366,7 @@ namespace Dradetix.Tests
         {
             var admin = Admin();
             int bem = NovoBem(0);
-            int plano = NovoPlano(admin, "Apagar " + Guid.NewGuid().ToString("N"), "2026-01-01", 10, bem);
+            int plano = NovoPlano(admin, Unico("Apagar"), "2026-01-01", 10, bem);
             int interv = NovaIntervencao(admin, plano, "Feita", "2026-01-05", bem);
             Assert.Equal("Não é possivel remover este plano, porque já tem intervenções associadas", admin.Enviar("DELETE", "api/planoManutencao/remove/" + plano).Texto());
 
@@ -501,7 +497,7 @@ namespace Dradetix.Tests
         public void DestaquesSoOSupervisorGravaEOConteudoESanitizado()
         {
             var admin = Admin();
-            string titulo = "Inventário " + Guid.NewGuid().ToString("N");
+            string titulo = Unico("Inventário");
             var d = new { Id = 0, Titulo = titulo, Conteudo = "<p>Começa <b>segunda</b><script>alert(1)</script></p>", Data = DateTime.Today, Mostrar = true };
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/destaques", d).StatusCode);
 
