@@ -5,10 +5,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PdfSharpCore.Pdf.IO;
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using Xunit;
 
@@ -126,6 +129,33 @@ namespace Dradetix.Tests
             Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
             using (var m = new MemoryStream(pdf))
                 return PdfReader.Open(m, PdfDocumentOpenMode.Import).PageCount;
+        }
+
+        /// <summary>Runs with the appSetting UsarSemProgramaContabilidade ("true": no accounting program) set to the value, then restores it.</summary>
+        public static void ComDefinicao(string valor, Action a)
+        {
+            string antes = ConfigurationManager.AppSettings["UsarSemProgramaContabilidade"];
+            Define("UsarSemProgramaContabilidade", valor);
+            try { a(); }
+            finally { Define("UsarSemProgramaContabilidade", antes); }
+        }
+
+        private static void Define(string chave, string valor)
+        {
+            // Mono builds AppSettings afresh on every read from the Configuration it keeps; .NET
+            // keeps one read-only collection.
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (configuracao != null)
+            {
+                ((Configuration)configuracao.GetValue(sistema)).AppSettings.Settings[chave].Value = valor;
+                return;
+            }
+            var settings = ConfigurationManager.AppSettings;
+            var soLeitura = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+            soLeitura.SetValue(settings, false);
+            settings[chave] = valor;
+            soLeitura.SetValue(settings, true);
         }
     }
 }

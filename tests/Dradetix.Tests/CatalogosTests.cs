@@ -4,13 +4,11 @@ using InovarMais.Core;
 using InovarMais.Core.Shared;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -30,25 +28,6 @@ namespace Dradetix.Tests
         private static int Inteiro(string sql, params System.Data.SqlClient.SqlParameter[] p)
         {
             return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
-        }
-
-        /// <summary>The setting UsarSemProgramaContabilidade of the running program ("true": no accounting program).</summary>
-        private static void UsarSemProgramaContabilidade(string valor)
-        {
-            // Mono builds AppSettings afresh on every read from the Configuration it keeps; .NET
-            // keeps one read-only collection.
-            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance);
-            if (configuracao != null)
-            {
-                ((Configuration)configuracao.GetValue(sistema)).AppSettings.Settings["UsarSemProgramaContabilidade"].Value = valor;
-                return;
-            }
-            var settings = ConfigurationManager.AppSettings;
-            var soLeitura = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
-            soLeitura.SetValue(settings, false);
-            settings["UsarSemProgramaContabilidade"] = valor;
-            soLeitura.SetValue(settings, true);
         }
 
         /// <summary>Sets a text column of the school's configuration; returns its value before.</summary>
@@ -204,8 +183,7 @@ namespace Dradetix.Tests
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.Equal("Não tem permisões para executar esta operação", r.Texto());
 
-            UsarSemProgramaContabilidade("true");
-            try
+            ComDefinicao("true", () =>
             {
                 Assert.Contains("03.01.00", c.Get("api/cleconomica").Json().Select(x => (string)x["value"]));
                 Assert.Equal("Processado com Sucesso", c.Enviar("POST", "api/cleconomica/gravar", corpo).Texto());
@@ -217,11 +195,7 @@ namespace Dradetix.Tests
 
                 Assert.Equal("A classificação não é válida", c.Enviar("POST", "api/cleconomica/gravar", new { Val1 = "07", Val3 = "01", Descricao = "x" }).Texto());
                 Assert.Equal("A descrição não pode ser vazia", c.Enviar("POST", "api/cleconomica/gravar", new { Val1 = "07", Val2 = "01", Val3 = "08" }).Texto());
-            }
-            finally
-            {
-                UsarSemProgramaContabilidade("");
-            }
+            });
         }
 
         [Fact]

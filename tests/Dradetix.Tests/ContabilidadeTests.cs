@@ -5,13 +5,11 @@ using InovarMais.Core.Shared;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Xunit;
 using static Dradetix.Tests.Apoio;
 
@@ -487,33 +485,6 @@ namespace Dradetix.Tests
             Assert.Equal("94101014,94101024", centros(ambos));
             Assert.Contains("nº " + NumInv(ambos) + " porque fica com a C.Custos 94101014 repetido",
                 File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "app", "CCRepetidos.txt")));
-        }
-
-        /// <summary>Runs with the appSetting UsarSemProgramaContabilidade set to the value, then restores it.</summary>
-        private static void ComDefinicao(string valor, Action a)
-        {
-            string antes = ConfigurationManager.AppSettings["UsarSemProgramaContabilidade"];
-            Define("UsarSemProgramaContabilidade", valor);
-            try { a(); }
-            finally { Define("UsarSemProgramaContabilidade", antes); }
-        }
-
-        private static void Define(string chave, string valor)
-        {
-            // Mono keeps the loaded configuration in its configuration system and reads every
-            // setting from it; .NET Framework reloads a refreshed section from the file.
-            object sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-            var carregada = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) as Configuration;
-            if (carregada != null)
-            {
-                carregada.AppSettings.Settings[chave].Value = valor;
-                return;
-            }
-            Configuration cfg = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
-            cfg.AppSettings.Settings[chave].Value = valor;
-            cfg.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
         }
 
         [Fact]
