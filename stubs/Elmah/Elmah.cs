@@ -231,7 +231,6 @@ namespace Elmah
         private ErrorSignal() { }
 
         public static ErrorSignal FromCurrentContext() { return Instance; }
-        public static ErrorSignal FromContext(object context) { return Instance; }
 
         public void Raise(Exception e) { Raise(e, null); }
 

@@ -35,7 +35,6 @@ namespace Nancy
             Post = new RouteBuilder("POST", routes);
             Put = new RouteBuilder("PUT", routes);
             Delete = new RouteBuilder("DELETE", routes);
-            Patch = new RouteBuilder("PATCH", routes);
             Before = new BeforePipeline();
             After = new AfterPipeline();
             Response = new DefaultResponseFormatter(() => Context);
@@ -46,7 +45,6 @@ namespace Nancy
         public RouteBuilder Post { get; private set; }
         public RouteBuilder Put { get; private set; }
         public RouteBuilder Delete { get; private set; }
-        public RouteBuilder Patch { get; private set; }
 
         public NancyContext Context { get; set; }
         public Request Request { get { return Context == null ? null : Context.Request; } }

@@ -37,18 +37,6 @@ namespace SqlServer
             return Run(connectionString, sql, parameters, cmd => cmd.ExecuteScalar());
         }
 
-        /// <summary>Runs a multi-statement PostgreSQL script as it is (schema files): no rewriting, no parameters.</summary>
-        public static void RunScript(string connectionString, string script)
-        {
-            EnsureFunctions(connectionString);
-            using (var cn = new NpgsqlConnection(connectionString))
-            using (var cmd = new NpgsqlCommand(script, cn))
-            {
-                cn.Open();
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         private static T Run<T>(string connectionString, string sql, IDataParameter[] parameters, Func<NpgsqlCommand, T> action)
         {
             if (string.IsNullOrEmpty(connectionString))
