@@ -2,6 +2,7 @@
 // content a report hands to the writers. A document has a title and one section per data object;
 // a section is a list of elements drawn top to bottom: subtitles, "label: value" lines, tables and
 // images. Nothing here is static, so reports can be built and rendered in parallel.
+using System;
 using System.Collections.Generic;
 
 namespace InovarMais.Reporting.Renderizacao
@@ -76,5 +77,40 @@ namespace InovarMais.Reporting.Renderizacao
         public List<string[]> Linhas = new List<string[]>();
 
         public Tabela Linha(params string[] celulas) { Linhas.Add(celulas); return this; }
+
+        /// <summary>Column widths: a number column as wide as its widest value, the text columns
+        /// sharing what is left by weight; no column narrower than the longest word of its title. When
+        /// that does not fit, every column shrinks in proportion (and its text wraps). Each writer
+        /// gives its own measure of a title word and of a value.</summary>
+        public double[] Larguras(double largura, Func<string, double> palavraTitulo, Func<string, double> valor)
+        {
+            int n = Colunas.Length;
+            var precisa = new double[n];
+            double fixo = 0, minTexto = 0, pesos = 0;
+            for (int i = 0; i < n; i++)
+            {
+                foreach (var p in (Colunas[i].Titulo ?? "").Split(' '))
+                    precisa[i] = Math.Max(precisa[i], palavraTitulo(p));
+                if (Colunas[i].Direita)
+                {
+                    foreach (var l in Linhas)
+                        if (i < l.Length && l[i] != null) precisa[i] = Math.Max(precisa[i], valor(l[i]));
+                    fixo += precisa[i];
+                }
+                else
+                {
+                    minTexto += precisa[i];
+                    pesos += Colunas[i].Peso;
+                }
+            }
+            var larg = new double[n];
+            double resto = largura - fixo;
+            for (int i = 0; i < n; i++)
+            {
+                if (resto >= minTexto) larg[i] = Colunas[i].Direita ? precisa[i] : precisa[i] + (resto - minTexto) * Colunas[i].Peso / pesos;
+                else larg[i] = precisa[i] * largura / (fixo + minTexto);
+            }
+            return larg;
+        }
     }
 }

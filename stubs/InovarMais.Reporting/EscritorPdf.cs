@@ -138,7 +138,7 @@ namespace InovarMais.Reporting.Renderizacao
             if (n == 0) return;
             var letra = Letra(n > 14 ? 6 : n > 8 ? 7 : 8, false);
             var letraN = Letra(letra.Size, true);
-            var larg = Larguras(t, letra, letraN);
+            var larg = t.Larguras(largura, p => g.MeasureString(p, letraN).Width + 2 * Pad, v => v.Length == 0 ? 0 : g.MeasureString(v, letra).Width + 2 * Pad);
 
             var cab = new string[n];
             for (int i = 0; i < n; i++) cab[i] = t.Colunas[i].Titulo;
@@ -156,41 +156,6 @@ namespace InovarMais.Reporting.Renderizacao
                 Linha(t, l, larg, letra, false);
             }
             y += 4;
-        }
-
-        /// <summary>Column widths: a number column as wide as its widest value, the text columns
-        /// sharing what is left by weight; no column narrower than the longest word of its title. When
-        /// that does not fit, every column shrinks in proportion (and its text wraps).</summary>
-        double[] Larguras(Tabela t, XFont letra, XFont letraN)
-        {
-            int n = t.Colunas.Length;
-            var precisa = new double[n];
-            double fixo = 0, minTexto = 0, pesos = 0;
-            for (int i = 0; i < n; i++)
-            {
-                foreach (var p in (t.Colunas[i].Titulo ?? "").Split(' '))
-                    precisa[i] = Math.Max(precisa[i], g.MeasureString(p, letraN).Width + 2 * Pad);
-                if (t.Colunas[i].Direita)
-                {
-                    foreach (var l in t.Linhas)
-                        if (i < l.Length && !string.IsNullOrEmpty(l[i]))
-                            precisa[i] = Math.Max(precisa[i], g.MeasureString(l[i], letra).Width + 2 * Pad);
-                    fixo += precisa[i];
-                }
-                else
-                {
-                    minTexto += precisa[i];
-                    pesos += t.Colunas[i].Peso;
-                }
-            }
-            var larg = new double[n];
-            double resto = largura - fixo;
-            for (int i = 0; i < n; i++)
-            {
-                if (resto >= minTexto) larg[i] = t.Colunas[i].Direita ? precisa[i] : precisa[i] + (resto - minTexto) * t.Colunas[i].Peso / pesos;
-                else larg[i] = precisa[i] * largura / (fixo + minTexto);
-            }
-            return larg;
         }
 
         double AlturaLinha(string[] celulas, double[] larg, XFont f)

@@ -78,7 +78,8 @@ namespace InovarMais.Reporting.Renderizacao
             int tamanho = n > 14 ? 6 : n > 8 ? 7 : 8;
             var tab = w.CreateTable(t.Linhas.Count + 1, n);
             tab.SetCellMargins(0, 40, 0, 40);
-            var larg = Larguras(t, tamanho, largura);
+            // Twips, from an estimate of the text's width (no font measuring here).
+            var larg = t.Larguras(largura, p => p.Length * tamanho * 13 + 100, v => v.Length * tamanho * 12 + 100);
             for (int j = 0; j < n; j++) tab.SetColumnWidth(j, (ulong)larg[j]);
             for (int j = 0; j < n; j++) Celula(tab.GetRow(0).GetCell(j), t.Colunas[j].Titulo, true, tamanho, false);
             tab.GetRow(0).IsRepeatHeader = true;
@@ -86,41 +87,6 @@ namespace InovarMais.Reporting.Renderizacao
                 for (int j = 0; j < n; j++)
                     Celula(tab.GetRow(i + 1).GetCell(j), j < t.Linhas[i].Length ? t.Linhas[i][j] : "", false, tamanho, t.Colunas[j].Direita);
             w.CreateParagraph();
-        }
-
-        /// <summary>Column widths in twips, as the PDF writer gives them, from an estimate of the
-        /// text's width (no font measuring here): a number column as wide as its widest value, the
-        /// text columns sharing what is left by weight; none narrower than the longest word of its
-        /// title; all shrunk in proportion when that does not fit.</summary>
-        static double[] Larguras(Tabela t, int tamanho, int largura)
-        {
-            int n = t.Colunas.Length;
-            var precisa = new double[n];
-            double fixo = 0, minTexto = 0, pesos = 0;
-            for (int i = 0; i < n; i++)
-            {
-                foreach (var p in (t.Colunas[i].Titulo ?? "").Split(' '))
-                    precisa[i] = Math.Max(precisa[i], p.Length * tamanho * 13 + 100);
-                if (t.Colunas[i].Direita)
-                {
-                    foreach (var l in t.Linhas)
-                        if (i < l.Length && l[i] != null) precisa[i] = Math.Max(precisa[i], l[i].Length * tamanho * 12 + 100);
-                    fixo += precisa[i];
-                }
-                else
-                {
-                    minTexto += precisa[i];
-                    pesos += t.Colunas[i].Peso;
-                }
-            }
-            var larg = new double[n];
-            double resto = largura - fixo;
-            for (int i = 0; i < n; i++)
-            {
-                if (resto >= minTexto) larg[i] = t.Colunas[i].Direita ? precisa[i] : precisa[i] + (resto - minTexto) * t.Colunas[i].Peso / pesos;
-                else larg[i] = precisa[i] * largura / (fixo + minTexto);
-            }
-            return larg;
         }
 
         static void Celula(XWPFTableCell cel, string texto, bool negrito, int tamanho, bool direita)
