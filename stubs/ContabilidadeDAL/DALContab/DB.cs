@@ -9,19 +9,9 @@ namespace ContabilidadeDAL.DALContab
     /// </summary>
     public static class DB
     {
-        public static SqlQuery Select()
-        {
-            return new Select();
-        }
-
         public static SqlQuery Select(params string[] columns)
         {
             return new Select(columns);
-        }
-
-        public static SqlQuery Select(Aggregate aggregate)
-        {
-            return new Select(aggregate);
         }
     }
 }
