@@ -59,6 +59,12 @@ namespace Dradetix.Tests
             return (string)s.Cliente(null, user, password).Get("api/login").Json()["atk"];
         }
 
+        /// <summary>A client signed in as the administrator.</summary>
+        public static HttpClient Admin(this ServidorTeste s)
+        {
+            return s.Cliente(s.Atk());
+        }
+
         /// <summary>A local account with one DRADETIX profile, written straight to the users database.</summary>
         public static void CriaUtilizador(string login, string password, string perfil)
         {

@@ -31,7 +31,7 @@ namespace Dradetix.Tests
         {
             this.s = s;
             inovar = s.Cliente(Utils.CriaAuthToken("admin", "Inovar", 5, true, "admin", 0));
-            admin = s.Cliente(s.Atk());
+            admin = s.Admin();
         }
 
         private static object Valor(string sql, params object[] nomesValores)

@@ -24,7 +24,7 @@ namespace Dradetix.Tests
         public CadastroTests(ServidorTeste s)
         {
             this.s = s;
-            admin = s.Cliente(s.Atk());
+            admin = s.Admin();
         }
 
         private static JObject Bem(string nome, string data, double valor, int vida = 4)

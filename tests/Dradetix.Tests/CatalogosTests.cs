@@ -41,7 +41,7 @@ namespace Dradetix.Tests
         [Fact]
         public void AnosAbrirAtivarEEncerrar()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             var anos = admin.Get("api/ano").Json();
             Assert.NotEmpty(anos);
             var ativo = admin.Get("api/ano/ativo").Json();
@@ -95,7 +95,7 @@ namespace Dradetix.Tests
         [Fact]
         public void CodigosEMotivosDeAbate()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Assert.Equal(Enumerable.Range(1, 8).Select(i => i.ToString("00")), c.Get("api/abate").Json().Select(a => (string)a["codigo"]));
 
             int pk = Inteiro("INSERT INTO I_MotivoAbate (Descricao) VALUES ('Furto') RETURNING Pk_MotivoAbate");
@@ -107,7 +107,7 @@ namespace Dradetix.Tests
         public void ActividadesPorOrdemDoCodigo()
         {
             SQL.X(BdItem.InventarioBd, "INSERT INTO I_Actividade (Actividade) VALUES (930), (910), (920)");
-            var codigos = s.Cliente(s.Atk()).Get("api/actividade").Json().Select(a => (int)a["actividade"]).ToList();
+            var codigos = s.Admin().Get("api/actividade").Json().Select(a => (int)a["actividade"]).ToList();
             Assert.Equal(codigos.OrderBy(x => x), codigos);
             Assert.Subset(codigos.ToHashSet(), new[] { 910, 920, 930 }.ToHashSet());
         }
@@ -115,7 +115,7 @@ namespace Dradetix.Tests
         [Fact]
         public void CodigosDeAquisicaoAlteracaoETiposDeDespesa()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Assert.Equal(Enumerable.Range(1, 9).Select(i => i.ToString("00")), c.Get("api/codaquisicao").Json().Select(a => (string)a["codigo"]));
             Assert.Equal(new[] { "AV", "GR", "DE", "VE" }, c.Get("api/codalteracao").Json().Select(a => (string)a["codigo"]));
             var tipos = c.Get("api/tipodespesa").Json();
@@ -130,7 +130,7 @@ namespace Dradetix.Tests
             SQL.X(BdItem.InventarioBd,
                 "INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, Classificacao, TaxaAmortizacao, VidaUtil) VALUES " +
                 "('T9', '01', '02', 'Cadeiras', 'T9.01.02', 12.5, 8), ('T9', '01', '00', 'Mobiliário', 'T9.01.00', 0, 0), ('T9', '00', '00', 'Equipamento', 'T9.00.00', 0, 0)");
-            var lista = s.Cliente(s.Atk()).Get("api/classificacao").Json().Where(x => (string)x["classe"] == "T9").ToList();
+            var lista = s.Admin().Get("api/classificacao").Json().Where(x => (string)x["classe"] == "T9").ToList();
             Assert.Equal(2, lista.Count);
             Assert.Equal("T9.01.00 - Equipamento Mobiliário", (string)lista[0]["descricaoFinal"]);
             var cadeiras = lista[1];
@@ -138,7 +138,7 @@ namespace Dradetix.Tests
             Assert.Equal("T9.01.02 - Cadeiras", (string)cadeiras["classificacao"]);
             Assert.Equal(8, (double)cadeiras["vidaUtil"]);
 
-            var um = s.Cliente(s.Atk()).Get("api/classificacao/" + (int)cadeiras["pk_ClassificacaoInventario"]).Json();
+            var um = s.Admin().Get("api/classificacao/" + (int)cadeiras["pk_ClassificacaoInventario"]).Json();
             Assert.Equal("T9.01.02", (string)um["classificacao"]);
             Assert.Equal(12.5, (double)um["taxaAmortizacao"]);
             Assert.Equal(JTokenType.Null, um["descricaoFinal"].Type);
@@ -147,7 +147,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ClassificacaoFuncionalPeloAnoOuPeloBem()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Func<string, string> codigo = url => (string)c.Get(url).Json().Single()["codigo"];
             Assert.Equal("2.1.3", codigo("api/classificacao/funcional/ano/2020"));
             Assert.Equal("0.9.5", codigo("api/classificacao/funcional/ano/2021"));
@@ -171,7 +171,7 @@ namespace Dradetix.Tests
         public void ClassificacoesEconomicas()
         {
             SQL.X(BdItem.Contabilidade, "INSERT INTO D_ClassificacaoEconomica (Val1, Val2, Val3, Valor, Descricao) VALUES ('03', '01', '00', '03.01.00', 'Juros')");
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var corpo = new { Val1 = "07", Val2 = "01", Val3 = "07", Descricao = "Equipamento de informática" };
 
             // With an accounting program: only 07.* and 02.01.*, and no writing.
@@ -203,7 +203,7 @@ namespace Dradetix.Tests
         {
             SQL.X(BdItem.Contabilidade, "INSERT INTO D_ContasPOC_Antiga_V4 (FK_Escola, CodigoConta, Descricao, Ativa) VALUES " +
                 "(1, '4281', 'Subconta de 42', 1), (1, '4282', 'Inativa', 0), (1, '434', 'Fora do conjunto', 1)");
-            var contas = s.Cliente(s.Atk()).Get("api/clpatrimonial").Json().Select(x => (string)x["_CodigoConta"]).ToList();
+            var contas = s.Admin().Get("api/clpatrimonial").Json().Select(x => (string)x["_CodigoConta"]).ToList();
             Assert.Subset(contas.ToHashSet(), new[] { "421", "429", "4281", "431", "4321", "4322", "433", "435" }.ToHashSet());
             Assert.DoesNotContain("4282", contas);
             Assert.DoesNotContain("434", contas);
@@ -236,7 +236,7 @@ namespace Dradetix.Tests
             // accounts that program keeps itself; a year not open there; saving is refused.
             snc.CriaContaNoPlano(2031, new DTOContas(0, "4381", "Depreciações acumuladas", true, false, "", "", "", "", 0, "", "", "", false, "", false), "admin");
             SQL.X(BdItem.Contabilidade, "INSERT INTO D_AnoEconomico (Ano, Ativo) VALUES (2031, 1)", SQL.EmptyParam);
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Assert.Equal(new[] { "43311" }, c.Get("api/SNC/contabilidade/plano/ano/2031").Json().Select(x => (string)x["contaSNC"]).ToArray());
             Assert.StartsWith("O ano económico 2032 ainda não está aberto", c.Get("api/SNC/contabilidade/plano/ano/2032").Texto());
             Assert.Equal("Não tem permisões para executar esta operação",
@@ -246,7 +246,7 @@ namespace Dradetix.Tests
         [Fact]
         public void EntidadesCriarAlterarEApagar()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Assert.Equal("Processado", c.Enviar("POST", "api/entidade", new { NomeEntidade = "Agrupamento Norte", Abreviatura = "AN" }).Texto());
             int pk = (int)c.Get("api/entidade").Json().Single(e => (string)e["nomeEntidade"] == "Agrupamento Norte")["pK_Entidade"];
 
@@ -263,7 +263,7 @@ namespace Dradetix.Tests
         [Fact]
         public void EntidadesRegras()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var r = c.Enviar("POST", "api/entidade", new { NomeEntidade = " ", Abreviatura = "X" });
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.Equal("Indique o Nome da Entidade", r.Texto());
@@ -294,7 +294,7 @@ namespace Dradetix.Tests
         [Fact]
         public void FornecedoresCriarAlterarApagarEVer()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Assert.Equal("Processado com Sucesso", c.Enviar("POST", "api/fornecedor", new { Nome = "Papelaria Central", NIF = "501964843" }).Texto());
             int pk = (int)c.Get("api/fornecedor").Json().Single(f => (string)f["nome"] == "Papelaria Central")["pk_Fornecedor"];
 
@@ -316,7 +316,7 @@ namespace Dradetix.Tests
         [Fact]
         public void FornecedoresRegrasDoNIFEPermissoes()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Func<object, string> novo = f => c.Enviar("POST", "api/fornecedor", f).Texto();
             Assert.Equal("NIF inválido", novo(new { Nome = "Livraria A", NIF = "501964844" }));
             Assert.Equal("NIF inválido", novo(new { Nome = "Livraria A", NIF = "50196484" }));

@@ -27,7 +27,7 @@ namespace Dradetix.Tests
         public ConferenciasTests(ServidorTeste s)
         {
             this.s = s;
-            admin = s.Cliente(s.Atk());
+            admin = s.Admin();
         }
 
         /// <summary>An entity with one building, one floor and two rooms: { entity, building, floor, room 1, room 2 }.</summary>

@@ -40,7 +40,7 @@ namespace Dradetix.Tests
         [Fact]
         public void LerEGravarConfiguracao()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             // As the front end does: the configuration read, changed and sent back whole.
             var conf = s.Cliente().Get("api/configuracao").Json();
             conf["nomeEscola"] = "Escola Básica de Teste";

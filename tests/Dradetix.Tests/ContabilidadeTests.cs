@@ -355,7 +355,7 @@ namespace Dradetix.Tests
             int ed = Num(), sala = Num();
             int a = Bem("2039-01-01", 1000, Conta("435"), ed: ed, piso: 1, sala: sala);
             int b = Bem("2039-01-01", 500, Conta("435"), ed: ed, piso: 1, sala: sala);
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
 
             var r = c.Enviar("POST", "api/centrocustos", new { idEdificio = ed, idPiso = 1, idSala = sala, anoLetivo = 2039, ano = 2040, lst = new[] { Linha5("94101014", 60), Linha5("94101024", 40) } });
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
@@ -379,7 +379,7 @@ namespace Dradetix.Tests
             PlanoAnalitico(2041);
             int ed = Num();
             int pk = Bem("2041-01-01", 100, Conta("435"), ed: ed, piso: 1, sala: 1);
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Func<object, HttpResponseMessageInfo> local = corpo => new HttpResponseMessageInfo(c.Enviar("POST", "api/centrocustos", corpo));
 
             var r = local(new { idEdificio = ed, idPiso = 1, idSala = 1, anoLetivo = 2041, ano = 2042, lst = new[] { Linha5("94101014", 60), Linha5("94101024", 30) } });
@@ -420,7 +420,7 @@ namespace Dradetix.Tests
             ContaAnalitica(2017, "941", 1, "Ensino");
             ContaAnalitica(2017, "94101012", 5, "Sala 1 - custos");
             int pk = Bem("2017-10-01", 100, Conta("435"));
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             string url = "http://localhost:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
@@ -452,7 +452,7 @@ namespace Dradetix.Tests
             CentroCustos(pk, 2043, "94177774", 50);
             Lancamento(2043, "2043-10-31", "94188884", 5, 0, "AMORTIZACOES");
             SQL.X(BdItem.ContabilidadeBd, "UPDATE M_LancamentosPOC SET FK_POCEAmortizacoes = 1 WHERE ContaPOC = '94188884'");
-            var invalidas = s.Cliente(s.Atk()).Get("api/centrocustos/geral/2043/2044").Json()["listaSelecionados"].Select(x => (string)x["codNivel5"]).ToList();
+            var invalidas = s.Admin().Get("api/centrocustos/geral/2043/2044").Json()["listaSelecionados"].Select(x => (string)x["codNivel5"]).ToList();
             Assert.Contains("94177774", invalidas);
             Assert.Contains("94188884", invalidas);
             Assert.DoesNotContain("94101014", invalidas);
@@ -468,7 +468,7 @@ namespace Dradetix.Tests
             CentroCustos(ambos, 2044, "94101014", 50);
             var corpo = new { contaSubstituir = "94101024", anoLetivo = 2044, dados = new { codNivel5 = "94101014" } };
 
-            var r = s.Cliente(s.Atk()).Enviar("POST", "api/centrocustos/corrigeContas/geral", corpo);
+            var r = s.Admin().Enviar("POST", "api/centrocustos/corrigeContas/geral", corpo);
             Assert.Equal("Não tem permissões para efetuar esta operação", r.Texto());
 
             var inovar = s.Cliente(Utils.CriaAuthToken("admin", "Inovar", 5, true, "admin", 0));
@@ -490,7 +490,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ContasDoPlanoAnalitico()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var r = c.Enviar("POST", "api/centrocustos/gravarConta", new { camada = 5, conta = "94101034", descricao = "Sala 3", anoLetivo = 2045, ativa = true });
             Assert.Equal("Não tem permisões para executar esta operação", r.Texto());
             ComDefinicao("true", () =>

@@ -35,11 +35,6 @@ namespace Dradetix.Tests
             this.s = s;
         }
 
-        private HttpClient Admin()
-        {
-            return s.Cliente(s.Atk());
-        }
-
         private static I_Inventario NovoBem(string nome, int edificio = 0, int piso = 0, int sala = 0)
         {
             var i = new I_Inventario { NumInventario = Interlocked.Increment(ref numInventario), Nome = nome, Data = DateTime.Today, FK_Edificio = edificio, FK_Piso = piso, FK_Sala = sala };
@@ -82,12 +77,12 @@ namespace Dradetix.Tests
             var form = Form(Ficheiro("foto.png", Imagem(400, 300, ImageFormat.Png)));
             form.Add(new StringContent(bem.Pk_Inventario.ToString()), "Inv");
             form.Add(new StringContent("0"), "Imagem");
-            var r = Admin().PostAsync("api/upload", form).Result;
+            var r = s.Admin().PostAsync("api/upload", form).Result;
             Assert.Equal(HttpStatusCode.Created, r.StatusCode);
             Assert.Equal("foto.png - Processado", r.Texto());
 
             int pkImagem = new I_Inventario(bem.Pk_Inventario).FK_Imagem;
-            var img = Admin().Get("api/imagens/" + pkImagem).Json();
+            var img = s.Admin().Get("api/imagens/" + pkImagem).Json();
             Assert.Equal(pkImagem, (int)img["pk_Imagem"]);
             using (var lida = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)img["imagem"]))))
             {
@@ -100,9 +95,9 @@ namespace Dradetix.Tests
             form = Form(Ficheiro("foto.jpg", Imagem(120, 90, ImageFormat.Jpeg)));
             form.Add(new StringContent(bem.Pk_Inventario.ToString()), "Inv");
             form.Add(new StringContent(pkImagem.ToString()), "Imagem");
-            Assert.Equal("foto.jpg - Processado", Admin().PostAsync("api/upload", form).Result.Texto());
+            Assert.Equal("foto.jpg - Processado", s.Admin().PostAsync("api/upload", form).Result.Texto());
             Assert.Equal(pkImagem, new I_Inventario(bem.Pk_Inventario).FK_Imagem);
-            using (var lida = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)Admin().Get("api/imagens/" + pkImagem).Json()["imagem"]))))
+            using (var lida = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)s.Admin().Get("api/imagens/" + pkImagem).Json()["imagem"]))))
             {
                 Assert.Equal(ImageFormat.Jpeg, lida.RawFormat);
                 Assert.Equal(120, lida.Width);
@@ -120,14 +115,14 @@ namespace Dradetix.Tests
                 return f;
             };
             var grande = new byte[2049 * 1024];
-            var r = Admin().PostAsync("api/upload", comBem(Form(Ficheiro("doc.pdf", Encoding.ASCII.GetBytes("%PDF-1.4")), Ficheiro("grande.png", grande)), bem.Pk_Inventario)).Result;
+            var r = s.Admin().PostAsync("api/upload", comBem(Form(Ficheiro("doc.pdf", Encoding.ASCII.GetBytes("%PDF-1.4")), Ficheiro("grande.png", grande)), bem.Pk_Inventario)).Result;
             Assert.Equal(HttpStatusCode.Created, r.StatusCode);
             Assert.Equal(new[] { "Erro: Formato não Permitido", "Erro: O limite máximo para a imagem é de 2Mb" }, r.Texto().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
             Assert.Equal(0, new I_Inventario(bem.Pk_Inventario).FK_Imagem);
 
-            Assert.Equal("Erro ao processar imagem", Admin().PostAsync("api/upload", comBem(Form(Ficheiro("a.png", Imagem(10, 10, ImageFormat.Png))), 999999999)).Result.Texto());
+            Assert.Equal("Erro ao processar imagem", s.Admin().PostAsync("api/upload", comBem(Form(Ficheiro("a.png", Imagem(10, 10, ImageFormat.Png))), 999999999)).Result.Texto());
 
-            r = Admin().PostAsync("api/upload", comBem(new MultipartFormDataContent(), bem.Pk_Inventario)).Result;
+            r = s.Admin().PostAsync("api/upload", comBem(new MultipartFormDataContent(), bem.Pk_Inventario)).Result;
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.Equal("Não há documento a processar", r.Texto());
 
@@ -140,7 +135,7 @@ namespace Dradetix.Tests
         public void ImportacaoDeFotografiasPeloNumeroDeInventario()
         {
             var bem = NovoBem("Bem da importação");
-            var resp = Admin().PostAsync("api/importarImagensInv", Form(
+            var resp = s.Admin().PostAsync("api/importarImagensInv", Form(
                 Ficheiro(bem.NumInventario + ".png", Imagem(300, 100, ImageFormat.Png)),
                 Ficheiro("999999999.png", Imagem(20, 20, ImageFormat.Png)),
                 Ficheiro("sem-numero.png", Imagem(20, 20, ImageFormat.Png)),
@@ -156,7 +151,7 @@ namespace Dradetix.Tests
             using (var lida = Image.FromStream(new MemoryStream(new ImagensService().GetObjImagem(pkImagem).Imagem)))
                 Assert.Equal(200, lida.Width);
 
-            Assert.Equal("Não há imagens a processar", (string)Admin().PostAsync("api/importarImagensInv", new MultipartFormDataContent()).Result.Json().Single());
+            Assert.Equal("Não há imagens a processar", (string)s.Admin().PostAsync("api/importarImagensInv", new MultipartFormDataContent()).Result.Json().Single());
         }
 
         // --- Documents ---
@@ -169,15 +164,15 @@ namespace Dradetix.Tests
             var form = Form(Ficheiro("fatura.pdf", pdf));
             form.Add(new StringContent("Aquisicao"), "tipo");
             form.Add(new StringContent(bem.Pk_Inventario.ToString()), "id");
-            var r = Admin().PostAsync("api/documentos", form).Result;
+            var r = s.Admin().PostAsync("api/documentos", form).Result;
             Assert.Equal(HttpStatusCode.Created, r.StatusCode);
             Assert.Equal("fatura.pdf - Processado", r.Texto());
 
-            var lista = Admin().Get("api/documentos?Parte=Aquisicao&Id=" + bem.Pk_Inventario).Json();
+            var lista = s.Admin().Get("api/documentos?Parte=Aquisicao&Id=" + bem.Pk_Inventario).Json();
             var doc = lista.Single();
             Assert.Equal("fatura.pdf", (string)doc["nomeDocumento"]);
-            Assert.Empty(Admin().Get("api/documentos?Parte=Abate&Id=" + bem.Pk_Inventario).Json());
-            Assert.Equal(JTokenType.Null, Admin().Get("api/documentos?Parte=Aquisicao").Json().Type);
+            Assert.Empty(s.Admin().Get("api/documentos?Parte=Abate&Id=" + bem.Pk_Inventario).Json());
+            Assert.Equal(JTokenType.Null, s.Admin().Get("api/documentos?Parte=Aquisicao").Json().Type);
 
             int pk = (int)doc["pk_Documento"];
             var d = s.Cliente().Get("api/downloaddoc/" + pk + "?tk=" + s.Atk());
@@ -186,9 +181,9 @@ namespace Dradetix.Tests
             Assert.Equal(pdf, Bytes(d));
             Assert.Equal(HttpStatusCode.NotFound, s.Cliente().Get("api/downloaddoc/" + pk + "?tk=errado").StatusCode);
 
-            Assert.Equal("Removido", Admin().Enviar("DELETE", "api/documentos/" + pk).Texto());
-            Assert.Empty(Admin().Get("api/documentos?Parte=Aquisicao&Id=" + bem.Pk_Inventario).Json());
-            r = Admin().Enviar("DELETE", "api/documentos/" + pk);
+            Assert.Equal("Removido", s.Admin().Enviar("DELETE", "api/documentos/" + pk).Texto());
+            Assert.Empty(s.Admin().Get("api/documentos?Parte=Aquisicao&Id=" + bem.Pk_Inventario).Json());
+            r = s.Admin().Enviar("DELETE", "api/documentos/" + pk);
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
             Assert.StartsWith("Erro ao remover documento", r.Texto());
         }
@@ -204,16 +199,16 @@ namespace Dradetix.Tests
                 return f;
             };
             string inv = bem.Pk_Inventario.ToString();
-            var r = Admin().PostAsync("api/documentos", com(Form(
+            var r = s.Admin().PostAsync("api/documentos", com(Form(
                 Ficheiro("mapa.xlsx", new byte[] { 1 }),
                 Ficheiro("programa.exe", new byte[] { 1 }),
                 Ficheiro("grande.pdf", new byte[4097 * 1024]),
                 Ficheiro("limite.pdf", new byte[4096 * 1024 + 1023])), "Geral", inv)).Result;
             Assert.Equal(new[] { "mapa.xlsx - Processado", "Erro: Formato não Permitido", "Erro: O limite máximo para o documento é de 4Mb", "limite.pdf - Processado" },
                 r.Texto().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
-            Assert.Equal(new[] { "limite.pdf", "mapa.xlsx" }, Admin().Get("api/documentos?Parte=Geral&Id=" + inv).Json().Select(x => (string)x["nomeDocumento"]).OrderBy(x => x).ToArray());
+            Assert.Equal(new[] { "limite.pdf", "mapa.xlsx" }, s.Admin().Get("api/documentos?Parte=Geral&Id=" + inv).Json().Select(x => (string)x["nomeDocumento"]).OrderBy(x => x).ToArray());
 
-            Func<MultipartFormDataContent, HttpResponseMessage> envia = f => Admin().PostAsync("api/documentos", f).Result;
+            Func<MultipartFormDataContent, HttpResponseMessage> envia = f => s.Admin().PostAsync("api/documentos", f).Result;
             var semTipo = envia(com(Form(Ficheiro("a.pdf", new byte[] { 1 })), null, inv));
             Assert.Equal(HttpStatusCode.BadRequest, semTipo.StatusCode);
             Assert.Equal("Documento não processado por falta de dados", semTipo.Texto());
@@ -393,20 +388,20 @@ namespace Dradetix.Tests
         [Fact]
         public void LogotipoDasEtiquetas()
         {
-            var r = Admin().PostAsync("api/etiquetas/upload/logotipo", Form(Ficheiro("logo.png", Imagem(800, 200, ImageFormat.Png)), Ficheiro("logo.gif", Imagem(10, 10, ImageFormat.Gif)))).Result;
+            var r = s.Admin().PostAsync("api/etiquetas/upload/logotipo", Form(Ficheiro("logo.png", Imagem(800, 200, ImageFormat.Png)), Ficheiro("logo.gif", Imagem(10, 10, ImageFormat.Gif)))).Result;
             Assert.Equal(HttpStatusCode.Created, r.StatusCode);
             Assert.Equal(new[] { "logo.png - Processado", "Erro: Formato não Permitido" }, r.Texto().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
             var logo = (string)s.Cliente().Get("api/etiquetas/config").Json()["logotipo"];
             using (var lida = Image.FromStream(new MemoryStream(Convert.FromBase64String(logo))))
                 Assert.Equal(640, lida.Width);
 
-            Assert.Equal("Erro: O limite máximo para a imagem é de 1Mb", Admin().PostAsync("api/etiquetas/upload/logotipo", Form(Ficheiro("grande.png", new byte[1025 * 1024]))).Result.Texto());
+            Assert.Equal("Erro: O limite máximo para a imagem é de 1Mb", s.Admin().PostAsync("api/etiquetas/upload/logotipo", Form(Ficheiro("grande.png", new byte[1025 * 1024]))).Result.Texto());
 
             string login = "fl" + Guid.NewGuid().ToString("N").Substring(0, 10);
             Apoio.CriaUtilizador(login, "segredo1", "Gestor");
             Assert.Equal("Não tem permissões", s.Cliente(s.Atk(login, "segredo1")).Enviar("DELETE", "api/etiquetas/remover/logotipo/1").Texto());
 
-            Assert.Equal("Removido com sucesso", Admin().Enviar("DELETE", "api/etiquetas/remover/logotipo/1").Texto());
+            Assert.Equal("Removido com sucesso", s.Admin().Enviar("DELETE", "api/etiquetas/remover/logotipo/1").Texto());
             Assert.Equal(JTokenType.Null, s.Cliente().Get("api/etiquetas/config").Json()["logotipo"].Type);
         }
     }

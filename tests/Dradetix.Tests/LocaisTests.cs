@@ -20,12 +20,10 @@ namespace Dradetix.Tests
             this.s = s;
         }
 
-        private HttpClient Admin() { return s.Cliente(s.Atk()); }
-
         /// <summary>A building with two floors, the first with one room and the second with two.</summary>
         private int[] CriaEdificio(string nome, int fkEntidade = 0)
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int ed = (int)admin.Enviar("POST", "api/edificio", new { Descricao = nome, FK_Entidade = fkEntidade }).Json()["conteudo"]["pK_Edificio"];
             int p0 = (int)admin.Enviar("POST", "api/piso", new { Descricao = "Piso 0", FK_Edificio = ed }).Json()["conteudo"]["pK_Piso"];
             int p1 = (int)admin.Enviar("POST", "api/piso", new { Descricao = "Piso 1", FK_Edificio = ed }).Json()["conteudo"]["pK_Piso"];
@@ -56,9 +54,9 @@ namespace Dradetix.Tests
             string nome = Unico("Bloco");
             var ids = CriaEdificio(nome, ent);
             string semEntidade = Unico("Pavilhão");
-            Admin().Enviar("POST", "api/edificio", new { Descricao = semEntidade });
+            s.Admin().Enviar("POST", "api/edificio", new { Descricao = semEntidade });
 
-            var arvore = Admin().Get("api/edificio").Json();
+            var arvore = s.Admin().Get("api/edificio").Json();
             var ed = arvore.Single(e => (int)e["pK_Edificio"] == ids[0]);
             Assert.Equal(nome + " - Câmara Municipal", (string)ed["edificioEntidade"]);
             Assert.Equal(new[] { "Piso 0", "Piso 1" }, ed["lstPiso"].Select(p => (string)p["descricao"]));
@@ -67,15 +65,15 @@ namespace Dradetix.Tests
             string escola = (string)SQL.Q(BdItem.InventarioBd, "SELECT NomeEscola FROM I_Configuracao WHERE Pk_Configuracao = 1").Rows[0][0];
             Assert.Equal(escola, (string)arvore.Single(e => (string)e["descricao"] == semEntidade)["nomeEntidade"]);
 
-            Assert.Equal(new[] { ids[1], ids[2] }, Admin().Get("api/piso/" + ids[0]).Json().Select(p => (int)p["pK_Piso"]));
-            Assert.Contains(Admin().Get("api/piso").Json(), p => (int)p["pK_Piso"] == ids[2]);
-            Assert.Contains(Admin().Get("api/sala").Json(), x => (int)x["pK_Sala"] == ids[5] && (int)x["fK_Piso"] == ids[2]);
+            Assert.Equal(new[] { ids[1], ids[2] }, s.Admin().Get("api/piso/" + ids[0]).Json().Select(p => (int)p["pK_Piso"]));
+            Assert.Contains(s.Admin().Get("api/piso").Json(), p => (int)p["pK_Piso"] == ids[2]);
+            Assert.Contains(s.Admin().Get("api/sala").Json(), x => (int)x["pK_Sala"] == ids[5] && (int)x["fK_Piso"] == ids[2]);
         }
 
         [Fact]
         public void AlterarEApagarEdificioPisoESala()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var ids = CriaEdificio(Unico("Bloco"));
             string novo = Unico("Bloco Novo");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("PUT", "api/edificio/" + ids[0], new { PK_Edificio = ids[0], Descricao = novo }).StatusCode);
@@ -107,7 +105,7 @@ namespace Dradetix.Tests
         [Fact]
         public void NaoApagaLocaisComBens()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var ids = CriaEdificio(Unico("Bloco"));
             CriaBem(9101, "Quadro", ids[0], ids[2], ids[5]);
 
@@ -124,7 +122,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ValidacaoEDireitosNasTabelas()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var r = admin.Enviar("POST", "api/edificio", new { Descricao = " " }).Json();
             Assert.False((bool)r["status"]);
             Assert.Equal("Indique a Descrição do Edifício", (string)r["msg"]);
@@ -150,7 +148,7 @@ namespace Dradetix.Tests
         {
             string nome = Unico("Bloco");
             var ids = CriaEdificio(nome);
-            var lista = Admin().Get("api/locais/listagem").Json().Where(l => (int)l["fkEdificio"] == ids[0]).ToList();
+            var lista = s.Admin().Get("api/locais/listagem").Json().Where(l => (int)l["fkEdificio"] == ids[0]).ToList();
             Assert.Equal(6, lista.Count);
             var sala = lista.Single(l => (int)l["fkSala"] == ids[4]);
             Assert.Equal(ids[2], (int)sala["fkPiso"]);
@@ -162,7 +160,7 @@ namespace Dradetix.Tests
         [Fact]
         public void MudarBensDeLocal()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var ids = CriaEdificio(Unico("Bloco"));
             int a = CriaBem(9201, "Mesa"), b = CriaBem(9202, "Cadeira");
             var destino = new { LstIdsInv = new[] { a, b }, IdEdificio = ids[0], IdPiso = ids[2], IdSala = ids[5] };
@@ -183,7 +181,7 @@ namespace Dradetix.Tests
         [Fact]
         public void BensPorLocalizacao()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var ids = CriaEdificio(Unico("Bloco"));
             int piso = CriaBem(9301, "Extintor", ids[0], ids[2]);
             int sala = CriaBem(9302, "Computador", ids[0], ids[2], ids[4]);
@@ -209,7 +207,7 @@ namespace Dradetix.Tests
         [Fact]
         public void CorrigirLocalDeUmBem()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var ids = CriaEdificio(Unico("Bloco"));
             int bem = CriaBem(9401, "Estante", ids[0], ids[1], ids[3]);
             var r = admin.Enviar("PUT", "api/cadastroloc/mudar/" + bem, new { Pk_Inventario = bem, FK_Edificio = ids[0], FK_Piso = ids[2], FK_Sala = ids[4], IdErro = 0 });

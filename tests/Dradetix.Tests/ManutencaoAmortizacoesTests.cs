@@ -33,7 +33,7 @@ namespace Dradetix.Tests
         public ManutencaoAmortizacoesTests(ServidorTeste s)
         {
             this.s = s;
-            admin = s.Cliente(s.Atk());
+            admin = s.Admin();
             inovar = s.Cliente(Utils.CriaAuthToken("admin", "Inovar", 5, true, "admin", 0));
         }
 

@@ -58,17 +58,12 @@ namespace Dradetix.Tests
             return i.Pk_Inventario;
         }
 
-        private HttpClient Admin()
-        {
-            return s.Cliente(s.Atk());
-        }
-
         /// <summary>Creates an incident on the asset and returns its key.</summary>
         private int NovaOcorrencia(HttpClient c, int pkInventario, string descricao, int fkGestorDestino = 0)
         {
             var r = c.Enviar("POST", "api/ocorrencia/gravar", new { PkOcorrencia = 0, Descricao = descricao, IdEstado = 1, NumInv = NumInv(pkInventario), Nota = "nota", FkGestorDestino = fkGestorDestino });
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-            return (int)Admin().Enviar("POST", "api/ocorrencia/lista", new { TextoProcura = descricao }).Json().Single()["pkOcorrencia"];
+            return (int)s.Admin().Enviar("POST", "api/ocorrencia/lista", new { TextoProcura = descricao }).Json().Single()["pkOcorrencia"];
         }
 
         private static List<int> Ids(JToken lista, string campo)
@@ -102,7 +97,7 @@ namespace Dradetix.Tests
         [Fact]
         public void OcorrenciaValidaOsDadosEAsPermissoes()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int bem = NovoBem(0);
             var r = admin.Enviar("POST", "api/ocorrencia/gravar", new { Descricao = "", IdEstado = 1, NumInv = NumInv(bem) });
             Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode);
@@ -120,7 +115,7 @@ namespace Dradetix.Tests
         [Fact]
         public void OcorrenciaSemBemAbreSe()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             string desc = Unico("Sem bem");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/ocorrencia/gravar", new { Descricao = desc, IdEstado = 1 }).StatusCode);
             int oc = (int)admin.Enviar("POST", "api/ocorrencia/lista", new { TextoProcura = desc }).Json().Single()["pkOcorrencia"];
@@ -143,7 +138,7 @@ namespace Dradetix.Tests
         [Fact]
         public void PesquisaDeOcorrencias()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int bem = NovoBem(0);
             string marca = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int o1 = NovaOcorrencia(admin, bem, "Cadeira partida " + marca);
@@ -159,7 +154,7 @@ namespace Dradetix.Tests
         [Fact]
         public void GestorVeSoAsOcorrenciasQueLheDizemRespeito()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             var a = NovoGestor();
             var b = NovoGestor();
             int bemA = NovoBem(a.PkResponsavel), bemB = NovoBem(b.PkResponsavel), bemOutro = NovoBem(0);
@@ -216,7 +211,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ApagarOcorrenciaSoSemNotas()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int oc = NovaOcorrencia(admin, NovoBem(0), Unico("Para apagar"));
             Assert.Equal("Não é possivel remover esta ocorrência, porque tem registos associados", admin.Enviar("DELETE", "api/ocorrencia/remove/" + oc).Texto());
             foreach (var n in admin.Get("api/ocorrencia/detalhes/" + oc).Json())
@@ -246,7 +241,7 @@ namespace Dradetix.Tests
             Assert.Equal("Gestor " + b.Login, (string)e["nomeResponsavelDestino"]);
             Assert.Empty(c.Cliente.Get("api/Encaminhamentos/lista").Json());
             int pk = (int)e["pkEncaminhamento"];
-            Assert.Contains(pk, Ids(Admin().Get("api/Encaminhamentos/lista").Json(), "pkEncaminhamento"));
+            Assert.Contains(pk, Ids(s.Admin().Get("api/Encaminhamentos/lista").Json(), "pkEncaminhamento"));
 
             Assert.Equal(HttpStatusCode.OK, a.Cliente.Enviar("POST", "api/Encaminhamentos/gravar",
                 new { PkEncaminhamento = pk, FkResponsavel = a.PkResponsavel, FkResponsavelDestino = c.PkResponsavel, DataInicioStr = Data(1), DataFimStr = Data(9) }).StatusCode);
@@ -336,7 +331,7 @@ namespace Dradetix.Tests
         [Fact]
         public void PlanoValidaOsDados()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int bem = NovoBem(0);
             Assert.Equal("Data de inicio inválida", admin.Enviar("POST", "api/planoManutencao/gravar", new { Titulo = "t", Descricao = "d", DataInicioStr = "01/02/2026", FkInventario = bem }).Texto());
             Assert.Equal("Titulo inválido", admin.Enviar("POST", "api/planoManutencao/gravar", new { Titulo = "", Descricao = "d", DataInicioStr = "2026-01-01", FkInventario = bem }).Texto());
@@ -352,7 +347,7 @@ namespace Dradetix.Tests
         [Fact]
         public void GravarPlanoDeUmBem()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int bem = NovoBem(0);
             string titulo = Unico("Revisão");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/planoManutencao/gravar", new { PkPlano = 0, Titulo = titulo, Descricao = "Anual", DataInicioStr = "2026-01-10", Periodicidade = 365, FkInventario = bem }).StatusCode);
@@ -364,7 +359,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ApagarPlanoEIntervencao()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             int bem = NovoBem(0);
             int plano = NovoPlano(admin, Unico("Apagar"), "2026-01-01", 10, bem);
             int interv = NovaIntervencao(admin, plano, "Feita", "2026-01-05", bem);
@@ -393,7 +388,7 @@ namespace Dradetix.Tests
             var vistos = Ids(a.Cliente.Enviar("POST", "api/planoManutencao/lista/", new { }).Json(), "pkPlano");
             Assert.Contains(planoA, vistos);
             Assert.DoesNotContain(planoB, vistos);
-            Assert.Contains(planoB, Ids(Admin().Enviar("POST", "api/planoManutencao/lista/", new { }).Json(), "pkPlano"));
+            Assert.Contains(planoB, Ids(s.Admin().Enviar("POST", "api/planoManutencao/lista/", new { }).Json(), "pkPlano"));
         }
 
         [Fact]
@@ -427,7 +422,7 @@ namespace Dradetix.Tests
 
             // Deleting needs the rights on "Menu Valorização", which a Gestor lacks.
             Assert.Equal("Não tem permissões", a.Cliente.Enviar("DELETE", "api/documentos/intervencoes/anexo/" + anexo).Texto());
-            Assert.Equal(HttpStatusCode.OK, Admin().Enviar("DELETE", "api/documentos/intervencoes/anexo/" + anexo).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, s.Admin().Enviar("DELETE", "api/documentos/intervencoes/anexo/" + anexo).StatusCode);
             Assert.Empty(a.Cliente.Get("api/documentos/intervencoes/plano/" + interv).Json());
         }
 
@@ -438,7 +433,7 @@ namespace Dradetix.Tests
             int bem = NovoBem(a.PkResponsavel);
             int proximo = NovoPlano(a.Cliente, "Próximo " + a.Login, Data(-10), 20, bem);
             int distante = NovoPlano(a.Cliente, "Distante " + a.Login, Data(10), 20, bem);
-            int oc = NovaOcorrencia(Admin(), NovoBem(0), "Alerta " + a.Login, a.PkResponsavel);
+            int oc = NovaOcorrencia(s.Admin(), NovoBem(0), "Alerta " + a.Login, a.PkResponsavel);
 
             var alertas = a.Cliente.Get("api/alertas").Json();
             var manut = alertas.Where(n => (int)n["tipoNotificacao"] == 8).Select(n => (int)n["idTabela"]).ToList();
@@ -447,7 +442,7 @@ namespace Dradetix.Tests
             var aviso = alertas.Single(n => (int)n["tipoNotificacao"] == 9 && (int)n["idTabela"] == oc);
             Assert.Contains("nº" + NumInv(BemDaOcorrencia(oc)), (string)aviso["descricao"]);
             // A Supervisor gets the maintenance alerts, not the forwarded incidents.
-            var doAdmin = Admin().Get("api/alertas").Json();
+            var doAdmin = s.Admin().Get("api/alertas").Json();
             Assert.Contains(proximo, doAdmin.Where(n => (int)n["tipoNotificacao"] == 8).Select(n => (int)n["idTabela"]));
             Assert.DoesNotContain(doAdmin, n => (int)n["tipoNotificacao"] == 9);
 
@@ -455,7 +450,7 @@ namespace Dradetix.Tests
             Assert.Equal(HttpStatusCode.OK, a.Cliente.Enviar("POST", "api/alertas/ignora", ignorar).StatusCode);
             Assert.DoesNotContain(a.Cliente.Get("api/alertas").Json(), n => (int)n["tipoNotificacao"] == 8 && (int)n["idTabela"] == proximo);
             // The dismissal is this user's: the Supervisor still sees it.
-            Assert.Contains(proximo, Admin().Get("api/alertas").Json().Where(n => (int)n["tipoNotificacao"] == 8).Select(n => (int)n["idTabela"]));
+            Assert.Contains(proximo, s.Admin().Get("api/alertas").Json().Where(n => (int)n["tipoNotificacao"] == 8).Select(n => (int)n["idTabela"]));
 
             Assert.Equal(HttpStatusCode.OK, a.Cliente.Enviar("POST", "api/alertas/reativar", new { }).StatusCode);
             Assert.Contains(a.Cliente.Get("api/alertas").Json(), n => (int)n["tipoNotificacao"] == 8 && (int)n["idTabela"] == proximo);
@@ -470,7 +465,7 @@ namespace Dradetix.Tests
         public void AlertaDeOcorrenciaResolvida()
         {
             var a = NovoGestor();
-            var admin = Admin();
+            var admin = s.Admin();
             int oc = NovaOcorrencia(admin, NovoBem(0), "Resolvida " + a.Login, a.PkResponsavel);
             admin.Enviar("POST", "api/ocorrencia/estados/encerrar", new { FkOcorrencia = oc, Assunto = "fim", TextoNota = "fim" });
             var alertas = a.Cliente.Get("api/alertas").Json();
@@ -496,7 +491,7 @@ namespace Dradetix.Tests
         [Fact]
         public void DestaquesSoOSupervisorGravaEOConteudoESanitizado()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             string titulo = Unico("Inventário");
             var d = new { Id = 0, Titulo = titulo, Conteudo = "<p>Começa <b>segunda</b><script>alert(1)</script></p>", Data = DateTime.Today, Mostrar = true };
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/destaques", d).StatusCode);

@@ -26,7 +26,7 @@ namespace Dradetix.Tests
         [Fact]
         public void ListarERenomearPerfil()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             admin.Enviar("POST", "api/menuacessos", new { NomePerfil = "Secretaria" });
             int id = (int)admin.Get("api/perfil").Json().First(p => (string)p["nomePerfil"] == "Secretaria")["idPerfil"];
             Assert.Equal("Supervisor", (string)admin.Get("api/perfil/0").Json().Single()["nomePerfil"]);
@@ -44,7 +44,7 @@ namespace Dradetix.Tests
         [Fact]
         public void AcessosDosMenus()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/menuacessos", new { NomePerfil = "Biblioteca" }).StatusCode);
             Assert.Equal("Já Existe este Perfil", admin.Enviar("POST", "api/menuacessos", new { NomePerfil = "biblioteca" }).Texto());
             var todos = admin.Get("api/menuacessos").Json();
@@ -75,7 +75,7 @@ namespace Dradetix.Tests
         public void RegistoDeAcessos()
         {
             s.Atk();
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             var m = new HttpRequestMessage(HttpMethod.Get, "api/menuacessos/acesso/utilizadores");
             m.Headers.Add("DataStr", DateTime.Today.ToString("yyyy-MM-dd"));
             var lista = JToken.Parse(admin.SendAsync(m).Result.Texto());
@@ -93,7 +93,7 @@ namespace Dradetix.Tests
         [Fact]
         public void AplicacoesCompanheiras()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             var apps = admin.Get("api/application/apps").Json();
             Assert.Equal(new[] { "Airc", "BPM" }, apps.Select(a => (string)a["nome"]).ToArray());
             var r = admin.Enviar("POST", "api/application/apps/redirectUrl", new { Url = "http://bpm.escola.test/bpm/inicio.html" }).Json();
@@ -112,7 +112,7 @@ namespace Dradetix.Tests
         [Fact]
         public void TarefasDeArranqueERegistoRGPD()
         {
-            Assert.Equal(HttpStatusCode.OK, s.Cliente(s.Atk()).Enviar("POST", "api/tarefas/arranque").StatusCode);
+            Assert.Equal(HttpStatusCode.OK, s.Admin().Enviar("POST", "api/tarefas/arranque").StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, s.Cliente().Enviar("POST", "api/tarefas/arranque").StatusCode);
 
             var titular = new RGPD_LOG_Entidade("Maria Titular", "123456789", "", "", "", "", 42, "", "", 8);

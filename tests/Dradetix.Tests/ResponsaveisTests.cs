@@ -19,8 +19,6 @@ namespace Dradetix.Tests
             this.s = s;
         }
 
-        private HttpClient Admin() { return s.Cliente(s.Atk()); }
-
         private static int PkUtilizador(string login)
         {
             return Convert.ToInt32(SQL.Q(BdItem.AccessControl, "SELECT PK_Utilizador FROM Utilizadores WHERE Login = @L", SQL.Parameter("L", login)).Rows[0][0]);
@@ -35,13 +33,13 @@ namespace Dradetix.Tests
 
         private int PkGestor(string nome)
         {
-            return (int)Admin().Get("api/responsavel").Json().Single(r => (string)r["nome"] == nome)["pk_Responsavel"];
+            return (int)s.Admin().Get("api/responsavel").Json().Single(r => (string)r["nome"] == nome)["pk_Responsavel"];
         }
 
         [Fact]
         public void LocaisComResponsavel()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             admin.Enviar("POST", "api/responsavel", new { Nome = "Resp Biblioteca" });
             int resp = PkGestor("Resp Biblioteca");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/reslocal", new { NomeLocal = "Biblioteca", Fk_Responsavel = resp }).StatusCode);
@@ -63,7 +61,7 @@ namespace Dradetix.Tests
         [Fact]
         public void GestorDeUmUtilizador()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             Apoio.CriaUtilizador("resp_marta", "segredo1", "Administrativo");
             int marta = PkUtilizador("resp_marta");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/responsavel", new { Nome = "Marta Silva", NIF = "123456789", IdUtilizador = marta }).StatusCode);
@@ -93,7 +91,7 @@ namespace Dradetix.Tests
         [Fact]
         public void NaoApagaGestorComRegistos()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             admin.Enviar("POST", "api/responsavel", new { Nome = "Gestor Ocupado" });
             admin.Enviar("POST", "api/responsavel", new { Nome = "Gestor Substituto" });
             int ocupado = PkGestor("Gestor Ocupado"), substituto = PkGestor("Gestor Substituto");
@@ -114,7 +112,7 @@ namespace Dradetix.Tests
         [Fact]
         public void RegistoRGPDDaConsulta()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             admin.Enviar("POST", "api/responsavel", new { Nome = "Gestor Visto", NIF = "234567891" });
             int pk = PkGestor("Gestor Visto");
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/responsavel/RGPD", new { Pk_Responsavel = pk, Nome = "Gestor Visto", NIF = "234567891" }).StatusCode);
@@ -129,7 +127,7 @@ namespace Dradetix.Tests
         [Fact]
         public void AssociarGestorAUtilizador()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             Apoio.CriaUtilizador("resp_nuno", "segredo2", "Administrativo");
             Apoio.CriaUtilizador("resp_ines", "segredo3", "Administrativo");
             int nuno = PkUtilizador("resp_nuno"), ines = PkUtilizador("resp_ines");
@@ -160,7 +158,7 @@ namespace Dradetix.Tests
             Assert.Equal("resp_rui", (string)info["valorStr"]);
             Assert.Equal(PkGestor("resp_rui"), (int)info["id"]);
             Assert.Equal((int)info["id"], (int)rui.Get("api/responsavel/utilizador/idResponsavel").Json()["id"]);
-            Assert.Equal(0, (int)Admin().Get("api/responsavel/utilizador/idResponsavel").Json()["id"]);
+            Assert.Equal(0, (int)s.Admin().Get("api/responsavel/utilizador/idResponsavel").Json()["id"]);
             Apoio.CriaUtilizador("resp_ana", "segredo5", "Administrativo");
             Assert.Equal(0, (int)s.Cliente(s.Atk("resp_ana", "segredo5")).Get("api/responsavel/utilizador/idResponsavel").Json()["id"]);
         }
@@ -168,7 +166,7 @@ namespace Dradetix.Tests
         [Fact]
         public void GestoresComoUtilizadores()
         {
-            var admin = Admin();
+            var admin = s.Admin();
             Apoio.CriaUtilizador("resp_vera", "segredo6", "Administrativo");
             int vera = PkUtilizador("resp_vera");
             admin.Enviar("POST", "api/responsavel", new { Nome = "Vera Costa", NIF = "345678912", IdUtilizador = vera });

@@ -20,7 +20,7 @@ namespace Dradetix.Tests
 
         private int IdPerfil(string nome)
         {
-            return (int)s.Cliente(s.Atk()).Get("api/perfil").Json().First(p => (string)p["nomePerfil"] == nome)["idPerfil"];
+            return (int)s.Admin().Get("api/perfil").Json().First(p => (string)p["nomePerfil"] == nome)["idPerfil"];
         }
 
         private object NovoUtilizador(string login, string password, params string[] perfis)
@@ -34,13 +34,13 @@ namespace Dradetix.Tests
 
         private int Pk(string login)
         {
-            return (int)s.Cliente(s.Atk()).Get("api/utilizador").Json().First(u => (string)u["login"] == login)["pK_Utilizador"];
+            return (int)s.Admin().Get("api/utilizador").Json().First(u => (string)u["login"] == login)["pK_Utilizador"];
         }
 
         [Fact]
         public void CriarEntrarAlterarEApagarUtilizador()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/utilizador", NovoUtilizador("ana", "segredo1", "Gestor")).StatusCode);
             Assert.True((bool)s.Cliente(null, "ana", "segredo1").Get("api/login").Json()["autenticado"]);
             int pk = Pk("ana");
@@ -71,7 +71,7 @@ namespace Dradetix.Tests
         [Fact]
         public void QuemVeQuemERegrasDeCriacao()
         {
-            var admin = s.Cliente(s.Atk());
+            var admin = s.Admin();
             admin.Enviar("POST", "api/utilizador", NovoUtilizador("rui", "segredo2", "Gestor"));
             var rui = s.Cliente(s.Atk("rui", "segredo2"));
             var lista = rui.Get("api/utilizador").Json();
