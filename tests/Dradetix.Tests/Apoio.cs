@@ -3,10 +3,17 @@ using InovarMais.Core.Shared;
 using InvDAL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PdfSharpCore.Pdf.IO;
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
+using Xunit;
 
 namespace Dradetix.Tests
 {
@@ -52,6 +59,12 @@ namespace Dradetix.Tests
             return (string)s.Cliente(null, user, password).Get("api/login").Json()["atk"];
         }
 
+        /// <summary>A client signed in as the administrator.</summary>
+        public static HttpClient Admin(this ServidorTeste s)
+        {
+            return s.Cliente(s.Atk());
+        }
+
         /// <summary>A local account with one DRADETIX profile, written straight to the users database.</summary>
         public static void CriaUtilizador(string login, string password, string perfil)
         {
@@ -61,6 +74,94 @@ namespace Dradetix.Tests
             SQL.X(BdItem.AccessControl,
                 "INSERT INTO UtilizadoresNoPerfil (FK_Utilizador, FK_PerfilDaAplicacao) SELECT @U, PK_PerfilDaAplicacao FROM AplicacoesPerfis WHERE NomePerfil = @P",
                 SQL.Parameter("U", Convert.ToInt32(dt.Rows[0][0])), SQL.Parameter("P", perfil));
+        }
+
+        /// <summary>The name with a unique ending, so that a test finds only what it made.</summary>
+        public static string Unico(string prefixo)
+        {
+            return prefixo + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>Runs SQL on the inventory database with parameters given as name, value, ...; the first column of its first row as a number.</summary>
+        public static int Inteiro(string sql, params object[] nomesValores)
+        {
+            var p = Enumerable.Range(0, nomesValores.Length / 2).Select(i => SQL.Parameter((string)nomesValores[2 * i], nomesValores[2 * i + 1])).ToArray();
+            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, sql, p).Rows[0][0]);
+        }
+
+        /// <summary>The inventory number of the asset.</summary>
+        public static int NumInv(int pk)
+        {
+            return Inteiro("SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @P", "P", pk);
+        }
+
+        /// <summary>A classification of the catalogue with that useful life.</summary>
+        public static int Classe(int vida)
+        {
+            return Inteiro("INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, VidaUtil, TaxaAmortizacao) VALUES ('3', '1', '2', @D, @V, @T) RETURNING Pk_ClassificacaoInventario",
+                "D", Unico("Classe"), "V", vida, "T", 100.0 / vida);
+        }
+
+        /// <summary>
+        /// Runs the action with the year open and selected (value changes go only in the selected
+        /// year), then leaves the years and the selection as they were, for the other tests.
+        /// </summary>
+        public static void NoAnoAtivo(int ano, Action accao)
+        {
+            object antes = SQL.Q(BdItem.InventarioBd, "SELECT Fk_Ano FROM I_Configuracao WHERE Pk_Configuracao = 1").Rows[0][0];
+            bool existia = Inteiro("SELECT COUNT(*) FROM I_Ano WHERE Ano = @A", "A", ano) > 0;
+            int pk = Inteiro("INSERT INTO I_Ano (Ano) VALUES (@A) ON CONFLICT (Ano) DO UPDATE SET Bloqueado = 0 RETURNING Pk_Ano", "A", ano);
+            SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = @P WHERE Pk_Configuracao = 1", SQL.Parameter("P", pk));
+            try
+            {
+                accao();
+            }
+            finally
+            {
+                SQL.X(BdItem.InventarioBd, "UPDATE I_Configuracao SET Fk_Ano = NULLIF(@P, 0) WHERE Pk_Configuracao = 1", SQL.Parameter("P", antes is DBNull ? 0 : Convert.ToInt32(antes)));
+                if (!existia)
+                    SQL.X(BdItem.InventarioBd, "DELETE FROM I_Ano WHERE Pk_Ano = @P", SQL.Parameter("P", pk));
+            }
+        }
+
+        public static byte[] Bytes(HttpResponseMessage r)
+        {
+            return r.Content.ReadAsByteArrayAsync().Result;
+        }
+
+        /// <summary>The page count of a PDF.</summary>
+        public static int Paginas(byte[] pdf)
+        {
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
+            using (var m = new MemoryStream(pdf))
+                return PdfReader.Open(m, PdfDocumentOpenMode.Import).PageCount;
+        }
+
+        /// <summary>Runs with the appSetting UsarSemProgramaContabilidade ("true": no accounting program) set to the value, then restores it.</summary>
+        public static void ComDefinicao(string valor, Action a)
+        {
+            string antes = ConfigurationManager.AppSettings["UsarSemProgramaContabilidade"];
+            Define("UsarSemProgramaContabilidade", valor);
+            try { a(); }
+            finally { Define("UsarSemProgramaContabilidade", antes); }
+        }
+
+        private static void Define(string chave, string valor)
+        {
+            // Mono builds AppSettings afresh on every read from the Configuration it keeps; .NET
+            // keeps one read-only collection.
+            var sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
+            var configuracao = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (configuracao != null)
+            {
+                ((Configuration)configuracao.GetValue(sistema)).AppSettings.Settings[chave].Value = valor;
+                return;
+            }
+            var settings = ConfigurationManager.AppSettings;
+            var soLeitura = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+            soLeitura.SetValue(settings, false);
+            settings[chave] = valor;
+            soLeitura.SetValue(settings, true);
         }
     }
 }

@@ -5,14 +5,13 @@ using InovarMais.Core.Shared;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Xunit;
+using static Dradetix.Tests.Apoio;
 
 namespace Dradetix.Tests
 {
@@ -52,11 +51,6 @@ namespace Dradetix.Tests
             SQL.X(BdItem.InventarioBd, "INSERT INTO I_InventarioAquisicao (Fk_Inventario, Fk_CodAquisicao, Fk_TipoDespesaAquisicao, Valor) VALUES (@Pk, @Cod, 1, @Valor)",
                 SQL.Parameter("Pk", pk), SQL.Parameter("Cod", codAquisicao), SQL.Parameter("Valor", valor));
             return pk;
-        }
-
-        private static int NumInv(int pk)
-        {
-            return Convert.ToInt32(SQL.Q(BdItem.InventarioBd, "SELECT NumInventario FROM I_Inventario WHERE Pk_Inventario = @Pk", SQL.Parameter("Pk", pk)).Rows[0][0]);
         }
 
         /// <summary>A saved depreciation line.</summary>
@@ -361,7 +355,7 @@ namespace Dradetix.Tests
             int ed = Num(), sala = Num();
             int a = Bem("2039-01-01", 1000, Conta("435"), ed: ed, piso: 1, sala: sala);
             int b = Bem("2039-01-01", 500, Conta("435"), ed: ed, piso: 1, sala: sala);
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
 
             var r = c.Enviar("POST", "api/centrocustos", new { idEdificio = ed, idPiso = 1, idSala = sala, anoLetivo = 2039, ano = 2040, lst = new[] { Linha5("94101014", 60), Linha5("94101024", 40) } });
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
@@ -385,7 +379,7 @@ namespace Dradetix.Tests
             PlanoAnalitico(2041);
             int ed = Num();
             int pk = Bem("2041-01-01", 100, Conta("435"), ed: ed, piso: 1, sala: 1);
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             Func<object, HttpResponseMessageInfo> local = corpo => new HttpResponseMessageInfo(c.Enviar("POST", "api/centrocustos", corpo));
 
             var r = local(new { idEdificio = ed, idPiso = 1, idSala = 1, anoLetivo = 2041, ano = 2042, lst = new[] { Linha5("94101014", 60), Linha5("94101024", 30) } });
@@ -426,7 +420,7 @@ namespace Dradetix.Tests
             ContaAnalitica(2017, "941", 1, "Ensino");
             ContaAnalitica(2017, "94101012", 5, "Sala 1 - custos");
             int pk = Bem("2017-10-01", 100, Conta("435"));
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             string url = "http://localhost:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
@@ -458,7 +452,7 @@ namespace Dradetix.Tests
             CentroCustos(pk, 2043, "94177774", 50);
             Lancamento(2043, "2043-10-31", "94188884", 5, 0, "AMORTIZACOES");
             SQL.X(BdItem.ContabilidadeBd, "UPDATE M_LancamentosPOC SET FK_POCEAmortizacoes = 1 WHERE ContaPOC = '94188884'");
-            var invalidas = s.Cliente(s.Atk()).Get("api/centrocustos/geral/2043/2044").Json()["listaSelecionados"].Select(x => (string)x["codNivel5"]).ToList();
+            var invalidas = s.Admin().Get("api/centrocustos/geral/2043/2044").Json()["listaSelecionados"].Select(x => (string)x["codNivel5"]).ToList();
             Assert.Contains("94177774", invalidas);
             Assert.Contains("94188884", invalidas);
             Assert.DoesNotContain("94101014", invalidas);
@@ -474,7 +468,7 @@ namespace Dradetix.Tests
             CentroCustos(ambos, 2044, "94101014", 50);
             var corpo = new { contaSubstituir = "94101024", anoLetivo = 2044, dados = new { codNivel5 = "94101014" } };
 
-            var r = s.Cliente(s.Atk()).Enviar("POST", "api/centrocustos/corrigeContas/geral", corpo);
+            var r = s.Admin().Enviar("POST", "api/centrocustos/corrigeContas/geral", corpo);
             Assert.Equal("Não tem permissões para efetuar esta operação", r.Texto());
 
             var inovar = s.Cliente(Utils.CriaAuthToken("admin", "Inovar", 5, true, "admin", 0));
@@ -493,37 +487,10 @@ namespace Dradetix.Tests
                 File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "app", "CCRepetidos.txt")));
         }
 
-        /// <summary>Runs with the appSetting UsarSemProgramaContabilidade set to the value, then restores it.</summary>
-        private static void ComDefinicao(string valor, Action a)
-        {
-            string antes = ConfigurationManager.AppSettings["UsarSemProgramaContabilidade"];
-            Define("UsarSemProgramaContabilidade", valor);
-            try { a(); }
-            finally { Define("UsarSemProgramaContabilidade", antes); }
-        }
-
-        private static void Define(string chave, string valor)
-        {
-            // Mono keeps the loaded configuration in its configuration system and reads every
-            // setting from it; .NET Framework reloads a refreshed section from the file.
-            object sistema = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
-            var carregada = sistema?.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(sistema) as Configuration;
-            if (carregada != null)
-            {
-                carregada.AppSettings.Settings[chave].Value = valor;
-                return;
-            }
-            Configuration cfg = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile }, ConfigurationUserLevel.None);
-            cfg.AppSettings.Settings[chave].Value = valor;
-            cfg.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
-        }
-
         [Fact]
         public void ContasDoPlanoAnalitico()
         {
-            var c = s.Cliente(s.Atk());
+            var c = s.Admin();
             var r = c.Enviar("POST", "api/centrocustos/gravarConta", new { camada = 5, conta = "94101034", descricao = "Sala 3", anoLetivo = 2045, ativa = true });
             Assert.Equal("Não tem permisões para executar esta operação", r.Texto());
             ComDefinicao("true", () =>
