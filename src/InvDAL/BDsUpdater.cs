@@ -51,7 +51,8 @@ namespace InvDAL
 
         /// <summary>
         /// After the tables exist: the users database gets its first administrator and the
-        /// inventory database the menu rights of the Supervisor profile, when they are missing.
+        /// inventory database the menu rights of the Supervisor profile, when they are missing,
+        /// and its first year (the current civil year, selected) when it has none.
         /// </summary>
         public void CloseUpdates(BdItem bd)
         {
@@ -59,8 +60,12 @@ namespace InvDAL
                 return;
             if (bd == BdItem.AccessControl)
                 InovarMembership.CriaAdministradorInicial();
-            else if (bd == BdItem.InventarioBd && ModelPersistence.DeSerializeModel<List<configuracaodeAcesso>>(AcessoMenus.CHAVE_CONFIGURACAO) == null)
-                ModelPersistence.SerializeModel(AcessoMenus.AcessosPerfil("Supervisor", null, true), AcessoMenus.CHAVE_CONFIGURACAO);
+            else if (bd == BdItem.InventarioBd)
+            {
+                if (ModelPersistence.DeSerializeModel<List<configuracaodeAcesso>>(AcessoMenus.CHAVE_CONFIGURACAO) == null)
+                    ModelPersistence.SerializeModel(AcessoMenus.AcessosPerfil("Supervisor", null, true), AcessoMenus.CHAVE_CONFIGURACAO);
+                new DAL.InventarioService().CarregaVerificaAnos();
+            }
         }
     }
 }

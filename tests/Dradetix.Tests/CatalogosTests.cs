@@ -39,6 +39,44 @@ namespace Dradetix.Tests
         }
 
         [Fact]
+        public void UmaBaseNovaComecaNoAnoCivilComUmCatalogoInicial()
+        {
+            // As on a new database, no year: the start-up adds the current civil year and selects it.
+            object selecionado = SQL.Q(BdItem.InventarioBd, "SELECT Fk_Ano FROM I_Configuracao WHERE Pk_Configuracao = 1").Rows[0][0];
+            SQL.X(BdItem.InventarioBd, "CREATE TABLE t_anos AS SELECT * FROM I_Ano; DELETE FROM I_Ano", SQL.EmptyParam);
+            try
+            {
+                var bds = new InvDAL.BDsUpdater(1, new[] { BdItem.InventarioBd });
+                bds.PrepareUpdates(BdItem.InventarioBd);
+                bds.Run();
+                bds.CloseUpdates(BdItem.InventarioBd);
+                var admin = s.Admin();
+                int ano = DateTime.Today.Year;
+                Assert.Equal(ano, (int)admin.Get("api/ano/ativo").Json()["ano"]);
+
+                // The starting catalogue gives an asset its useful life: 900.00 over 3 years is 25.00 a month.
+                int computadores = (int)admin.Get("api/classificacao").Json().Single(c => (string)c["classificacao"] == "106.02.01 - Computadores")["pk_ClassificacaoInventario"];
+                string nome = Unico("Portatil");
+                Assert.Equal("Processado com Sucesso", admin.Enviar("POST", "api/cadastro", new
+                {
+                    Nome = nome, Classificacao = "106.02.01 - Computadores", Fk_ClassificacaoInventario = computadores, DataStr = ano + "-01-10", Ceconomica = "07.01.08", Cfuncional = "0.9.5",
+                    Aquisicao = new { Fk_CodAquisicao = 1, Fk_TipoDespesaAquisicao = 1, Valor = 900 }
+                }).Texto());
+                int pk = (int)admin.Get("api/cadastro?search=" + nome).Json().Single()["pk_Inventario"];
+                var linhas = admin.Get("api/cadastro/" + pk).Json()["lstAmortizacao"];
+                Assert.All(linhas, l => Assert.Equal(3, (int)l["vidaUtil"]));
+                Assert.Equal(25, (double)linhas[1]["valorAmortizacao"]);
+                Assert.Equal("Processado com Sucesso", admin.Enviar("POST", "api/inventarioalteracao",
+                    new { Fk_Inventario = pk, Fk_CodAlteracao = 1, Data = ano + "-01-20", ValorAlteracao = 300, VidaUtil = 2 }).Texto());
+            }
+            finally
+            {
+                SQL.X(BdItem.InventarioBd, "DELETE FROM I_Ano; INSERT INTO I_Ano SELECT * FROM t_anos; DROP TABLE t_anos; " +
+                    "UPDATE I_Configuracao SET Fk_Ano = NULLIF(@P, 0) WHERE Pk_Configuracao = 1", SQL.Parameter("P", selecionado is DBNull ? 0 : Convert.ToInt32(selecionado)));
+            }
+        }
+
+        [Fact]
         public void AnosAbrirAtivarEEncerrar()
         {
             var admin = s.Admin();

@@ -393,6 +393,24 @@ INSERT INTO I_TipoDespesaAquisicao (Pk_TipoDespesaAquisicao, Descricao) VALUES
     (4, 'Despesas de compra incluídas')
 ON CONFLICT DO NOTHING;
 
+-- A starting classification catalogue, only on a database that has none: class headers (Tipo 00),
+-- type headers (Bem 00) and items with their useful life and rate (ClassificacaoController lists
+-- "Classe.Tipo.Bem - ..."; ExportacaoDados routes 2… to vehicles). The school extends or replaces it.
+INSERT INTO I_ClassificacaoInventario (Classe, Tipo, Bem, Designacao, Classificacao, VidaUtil, TaxaAmortizacao)
+SELECT * FROM (VALUES
+    ('106', '00', '00', 'Equipamento básico', '106.00.00', 0::float8, 0::float8),
+    ('106', '01', '00', 'Mobiliário', '106.01.00', 0, 0),
+    ('106', '01', '01', 'Mesas e secretárias', '106.01.01', 8, 12.5),
+    ('106', '01', '02', 'Cadeiras', '106.01.02', 8, 12.5),
+    ('106', '02', '00', 'Equipamento informático', '106.02.00', 0, 0),
+    ('106', '02', '01', 'Computadores', '106.02.01', 3, 33.33),
+    ('106', '02', '02', 'Impressoras', '106.02.02', 4, 25),
+    ('2', '00', '00', 'Equipamento de transporte', '2.00.00', 0, 0),
+    ('2', '01', '00', 'Viaturas', '2.01.00', 0, 0),
+    ('2', '01', '01', 'Viaturas ligeiras', '2.01.01', 4, 25)
+) AS c (Classe, Tipo, Bem, Designacao, Classificacao, VidaUtil, TaxaAmortizacao)
+WHERE NOT EXISTS (SELECT 1 FROM I_ClassificacaoInventario);
+
 -- New rows of the seeded tables take keys after the fixed ones.
 SELECT setval(pg_get_serial_sequence('i_configetiquetas', 'pk_configetiquetas'), (SELECT COALESCE(MAX(PK_ConfigEtiquetas), 1) FROM I_ConfigEtiquetas));
 SELECT setval(pg_get_serial_sequence('i_estado', 'pk_estado'), (SELECT COALESCE(MAX(PK_Estado), 1) FROM I_Estado));
