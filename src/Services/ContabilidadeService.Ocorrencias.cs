@@ -6,13 +6,11 @@ namespace Dradetix.Services
     public partial class ContabilidadeService
     {
         /// <summary>
-        /// True when the school works with the accounting program (the appSetting
-        /// UsarSemProgramaContabilidade) and its database holds an economic year.
+        /// True when the accounting database holds an economic year. Whether the school works
+        /// with the accounting program (the appSetting UsarSemProgramaContabilidade) is asked apart.
         /// </summary>
         public bool TemContabilidade()
         {
-            if (!Helpers.ApplicationHelper.UsaProgramaContabilidade())
-                return false;
             try
             {
                 return SQL.Q(BdItem.Contabilidade, "SELECT 1 FROM D_AnoEconomico", SQL.EmptyParam).Rows.Count > 0;

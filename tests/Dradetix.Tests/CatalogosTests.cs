@@ -282,6 +282,24 @@ namespace Dradetix.Tests
         }
 
         [Fact]
+        public void PlanoSNCSemProgramaDeContabilidade()
+        {
+            // A school without the accounting program saves its own chart; an asset's form lists the
+            // accounts of the asset's year once that year is in the accounting data.
+            int bem2033 = Inteiro("INSERT INTO I_Inventario (Nome, Data) VALUES ('Quadro', '2033-03-01') RETURNING Pk_Inventario");
+            int bem2034 = Inteiro("INSERT INTO I_Inventario (Nome, Data) VALUES ('Quadro', '2034-03-01') RETURNING Pk_Inventario");
+            SQL.X(BdItem.Contabilidade, "INSERT INTO D_AnoEconomico (Ano, Ativo) VALUES (2033, 0)", SQL.EmptyParam);
+            var c = s.Admin();
+            ComDefinicao("true", () =>
+            {
+                Assert.Equal("Processado com Sucesso",
+                    c.Enviar("POST", "api/SNC/contabilidade/plano/gravarConta", new { AnoEconomico = 2033, ContaSNC = "43313", Descricao = "Quadros", Ativa = true }).Texto());
+                Assert.Equal(new[] { "43313" }, c.Get("api/SNC/contabilidade/plano/" + bem2033).Json().Select(x => (string)x["contaSNC"]).ToArray());
+                Assert.StartsWith("O ano económico 2034 ainda não está aberto", c.Get("api/SNC/contabilidade/plano/" + bem2034).Texto());
+            });
+        }
+
+        [Fact]
         public void EntidadesCriarAlterarEApagar()
         {
             var c = s.Admin();
