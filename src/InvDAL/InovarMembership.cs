@@ -84,11 +84,15 @@ namespace InvDAL
             return dt.Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r[0]), r => new[] { Convert.ToInt32(r[1]), Convert.ToInt32(r[2]) });
         }
 
+        /// <summary>
+        /// The callers hand the e-mail escaped for SQL written as text (Utils.SQLEscapeString); it is
+        /// bound as a parameter, so it is stored as typed.
+        /// </summary>
         public static MembershipUser CreateUser(string login, string password, string email)
         {
             SQL.X(BdItem.AccessControl,
                 "INSERT INTO Utilizadores (Login, PasswordHash, Email, Nome, CriadoEm, Ativo) VALUES (@Login, @Hash, @Email, '', now(), 1)",
-                SQL.Parameter("Login", login), SQL.Parameter("Hash", HashPassword(password)), SQL.Parameter("Email", email ?? ""));
+                SQL.Parameter("Login", login), SQL.Parameter("Hash", HashPassword(password)), SQL.Parameter("Email", (email ?? "").Replace("''", "'")));
             return GetUser(login);
         }
 

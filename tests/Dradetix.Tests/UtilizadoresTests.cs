@@ -41,11 +41,14 @@ namespace Dradetix.Tests
         public void CriarEntrarAlterarEApagarUtilizador()
         {
             var admin = s.Admin();
-            Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/utilizador", NovoUtilizador("ana", "segredo1", "Gestor")).StatusCode);
+            var nova = JObject.FromObject(NovoUtilizador("ana", "segredo1", "Gestor"));
+            nova["Email"] = "ana.o'neil@escola.pt";
+            Assert.Equal(HttpStatusCode.OK, admin.Enviar("POST", "api/utilizador", nova).StatusCode);
             Assert.True((bool)s.Cliente(null, "ana", "segredo1").Get("api/login").Json()["autenticado"]);
             int pk = Pk("ana");
             var ana = admin.Get("api/utilizador").Json().First(u => (int)u["pK_Utilizador"] == pk);
             Assert.Equal("Gestor", (string)ana["nomesPerfisAssociados"]);
+            Assert.Equal("ana.o'neil@escola.pt", (string)ana["email"]);
 
             var alteracao = new
             {
