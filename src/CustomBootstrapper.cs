@@ -111,6 +111,8 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
     /// </summary>
     protected override void ApplicationStartup(Nancy.TinyIoc.TinyIoCContainer container, IPipelines pipelines)
     {
+        // Numbers and dates are read and written in the Portuguese format, whatever the machine's locale.
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("pt-PT");
         Elmah.ServiceCenter.Current = ElmahServiceProviderQueryHandler;
         // InovarMais Core para connection strings 
         SQL.SetConnectionString(BdItem.InventarioBd, SubSonic.DataService.GetInstance("Inventario").DefaultConnectionString);

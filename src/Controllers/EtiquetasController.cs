@@ -193,8 +193,8 @@ namespace Dradetix.Controllers
             string final = conf.final;
 
             string legenda = conf.legenda;
-            string lp = conf.lp;
-            string ev = conf.ev;
+            string lp = conf.lp?.Replace(".", ",");
+            string ev = conf.ev?.Replace(".", ",");
             string est = conf.est;
             string rp = conf.rp;
             bool uep = conf.uep;

@@ -5,11 +5,11 @@ namespace Dradetix.Services
 {
     public static partial class Utils
     {
-        /// <summary>True for a whole number, with an optional sign.</summary>
+        /// <summary>True for a number, whole or decimal in the program's culture ("7,5"), with an optional sign.</summary>
         public static bool IsNumber(string valor)
         {
-            long n;
-            return long.TryParse(valor, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out n);
+            decimal n;
+            return decimal.TryParse(valor, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out n);
         }
 
         /// <summary>True when the text begins with a date in that format (a time part may follow, as in "2024-05-01T00:00:00").</summary>

@@ -174,8 +174,8 @@ namespace Dradetix.Tests
 
             var l = Get("api/contabilidade/aquisicaobens/validapoc/2032")["dados"].Select(x => (string)x).ToList();
             Assert.DoesNotContain(l, x => x.Contains(igual));
-            Assert.Contains("SNC 43 - A Conta " + diferente + ", tem no inventário o valor 1000.00 e na contabilidade 900.00", l);
-            Assert.Contains("SNC 44 - A Conta " + soContab + ", com valor 70.00 não existe nos 'Bens' do inventário", l);
+            Assert.Contains("SNC 43 - A Conta " + diferente + ", tem no inventário o valor 1000,00 e na contabilidade 900,00", l);
+            Assert.Contains("SNC 44 - A Conta " + soContab + ", com valor 70,00 não existe nos 'Bens' do inventário", l);
             Assert.Contains(l, x => x.StartsWith("SNC 43 - O valor total no inventário das contas 43 em 2032"));
         }
 
@@ -191,8 +191,8 @@ namespace Dradetix.Tests
 
             Lancamento(2010, "2010-04-30", "4236", 20, 0, "AQUISICAOBENS");
             var l = Get("api/contabilidade/aquisicaobens/validapoc/2010")["dados"].Select(x => (string)x).ToList();
-            Assert.Equal("AQUIS. - O Valor total no inventário das contas 42 é de 1500.0000 (valor total da conta 42) e na contabilidade é de 1520.0000", l[0]);
-            Assert.Contains("AQUIS. - A Conta 4236, tem um valor total de 1520.0000", l);
+            Assert.Equal("AQUIS. - O Valor total no inventário das contas 42 é de 1500,0000 (valor total da conta 42) e na contabilidade é de 1520,0000", l[0]);
+            Assert.Contains("AQUIS. - A Conta 4236, tem um valor total de 1520,0000", l);
         }
 
         [Fact]
@@ -219,8 +219,8 @@ namespace Dradetix.Tests
             }
             var l = Get("api/contabilidade/amortizacoesmes/validar/2033/1/3")["dados"].Select(x => (string)x).Where(x => x.StartsWith("Nº Inv. " + num + ",")).ToList();
             Assert.Equal(2, l.Count);
-            Assert.Contains(l, x => x.Contains("mês 2,") && x.EndsWith("tem valor amortiz. 12.5000, e na contabilidade está como 12.0000"));
-            Assert.Contains(l, x => x.Contains("mês 3,") && x.EndsWith("e na contabilidade está como 0.0000"));
+            Assert.Contains(l, x => x.Contains("mês 2,") && x.EndsWith("tem valor amortiz. 12,5000, e na contabilidade está como 12,0000"));
+            Assert.Contains(l, x => x.Contains("mês 3,") && x.EndsWith("e na contabilidade está como 0,0000"));
         }
 
         [Fact]
@@ -305,7 +305,7 @@ namespace Dradetix.Tests
             Linha(d, "2038-02-15", 0, 210, "Abate");
             Abate(d, "2038-02-15", 1);
             var dif = Get("api/contabilidade/ValidaAbateComDiferencas/2038", chave)["dados"].Select(x => (string)x).ToList();
-            Assert.Contains("Nº Inv. " + NumInv(d) + ", abatido em 15-02-2038 com o valor líquido 210.00, e a última amortização (31-01-2038) deixa o valor líquido 200.00", dif);
+            Assert.Contains("Nº Inv. " + NumInv(d) + ", abatido em 15-02-2038 com o valor líquido 210,00, e a última amortização (31-01-2038) deixa o valor líquido 200,00", dif);
             Assert.DoesNotContain(dif, x => x.StartsWith("Nº Inv. " + NumInv(a) + ","));
         }
 

@@ -287,29 +287,32 @@ namespace Dradetix.Tests
             var c = NovoBem("Etiqueta C");
             NovoBem("Fora do intervalo");
             string tk = s.Atk();
-            var r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&uep=true&legenda=1&al=30&lp=60&inicial=" + a.NumInventario + "&Final=" + c.NumInventario + "&tamanhoTexto_pt=8");
+            var r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&uep=true&legenda=1&al=30&lp=65.5&ev=4.5&inicial=" + a.NumInventario + "&Final=" + c.NumInventario + "&tamanhoTexto_pt=7.5");
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
             Assert.Equal("application/pdf", r.Content.Headers.ContentType.MediaType);
             Assert.Contains("Etiquetas.pdf", r.Content.Headers.ContentDisposition.ToString());
             var pdf = Bytes(r);
-            // One label a page, each page the size of a label (60 x 30 mm).
+            // One label a page, each page the size of a label (65.5 x 30 mm).
             Assert.Equal(3, Paginas(pdf));
             using (var doc = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import))
             {
-                Assert.Equal(60, Math.Round(doc.Pages[0].Width.Millimeter));
+                Assert.Equal(65.5, Math.Round(doc.Pages[0].Width.Millimeter, 1));
                 Assert.Equal(30, Math.Round(doc.Pages[0].Height.Millimeter));
             }
 
             // The layout printed is kept as the label settings.
             var conf = s.Cliente().Get("api/etiquetas/config").Json();
             Assert.Equal(30, (double)conf["altura"]);
-            Assert.Equal(60, (double)conf["larguraPagina_mm"]);
-            Assert.Equal(8, (double)conf["tamanhoTexto_pt"]);
+            Assert.Equal(65.5, (double)conf["larguraPagina_mm"]);
+            Assert.Equal(4.5, (double)conf["espacamentoVertical"]);
+            Assert.Equal(7.5, (double)conf["tamanhoTexto_pt"]);
             Assert.True((bool)conf["legendaNoCodigo"]);
 
             // Several columns go on one sheet.
-            r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&c=3&lp=60&inicial=" + a.NumInventario + "&Final=" + c.NumInventario);
+            r = s.Cliente().Get("api/etiquetas?tk=" + tk + "&c=3&lp=60&inicial=" + a.NumInventario + "&Final=" + c.NumInventario + "&tamanhoTexto_pt=x");
             Assert.Equal(1, Paginas(Bytes(r)));
+            // A value that is not a number gives the default text size.
+            Assert.Equal(5.67, (double)s.Cliente().Get("api/etiquetas/config").Json()["tamanhoTexto_pt"]);
         }
 
         [Fact]
