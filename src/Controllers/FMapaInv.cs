@@ -21,6 +21,7 @@ using NPOI.POIFS.FileSystem;
 using NPOI.HSSF.UserModel;
 
 using Relatorios.Inventario;
+using InovarMais.Reporting;
 using ManageExcel;
 using NPOI.SS.Formula.Functions;
 
@@ -94,9 +95,7 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Erro. Relatório Nulo", null, HttpStatusCode.BadRequest);
             }
 
-            // The file is always a spreadsheet because Processa always returns CriarExcel output.
-            // When the xls flag is not "1", the response is still named FInventario.pdf and typed
-            // application/pdf.
+            // When the xls flag is not "1", Processa gives the sheet as PDF.
             var response = new Response();
             string nomeFicheiro = "FInventario.pdf";
             response.ContentType = "application/pdf";
@@ -134,8 +133,7 @@ namespace Dradetix.Controllers
             string nomeEscola = config.NomeEscola;
             string nomeEntidade = "";
 
-            // Zero means no entity was given, so the entity name lookup is skipped. This name, the
-            // school name and dados are not used in the output that is built here.
+            // Zero means no entity was given, so the entity name lookup is skipped.
             if (Nent > 0)
             {
                 I_Entidade entidade = svcInv.CarregaEntidadePorPk(Nent);
@@ -150,8 +148,15 @@ namespace Dradetix.Controllers
             // other in the sheet. A null Localizacao sorts first under the default string
             // comparer.
             lista = lista.OrderBy(x => x.Localizacao).ToList();
-            
-            return CriarExcel(lista);
+
+            if (excel)
+                return CriarExcel(lista);
+
+            dados.NomeEscola = nomeEscola;
+            dados.NomeEntidade = nomeEntidade;
+            foreach (CInventario item in lista)
+                dados.ListaBens.Add(new FichaInventario.Dados.Bem { Quantidade = item.QuantidadeExistente, Descricao = item.Nome, Localizacao = item.Localizacao, Classificacao = item.Classificacao });
+            return new FichaInventario(dados).ToPDF();
         }
 
         public byte[] CriarExcel(List<CInventario> Lista)

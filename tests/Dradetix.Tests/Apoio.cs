@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Dradetix.Tests
@@ -135,6 +136,30 @@ namespace Dradetix.Tests
             Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
             using (var m = new MemoryStream(pdf))
                 return PdfReader.Open(m, PdfDocumentOpenMode.Import).PageCount;
+        }
+
+        /// <summary>The text lines a PDF of the report renderer shows: each text run read through its font's ToUnicode map.</summary>
+        public static string[] TextoPdf(byte[] pdf)
+        {
+            var linhas = new System.Collections.Generic.List<string>();
+            using (var m = new MemoryStream(pdf))
+                foreach (PdfSharpCore.Pdf.PdfPage pagina in PdfReader.Open(m, PdfDocumentOpenMode.ReadOnly).Pages)
+                {
+                    var letras = pagina.Resources.Elements.GetDictionary("/Font");
+                    var mapas = letras.Elements.Keys.ToDictionary(k => k, k => Regex.Matches(Encoding.ASCII.GetString(
+                        letras.Elements.GetDictionary(k).Elements.GetDictionary("/ToUnicode").Stream.UnfilteredValue), "<(\\w{4})><\\w{4}><(\\w{4})>")
+                        .Cast<Match>().ToDictionary(x => x.Groups[1].Value, x => (char)Convert.ToInt32(x.Groups[2].Value, 16)));
+                    string letra = null;
+                    foreach (Match x in Regex.Matches(Encoding.ASCII.GetString(pagina.Contents.CreateSingleContent().Stream.UnfilteredValue), "(/F\\d+) [\\d.]+ Tf|<([0-9A-F\\s]+)> Tj"))
+                    {
+                        string hex = Regex.Replace(x.Groups[2].Value, "\\s", "");
+                        if (x.Groups[1].Success)
+                            letra = x.Groups[1].Value;
+                        else
+                            linhas.Add(string.Concat(Enumerable.Range(0, hex.Length / 4).Select(i => mapas[letra][hex.Substring(i * 4, 4)])));
+                    }
+                }
+            return linhas.ToArray();
         }
 
         /// <summary>Runs with the appSetting UsarSemProgramaContabilidade ("true": no accounting program) set to the value, then restores it.</summary>
