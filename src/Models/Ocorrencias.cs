@@ -8,19 +8,11 @@ namespace Dradetix.Models
     public class Ocorrencias
     {
         /// <summary>
-        /// The incident search. Every field is optional; null means no filter on that field.
+        /// The incident search: the maintenance plan search's fields, with the state and the place.
+        /// Every field is optional; null means no filter on that field.
         /// </summary>
-        public class FiltroPesquisa
+        public class FiltroPesquisa : PlanoManutencao.FiltroPesquisa
         {
-            public int? FkResponsavel { get; set; }
-            public int? RegistosPorPagina { get; set; }
-            public DateTime? DataInferiorDesde { get; set; }
-            public string TextoProcura { get; set; }
-            public int? NinvInicial { get; set; }
-            public int? NinvFinal { get; set; }
-            public string DataInicialStr { get; set; }
-            public string DataFinalStr { get; set; }
-            public string Gestor { get; set; }
             public int? IdEstado { get; set; }
             public string Local { get; set; }
         }
