@@ -25,6 +25,8 @@ namespace Dradetix.Helpers
 
             // Two concurrent misses may both run the factory; only one value is kept.
             var value = factory();
+            if (value == null)
+                return null;
             var policy = new CacheItemPolicy { SlidingExpiration = slidingExpiry };
 
             // AddOrGetExisting handles the race where two concurrent requests

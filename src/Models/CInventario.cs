@@ -738,6 +738,7 @@ namespace Dradetix.Models
             double Valor = 0;
 
             if (LstAmortizacao == null) { return -1; }
+            if (LstAlteracao == null) { return 0; }
             var DataUlt = new DateTime(Ano,12,31);
             if (Tipo == 2)
             {
@@ -768,6 +769,7 @@ namespace Dradetix.Models
             decimal Valor = 0;
 
             if (LstAmortizacao == null) { return -1; }
+            if (LstAlteracao == null) { return 0; }
             int DiasNoMes = DateTime.DaysInMonth(Ano, Mes);
             var DataUlt = new DateTime(Ano, Mes, DiasNoMes);
             if (Tipo == 2)

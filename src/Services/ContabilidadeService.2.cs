@@ -54,6 +54,7 @@ namespace Dradetix.Services
             I_CentroCustos.Columns.CodNivel4,
             I_CentroCustos.Columns.CodNivel5,
             I_CentroCustos.Columns.IdEscola,
+            I_CentroCustos.Columns.AnoLetivo,
             I_CentroCustos.Columns.Percentagem).From(I_Inventario.Schema).
             InnerJoin(I_InventarioAquisicao.Fk_InventarioColumn, I_Inventario.Pk_InventarioColumn).
             InnerJoin(I_CentroCustos.FK_InventarioColumn, I_Inventario.Pk_InventarioColumn).BuildSqlStatement();

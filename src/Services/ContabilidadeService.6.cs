@@ -68,7 +68,9 @@ namespace Dradetix.Services
                     continue;
                 }
 
-                if (!lstContas.ContainsKey(codigoConta))
+                // The account may come formatted ("42.3.6#OI#Nº 35", "42.6.1 Equipamento"): the
+                // plan is keyed by the code before '#' or a space, without dots.
+                if (!lstContas.ContainsKey(codigoConta.Split('#', ' ')[0].Replace(".", "")))
                 {
                     // Utiliza uma conta inválida…
                     var cinfo = new CInfo

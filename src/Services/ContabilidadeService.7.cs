@@ -179,7 +179,7 @@ namespace Dradetix.Services
                 {
                     tmp2.Add(item2, new AmortizacaoCorrente(FkInventario, NumInventario, MesCorrente, temAmort, Ano, Mes, "", ""));
                 }
-                if (!tmp.ContainsKey(item2))
+                if (!tmp.ContainsKey(item2) && !lstTuple.Contains(item2))
                 {
                     lstTuple.Add(item2);
                 }

@@ -422,10 +422,8 @@ namespace Dradetix.Services
                 if (((decimal)Linha.ValorLiquido + Diferenca) < 0)
                 {
                     Linhas.ForEach(x => x.ValorLiquido = 0);
-                    // The abate variants put the total on the first entry of Linhas in this
-                    // fallback, whatever its CodNivel5, whereas the amortization variants use the
-                    // first line with a CN5.
-                    Linhas[0].ValorLiquido = (double)ValorTotal;
+                    // As in the amortization variants, the total goes to the first line with a CN5.
+                    LstEncontradas[0].ValorLiquido = (double)ValorTotal;
                     return;
                 }
                 Linha.ValorLiquido = Utils.Arrendonda2casas(Linha.ValorLiquido + (double)Diferenca);
@@ -465,7 +463,7 @@ namespace Dradetix.Services
                 if (((decimal)Linha.AmortMesAnterior + Diferenca) < 0)
                 {
                     Linhas.ForEach(x => x.AmortMesAnterior = 0);
-                    Linhas[0].AmortMesAnterior = (double)ValorTotal;
+                    LstEncontradas[0].AmortMesAnterior = (double)ValorTotal;
                     return;
                 }
                 Linha.AmortMesAnterior = Utils.Arrendonda2casas(Linha.AmortMesAnterior + (double)Diferenca);
@@ -505,7 +503,7 @@ namespace Dradetix.Services
                 if (((decimal)Linha.AmortAnoAnterior + Diferenca) < 0)
                 {
                     Linhas.ForEach(x => x.AmortAnoAnterior = 0);
-                    Linhas[0].AmortAnoAnterior = (double)ValorTotal;
+                    LstEncontradas[0].AmortAnoAnterior = (double)ValorTotal;
                     return;
                 }
                 Linha.AmortAnoAnterior = Utils.Arrendonda2casas(Linha.AmortAnoAnterior + (double)Diferenca);

@@ -25,8 +25,8 @@ namespace Dradetix.Services
         {
             InvService is0 = new InvService();
             // Loads the inventory as it stands today. The cut to the chosen month is applied
-            // afterwards, and only to the depreciation rows at the next steps, so every sheet
-            // built later sees the trimmed lists.
+            // afterwards, and only to the depreciation rows and the disposals at the next steps,
+            // so every sheet built later sees the trimmed lists.
             this.LstBens = is0.CarregaInventario(true, System.DateTime.Today, true, true, true, new List<int>(), false);
             // This is the last calendar day of the chosen month, so the whole month counts. For
             // example, 2024 and 2 give 29 Feb 2024. A month outside 1..12 makes DaysInMonth or the
@@ -42,6 +42,9 @@ namespace Dradetix.Services
                 // the remaining first row as the initial life and rate, and the remaining last row
                 // as the current state, so the cut must happen before any sheet is built.
                 objInv.LstAmortizacao.RemoveAll((CAmortizacaoInventario x) => x.Data > DataFinal);
+                // A disposal after the chosen month had not happened yet at its end.
+                if (objInv.Abate != null && objInv.Abate.Data > DataFinal)
+                    objInv.Abate = new CInventarioAbate();
             }
             // Both lookup tables must be loaded before the sheet methods run. Codes missing from
             // these tables are exported as empty text.
@@ -54,14 +57,15 @@ namespace Dradetix.Services
             this._lstViaturas = new List<CInventario>();
             this._lstTerrenos = new List<CInventario>();
             this._lstMoveis = new List<CInventario>();
-            // These are the prefixes that send an item to the land sheet. Some of them also start
-            // with "4", so land is tested before the buildings branch.
-            List<string> lstClassificacoesTerrenos = new List<string> { "3", "401.06", "401.07", "402.01" };
+            // These are the prefixes that send an item to the land sheet, without dots as the
+            // classification above. Some of them also start with "4", so land is tested before the
+            // buildings branch.
+            List<string> lstClassificacoesTerrenos = new List<string> { "3", "40106", "40107", "40201" };
             // These prefixes are already taken by the earlier branches. So in practice the last
             // branch sends to movable goods every item not routed elsewhere.
-            List<string> lstClassifIgnorarMoveis = new List<string> { "2", "4", "106.05", "101.02", "3" };
+            List<string> lstClassifIgnorarMoveis = new List<string> { "2", "4", "10605", "10102", "3" };
             // The order of the tests decides where an item goes, and each item lands in at most
-            // one list. For example, "401.06" goes to land and never to buildings, and any "2..."
+            // one list. For example, "40106" goes to land and never to buildings, and any "2..."
             // goes to vehicles.
             foreach (CInventario objInv in this.LstBens)
             {
@@ -72,11 +76,11 @@ namespace Dradetix.Services
                 {
                     this._lstMoveis.Add(objInv);
                 }
-                else if (str.StartsWith("101.02"))
+                else if (str.StartsWith("10102"))
                 {
                     this._lstIncorporeos.Add(objInv);
                 }
-                else if (str.StartsWith("106.05"))
+                else if (str.StartsWith("10605"))
                 {
                     this._lstLivros.Add(objInv);
                 }
@@ -600,9 +604,9 @@ namespace Dradetix.Services
                 string DataInicioAquisicao = invE.Aquisicao.DataInicio != new DateTime(1900, 01, 01) ? invE.Aquisicao.DataInicio.ToString("yyyy-MM-dd") : "";
                 string DescrAquisicao = DcCodigoAquisicao.ContainsKey(invE.Aquisicao.Fk_CodAquisicao) ? DcCodigoAquisicao[invE.Aquisicao.Fk_CodAquisicao] : "";
 
-                // The values are positional. DescrAquisicao, TipoAquisicao and Quantidade land
-                // where their column in lstColunas sits, so inserting a header shifts every later
-                // value.
+                // The values are positional, so inserting a header shifts every later value.
+                // DescrAquisicao holds the acquisition code, the "Tipo aquisição"; TipoAquisicao is
+                // always empty.
                 dt.Rows.Add(new object[] {
                     invE.NumInventario,
                     invE.Nome,
@@ -621,9 +625,9 @@ namespace Dradetix.Services
                     "",
                     "",
                     DescrAquisicao,
-                    "",
-                    TipoAquisicao,
                     Quantidade,
+                    TipoAquisicao,
+                    "",
                     "",
                     DataUltimaAlteracao
                 } );
@@ -917,11 +921,11 @@ namespace Dradetix.Services
                     DataInicioAquisicao,
                     "", 
                     DescrAquisicao,
-                    UnidadeMedida,
-                    "",
-                    TipoAquisicao,
                     Quantidade,
+                    UnidadeMedida,
                     ChaveResponsavel,
+                    TipoAquisicao,
+                    "",
                     "",
                     "",
                     invL.RefMarca,
@@ -1053,11 +1057,11 @@ namespace Dradetix.Services
                     "", 
                     "", 
                     "", 
-                    "",
-                    "", 
-                    TipoAquisicao, 
                     Quantidade,
+                    "", 
                     ChaveResponsavel,
+                    TipoAquisicao, 
+                    "",
                     invM.RefMarca, 
                     invM.Modelo, 
                     "", 
@@ -1592,9 +1596,8 @@ namespace Dradetix.Services
                 // Data Inicio
                 string DataInicioAquisicao = invV.Aquisicao.DataInicio != new DateTime(1900, 01, 01) ? invV.Aquisicao.DataInicio.ToString("yyyy-MM-dd") : "";
                 string DescrAquisicao = DcCodigoAquisicao.ContainsKey(invV.Aquisicao.Fk_CodAquisicao) ? DcCodigoAquisicao[invV.Aquisicao.Fk_CodAquisicao] : "";
-                var unidMedida = 0;
-                // The values are placed by position, so idResponsavel, Quantidade and unidMedida
-                // land in the columns at those positions in lstColunas.
+                // The values are placed by position, so Quantidade and idResponsavel land in the
+                // columns at those positions in lstColunas; this sheet has no unit column.
                 dt.Rows.Add(new object[] {
                     invV.NumInventario,
                     invV.Nome,
@@ -1613,10 +1616,10 @@ namespace Dradetix.Services
                     DataInicioAquisicao,
                     "",
                     "",
-                    "",
-                    idResponsavel,
                     Quantidade,
-                    unidMedida,
+                    idResponsavel,
+                    "",
+                    "",
                     invV.RefMarca,
                     invV.Modelo,
                     "",
@@ -1662,26 +1665,27 @@ namespace Dradetix.Services
         }
 
         /// <summary>
-        /// Maps a classification to the asset type code written in the "Tipo Bem" column. The order
-        /// of tests matters: null gives 2, "106.05" gives 1, "2" gives 3, "101.02" gives 5, "4"
-        /// except the land prefixes gives 8, "3" or a land prefix gives 9, and anything else gives
-        /// 2. For example, "401.06" skips 8 and returns 9, while "401.01" returns 8.
+        /// Maps a classification, its dots ignored, to the asset type code written in the "Tipo Bem"
+        /// column. The order of tests matters: null gives 2, "10605" gives 1, "2" gives 3, "10102"
+        /// gives 5, "4" except the land prefixes gives 8, "3" or a land prefix gives 9, and anything
+        /// else gives 2. For example, "401.06" skips 8 and returns 9, while "401.01" returns 8.
         /// </summary>
         private int GetTipoBemPorClassificacao(string IniciaisClassif)
         {
             int num;
             List<string> stringList = new List<string>()
             {
-                "401.06",
-                "401.07",
-                "402.01"
+                "40106",
+                "40107",
+                "40201"
             };
+            IniciaisClassif = IniciaisClassif?.Replace(".", "");
             if (IniciaisClassif == null)
             {
                 num = 2;
                 return num;
             }
-            if (IniciaisClassif.StartsWith("106.05"))
+            if (IniciaisClassif.StartsWith("10605"))
             {
                 num = 1;
                 return num;
@@ -1691,7 +1695,7 @@ namespace Dradetix.Services
                 num = 3;
                 return num;
             }
-            else if (IniciaisClassif.StartsWith("101.02"))
+            else if (IniciaisClassif.StartsWith("10102"))
             {
                 num = 5;
                 return num;
@@ -1704,9 +1708,9 @@ namespace Dradetix.Services
             if (Utils.StartsWithAny(IniciaisClassif, new List<string>()
             {
                 "3",
-                "401.06",
-                "401.07",
-                "402.01"
+                "40106",
+                "40107",
+                "40201"
             }))
             {
                 num = 9;

@@ -43,11 +43,11 @@ namespace Dradetix.Services
             }
             if (Filtro != null && !string.IsNullOrEmpty(Filtro.TextoProcura))
             {
-                // A search text made only of digits is read as an inventory number, but only when
-                // no number range was given. In that case it does not also filter the description.
-                if (Filtro.TextoProcura.IsDigit() && Filtro.NinvInicial == null && Filtro.NinvFinal == null)
+                // A search text made only of digits, short enough for a number, is read as an
+                // inventory number, but only when no number range was given. In that case it does not also filter the description.
+                if (Filtro.TextoProcura.IsDigit() && int.TryParse(Filtro.TextoProcura, out int NumProcura) && Filtro.NinvInicial == null && Filtro.NinvFinal == null)
                 {
-                    Filtro.NinvInicial = Convert.ToInt32(Filtro.TextoProcura);
+                    Filtro.NinvInicial = NumProcura;
                 }
                 else
                 {
@@ -663,9 +663,9 @@ namespace Dradetix.Services
             if (Filtro != null && !string.IsNullOrEmpty(Filtro.TextoProcura))
             {
                 FiltroTextoProcuraParaRet = Filtro.TextoProcura;
-                if (Filtro.TextoProcura.IsDigit() && Filtro.NinvInicial == null && Filtro.NinvFinal == null)
+                if (Filtro.TextoProcura.IsDigit() && int.TryParse(Filtro.TextoProcura, out int NumProcura) && Filtro.NinvInicial == null && Filtro.NinvFinal == null)
                 {
-                    Filtro.NinvInicial = Convert.ToInt32(Filtro.TextoProcura);
+                    Filtro.NinvInicial = NumProcura;
                 }
                 else
                 {
@@ -1324,14 +1324,19 @@ namespace Dradetix.Services
         }
         public void RemovePlanoDeManutencao(int PkPlano)
         {
-            // Links between interventions and items are deleted first, then the interventions,
-            // then the plan, so no row is left pointing at a removed parent.
+            // Links between interventions and items and the interventions' attachments are deleted
+            // first, then the interventions, then the plan's items and the plan, so no row is left
+            // pointing at a removed parent.
             string sql = "DELETE Interv FROM " + Tables.I_IntervencoesInventario + " Interv"+
                                             " INNER JOIN "+Tables.I_PlanoManutIntervencoes+" ON "+ I_PlanoManutIntervencoes.PK_PlanoManutIntervencoesColumn.QualifiedName+"=Interv."+ I_IntervencoesInventario.Columns.Fk_PlanoManutIntervencoes+
                                             " WHERE "+I_PlanoManutIntervencoes.FK_PlanoManutencaoColumn.QualifiedName+"=@PkPlano ";
             SQL.X(SQL.InvBD, sql, SQL.Parameter("PkPlano", PkPlano));
+            sql = "DELETE FROM " + Tables.I_AnexoIntervencoes + " WHERE " + I_AnexoIntervencoes.Columns.FK_PlanoManutIntervencoes + " IN (SELECT " + I_PlanoManutIntervencoes.Columns.PK_PlanoManutIntervencoes +
+                " FROM " + Tables.I_PlanoManutIntervencoes + " WHERE " + I_PlanoManutIntervencoes.Columns.FK_PlanoManutencao + "=@PkPlano) ";
+            SQL.X(SQL.InvBD, sql, SQL.Parameter("PkPlano", PkPlano));
             sql = "DELETE FROM " + Tables.I_PlanoManutIntervencoes + " WHERE " + I_PlanoManutIntervencoes.Columns.FK_PlanoManutencao + "=@PkPlano ";
             SQL.X(SQL.InvBD, sql, SQL.Parameter("PkPlano", PkPlano));
+            I_ManutencaoInventario.Delete(I_ManutencaoInventario.Columns.Fk_PlanoManutencao, PkPlano);
             I_PlanoManutencao.Delete(PkPlano);
         }
         public List<Dradetix.Models.PlanoIntervencoes.BensAssociados> GetBensAssociadosPlanoIntervencao(int IdPlanoManutIntervencoes)
@@ -1432,9 +1437,11 @@ namespace Dradetix.Services
         }
         public void RemovePlanoDeManutencaoIntervencao(int PkPlanoIntervencao)
         {
-            I_PlanoManutIntervencoes.Delete(PkPlanoIntervencao);
-            // The intervention is deleted first, then its attachments, by intervention id.
+            // Its attachments and its links to items are deleted first, by intervention id, then
+            // the intervention.
             I_AnexoIntervencoes.Delete(I_AnexoIntervencoes.Columns.FK_PlanoManutIntervencoes, PkPlanoIntervencao);
+            I_IntervencoesInventario.Delete(I_IntervencoesInventario.Columns.Fk_PlanoManutIntervencoes, PkPlanoIntervencao);
+            I_PlanoManutIntervencoes.Delete(PkPlanoIntervencao);
         }
         public bool ExisteOcorrenciaDetalhes(int PkOcorrencia)
         {

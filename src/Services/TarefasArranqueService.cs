@@ -76,10 +76,10 @@ namespace Dradetix.Services
                 string NomeTarefa = "DRADETIX_SNC_2017_2018_V4";
                 if (!TarefaExiste(NomeTarefa))
                 {
-                    // The name is saved before the work, so if the work throws the task is still
-                    // marked as done and will not run again; the error only goes to the log.
-                    GravaTarefa(NomeTarefa);
+                    // The name is saved after the work, so a task that throws runs again at the
+                    // next start.
                     ctSNC.ProcessaEquivalenciaDRADETIX_SNC();
+                    GravaTarefa(NomeTarefa);
                     log.RegistarLog("Tarefas Arranque", 0, NomeTarefa, "Executado com sucesso", Utilizador);
                 }
             }
@@ -108,31 +108,31 @@ namespace Dradetix.Services
                 // refer to "Gestor" and "Responsável" by name.
                 if (!TarefaExiste(NomeTarefa))
                 {
-                    GravaTarefa(NomeTarefa);                    
                     Utils.CriaPerfil("Gestor", new List<string>() { "Menu Utilizadores", "Acesso Menus" });                    
                     Utils.CriaPerfil("Responsável", new List<string>() { "Menu Utilizadores", "Acesso Menus", "Menu de Dados Gerais" });
                     Utils.AdicionaMenuPerfis(10, "Menu gestão", new List<string>() { "Supervisor", "Gestor", "Responsável" });
                     Utils.AdicionaMenuPerfis(11, "Menu manutenção", new List<string>() { "Supervisor", "Gestor", "Responsável" });                    
                     Utils.AtualizaAcessosMenuPerfil(2, "Menu de Dados Gerais", new List<string>() { "Responsável" }, true, true, true, false);
                     Utils.AtualizaAcessosMenuPerfil(6, "Menu Configurações", new List<string>() { "Gestor" }, false, false, false, true);
+                    GravaTarefa(NomeTarefa);
                     log.RegistarLog("Tarefas Arranque", 0, NomeTarefa, "Executado com sucesso", Utilizador);
                 }
 
                 NomeTarefa = "DRADETIX_CRIAPERFIL_GESTOR_RESPONSAVEL_V4";                
                 if (!TarefaExiste(NomeTarefa))
                 {
-                    GravaTarefa(NomeTarefa);
                     Utils.AtualizaAcessosMenuPerfil(6, "Menu Tabelas", new List<string>() { "Gestor" }, false, false, false, true);
+                    GravaTarefa(NomeTarefa);
                     log.RegistarLog("Tarefas Arranque", 0, NomeTarefa, "Executado com sucesso", Utilizador);
                 }
 
                 // Once any task throws, the tasks after it in this method are skipped for this
-                // call.
+                // call; a task's name is saved only after its work, so they run at the next call.
                 NomeTarefa = "DRADETIX_CRIAPERFIL_ADMINISTRATIVO";
                 if (!TarefaExiste(NomeTarefa))
                 {
-                    GravaTarefa(NomeTarefa);
                     Utils.CriaPerfil("Administrativo", new List<string>() { "Menu Utilizadores", "Acesso Menus" });
+                    GravaTarefa(NomeTarefa);
                     log.RegistarLog("Tarefas Arranque", 0, NomeTarefa, "Executado com sucesso", Utilizador);
                 }
             }

@@ -209,7 +209,10 @@ namespace Dradetix.Tests
         public void ExportacaoSIC()
         {
             int movel = Bem(Unico("Secretária"), "2023-01-15", null);
-            int edificio = Bem(Unico("Pavilhão"), "2023-01-15", "4.02.01");
+            int edificio = Bem(Unico("Pavilhão"), "2023-01-15", "401.01");
+            int incorporeo = Bem(Unico("Licença"), "2023-01-15", "101.02.01"), livro = Bem(Unico("Livro"), "2023-01-15", "106.05.01");
+            int viatura = Bem(Unico("Carrinha"), "2023-01-15", "2.01.01");
+            Inteiro("INSERT INTO I_InventarioAbate (Fk_Inventario, Fk_CodAbate, Data) VALUES (@P, 1, '2024-07-01') RETURNING Pk_InventarioAbate", "P", movel);
             var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "data", JsonConvert.SerializeObject(new { Ano = 2024, Mes = 6 }) } });
             var r = inovar.PostAsync("api/auxilio/exporta/SICEstrDados", form).Result;
             Assert.Equal("SIC_EstrDados.zip", r.Content.Headers.ContentDisposition.FileName.Trim('"'));
@@ -225,10 +228,16 @@ namespace Dradetix.Tests
                     return Enumerable.Range(0, sh.LastRowNum + 1).Select(i => sh.GetRow(i)).Where(x => x != null)
                         .Select(x => Enumerable.Range(0, x.LastCellNum).Select(j => x.GetCell(j)?.StringCellValue ?? "").ToArray()).ToList();
                 };
-                // An asset without classification is movable; one under 4 is a building.
+                // An asset without classification is movable; one under 4 is a building; the
+                // quantity goes to its own column on each sheet.
                 Assert.Equal("Nº Inventário", folha("SIC_EstruDados_Moveis")[0][0]);
-                Assert.Contains(folha("SIC_EstruDados_Moveis"), x => x[0] == NumInv(movel).ToString());
-                Assert.Contains(folha("SIC_EstruDados_Edificios"), x => x[0] == NumInv(edificio).ToString() && x[2] == "40201");
+                Assert.Contains(folha("SIC_EstruDados_Moveis"), x => x[0] == NumInv(movel).ToString() && x[19] == "0" && x[22] == "");
+                Assert.Contains(folha("SIC_EstruDados_Edificios"), x => x[0] == NumInv(edificio).ToString() && x[2] == "40101");
+                Assert.Contains(folha("SIC_EstruDados_Incorporeos"), x => x[0] == NumInv(incorporeo).ToString() && x[16] == "01" && x[17] == "0");
+                Assert.Contains(folha("SIC_EstruDados_Livros"), x => x[0] == NumInv(livro).ToString() && x[16] == "0" && x[17] == "1");
+                Assert.Contains(folha("SIC_EstruDados_Viaturas"), x => x[0] == NumInv(viatura).ToString() && x[17] == "0" && x[19] == "");
+                // The disposal of July is not in June's export.
+                Assert.DoesNotContain(folha("SIC_EstruDados_Abates_v1_00"), x => x[1] == NumInv(movel).ToString());
                 // The depreciation sheet stops at the end of the month asked for.
                 var am = folha("SIC_EstruDados_Amortizacoes_v3_00").Single(x => x[1] == NumInv(edificio).ToString());
                 Assert.Equal("8", am[0]);

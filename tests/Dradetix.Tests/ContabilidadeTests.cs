@@ -230,12 +230,14 @@ namespace Dradetix.Tests
             int valida = Bem("2016-01-01", 100, "", "42361");
             int invalida = Bem("2016-01-01", 100, "", "42999");
             int sem = Bem("2016-01-01", 100, "", "");
+            int formatada = Bem("2016-01-01", 100, "", "42.3.6.1#OI");
             var semClassf = Get("api/contabilidade/classpat/validar/semclassf");
             Assert.Equal("NºInv " + NumInv(sem) + ", sem cl. patrimonial", (string)DoBem(semClassf, sem, "id").Single()["msg"]);
             Assert.Empty(DoBem(semClassf, invalida, "id"));
             var invalidas = Get("api/contabilidade/classpat/validar/classfinvalida");
             Assert.Equal("NºInv " + NumInv(invalida) + ", tem a cl. patrimonial: 42999 inválida", (string)DoBem(invalidas, invalida, "id").Single()["msg"]);
             Assert.Empty(DoBem(invalidas, valida, "id"));
+            Assert.Empty(DoBem(invalidas, formatada, "id"));
             Assert.Empty(DoBem(invalidas, sem, "id"));
         }
 

@@ -373,8 +373,10 @@ namespace Dradetix.Tests
             pl.Save("teste");
 
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("DELETE", "api/planoManutencaoIntervencao/remove/" + interv).StatusCode);
+            Assert.Equal(0, Inteiro("SELECT COUNT(*) FROM I_IntervencoesInventario WHERE Fk_PlanoManutIntervencoes = @P", "P", interv));
             Assert.Equal("Não foi possivel remover. O Registo não existe, ou já pode ter sido removido", admin.Enviar("DELETE", "api/planoManutencaoIntervencao/remove/" + interv).Texto());
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("DELETE", "api/planoManutencao/remove/" + plano).StatusCode);
+            Assert.Equal(0, Inteiro("SELECT COUNT(*) FROM I_ManutencaoInventario WHERE Fk_PlanoManutencao = @P", "P", plano));
             Assert.Empty(admin.Get("api/planoManutencao/inv/" + bem).Json());
         }
 
