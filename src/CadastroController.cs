@@ -1630,7 +1630,6 @@ namespace Dradetix
             }
             var invSrv = new InventarioService();
             var invSrv2 = new InvService();
-            InvService.EstaAGravarAmortizacoes = true;       
             var LstCodAbates = invSrv.CarregaCodigoAbate();
             // ****
             Dictionary<string, int> dicCodAbates = new Dictionary<string, int>();
@@ -1639,6 +1638,7 @@ namespace Dradetix
                 dicCodAbates[item.Codigo] = item.Pk_CodAbate;
             }
             // ****
+            InvService.EstaAGravarAmortizacoes = true;
             try
             {                              
                 foreach (var item in lstDados)

@@ -152,9 +152,10 @@ namespace Dradetix.Controllers
                     _invService.GravaNovasAmortizacoes(Ano, MesInicial, Context.Request.Url, "PROCESSO_RECALC_TODAS_AMORTIZACOES_ANO_MES_" + Ano + "/" + MesInicial);
                     InvService.EstaAGravarAmortizacoes = false;
                 }
-                catch
+                catch (Exception ex)
                 {
                     InvService.EstaAGravarAmortizacoes = false;
+                    throw new DradetixAppException(HttpStatusCode.BadRequest, "Erro ao processar pedido", ex);
                 }
 
 

@@ -102,7 +102,8 @@ namespace Dradetix.Controllers
                 // The whole list is stored as one JSON string on the log and replaces the previous
                 // verification list rather than merging with it.
                 string ListaVerificados = JsonConvert.SerializeObject(Verificacoes);
-                I_ConferenciasLog L = Ins.CarregaConferenciaLog(l.AnoCivil, l.FK_Entidade, l.FK_Edificio, l.FK_Piso, l.FK_Sala);
+                // A room without a log for the year gets a new one (key 0) when saved.
+                I_ConferenciasLog L = Ins.CarregaConferenciaLog(l.AnoCivil, l.FK_Entidade, l.FK_Edificio, l.FK_Piso, l.FK_Sala) ?? new I_ConferenciasLog();
                 // A locked log is reported with a success status but nothing is saved, so callers
                 // must read the message to tell the two apart.
                 if (L.Trancado)

@@ -45,10 +45,7 @@ namespace Dradetix.Controllers
             {
                 using (var writer = new BinaryWriter(stream))
                 {
-                    // GetBuffer returns the whole underlying buffer, which can be longer than the
-                    // written data, so the download may carry trailing bytes past the document's
-                    // length.
-                    writer.Write(document.GetBuffer());
+                    writer.Write(document.ToArray());
                 }
             };
             response.AsAttachment(fileName, response.ContentType);

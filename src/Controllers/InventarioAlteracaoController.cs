@@ -223,12 +223,13 @@ namespace Dradetix.Controllers {
 
                 // se existirem datas depois de amortizações infor então erro
                 if (lstamort.Count > 0) {
-                    // The existing list still holds the row being edited. Keeping the same date
-                    // may therefore match its own depreciation entry and be refused.
-                    if (lstamort.Exists(y => y.Data == inv.Data)) {
+                    // The existing list still holds the row being edited, with its own entry at its
+                    // stored date: that entry is no clash.
+                    var original = new InvDAL.DAL.I_InventarioAlteracao(inv.Pk_InventarioAlteracao);
+                    if (lstamort.Exists(y => y.Data == inv.Data && y.Data != original.Data)) {
                         return Dradetix.Services.Utils.EnviarMensagemErro("O inventário nº (" + inventario.NumInventario + ") já tem uma amortização com a mesma data");
                     }
-                    if (lstamort.Exists(y => y.Data > inv.Data && y.TipoStr == "Alteração" && y.ValorAmortizacao == 0)) {
+                    if (lstamort.Exists(y => y.Data > inv.Data && y.Data != original.Data && y.TipoStr == "Alteração" && y.ValorAmortizacao == 0)) {
                         return Dradetix.Services.Utils.EnviarMensagemErro("O inventário nº (" + inventario.NumInventario + ") já tem uma amortização com data inferior");
                     }
                 }

@@ -12,7 +12,7 @@ using Dradetix.Helpers;
 
 namespace Dradetix.Controllers
 {
-    public class SaldosIniciais : NancyModule
+    public class SaldosIniciais : SecureNancyModule
     {
         public SaldosIniciais()
         {

@@ -263,6 +263,9 @@ namespace Dradetix.Tests
             Assert.DoesNotContain(linhas, x => ((DateTime)x["data"]) == new DateTime(2024, 7, 15));
             Confere(linhas, "2024-08-31", 25, 700);
             Confere(linhas, "2024-09-30", 21.43, 578.57);
+            // Edited again on its own date.
+            Assert.Equal("Processado com Sucesso", admin.Enviar("PUT", "api/inventarioalteracao/" + id,
+                new { Pk_InventarioAlteracao = id, Fk_Inventario = pk, Fk_CodAlteracao = 3, Data = "2024-09-10", ValorAlteracao = 150, VidaUtil = 0 }).Texto());
 
             Assert.Equal("Processado com Sucesso", admin.Enviar("DELETE", "api/inventarioalteracao/" + id + "?idinv=" + pk).Texto());
             Assert.Empty(admin.Get("api/inventarioalteracao/" + pk).Json());

@@ -324,13 +324,14 @@ namespace Dradetix.Tests
                 "('S5', '01', '01', 'Servidores', 'S5.01.01', 20, 5) RETURNING Pk_ClassificacaoInventario").Rows[2][0]);
             int pk = Bem("2012-05-01", 1000, "", "42.6.1 Equipamento informático");
             SQL.X(BdItem.InventarioBd, "UPDATE I_Inventario SET Fk_ClassificacaoInventario = @C WHERE Pk_Inventario = @Pk", SQL.Parameter("C", classe), SQL.Parameter("Pk", pk));
-            var saldo = DoBem(Get("api/saldosiniciais/2016"), pk).Single();
+            Assert.Equal(HttpStatusCode.Unauthorized, s.Cliente().Get("api/saldosiniciais/2016").StatusCode);
+            var saldo = DoBem(s.Admin().Get("api/saldosiniciais/2016").Json(), pk).Single();
             Assert.Equal(800, (double)saldo["valorAmortizacao"]);
             Assert.Equal(1000, (double)saldo["valor"]);
             Assert.Equal("426.1", (string)saldo["codigoConta"]);
             Assert.Equal("482.61", (string)saldo["classe48"]);
             Assert.Equal(2016, (int)saldo["anoEconomico"]);
-            Assert.Empty(Get("api/saldosiniciais/2017"));
+            Assert.Empty(s.Admin().Get("api/saldosiniciais/2017").Json());
         }
 
         // ---- api/centrocustos ----
