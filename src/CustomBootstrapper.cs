@@ -82,9 +82,9 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
                 fulltext += "Data: " + Environment.NewLine + item.Data;
             }
             item.Source = s.Source;
-            // This line dereferences TargetSite without a null check. An exception that was never
-            // thrown, or that has no method information, makes this line throw.
-            item.Target = s.TargetSite.DeclaringType.FullName + " / " + s.TargetSite.MetadataToken.ToString();
+            // An exception that was never thrown, or comes from a method with no declaring type,
+            // leaves that part empty.
+            item.Target = s.TargetSite?.DeclaringType?.FullName + " / " + s.TargetSite?.MetadataToken.ToString();
             fulltext += "Source: " + s.Source + Environment.NewLine;
             fulltext += "Target: " + item.Target + Environment.NewLine;
             s = s.InnerException;

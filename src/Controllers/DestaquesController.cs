@@ -90,7 +90,7 @@ namespace Dradetix.Controllers
             var permissao = new CLogin();
             var utilizador = permissao.Valido(Context);
             if (utilizador == null)
-                return "Utilizador inválido";
+                return Utils.EnviarMensagemErro("Utilizador inválido", null, HttpStatusCode.Unauthorized);
 
             permissao.PK_Utilizador = utilizador.PK_Utilizador;
             var perfis = permissao.GetPerfisAcessos(utilizador);
@@ -123,7 +123,7 @@ namespace Dradetix.Controllers
             var permissao = new CLogin();
             var utilizador = permissao.Valido(Context);
             if (utilizador == null)
-                return "Utilizador inválido";
+                return Utils.EnviarMensagemErro("Utilizador inválido", null, HttpStatusCode.Unauthorized);
 
             permissao.PK_Utilizador = utilizador.PK_Utilizador;
             var perfis = permissao.GetPerfisAcessos(utilizador);

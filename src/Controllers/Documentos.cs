@@ -161,14 +161,12 @@ namespace Dradetix.Controllers
 
             int iidintervencao = Convert.ToInt32(idintervencao);
 
-            // An id of 0 means the intervention has not been saved yet. It is built from the
-            // Intervencao form field (JSON) and saved first, but only when its own key is also 0;
-            // otherwise the id stays 0.
+            // An id of 0 means the intervention is taken from the Intervencao form field (JSON): it
+            // is saved first when its own key is also 0, and the attachment goes to its key.
             if (iidintervencao == 0)
             {
                 PlanoIntervencoes Intervencao = JsonConvert.DeserializeObject<PlanoIntervencoes>(Context.Request.Form.Intervencao);
-                // An intervention that already has a key is not saved again, and the upload goes
-                // on with id 0.
+                // An intervention that already has a key is not saved again.
                 if(Intervencao.Pk_PlanoIntervencao == 0)
                 {
                     // For a new intervention the plan key is stored as negative or zero, so 7 and
@@ -177,8 +175,8 @@ namespace Dradetix.Controllers
                     Intervencao.FkPlano = -1 * Math.Abs(Intervencao.FkPlano);
                     OcorrenciasService OServ = new OcorrenciasService();
                     Intervencao.Pk_PlanoIntervencao = OServ.SaveIntervencoesPlanoManutencao(Intervencao, "Upload");
-                    iidintervencao = Intervencao.Pk_PlanoIntervencao;
                 }
+                iidintervencao = Intervencao.Pk_PlanoIntervencao;
             }
 
             if (request.Files.Count() == 0)

@@ -190,9 +190,9 @@ namespace Dradetix.Controllers
             credentials = credentials.Replace(" ", "+");
             // Invalid Base64 throws here, since this path has no catch.
             credentials = Encoding.UTF8.GetString(Convert.FromBase64String(credentials));
-            // Only the first two parts are used, so a password containing ':' is cut at its first
-            // colon. For example, "ana:a:b" gives the password "a".
-            var credSplit = credentials.Split(':');
+            // Split on the first ':' only, so the password may itself contain colons. For example,
+            // "ana:a:b" gives the password "a:b".
+            var credSplit = credentials.Split(new char[] { ':' }, 2);
 
             if (credSplit.Length < 2)
             {                

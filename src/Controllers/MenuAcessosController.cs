@@ -186,9 +186,8 @@ namespace Dradetix.Controllers
                 pf.InicializarAcessos();
 
                 // The configuration is read back and appended to, not rebuilt, so the accesses of
-                // other profiles are kept; if it cannot be read, the profile has already been
-                // created by NovoPerfil and the exception becomes a BadRequest.
-                List<CConfiguracaoAcesso> configuracao = ModelPersistence.DeSerializeModel<List<CConfiguracaoAcesso>>("ConfigMenuDRADETIX");
+                // other profiles are kept; with none stored yet it starts empty.
+                List<CConfiguracaoAcesso> configuracao = ModelPersistence.DeSerializeModel<List<CConfiguracaoAcesso>>("ConfigMenuDRADETIX") ?? new List<CConfiguracaoAcesso>();
 
                 configuracao.AddRange(pf.Acessos);
 

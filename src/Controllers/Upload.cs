@@ -63,8 +63,9 @@ namespace Dradetix.Controllers
                     continue;
                 }
 
-                Image img = Image.FromStream(file.Value);
-                byte[] dest = file.Value.ResizeAs(Math.Min(200, img.Width));
+                byte[] dest;
+                using (Image img = Image.FromStream(file.Value))
+                    dest = file.Value.ResizeAs(Math.Min(200, img.Width));
                 if (GuardarImagem(Imagem, Inv, dest))
                 {
                     opera.Add(fi.Name + " - Processado");

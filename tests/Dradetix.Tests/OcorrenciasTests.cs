@@ -513,7 +513,10 @@ namespace Dradetix.Tests
 
             var g = NovoGestor();
             Assert.Equal("Acesso apenas a utilizadores com perfil Supervisor", g.Cliente.Enviar("DELETE", "api/destaques/" + id).Texto());
-            Assert.Equal("Utilizador inválido", anonimo.Enviar("POST", "api/destaques", d).Texto());
+            var recusado = anonimo.Enviar("POST", "api/destaques", d);
+            Assert.Equal(HttpStatusCode.Unauthorized, recusado.StatusCode);
+            Assert.Equal("Utilizador inválido", recusado.Texto());
+            Assert.Equal(HttpStatusCode.Unauthorized, anonimo.Enviar("DELETE", "api/destaques/" + id).StatusCode);
             Assert.Equal("Dados Inválidos", admin.Enviar("DELETE", "api/destaques/0").Texto());
             Assert.Equal(HttpStatusCode.OK, admin.Enviar("DELETE", "api/destaques/" + id).StatusCode);
             Assert.DoesNotContain(id, Ids(anonimo.Get("api/destaques").Json(), "id"));
