@@ -175,13 +175,14 @@ namespace Dradetix.Services
                     temAmort = true;
                 }
                 Tuple<int, int> item2 = new Tuple<int, int>(FkInventario, Mes);
+                // As for the register above, a key is listed once, at its first row.
                 if (!tmp2.ContainsKey(item2))
                 {
                     tmp2.Add(item2, new AmortizacaoCorrente(FkInventario, NumInventario, MesCorrente, temAmort, Ano, Mes, "", ""));
-                }
-                if (!tmp.ContainsKey(item2) && !lstTuple.Contains(item2))
-                {
-                    lstTuple.Add(item2);
+                    if (!tmp.ContainsKey(item2))
+                    {
+                        lstTuple.Add(item2);
+                    }
                 }
             }
 
