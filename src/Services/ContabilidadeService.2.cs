@@ -69,7 +69,7 @@ namespace Dradetix.Services
 
             // Amortisation years are counted back from Ano. For Ano 2016, AmMesCorr takes the last
             // entry dated 2015 and AmAnoAnt the last entry dated 2014.
-            int AnoTeste = Ano - 1;
+            int AnoAnterior = Ano - 1;
 
             DataTable dtInventarios = SQL.Q(BdItem.Inventario, sql,
                 SQL.Parameter("AnoLetivo", AnoLectivo));
@@ -85,7 +85,7 @@ namespace Dradetix.Services
             // then recomputed per asset.
             List<CInventarioAlteracao> LstInventAltera = ms.DevListaAlteracoes(0, dataAmortizDefault);
 
-            Dictionary<int, DTOAmortizacao> dcDTOArmotizacoes = InvServ.DevDcAmortizacoes();
+            Dictionary<int, DTOAmortizacao> dcDTOAmortizacoes = InvServ.DevDcAmortizacoes();
 
             Dictionary<int, string> dcCodigosAquisicoes = InventServ.DevDcCodigoAquisicao();
             Dictionary<int, string> dccodigosAbate = InventServ.DevDcCodigoAbate();
@@ -96,7 +96,7 @@ namespace Dradetix.Services
 
             foreach (DataRow dr in dtInventarios.Rows)
             {
-                AmortCentroCustosSimplificado e = new AmortCentroCustosSimplificado(0, 0, "", "", "",
+                AmortCentroCustosSimplificado amortCC = new AmortCentroCustosSimplificado(0, 0, "", "", "",
                     0, 0, 0, "", "", "", "", "", "", 0, 0, 0,
                     Ano, 0, AnoLectivo, "");
 
@@ -106,23 +106,23 @@ namespace Dradetix.Services
                     continue;
                 }
 
-                e.Desc = cCl42;
-                e.Valor = dr.Try<float>("Valor", 0);
-                e.NInv = dr.Try(I_Inventario.Columns.NumInventario, 0);
-                e.CN1 = dr.Try(I_CentroCustos.Columns.CodNivel1, "");
-                e.CN2 = dr.Try(I_CentroCustos.Columns.CodNivel2, "");
-                e.CN3 = dr.Try(I_CentroCustos.Columns.CodNivel3, "");
-                e.CN4 = dr.Try(I_CentroCustos.Columns.CodNivel4, "");
-                e.CN5 = dr.Try(I_CentroCustos.Columns.CodNivel5, "");
-                e.IdEscola = dr.Try(I_CentroCustos.Columns.IdEscola, 0);
-                e.Perc = dr.Try<float>(I_CentroCustos.Columns.Percentagem, 0);
-                e.AnoLetivo = dr.Try(I_CentroCustos.Columns.AnoLetivo, 0);
+                amortCC.Desc = cCl42;
+                amortCC.Valor = dr.Try<float>("Valor", 0);
+                amortCC.NInv = dr.Try(I_Inventario.Columns.NumInventario, 0);
+                amortCC.CN1 = dr.Try(I_CentroCustos.Columns.CodNivel1, "");
+                amortCC.CN2 = dr.Try(I_CentroCustos.Columns.CodNivel2, "");
+                amortCC.CN3 = dr.Try(I_CentroCustos.Columns.CodNivel3, "");
+                amortCC.CN4 = dr.Try(I_CentroCustos.Columns.CodNivel4, "");
+                amortCC.CN5 = dr.Try(I_CentroCustos.Columns.CodNivel5, "");
+                amortCC.IdEscola = dr.Try(I_CentroCustos.Columns.IdEscola, 0);
+                amortCC.Perc = dr.Try<float>(I_CentroCustos.Columns.Percentagem, 0);
+                amortCC.AnoLetivo = dr.Try(I_CentroCustos.Columns.AnoLetivo, 0);
                 // Percentagem is stored on a 0–100 scale and turned into a fraction here. A 25
                 // share of an amortisation of 1000 gives 250.
-                double Perc = e.Perc / 100;
+                double Perc = amortCC.Perc / 100;
 
                 int Pk_Inv = dr.Try(I_Inventario.Columns.Pk_Inventario, 0);
-                e.IdInv = Pk_Inv;
+                amortCC.IdInv = Pk_Inv;
                 DateTime DtInventario = dr.Try(I_Inventario.Columns.Data, new DateTime(1900, 1, 1));
                 int ClassificacaoInventario = dr.Try(I_Inventario.Columns.Fk_ClassificacaoInventario, 0);
 
@@ -138,10 +138,10 @@ namespace Dradetix.Services
                 // and the row is still returned.
                 if (dictClasseAmortizacoes.ContainsKey(cCl42))
                 {
-                    ClasseAmortizacoes cla = dictClasseAmortizacoes[cCl42];
-                    e.Cl6 = cla.Classe6;
-                    e.Cl42 = cla.Classe42.Replace(".", "");
-                    e.Cl48 = cla.Classe48;
+                    ClasseAmortizacoes classAmort = dictClasseAmortizacoes[cCl42];
+                    amortCC.Cl6 = classAmort.Classe6;
+                    amortCC.Cl42 = classAmort.Classe42.Replace(".", "");
+                    amortCC.Cl48 = classAmort.Classe48;
                 }
 
 
@@ -149,7 +149,7 @@ namespace Dradetix.Services
                 CInventarioAquisicao Aquisicao = new CInventarioAquisicao();
                 Inv.Pk_Inventario = Pk_Inv;
                 Inv.Fk_ClassificacaoInventario = ClassificacaoInventario;
-                Aquisicao.Valor = e.Valor;
+                Aquisicao.Valor = amortCC.Valor;
                 Inv.Data = DtInventario;
 
                 // Assets acquired after Ano are skipped. A missing date falls back to 1900, so
@@ -158,7 +158,7 @@ namespace Dradetix.Services
                 {
                     // Only assets with an amortisation setup are processed, so the rest are left
                     // out of the result.
-                    DTOAmortizacao dtoAmort = dcDTOArmotizacoes.Try(Inv.Pk_Inventario, null);
+                    DTOAmortizacao dtoAmort = dcDTOAmortizacoes.Try(Inv.Pk_Inventario, null);
                     if (dtoAmort == null)
                     {
                         continue;
@@ -177,30 +177,30 @@ namespace Dradetix.Services
                     {
                         continue;
                     }
-                    e.AmAnoAnt = 0;
-                    e.AmMesCorr = 0;
+                    amortCC.AmAnoAnt = 0;
+                    amortCC.AmMesCorr = 0;
 
-                    CAmortizacaoInventario Entity = Inv.LstAmortizacao.FindAll(x =>
-                        x.Data.Year == AnoTeste - 1).LastOrDefault();
+                    CAmortizacaoInventario ultimaAmort = Inv.LstAmortizacao.FindAll(x =>
+                        x.Data.Year == AnoAnterior - 1).LastOrDefault();
 
-                    if (Entity != null)
+                    if (ultimaAmort != null)
                     {
                         // Rounded to 6 decimals, so the shares of one asset can differ slightly
                         // from the unsplit amount.
-                        e.AmAnoAnt = Math.Round(Entity.ValorAmortizacao * Perc, 6);
-                        e.AmMesAnt = 0;
+                        amortCC.AmAnoAnt = Math.Round(ultimaAmort.ValorAmortizacao * Perc, 6);
+                        amortCC.AmMesAnt = 0;
                     }
-                    Entity = Inv.LstAmortizacao.FindAll(x =>
-                        x.Data.Year == AnoTeste).LastOrDefault();
+                    ultimaAmort = Inv.LstAmortizacao.FindAll(x =>
+                        x.Data.Year == AnoAnterior).LastOrDefault();
                     // An asset share with no amortisation entry in Ano - 1 is left out, even if an
                     // AmAnoAnt value was found for it.
-                    if (Entity == null)
+                    if (ultimaAmort == null)
                     {
                         continue;
                     }
-                    e.AmMesCorr = Math.Round(Entity.ValorAmortizacao * Perc, 6);
-                    e.Perc = Math.Round(e.Perc, 6);
-                    res.Add(e);
+                    amortCC.AmMesCorr = Math.Round(ultimaAmort.ValorAmortizacao * Perc, 6);
+                    amortCC.Perc = Math.Round(amortCC.Perc, 6);
+                    res.Add(amortCC);
                 }
             }
             return res;
@@ -216,18 +216,18 @@ namespace Dradetix.Services
 
             //tirar daqui os lançamentos que servem para anular amortizações,há situações em que os lançamentos de anulação têm as datas erradas
             TabMLancPoc tb = UtilsSNCService.GetTableNameLancamentosPOC(Ano);
-            string fields = tb._NomeTabelaPCampos;
+            string prefixo = tb._NomeTabelaPCampos;
             //Estes são os campos que interessam:
-            string sql = "SELECT " + fields + "PK_LancamentoPOC," + fields + "FK_POCEAmortizacoes,";
-            sql += fields + "DataLancamento," + fields + "AnulacaoDePK_LancamentoPOC ";
+            string sql = "SELECT " + prefixo + "PK_LancamentoPOC," + prefixo + "FK_POCEAmortizacoes,";
+            sql += prefixo + "DataLancamento," + prefixo + "AnulacaoDePK_LancamentoPOC ";
             sql += "FROM " + tb._NomeTabela + " ";
-            sql += "WHERE " + fields + "AnoEconomico =@Ano AND " + fields + "FK_Escola =1 ";
-            sql += "AND " + fields + "FK_POCEAmortizacoes >0";//Fk_Escola está hardcoded por não haver outra opção
+            sql += "WHERE " + prefixo + "AnoEconomico =@Ano AND " + prefixo + "FK_Escola =1 ";
+            sql += "AND " + prefixo + "FK_POCEAmortizacoes >0";//Fk_Escola está hardcoded por não haver outra opção
             DataTable dtLancs = SQL.Q(BdItem.Ledger, sql,
                 SQL.Parameter("Ano", Ano));
-            ContasService p = new ContasService();
+            ContasService contasServ = new ContasService();
             List<DTOLancamentoContaPOC> lstLancamentosPOC =
-                p.BuildDTOLancamentoPOC_v2(new Dictionary<string, string>(), dtLancs);
+                contasServ.BuildDTOLancamentoPOC_v2(new Dictionary<string, string>(), dtLancs);
             // Annulled entries are removed before the map is built, so their dates never reach the
             // result.
             lstLancamentosPOC = ContasService.GetLancamentosSemAnulacoes(lstLancamentosPOC);
@@ -280,19 +280,19 @@ namespace Dradetix.Services
 
             //tirar daqui os lançamentos que servem para anular amortizações,há situações em que os lançamentos de anulação têm as datas erradas
             TabMLancPoc tb = UtilsSNCService.GetTableNameLancamentosPOC(Ano);
-            string fields = tb._NomeTabelaPCampos;
+            string prefixo = tb._NomeTabelaPCampos;
             //Estes são os campos que interessam:
-            string sql = "SELECT " + fields + "Fk_AbateBens," + fields + "DataLancamento,";
-            sql += fields + "PK_LancamentoPOC," + fields + "AnulacaoDePK_LancamentoPOC ";
+            string sql = "SELECT " + prefixo + "Fk_AbateBens," + prefixo + "DataLancamento,";
+            sql += prefixo + "PK_LancamentoPOC," + prefixo + "AnulacaoDePK_LancamentoPOC ";
             sql += "FROM " + tb._NomeTabela + " ";
-            sql += "WHERE " + fields + "AnoEconomico=@Ano AND " + fields + "FK_Escola=1 ";
-            sql += "AND " + fields + "Fk_AbateBens>0";//Fk_Escola está hardcoded por não haver outra opção
+            sql += "WHERE " + prefixo + "AnoEconomico=@Ano AND " + prefixo + "FK_Escola=1 ";
+            sql += "AND " + prefixo + "Fk_AbateBens>0";//Fk_Escola está hardcoded por não haver outra opção
 
             DataTable dtLancs = SQL.Q(BdItem.Ledger, sql,
                 SQL.Parameter("Ano", Ano));
-            ContasService p = new ContasService();
+            ContasService contasServ = new ContasService();
             List<DTOLancamentoContaPOC> lstLancamentosPOC =
-                p.BuildDTOLancamentoPOC_v2(new Dictionary<string, string>(), dtLancs);
+                contasServ.BuildDTOLancamentoPOC_v2(new Dictionary<string, string>(), dtLancs);
             // Annulled entries are removed first, so only the remaining write-off postings give
             // dates.
             lstLancamentosPOC = ContasService.GetLancamentosSemAnulacoes(lstLancamentosPOC);
@@ -312,10 +312,10 @@ namespace Dradetix.Services
             dtLancs = SQL.Q(BdItem.Ledger, sql,
                         SQL.Parameter("Ano", Ano));
 
-            foreach (DataRow drAmortiz in dtLancs.Rows)
+            foreach (DataRow drAbate in dtLancs.Rows)
             {
-                int Mes = drAmortiz.Try("Mes", 0);
-                int Pk = drAmortiz.Try("PK_POCEAbateBens", 0);
+                int Mes = drAbate.Try("Mes", 0);
+                int Pk = drAbate.Try("PK_POCEAbateBens", 0);
                 if (!dcAbateLancamentoPoc.ContainsKey(Pk))
                 {
                     continue;

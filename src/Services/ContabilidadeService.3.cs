@@ -37,27 +37,27 @@ namespace Dradetix.Services
             Dictionary<string, ClasseAmortizacoes> dcClasse42ParaClasseAmortizacoes =
                 DevDcClasse42ParaClasseAmortizacoes(Ano, false);
 
-            InventarioService Inv = new InventarioService();
-            Services.MapasService m = new MapasService();
+            InventarioService InventServ = new InventarioService();
+            Services.MapasService MapasServ = new MapasService();
 
             // Alterations and write-offs are read up to 31 December of Ano, not just up to the
             // month.
-            DateTime dtInicio = new DateTime(Ano, 12, 31);
+            DateTime dtFimAno = new DateTime(Ano, 12, 31);
             List<Models.CInventarioAlteracao> lstAlteracao =
-                m.DevListaAlteracoes(0, dtInicio);
+                MapasServ.DevListaAlteracoes(0, dtFimAno);
             
-            Dictionary<int, string> dcCodigoAquisicao = Inv.DevDcCodigoAquisicao();
-            Dictionary<int, string> dcCodigoAbate = Inv.DevDcCodigoAbate();
-            Dictionary<int, string> dcCodigoAtividade = Inv.DevDcCodigoAtividade();
-            Dictionary<int, string> dcCodigoAlteracao = Inv.DevDcCodigoAlteracao();
-            List<CInventarioAbate> lstAbates = m.DevListaAbates(dtInicio);
+            Dictionary<int, string> dcCodigoAquisicao = InventServ.DevDcCodigoAquisicao();
+            Dictionary<int, string> dcCodigoAbate = InventServ.DevDcCodigoAbate();
+            Dictionary<int, string> dcCodigoAtividade = InventServ.DevDcCodigoAtividade();
+            Dictionary<int, string> dcCodigoAlteracao = InventServ.DevDcCodigoAlteracao();
+            List<CInventarioAbate> lstAbates = MapasServ.DevListaAbates(dtFimAno);
             Dictionary<int, List<CAmortizacaoInventario>> dcIdInvAmortizacao =
                 new Dictionary<int, List<CAmortizacaoInventario>>();
             double val = 0;
             decimal cem = 100;
             DateTime dtFimMes = new DateTime(Ano, Mes, DateTime.DaysInMonth(Ano, Mes));
 
-            InvService ISerivce = new InvService();
+            InvService InvServ = new InvService();
             int anoGravacaoInv = Ano - 1;
             // The cost-centre rows used are those of school year Ano - 1, or of Ano when
             // MesLancamento is 9 or more. For example, Ano 2017 with MesLancamento 10 uses the
@@ -65,33 +65,33 @@ namespace Dradetix.Services
             if (MesLancamento > 8)
                 anoGravacaoInv = Ano;
             Dictionary<int, List<CAmortizacaoInventario>> dcIdInvAmortizacaoGravada =
-                ISerivce.GetDicIdInvAmortizacaoGravada(Ano-1, Ano);
+                InvServ.GetDicIdInvAmortizacaoGravada(Ano-1, Ano);
             foreach (DataRow r in DTInvCentroCustos.Rows)
             {
                 if (r.Try(I_CentroCustos.Columns.AnoLetivo, 0) == anoGravacaoInv)
                 {
-                    AmortCentroCustosSimplificado a =
+                    AmortCentroCustosSimplificado amortCC =
                         new AmortCentroCustosSimplificado(val, 0, "", "", "", val, val, val, "", "", "", "", "", "", 0,
                             val, 0, Ano, Mes, 0, "");
 
                     string desc = r.Try(I_Inventario.Columns.ClassificacaoPatrimonial, "");
                     if (desc != "")
                     {
-                        a.Desc = desc;
-                        a.Valor = r.Try("Valor", val);
-                        a.NInv = r.Try(I_Inventario.Columns.NumInventario, 0);
-                        a.CN1 = r.Try(I_CentroCustos.Columns.CodNivel1, "");
-                        a.CN2 = r.Try(I_CentroCustos.Columns.CodNivel2, "");
-                        a.CN3 = r.Try(I_CentroCustos.Columns.CodNivel3, "");
-                        a.CN4 = r.Try(I_CentroCustos.Columns.CodNivel4, "");
-                        a.CN5 = r.Try(I_CentroCustos.Columns.CodNivel5, "");
-                        a.IdEscola = r.Try(I_CentroCustos.Columns.IdEscola, 0);
-                        a.Perc = r.Try(I_CentroCustos.Columns.Percentagem, val);
-                        a.AnoLetivo = r.Try(I_CentroCustos.Columns.AnoLetivo, 0);
+                        amortCC.Desc = desc;
+                        amortCC.Valor = r.Try("Valor", val);
+                        amortCC.NInv = r.Try(I_Inventario.Columns.NumInventario, 0);
+                        amortCC.CN1 = r.Try(I_CentroCustos.Columns.CodNivel1, "");
+                        amortCC.CN2 = r.Try(I_CentroCustos.Columns.CodNivel2, "");
+                        amortCC.CN3 = r.Try(I_CentroCustos.Columns.CodNivel3, "");
+                        amortCC.CN4 = r.Try(I_CentroCustos.Columns.CodNivel4, "");
+                        amortCC.CN5 = r.Try(I_CentroCustos.Columns.CodNivel5, "");
+                        amortCC.IdEscola = r.Try(I_CentroCustos.Columns.IdEscola, 0);
+                        amortCC.Perc = r.Try(I_CentroCustos.Columns.Percentagem, val);
+                        amortCC.AnoLetivo = r.Try(I_CentroCustos.Columns.AnoLetivo, 0);
                         // Percentagem is stored as a percentage, so 25 becomes 0.25.
-                        decimal perc = (decimal)a.Perc / cem;
+                        decimal perc = (decimal)amortCC.Perc / cem;
                         int IdInv = r.Try(I_Inventario.Columns.Pk_Inventario, 0);
-                        a.IdInv = IdInv;
+                        amortCC.IdInv = IdInv;
                         DateTime dtAquisicao = r.Try(I_Inventario.Columns.Data, new DateTime(1900, 01, 01));
 
                         // An asset acquired after the last day of the month gets no depreciation
@@ -117,16 +117,16 @@ namespace Dradetix.Services
                         if (dcClasse42ParaClasseAmortizacoes.ContainsKey(desc))
                         {
                             var classAmort = dcClasse42ParaClasseAmortizacoes[desc];
-                            a.Cl6 = classAmort.Classe6;
-                            a.Cl42 = classAmort.Classe42.Replace(".", "");
-                            a.Cl48 = classAmort.Classe48;
+                            amortCC.Cl6 = classAmort.Classe6;
+                            amortCC.Cl42 = classAmort.Classe42.Replace(".", "");
+                            amortCC.Cl48 = classAmort.Classe48;
                         }
 
                         Dradetix.Models.CInventario cinv = new Dradetix.Models.CInventario();
                         Dradetix.Models.CInventarioAquisicao cinvAs = new Dradetix.Models.CInventarioAquisicao();
                         cinv.Pk_Inventario = IdInv;
                         cinv.Fk_ClassificacaoInventario = Classificacao;
-                        cinvAs.Valor = a.Valor;
+                        cinvAs.Valor = amortCC.Valor;
                         cinvAs.Fk_CodAquisicao = 0;
                         cinv.Data = dtAquisicao;
                         DateTime? dataAmortizFinal =
@@ -172,8 +172,8 @@ namespace Dradetix.Services
                                         continue;
                                     }
 
-                                    a.AmAnoAnt = 0;
-                                    a.AmMesCorr = 0;
+                                    amortCC.AmAnoAnt = 0;
+                                    amortCC.AmMesCorr = 0;
 
                                     // The prior-year amount is the value of the last December
                                     // entry of Ano - 1 alone, not a sum of the year.
@@ -185,7 +185,7 @@ namespace Dradetix.Services
                                         // happens once per asset total rather than once per
                                         // centre.
                                         decimal amortCalc = (decimal)lastAmortAnoAnt.ValorAmortizacao * perc;
-                                        a.AmAnoAnt = (double)Math.Round(amortCalc, 6);
+                                        amortCC.AmAnoAnt = (double)Math.Round(amortCalc, 6);
                                     }
 
                                     // The prior-month amount accumulates the entries of Ano up to
@@ -197,10 +197,10 @@ namespace Dradetix.Services
                                         decimal TotalAteMesAnterior = cinv.LstAmortizacao.FindAll(x =>
                                                 x.Data.Year == Ano && !(x.Data.Month > MesAnterior))
                                             .Sum(x => (decimal)x.ValorAmortizacao);
-                                        a.AmMesAnt = (double)Math.Round(TotalAteMesAnterior * perc, 6);
+                                        amortCC.AmMesAnt = (double)Math.Round(TotalAteMesAnterior * perc, 6);
                                     }
                                     else
-                                        a.AmMesAnt = 0;
+                                        amortCC.AmMesAnt = 0;
 
                                     var lastAmort = cinv.LstAmortizacao.FindAll(x =>
                                         x.Data.Year == Ano && x.Data.Month == Mes).LastOrDefault();
@@ -213,20 +213,20 @@ namespace Dradetix.Services
                                         continue;
                                     }
 
-                                    a.AmMesCorr = (double)Math.Round((decimal)lastAmort.ValorAmortizacao * perc, 6);
-                                    a.Ano = Ano;
-                                    a.Mes = Mes;
-                                    a.Perc = Math.Round(a.Perc, 6);
-                                    LstAmortizacoes.Add(a);
+                                    amortCC.AmMesCorr = (double)Math.Round((decimal)lastAmort.ValorAmortizacao * perc, 6);
+                                    amortCC.Ano = Ano;
+                                    amortCC.Mes = Mes;
+                                    amortCC.Perc = Math.Round(amortCC.Perc, 6);
+                                    LstAmortizacoes.Add(amortCC);
                                     // Rows are grouped by asset so that rounding is corrected
                                     // across all of that asset's cost centres.
-                                    Tuple<int> t = new Tuple<int>(a.IdInv);
-                                    if (!dcAmortizacoesSomaDB.ContainsKey(t))
+                                    Tuple<int> chaveInv = new Tuple<int>(amortCC.IdInv);
+                                    if (!dcAmortizacoesSomaDB.ContainsKey(chaveInv))
                                     {
-                                        dcAmortizacoesSomaDB.Add(t, new List<AmortCentroCustosSimplificado>());
+                                        dcAmortizacoesSomaDB.Add(chaveInv, new List<AmortCentroCustosSimplificado>());
                                     }
 
-                                    dcAmortizacoesSomaDB[t].Add(a);
+                                    dcAmortizacoesSomaDB[chaveInv].Add(amortCC);
                                 }
                             }
                         }
@@ -237,17 +237,17 @@ namespace Dradetix.Services
             // For each asset, the 6-decimal shares of all its cost centres are summed and rounded
             // to 2 decimals. The TrataCasasDecimais methods get these totals. For example, three
             // centres at 33.333333% of 10.00 give 3.333333 each, and the rounded total is 10.00.
-            // The rows in lst are the same objects held in LstAmortizacoes.
-            foreach (Tuple<int> t in dcAmortizacoesSomaDB.Keys)
+            // The rows in lstAmortInv are the same objects held in LstAmortizacoes.
+            foreach (Tuple<int> chaveInv in dcAmortizacoesSomaDB.Keys)
             {
-                List<AmortCentroCustosSimplificado> lst = dcAmortizacoesSomaDB[t];
-                decimal totalmescorr = Utils.Arrendonda2casas(lst.Sum(x => (decimal)x.AmMesCorr));
-                decimal totalanoant = Utils.Arrendonda2casas(lst.Sum(x => (decimal)x.AmAnoAnt));
-                decimal totalmesant = Utils.Arrendonda2casas(lst.Sum(x => (decimal)x.AmMesAnt));
+                List<AmortCentroCustosSimplificado> lstAmortInv = dcAmortizacoesSomaDB[chaveInv];
+                decimal totalmescorr = Utils.Arrendonda2casas(lstAmortInv.Sum(x => (decimal)x.AmMesCorr));
+                decimal totalanoant = Utils.Arrendonda2casas(lstAmortInv.Sum(x => (decimal)x.AmAnoAnt));
+                decimal totalmesant = Utils.Arrendonda2casas(lstAmortInv.Sum(x => (decimal)x.AmMesAnt));
 
-                TrataCasasDecimaisMesCorrente(ref lst, totalmescorr);
-                TrataCasasDecimaisAnoAnterior(ref lst, totalanoant);
-                TrataCasasDecimaisMesAnterior(ref lst, totalmesant);
+                TrataCasasDecimaisMesCorrente(ref lstAmortInv, totalmescorr);
+                TrataCasasDecimaisAnoAnterior(ref lstAmortInv, totalanoant);
+                TrataCasasDecimaisMesAnterior(ref lstAmortInv, totalmesant);
             }
 
             return LstAmortizacoes;
@@ -261,34 +261,34 @@ namespace Dradetix.Services
         public List<CSaldosIniciais> DevValoresAmortizacoesSaldosIniciais()
         {
             int AnoLetivo = 2016;
-            List<CSaldosIniciais> lstC = new List<CSaldosIniciais>();
-            DateTime Data = new DateTime(2015, 12, 31, 23, 59, 59);
-            DataTable DT = DB.Select(I_Inventario.Columns.Pk_Inventario, I_Inventario.Columns.Data,
+            List<CSaldosIniciais> lstSaldosIniciais = new List<CSaldosIniciais>();
+            DateTime DataCorte = new DateTime(2015, 12, 31, 23, 59, 59);
+            DataTable dtInventario = DB.Select(I_Inventario.Columns.Pk_Inventario, I_Inventario.Columns.Data,
                     I_Inventario.Columns.Fk_ClassificacaoInventario, I_Inventario.Columns.ClassificacaoPatrimonial,
                     I_InventarioAquisicao.ValorColumn.QualifiedName + " AS Valor", I_Inventario.DataAmortizTotalColumn.QualifiedName)
                 .From(I_Inventario.Schema)
                 .InnerJoin(I_InventarioAquisicao.Fk_InventarioColumn, I_Inventario.Pk_InventarioColumn)
                 .Where(I_Inventario.Columns.ClassificacaoPatrimonial).IsNotEqualTo("")
-                .And(I_Inventario.Columns.Data).IsLessThanOrEqualTo(Data)
+                .And(I_Inventario.Columns.Data).IsLessThanOrEqualTo(DataCorte)
                 .ExecuteDataSet().Tables[0];
 
             Dictionary<string, ClasseAmortizacoes> dcClasse42ParaClasseAmortizacoes =
                 DevDcClasse42ParaClasseAmortizacoes(AnoLetivo, false);
-            InventarioService Inv = new InventarioService();
-            InvService ISerivce = new InvService();
-            MapasService m = new MapasService();
+            InventarioService InventServ = new InventarioService();
+            InvService InvServ = new InvService();
+            MapasService MapasServ = new MapasService();
             List<Models.CInventarioAlteracao> lstAlteracao =
-                m.DevListaAlteracoes(0, Data);
-            Dictionary<int, DTOAmortizacao> dcAmortData = ISerivce.DevDcAmortizacoes();
-            Dictionary<int, string> dcCodigoAquisicao = Inv.DevDcCodigoAquisicao();
-            Dictionary<int, string> dcCodigoAbate = Inv.DevDcCodigoAbate();
-            Dictionary<int, string> dcCodigoAtividade = Inv.DevDcCodigoAtividade();
-            Dictionary<int, string> dcCodigoAlteracao = Inv.DevDcCodigoAlteracao();
-            List<CInventarioAbate> lstAbates = m.DevListaAbates(Data);
+                MapasServ.DevListaAlteracoes(0, DataCorte);
+            Dictionary<int, DTOAmortizacao> dcAmortData = InvServ.DevDcAmortizacoes();
+            Dictionary<int, string> dcCodigoAquisicao = InventServ.DevDcCodigoAquisicao();
+            Dictionary<int, string> dcCodigoAbate = InventServ.DevDcCodigoAbate();
+            Dictionary<int, string> dcCodigoAtividade = InventServ.DevDcCodigoAtividade();
+            Dictionary<int, string> dcCodigoAlteracao = InventServ.DevDcCodigoAlteracao();
+            List<CInventarioAbate> lstAbates = MapasServ.DevListaAbates(DataCorte);
             double val = 0;
             Dictionary<int, List<CAmortizacaoInventario>> dcIdInvAmortizacaoGravada =
-                ISerivce.GetDicIdInvAmortizacaoGravada(0, Data.Year);
-            foreach (DataRow r in DT.Rows)
+                InvServ.GetDicIdInvAmortizacaoGravada(0, DataCorte.Year);
+            foreach (DataRow r in dtInventario.Rows)
             {
                 {
                     CSaldosIniciais csi = new CSaldosIniciais();
@@ -339,7 +339,7 @@ namespace Dradetix.Services
                                         lstAbates.FirstOrDefault(x => x.Fk_Inventario == cinv.Pk_Inventario);
                                     // An asset whose write-off has a code and falls after the
                                     // cut-off is left out of the opening balances.
-                                    if (cinvAb != null && Utils.ToDate(cinvAb.Data) > Data && cinvAb.Fk_CodAbate > 0)
+                                    if (cinvAb != null && Utils.ToDate(cinvAb.Data) > DataCorte && cinvAb.Fk_CodAbate > 0)
                                     {
                                         continue;
                                     }
@@ -353,9 +353,9 @@ namespace Dradetix.Services
                                     {
                                         csi.ValorAmortizacao = 0;
                                         List<CAmortizacaoInventario>
-                                            lstAmort = cinv.LstAmortizacao.FindAll(x => Utils.ToDate(x.Data) <= Data);
+                                            lstAmort = cinv.LstAmortizacao.FindAll(x => Utils.ToDate(x.Data) <= DataCorte);
                                         csi.ValorAmortizacao = lstAmort.Sum(x => x.ValorAmortizacao);
-                                        lstC.Add(csi);
+                                        lstSaldosIniciais.Add(csi);
                                     }
                                 }
                             }
@@ -364,7 +364,7 @@ namespace Dradetix.Services
                 }
             }
 
-            return lstC;
+            return lstSaldosIniciais;
         }
 
         #endregion

@@ -27,7 +27,7 @@ namespace Dradetix.Services
             if (Ano >= 2018) {
                 return new ContabilidadeSNC().DevValorLiquidoAbateBensCentroCustosMensal(Ano, Mes, MesLancamento, DcInv);
             }
-            Dictionary<int, List<CAbateBensCentroCustos>> lista_cbb = new Dictionary<int, List<CAbateBensCentroCustos>>();
+            Dictionary<int, List<CAbateBensCentroCustos>> dcCbbPorInventario = new Dictionary<int, List<CAbateBensCentroCustos>>();
             // The school year starts in September, keyed on MesLancamento, not Mes. Example: Ano
             // 2017 with MesLancamento 3 gives AnoLetivo 2016, and with MesLancamento 10 gives
             // 2017.
@@ -102,27 +102,27 @@ namespace Dradetix.Services
     SQL.Parameter<int>("Mes", Mes),
     SQL.Parameter<int>("AnoLetivo", AnoLetivo));
 
-            InvDAL.DAL.InventarioService iS = new InvDAL.DAL.InventarioService();
-            InvService service_inv = new InvService();
+            InvDAL.DAL.InventarioService InventServ = new InvDAL.DAL.InventarioService();
+            InvService InvServ = new InvService();
 
-            MapasService mS = new MapasService();
+            MapasService MapasServ = new MapasService();
 
 
             // Changes and write-offs are loaded up to 31 December of Ano, not just to the end of
             // Mes.
             DateTime DataFim = new DateTime(Ano, 12, 31);
-            List<CInventarioAlteracao> lAlt = mS.DevListaAlteracoes(0, DataFim);
+            List<CInventarioAlteracao> lAlt = MapasServ.DevListaAlteracoes(0, DataFim);
 
 
-            Dictionary<int, DTOAmortizacao> dcDTOAmo = service_inv.DevDcAmortizacoes();
+            Dictionary<int, DTOAmortizacao> dcDTOAmortizacoes = InvServ.DevDcAmortizacoes();
 
-            Dictionary<int, string> _aquisicao = iS.DevDcCodigoAquisicao();
-            Dictionary<int, string> _abate = iS.DevDcCodigoAbate();
-            Dictionary<int, string> _alteracao = iS.DevDcCodigoAlteracao();
-            List<CInventarioAbate> lAbate = mS.DevListaAbates(DataFim);
+            Dictionary<int, string> dcCodigoAquisicao = InventServ.DevDcCodigoAquisicao();
+            Dictionary<int, string> dcCodigoAbate = InventServ.DevDcCodigoAbate();
+            Dictionary<int, string> dcCodigoAlteracao = InventServ.DevDcCodigoAlteracao();
+            List<CInventarioAbate> lAbate = MapasServ.DevListaAbates(DataFim);
 
 
-            Dictionary<int, List<CAmortizacaoInventario>> dicAmo = service_inv.GetDicIdInvAmortizacaoGravada(0, Ano);
+            Dictionary<int, List<CAmortizacaoInventario>> dcIdInvAmortizacaoGravada = InvServ.GetDicIdInvAmortizacaoGravada(0, Ano);
 
             foreach (DataRow row in dt.Rows)
             {
@@ -182,10 +182,10 @@ namespace Dradetix.Services
                     // code are reported. Any other asset is dropped without notice.
                     if (Adescricao.StartsWith("42") && dcClasseAmortizacoes.ContainsKey(Adescricao) && DCodigoAbateParaClasse6.ContainsKey(cbb.CodAbate))
                     {
-                        var ca = dcClasseAmortizacoes[Adescricao];
+                        var classAmort = dcClasseAmortizacoes[Adescricao];
                         cbb.Classe6 = DCodigoAbateParaClasse6[cbb.CodAbate];
-                        cbb.ClPatrimonial = ca.Classe42.Replace(".", "");
-                        cbb.Classe48 = ca.Classe48.Replace(".", "");
+                        cbb.ClPatrimonial = classAmort.Classe42.Replace(".", "");
+                        cbb.Classe48 = classAmort.Classe48.Replace(".", "");
 
 
                         Dradetix.Models.CInventario Inv = new Dradetix.Models.CInventario();
@@ -206,7 +206,7 @@ namespace Dradetix.Services
                         Inv.DataAmortizTotal = DataAmortTotal;
 
                         // Assets with no amortization record are skipped.
-                        DTOAmortizacao dto = dcDTOAmo.Try(Inv.Pk_Inventario, null);
+                        DTOAmortizacao dto = dcDTOAmortizacoes.Try(Inv.Pk_Inventario, null);
                         if (dto != null)
                         {
 
@@ -228,10 +228,10 @@ namespace Dradetix.Services
 
                                 // recupera amortizaçoes do bem na base de dados caso estiver gravada
                                 // pois se ele for abatido no último mês do ano, não vai buscar o ano ao inventario.ProcessaAmortizacaoAnualComMensal.
-                                if (dicAmo.ContainsKey(Inv.Pk_Inventario))
-                                    Inv.LstAmortizacao = dicAmo[Inv.Pk_Inventario];
+                                if (dcIdInvAmortizacaoGravada.ContainsKey(Inv.Pk_Inventario))
+                                    Inv.LstAmortizacao = dcIdInvAmortizacaoGravada[Inv.Pk_Inventario];
                                 else
-                                    Inv.ProcessaAmortizacaoAnualComMensal(dto, _alteracao, _abate, _aquisicao, lsAlteracaoSemAquisicao, abate, Aquisicao, DateTime.Today);
+                                    Inv.ProcessaAmortizacaoAnualComMensal(dto, dcCodigoAlteracao, dcCodigoAbate, dcCodigoAquisicao, lsAlteracaoSemAquisicao, abate, Aquisicao, DateTime.Today);
 
                                 // When no amortization list could be obtained, the asset is not
                                 // listed.
@@ -241,8 +241,8 @@ namespace Dradetix.Services
 
                                     // Prior-year depreciation is the sum of all recorded entries
                                     // up to Ano - 1, weighted by this centre's share.
-                                    List<CAmortizacaoInventario> mlCAI = Inv.LstAmortizacao.FindAll(x => x.Data.Year <= Ano - 1);
-                                    cbb.AmortAnoAnterior = mlCAI.Sum(x => x.ValorAmortizacao * ValorPerc);
+                                    List<CAmortizacaoInventario> lstAmortAteAnoAnterior = Inv.LstAmortizacao.FindAll(x => x.Data.Year <= Ano - 1);
+                                    cbb.AmortAnoAnterior = lstAmortAteAnoAnterior.Sum(x => x.ValorAmortizacao * ValorPerc);
 
 
                                     if (Mes > 1)
@@ -273,13 +273,13 @@ namespace Dradetix.Services
 
                                     // não contar meses anteriores, deixar só o mês pretendido. Se eu quiser listar meses anteriores, devo procura-los.
                                     lCbb.Add(cbb);
-                                    // The same cbb object goes into both lCbb and lista_cbb, so
+                                    // The same cbb object goes into both lCbb and dcCbbPorInventario, so
                                     // any change the rounding helpers make to the per-asset lists
                                     // also shows in the returned list.
-                                    if (!lista_cbb.ContainsKey(cbb.IdInventario))
-                                        lista_cbb.Add(cbb.IdInventario, new List<CAbateBensCentroCustos>());
+                                    if (!dcCbbPorInventario.ContainsKey(cbb.IdInventario))
+                                        dcCbbPorInventario.Add(cbb.IdInventario, new List<CAbateBensCentroCustos>());
 
-                                    lista_cbb[cbb.IdInventario].Add(cbb);
+                                    dcCbbPorInventario[cbb.IdInventario].Add(cbb);
                                 }
                               
                             }
@@ -294,16 +294,16 @@ namespace Dradetix.Services
             // split by Percent. Each share is cast to decimal before summing and the total is
             // rounded to 2 places, e.g. shares 33.333 + 33.333 + 33.334 give 100.00. The helpers
             // get that rounded total with the rows.
-            foreach (int idinv in lista_cbb.Keys)
+            foreach (int idinv in dcCbbPorInventario.Keys)
             {
-                List<CAbateBensCentroCustos> aux = lista_cbb[idinv];
-                decimal valor_liquido_bens = Utils.Arrendonda2casas(aux.Sum(x => (decimal)x.ValorLiquido));
-                decimal soma_amortizacao_mesanterior = Utils.Arrendonda2casas( aux.Sum(x => (decimal)x.AmortMesAnterior));
-                decimal soma_depreciacao_acumulada = Utils.Arrendonda2casas( aux.Sum(x => (decimal)x.AmortAnoAnterior));
+                List<CAbateBensCentroCustos> lstAbatesInv = dcCbbPorInventario[idinv];
+                decimal valor_liquido_bens = Utils.Arrendonda2casas(lstAbatesInv.Sum(x => (decimal)x.ValorLiquido));
+                decimal soma_amortizacao_mesanterior = Utils.Arrendonda2casas( lstAbatesInv.Sum(x => (decimal)x.AmortMesAnterior));
+                decimal soma_depreciacao_acumulada = Utils.Arrendonda2casas( lstAbatesInv.Sum(x => (decimal)x.AmortAnoAnterior));
 
-                TrataCasasDecimaisAbateValorLiquido(ref aux, valor_liquido_bens);
-                TrataCasasDecimaisAbateAnoAnterior(ref aux, soma_depreciacao_acumulada);
-                TrataCasasDecimaisAbateMesAnterior(ref aux, soma_amortizacao_mesanterior);
+                TrataCasasDecimaisAbateValorLiquido(ref lstAbatesInv, valor_liquido_bens);
+                TrataCasasDecimaisAbateAnoAnterior(ref lstAbatesInv, soma_depreciacao_acumulada);
+                TrataCasasDecimaisAbateMesAnterior(ref lstAbatesInv, soma_amortizacao_mesanterior);
             }
 
 
@@ -343,9 +343,9 @@ namespace Dradetix.Services
         public List<InventarioEncargo> GetBensPorRegistarDaContabilidade()
         {
             // On an error, whatever has been added so far is returned.
-            List<InventarioEncargo> l = new List<InventarioEncargo>();
+            List<InventarioEncargo> lstInventarioEncargo = new List<InventarioEncargo>();
             if (!TemContabilidade())
-                return l;
+                return lstInventarioEncargo;
 
             try
             {
@@ -362,13 +362,13 @@ namespace Dradetix.Services
                 // EncargoDoSASE decides which one it refers to.
                 List<int> lEncargo = dt.Distinct("FK_Encargo").ToList();
                 if (lEncargo.Count == 0)
-                    return l;
+                    return lstInventarioEncargo;
 
                 // lEncargo holds at least one id here, so the IN list is never empty.
                 string sql_s = "select FK_EncargoSASE, DataRDF, NumeroRDF,ValorTotalComIva from M_Encargo where FK_EncargoSASE>0 and AnoEconomico>2016 and FK_EncargoSASE IN " + Utils.BuildIN(lEncargo);
                 DataTable dts = SQL.Q(BdItem.Contab, sql_s, SQL.EmptyParam);
 
-                Dictionary<int, Tuple<int, DateTime, int,double>> Dcs = new Dictionary<int, Tuple<int, DateTime, int, double>>();
+                Dictionary<int, Tuple<int, DateTime, int,double>> dcEncargosSASE = new Dictionary<int, Tuple<int, DateTime, int, double>>();
                 foreach (DataRow r in dts.Rows)
                 {
                     int PK_EncargoSASE = DataRows.Try(r, "FK_EncargoSASE", 0);
@@ -381,14 +381,14 @@ namespace Dradetix.Services
                         continue;
                     int NumeroRDF = DataRows.Try(r, "NumeroRDF", 0);
                     double ValorTotalComIva = DataRows.Try(r, "ValorTotalComIva", 0D);
-                    if (!Dcs.ContainsKey(PK_EncargoSASE))
-                        Dcs.Add(PK_EncargoSASE, new Tuple<int, DateTime, int,double>(PK_EncargoSASE, DataRDF, NumeroRDF, ValorTotalComIva));
+                    if (!dcEncargosSASE.ContainsKey(PK_EncargoSASE))
+                        dcEncargosSASE.Add(PK_EncargoSASE, new Tuple<int, DateTime, int,double>(PK_EncargoSASE, DataRDF, NumeroRDF, ValorTotalComIva));
                 }
 
                 string sql_n = "select PK_Encargo, DataRDF, NumeroRDF,ValorTotalComIva from M_Encargo where FK_EncargoSASE=0 and AnoEconomico>2016 AND PK_Encargo IN " + Utils.BuildIN(lEncargo);
                 DataTable dtn = SQL.Q(BdItem.Contab, sql_n, SQL.EmptyParam);
 
-                Dictionary<int, Tuple<int, DateTime, int, double>> Dnsn = new Dictionary<int, Tuple<int, DateTime, int, double>>();
+                Dictionary<int, Tuple<int, DateTime, int, double>> dcEncargosNaoSASE = new Dictionary<int, Tuple<int, DateTime, int, double>>();
                 foreach (DataRow r in dtn.Rows)
                 {
                     int PK_Encargo = DataRows.Try(r, "PK_Encargo", 0);
@@ -399,25 +399,25 @@ namespace Dradetix.Services
                         continue;
                     int NumeroRDF = DataRows.Try(r, "NumeroRDF", 0);
                     double ValorTotalComIva = DataRows.Try(r, "ValorTotalComIva", 0D);
-                    if (!Dnsn.ContainsKey(PK_Encargo))
-                        Dnsn.Add(PK_Encargo, new Tuple<int, DateTime, int, double>(PK_Encargo, DataRDF, NumeroRDF, ValorTotalComIva));
+                    if (!dcEncargosNaoSASE.ContainsKey(PK_Encargo))
+                        dcEncargosNaoSASE.Add(PK_Encargo, new Tuple<int, DateTime, int, double>(PK_Encargo, DataRDF, NumeroRDF, ValorTotalComIva));
                 }
 
                 if (dt.Rows.Count > 0)
                 {
                     // QT is summed over every value line of the encargo, with no NumInv filter and
                     // across all years after 2016.
-                    string sql_2 = "SELECT M_CompromissosInventario.FK_Encargo,SUM(M_CompromissosInventarioValores.QT) AS quant,M_CompromissosInventario.EncargoDoSASE ";
-                    sql_2 += "FROM M_CompromissosInventario ";
-                    sql_2 += "INNER JOIN M_CompromissosInventarioValores on M_CompromissosInventarioValores.FK_CompromissosInventario=M_CompromissosInventario.PK_CompromissosInventario ";
-                    sql_2 += "WHERE M_CompromissosInventario.AnoEconomico>2016 ";
-                    sql_2 += "GROUP BY M_CompromissosInventario.FK_Encargo,M_CompromissosInventario.EncargoDoSASE ";
-                    DataTable dt_2 = SQL.Q(BdItem.Contab, sql_2, SQL.EmptyParam);
+                    string sqlQuantidades = "SELECT M_CompromissosInventario.FK_Encargo,SUM(M_CompromissosInventarioValores.QT) AS quant,M_CompromissosInventario.EncargoDoSASE ";
+                    sqlQuantidades += "FROM M_CompromissosInventario ";
+                    sqlQuantidades += "INNER JOIN M_CompromissosInventarioValores on M_CompromissosInventarioValores.FK_CompromissosInventario=M_CompromissosInventario.PK_CompromissosInventario ";
+                    sqlQuantidades += "WHERE M_CompromissosInventario.AnoEconomico>2016 ";
+                    sqlQuantidades += "GROUP BY M_CompromissosInventario.FK_Encargo,M_CompromissosInventario.EncargoDoSASE ";
+                    DataTable dtQuantidades = SQL.Q(BdItem.Contab, sqlQuantidades, SQL.EmptyParam);
 
-                    foreach (DataRow r_3 in dt_2.Rows)
+                    foreach (DataRow dr in dtQuantidades.Rows)
                     {
-                        int encargo = DataRows.Try(r_3, "FK_Encargo", 0);
-                        bool EncargoDoSASE = DataRows.Try(r_3, "EncargoDoSASE", false);
+                        int encargo = DataRows.Try(dr, "FK_Encargo", 0);
+                        bool EncargoDoSASE = DataRows.Try(dr, "EncargoDoSASE", false);
                         DateTime DataRDF = DateTime.MinValue;
                         int NumeroRDF = 0;
                         double ValorTotalComIva = 0;
@@ -425,26 +425,26 @@ namespace Dradetix.Services
                         // not in lEncargo, produce no entry.
                         if (EncargoDoSASE)
                         {
-                            if (!Dcs.ContainsKey(encargo))
+                            if (!dcEncargosSASE.ContainsKey(encargo))
                                 continue;
-                            var tup = Dcs[encargo];
-                            DataRDF = tup.Item2;
-                            NumeroRDF = tup.Item3;
-                            ValorTotalComIva = tup.Item4;
+                            var dadosEncargo = dcEncargosSASE[encargo];
+                            DataRDF = dadosEncargo.Item2;
+                            NumeroRDF = dadosEncargo.Item3;
+                            ValorTotalComIva = dadosEncargo.Item4;
                         }
                         else
                         {
-                            if (!Dnsn.ContainsKey(encargo))
+                            if (!dcEncargosNaoSASE.ContainsKey(encargo))
                                 continue;
-                            var tup = Dnsn[encargo];
-                            DataRDF = tup.Item2;
-                            NumeroRDF = tup.Item3;
-                            ValorTotalComIva = tup.Item4;
+                            var dadosEncargo = dcEncargosNaoSASE[encargo];
+                            DataRDF = dadosEncargo.Item2;
+                            NumeroRDF = dadosEncargo.Item3;
+                            ValorTotalComIva = dadosEncargo.Item4;
                         }
 
                         // The column is aliased "quant", but the DataTable column lookup ignores
                         // case.
-                        double qt = DataRows.Try(r_3, "Quant", 0D);
+                        double qt = DataRows.Try(dr, "Quant", 0D);
                         CInventario inv = new CInventario();
                         inv.Aquisicao = new CInventarioAquisicao();
                         inv.Data = DataRDF;
@@ -452,14 +452,14 @@ namespace Dradetix.Services
                         // produto(s)". The decimal separator follows the current culture.
                         string msg = "Data RDF: " + DataRDF.ToString("dd-MM-yyyy") + ", Nº RDF: " + NumeroRDF + ", Valor: " + ValorTotalComIva.ToString("0.00") + ", (" + qt + ") produto(s)";
                         InventarioEncargo ie = new InventarioEncargo(inv, DataRDF, encargo, ValorTotalComIva, msg, EncargoDoSASE);
-                        l.Add(ie);
+                        lstInventarioEncargo.Add(ie);
                     }
                 }
-                return l;
+                return lstInventarioEncargo;
             }
             catch
             {
-                return l;
+                return lstInventarioEncargo;
             }
         }//fim: GetBensPorRegistarDaContabilidade
     }

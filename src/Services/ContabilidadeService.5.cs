@@ -40,16 +40,16 @@ namespace Dradetix.Services
 
             var EncargoService = new EncargosService();
 
-            M_Encargo E = new M_Encargo(IdEncargo);
+            M_Encargo encargo = new M_Encargo(IdEncargo);
 
             if (EncDoASE)
             {
                 // For an ASE commitment the id is matched against FK_EncargoSASE instead of the
                 // primary key.
-                E = new M_Encargo(M_Encargo.Columns.FK_EncargoSASE, IdEncargo);
+                encargo = new M_Encargo(M_Encargo.Columns.FK_EncargoSASE, IdEncargo);
             }
 
-            if (E.IsNew)
+            if (encargo.IsNew)
             {
                 Erros = "Não foi possivel criar os bens porque o compromisso do ASE não existe";
                 return false;
@@ -105,8 +105,8 @@ namespace Dradetix.Services
             }
 
 
-            MapasService MS = new MapasService();
-            Dictionary<int, string> DcDescNomeAtividades = MS.DevDcNomesAtividades();
+            MapasService MapasServ = new MapasService();
+            Dictionary<int, string> DcDescNomeAtividades = MapasServ.DevDcNomesAtividades();
             int IdCC = 0;
             // When no activity name matches, FirstOrDefault yields a default pair, so IdCC stays
             // 0.
@@ -118,7 +118,7 @@ namespace Dradetix.Services
 
 
 
-            InventarioService IS = new InventarioService();
+            InventarioService InventServ = new InventarioService();
             int IdFornecedor = 0;
             string NIF = Comp.NifFornecedor;
             if (!string.IsNullOrEmpty(NIF))
@@ -137,17 +137,17 @@ namespace Dradetix.Services
             }
 
             List<DTOCompromissoInventario.Patrimonio> LstPatrimonioGravadoOk = new List<DTOCompromissoInventario.Patrimonio>();
-            List<int> LstNumInvGravados = new List<int>();
+            List<int> LstIdsInvGravados = new List<int>();
 
             foreach (var Pat in Comp.LstPatrimonio)
             {
                 string ClPatrimPoceClasse = Pat.ClPatrimonial;
                 // The patrimonial account may carry a suffix after '#'. Only the part before it is
                 // stored on the asset.
-                string[] Verif = ClPatrimPoceClasse.Split('#');
-                if (Verif.Length > 1)
+                string[] partesConta = ClPatrimPoceClasse.Split('#');
+                if (partesConta.Length > 1)
                 {
-                    ClPatrimPoceClasse = Verif[0];
+                    ClPatrimPoceClasse = partesConta[0];
                 }
 
                 string ClPatrimPOCONormal = "";
@@ -198,43 +198,43 @@ namespace Dradetix.Services
                 {
                     // The next number is read again for every unit, after the previous unit's
                     // record has been saved.
-                    int NewNumInv = IS.CarregaUltimoNumEventario() + 1;
+                    int NewNumInv = InventServ.CarregaUltimoNumInventario() + 1;
                     string MsgErro = "";
                     double ValUnit = ValUnitario.Valor;
-                    I_Inventario invNovo = IS.GravaInventario(0, NewNumInv, "", Inv.Fk_ClassificacaoInventario, 0, Comp.DataRDF, Inv.NumRequisicaoOficial, IdCC, Comp.ClEconomica, ClPatrimPoceClasse, Inv.Cfuncional, Inv.RefMarca, Inv.Modelo, "", 0.0, 0.0, 0.0, E.ObservacoesEncargo, IdFornecedor, 0, Inv.FK_Sala, Inv.FK_Edificio, Inv.FK_Piso, Pat.NomeProduto, E.NumeroFatura, Inv.Fk_Responsavel, "", ref MsgErro, Username, "", "", ValUnit, 0, ClPatrimPOCONormal, 1, E.NumeroRDF.ToString(),Inv.Aquisicao.Fk_TipoDespesaAquisicao);
+                    I_Inventario invNovo = InventServ.GravaInventario(0, NewNumInv, "", Inv.Fk_ClassificacaoInventario, 0, Comp.DataRDF, Inv.NumRequisicaoOficial, IdCC, Comp.ClEconomica, ClPatrimPoceClasse, Inv.Cfuncional, Inv.RefMarca, Inv.Modelo, "", 0.0, 0.0, 0.0, encargo.ObservacoesEncargo, IdFornecedor, 0, Inv.FK_Sala, Inv.FK_Edificio, Inv.FK_Piso, Pat.NomeProduto, encargo.NumeroFatura, Inv.Fk_Responsavel, "", ref MsgErro, Username, "", "", ValUnit, 0, ClPatrimPOCONormal, 1, encargo.NumeroRDF.ToString(),Inv.Aquisicao.Fk_TipoDespesaAquisicao);
                     I_InventarioAquisicao invAq = new I_InventarioAquisicao(I_InventarioAquisicao.Columns.Fk_Inventario, invNovo.Pk_Inventario) { Fk_TipoDespesaAquisicao = Inv.Aquisicao.Fk_TipoDespesaAquisicao, Fk_CodAquisicao = Inv.Aquisicao.Fk_CodAquisicao };
                     invAq.Save();
                     // The link row keeps the line's price without VAT and a quantity of 1 per
                     // created unit. The unit value itself is not kept here.
-                    DTOCompromissoInventario.Patrimonio PatAUx = new DTOCompromissoInventario.Patrimonio(Comp.PK_CompromissosInventario, Pat.FK_EncargoProduto, NewNumInv, Pat.ClPatrimonial, invNovo.Pk_Inventario, Pat.NomeProduto, Pat.PrecoSIva, 1, Pat.ValorIva);
-                    LstPatrimonioGravadoOk.Add(PatAUx);
+                    DTOCompromissoInventario.Patrimonio patGravado = new DTOCompromissoInventario.Patrimonio(Comp.PK_CompromissosInventario, Pat.FK_EncargoProduto, NewNumInv, Pat.ClPatrimonial, invNovo.Pk_Inventario, Pat.NomeProduto, Pat.PrecoSIva, 1, Pat.ValorIva);
+                    LstPatrimonioGravadoOk.Add(patGravado);
                     // This holds primary keys, not inventory numbers, because ApagarInventario
                     // receives these values on rollback.
-                    LstNumInvGravados.Add(invNovo.Pk_Inventario);
+                    LstIdsInvGravados.Add(invNovo.Pk_Inventario);
 
-                    InvService S = new InvService();
-                    List<CAmortizacaoInventario> LstAm = S.GetAmortizacoes(invNovo.Pk_Inventario, true);
+                    InvService InvServ = new InvService();
+                    List<CAmortizacaoInventario> LstAm = InvServ.GetAmortizacoes(invNovo.Pk_Inventario, true);
                     if (LstAm.Count > 0)
                     {
-                        CAmortizacaoInventario um = LstAm.First();
+                        CAmortizacaoInventario primeiraAmort = LstAm.First();
                         // Useful life and depreciation are saved only when the first entry's life
                         // lies between 0 and 100 inclusive.
-                        if (um.VidaUtil >= 0 && um.VidaUtil <= 100)
+                        if (primeiraAmort.VidaUtil >= 0 && primeiraAmort.VidaUtil <= 100)
                         {
-                            S.SaveVidaUtilInventario(invNovo.Pk_Inventario, um.VidaUtil, Username);
-                            S.GravarAmortizacoes(Username, LstAm, null);
+                            InvServ.SaveVidaUtilInventario(invNovo.Pk_Inventario, primeiraAmort.VidaUtil, Username);
+                            InvServ.GravarAmortizacoes(Username, LstAm, null);
                         }
                     }
                 }
             }
 
             // If the link cannot be recorded, the inventory records created above are deleted one
-            // by one. Only the ids collected in LstNumInvGravados are removed.
+            // by one. Only the ids collected in LstIdsInvGravados are removed.
             if (!RegistaCompromissoInventario(IdEncargo, Comp.EncargoDoSASE, LstPatrimonioGravadoOk, Username))
             {
-                foreach (var Idinv in LstNumInvGravados)
+                foreach (var Idinv in LstIdsInvGravados)
                 {
-                    IS.ApagarInventario(Idinv);
+                    InventServ.ApagarInventario(Idinv);
                 }
 
                 Erros = "Não foi possivel criar os bens";
@@ -313,9 +313,7 @@ namespace Dradetix.Services
                 return ret;
             }
 
-            ret = Dt.Distinct(D_POCEAmortizacoes.Columns.Mes).ToList();
-
-            return ret;
+            return Dt.Distinct(D_POCEAmortizacoes.Columns.Mes).ToList();
         }
 
         public List<CValidadorDadosGerais> Check_AmortizacoesContabilidade(DataTable DTInvCentroCustos, int AnoEconomico, int MesInicial, int MesFinal, Dictionary<int, CInventario> DcInv)
@@ -330,20 +328,20 @@ namespace Dradetix.Services
             if (AnoEconomico < 2016)
                 return ret;//para já estes programas não retornam dados para esta contagem
 
-            InvService S = new InvService();
+            InvService InvServ = new InvService();
 
-            Dictionary<int, InvDAL.Dto.DTOAmortizacao> DcAmortInv = S.DevDcAmortizacoes();
+            Dictionary<int, InvDAL.Dto.DTOAmortizacao> DcAmortInv = InvServ.DevDcAmortizacoes();
 
             string Where = " WHERE " + D_POCEAmortizacoes.AnoColumn.QualifiedName + "=" + AnoEconomico + " AND " + D_POCEAmortizacoes.MesColumn.QualifiedName + "<=" + MesFinal + "";
             OperNaoOrcamentaisService O = new ContabilidadeDAL.DAL.OperNaoOrcamentaisService();
 
 
-            List<AmortCentroCustosSimplificado> LstAux = new List<AmortCentroCustosSimplificado>();
-            Dictionary<string, string> DcMesAnosInv = new Dictionary<string, string>();
+            List<AmortCentroCustosSimplificado> LstAmortInventario = new List<AmortCentroCustosSimplificado>();
+            Dictionary<string, string> DcMesIdsSemAmort = new Dictionary<string, string>();
             for (int m = MesInicial; m <= MesFinal; m++)
             {
 
-                List<int> LstMesesInventario = new List<int>();
+                List<int> LstIdsSemAmort = new List<int>();
 
                 int MesReal = m;
 
@@ -356,13 +354,13 @@ namespace Dradetix.Services
                     }
                 }
 
-                LstAux.AddRange(DevAmortizacoesCentroCustosMensal(DTInvCentroCustos, AnoEconomico, m, MesReal, DcAmortInv, ref LstMesesInventario, DcInv));
+                LstAmortInventario.AddRange(DevAmortizacoesCentroCustosMensal(DTInvCentroCustos, AnoEconomico, m, MesReal, DcAmortInv, ref LstIdsSemAmort, DcInv));
 
-                foreach (var Mes in LstMesesInventario)
+                foreach (var IdInvSemAmort in LstIdsSemAmort)
                 {
-                    if (!DcMesAnosInv.ContainsKey(m + "#" + Mes))
+                    if (!DcMesIdsSemAmort.ContainsKey(m + "#" + IdInvSemAmort))
                     {
-                        DcMesAnosInv.Add(m + "#" + Mes, "");
+                        DcMesIdsSemAmort.Add(m + "#" + IdInvSemAmort, "");
                     }
                 }
 
@@ -370,14 +368,14 @@ namespace Dradetix.Services
 
 
 
-            foreach (var Au in LstAux)
+            foreach (var amortCC in LstAmortInventario)
             {
-                CAmortCentroCustosReduzido IT = new CAmortCentroCustosReduzido(Au.Valor, Au.IdInv, Au.AmMesCorr, Au.CN5, Au.NInv, Au.Ano, Au.Mes, Au.AnoLetivo);
+                CAmortCentroCustosReduzido amortReduzida = new CAmortCentroCustosReduzido(amortCC.Valor, amortCC.IdInv, amortCC.AmMesCorr, amortCC.CN5, amortCC.NInv, amortCC.Ano, amortCC.Mes, amortCC.AnoLetivo);
                 // Entries outside MesInicial to MesFinal are dropped, even though the inventory
                 // side may return other months.
-                if (IT.Mes >= MesInicial && IT.Mes <= MesFinal)
+                if (amortReduzida.Mes >= MesInicial && amortReduzida.Mes <= MesFinal)
                 {
-                    LstAmortCentroCustos.Add(IT);
+                    LstAmortCentroCustos.Add(amortReduzida);
                 }
             }
 
@@ -486,13 +484,13 @@ namespace Dradetix.Services
 
 
                     // A key with no matching inventory item is reported when its month and id are
-                    // not in DcMesAnosInv, or when its current-month value is non-zero at four
+                    // not in DcMesIdsSemAmort, or when its current-month value is non-zero at four
                     // decimals.
                     if (!DcAmortCentroCustosIt.ContainsKey(Chave))
                     {
-                        string ChaveTemp = Mes + "#" + FkInv;
+                        string ChaveMesIdInv = Mes + "#" + FkInv;
                         // Rounding to four places treats residues such as 0.00001 as zero.
-                        if (!DcMesAnosInv.ContainsKey(ChaveTemp) || Math.Round(ValAmortMesCorrente, 4) != 0.0)
+                        if (!DcMesIdsSemAmort.ContainsKey(ChaveMesIdInv) || Math.Round(ValAmortMesCorrente, 4) != 0.0)
                         {
                             string logErro = "O Nº de Inventário " + NumInv + ", com valor " + Val.ToString("0.00") + ", Conta Poc " + Cn5 + ", não está gravado no inventário";
                             CValidadorDadosGerais validador = new CValidadorDadosGerais(0, "Ano " + Ano + ", Mês " + Mes.ToString().PadLeft(2), logErro);
@@ -514,18 +512,18 @@ namespace Dradetix.Services
                 // This is the reverse direction: items in the inventory whose key is absent from
                 // accounting. Only those with a non-zero current-month value at four decimals are
                 // reported.
-                foreach (var K in DcAmortCentroCustosIt.Keys)
+                foreach (var chaveInv in DcAmortCentroCustosIt.Keys)
                 {
-                    if (!LstDtAmortKeysHS.Contains(K))
+                    if (!LstDtAmortKeysHS.Contains(chaveInv))
                     {
-                        LstDifInv.Add(K);
+                        LstDifInv.Add(chaveInv);
                     }
                 }
 
                 LstDifInv = LstDifInv.Distinct().ToList().ToList();
-                foreach (var invAux in LstDifInv)
+                foreach (var chaveDif in LstDifInv)
                 {
-                    CAmortCentroCustosReduzido ccInv = DcAmortCentroCustosIt[invAux];
+                    CAmortCentroCustosReduzido ccInv = DcAmortCentroCustosIt[chaveDif];
 
                     if (Math.Round(ccInv.AmMesCorr, 4) != 0.0)
                     {
@@ -549,9 +547,8 @@ namespace Dradetix.Services
             if (Ano >= 2018)
             {
 
-                var Sal = new Dradetix.Services.SNC.ContabilidadeSNC();
-                var Erros = Sal.GetBensComCentroCustosInvalidos(Ano, Mes, MesLancamento, LstInv);
-                return Erros;
+                var contabSNC = new Dradetix.Services.SNC.ContabilidadeSNC();
+                return contabSNC.GetBensComCentroCustosInvalidos(Ano, Mes, MesLancamento, LstInv);
 
             }
 
@@ -565,7 +562,7 @@ namespace Dradetix.Services
                 AnoLetivoPossiveisCCPOCE = Ano;
             }
 
-            InvService S = new InvService();
+            InvService InvServ = new InvService();
 
             Dictionary<int, string> ret = new Dictionary<int, string>();
             string Sql = InvDAL.DAL.DB.Select("DISTINCT " + I_Inventario.Pk_InventarioColumn.QualifiedName, I_Inventario.NumInventarioColumn.QualifiedName).From(I_Inventario.Schema).InnerJoin(I_CentroCustos.FK_InventarioColumn, I_Inventario.Pk_InventarioColumn).BuildSqlStatement();
@@ -577,7 +574,7 @@ namespace Dradetix.Services
                 DcInvCentroCustos = DtInv.Distinct(I_Inventario.Columns.Pk_Inventario).ToDictionary(x => x, y => y);
             }
 
-            Dictionary<int, CInventario> DcInv = S.ConverteParaDicionario(LstInv);
+            Dictionary<int, CInventario> DcInv = InvServ.ConverteParaDicionario(LstInv);
 
             foreach (int IdInvAmort in DcInv.Keys)
             {
@@ -650,19 +647,19 @@ namespace Dradetix.Services
                 return ret;
             }
 
-            List<int> auxInv = RowsFiltro.Distinct(I_Inventario.Columns.Pk_Inventario).ToList();
+            List<int> LstIdsInv = RowsFiltro.Distinct(I_Inventario.Columns.Pk_Inventario).ToList();
 
-            if (auxInv.Count == 0)
+            if (LstIdsInv.Count == 0)
             {
                 return ret;
             }
 
 
 
-            InvService S = new InvService();
+            InvService InvServ = new InvService();
 
-            List<CInventario> LstInv = S.CarregaInventario(true, DataAmort, false, false, false, auxInv);
-            Dictionary<int, CInventario> DcInv = S.ConverteParaDicionario(LstInv);
+            List<CInventario> LstInv = InvServ.CarregaInventario(true, DataAmort, false, false, false, LstIdsInv);
+            Dictionary<int, CInventario> DcInv = InvServ.ConverteParaDicionario(LstInv);
 
             Dictionary<string, ContasPOC> DcClPatrim = GetContas(DataAmort.Year, 2, "42", true);
 

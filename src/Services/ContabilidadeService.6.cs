@@ -43,7 +43,7 @@ namespace Dradetix.Services
             }
 
             // Recupera o Plano e guarda as contas ativas em memoria...
-            var lstContas = GetContas(2017, 1, "4", false);
+            var dcContas = GetContas(2017, 1, "4", false);
 
             foreach (System.Data.DataRow item in dt.Rows)
             {
@@ -70,7 +70,7 @@ namespace Dradetix.Services
 
                 // The account may come formatted ("42.3.6#OI#Nº 35", "42.6.1 Equipamento"): the
                 // plan is keyed by the code before '#' or a space, without dots.
-                if (!lstContas.ContainsKey(codigoConta.Split('#', ' ')[0].Replace(".", "")))
+                if (!dcContas.ContainsKey(codigoConta.Split('#', ' ')[0].Replace(".", "")))
                 {
                     // Utiliza uma conta inválida…
                     var cinfo = new CInfo
@@ -160,7 +160,7 @@ namespace Dradetix.Services
 
 
 
-            var list = new Dictionary<string, ContasPOC>();
+            var dcContas = new Dictionary<string, ContasPOC>();
 
             var sql = "SELECT * ";
 
@@ -200,14 +200,14 @@ namespace Dradetix.Services
                 var ativa = item.Try<bool>("Ativa", false);
 
                 // A repeated code keeps its first row.
-                if(!list.ContainsKey(codigo))
+                if(!dcContas.ContainsKey(codigo))
                 {
-                    list.Add(codigo, new ContasPOC(codigo, descricao, ativa));
+                    dcContas.Add(codigo, new ContasPOC(codigo, descricao, ativa));
                 }
                 
             }
 
-            return list;
+            return dcContas;
         }
 
         // Contas do plano no ano indicado…
@@ -408,7 +408,7 @@ namespace Dradetix.Services
         }
 
         // Em caso de divergência retorna uma lista de erros…
-        private List<string> ComparaValorAquisicaoComPOC(Int32 Ano, System.Data.DataTable DT, List<DTOLancamentoContaPOC> LstLanc, string DescricaoOrigem)
+        private List<string> ComparaValorAquisicaoComPOC(Int32 Ano, System.Data.DataTable DtInventario, List<DTOLancamentoContaPOC> LstLanc, string DescricaoOrigem)
         {
             // An empty list means inventory and accounting agree per account and in total.
             var lstDif = new List<string>();
@@ -454,10 +454,10 @@ namespace Dradetix.Services
             // Vamos agregar os dados do inventario por contas, para vermos se no inventario o total por conta bate certo com a contabilidade…
             var dictInv = new Dictionary<string, decimal>();
 
-            foreach (System.Data.DataRow item in DT.Rows)
+            foreach (System.Data.DataRow item in DtInventario.Rows)
             {
                 // A row with no Valor counts as zero.
-                var zValor = item.Try<decimal>("Valor", valor);
+                var valorItem = item.Try<decimal>("Valor", valor);
                 var classPatr = item.Try(I_Inventario.Columns.ClassificacaoPatrimonial, "");
 
 
@@ -493,11 +493,11 @@ namespace Dradetix.Services
 
                 if (!dictInv.ContainsKey(classPatrconta))
                 {
-                    dictInv.Add(classPatrconta, zValor);
+                    dictInv.Add(classPatrconta, valorItem);
                 }
                 else
                 {
-                    dictInv[classPatrconta] += zValor;
+                    dictInv[classPatrconta] += valorItem;
                 }
             }
 
@@ -505,18 +505,18 @@ namespace Dradetix.Services
             // Compared once per account, on the account's total over all its classifications.
             foreach (var classPatrconta in dictInv.Keys)
             {
-                var zValor = dictInv[classPatrconta];
+                var totalInventario = dictInv[classPatrconta];
                 if (dictPOC.ContainsKey(classPatrconta))
                 {
                     // Values are compared as text rounded to four decimals, so differences past
                     // the fourth decimal count as equal.
-                    string valorInventario = zValor.ToString("0.0000");
+                    string valorInventario = totalInventario.ToString("0.0000");
                     if (valorInventario != dictPOC[classPatrconta].ToString("0.0000"))
                     {
                         lstDif.Add(DescricaoOrigem + " - A Conta " + classPatrconta + ", tem um valor total de " +
                             dictPOC[classPatrconta].ToString("0.0000"));
 
-                        lstDif.Add("Em " + Ano + ", o valor total do inventário das contas 42 é de " + zValor.ToString("0.0000") +
+                        lstDif.Add("Em " + Ano + ", o valor total do inventário das contas 42 é de " + totalInventario.ToString("0.0000") +
                             " (este valor foi o montante adquirido em " + Ano + ") e na contabilidade é de " +
                             dictPOC[classPatrconta].ToString("0.0000")
                             );

@@ -32,12 +32,12 @@ namespace Dradetix.Services
             if (Ano >= 2018)
             {
                 var contabSNC = new ContabilidadeSNC();
-                List<string> r = contabSNC.ComparaValorAquisicaoComMovimentosContas(Ano, "43");
-                r.AddRange(contabSNC.ComparaValorAquisicaoComMovimentosContas(Ano, "44"));
-                return r;
+                List<string> lstDifSNC = contabSNC.ComparaValorAquisicaoComMovimentosContas(Ano, "43");
+                lstDifSNC.AddRange(contabSNC.ComparaValorAquisicaoComMovimentosContas(Ano, "44"));
+                return lstDifSNC;
             }
 
-            var l = new List<string>();
+            var lstDif = new List<string>();
 
             var sql = DB.Select(
                     string.Concat("SUM(", I_InventarioAquisicao.ValorColumn.QualifiedName, ") As Valor"),
@@ -78,7 +78,7 @@ namespace Dradetix.Services
             lanPoc = ContasService.GetLancamentosSemAnulacoes(lanPoc);
             // The tag marks which pass a message came from: "AQUIS." for acquisitions, "COMP." for
             // the code 01 pass.
-            l.AddRange(ComparaValorAquisicaoComPOC(Ano, dt, lanPoc, "AQUIS."));
+            lstDif.AddRange(ComparaValorAquisicaoComPOC(Ano, dt, lanPoc, "AQUIS."));
 
             sql = DB.Select(
                     string.Concat("SUM(", I_InventarioAquisicao.ValorColumn.QualifiedName, ") As Valor"),
@@ -109,9 +109,9 @@ namespace Dradetix.Services
 
             lanPoc = contas.BuildDTOLancamentoPOC_v2(new Dictionary<string, string>(), dtPoc);
             lanPoc = ContasService.GetLancamentosSemAnulacoes(lanPoc);
-            l.AddRange(ComparaValorAquisicaoComPOC(Ano, dt, lanPoc, "COMP."));
+            lstDif.AddRange(ComparaValorAquisicaoComPOC(Ano, dt, lanPoc, "COMP."));
 
-            return l;
+            return lstDif;
         }
 
         /// <summary>
@@ -126,18 +126,18 @@ namespace Dradetix.Services
                 return result;
             }
             List<AmortizacaoCorrente> lstBens = GetAmortizacoesCorrentesDoMes(AnoEconomico, MesInicial, MesFinal);
-            // Entries are keyed by (asset id, month). lstTuple keeps the register keys in order,
+            // Entries are keyed by (asset id, month). lstChaves keeps the register keys in order,
             // and keys found only in accounting are appended after them.
-            Dictionary<Tuple<int, int>, AmortizacaoCorrente> tmp = new Dictionary<Tuple<int, int>, AmortizacaoCorrente>();
-            List<Tuple<int, int>> lstTuple = new List<Tuple<int, int>>();
+            Dictionary<Tuple<int, int>, AmortizacaoCorrente> dcAmortInventario = new Dictionary<Tuple<int, int>, AmortizacaoCorrente>();
+            List<Tuple<int, int>> lstChaves = new List<Tuple<int, int>>();
             foreach (AmortizacaoCorrente item in lstBens)
             {
                 var itemKey = new Tuple<int, int>(item.IdInv, item.Mes);
                 // If a key repeats, the first entry wins.
-                if (!tmp.ContainsKey(itemKey))
+                if (!dcAmortInventario.ContainsKey(itemKey))
                 {
-                    tmp.Add(itemKey, item);
-                    lstTuple.Add(itemKey);
+                    dcAmortInventario.Add(itemKey, item);
+                    lstChaves.Add(itemKey);
                 }
             }
 
@@ -152,13 +152,13 @@ namespace Dradetix.Services
             sql += "AND D_POCEAmortizacoes.Ano=@AnoEconomico AND D_POCEAmortizacoes.Mes BETWEEN @MesInicial AND @MesFinal ";
             sql += "GROUP BY D_POCEAmortizacoes.Ano,D_POCEAmortizacoes.Mes,D_POCEAmortizacoesValores.FkInventario,D_POCEAmortizacoesValores.NumInventario ";
             // With the descending order, when one asset id appears under several inventory
-            // numbers, tmp2 keeps the row with the highest number.
+            // numbers, dcAmortContabilidade keeps the row with the highest number.
             sql += "ORDER BY D_POCEAmortizacoesValores.NumInventario Desc";
             var dt = SQL.Q(BdItem.Contabilidade, sql, SQL.Parameter("AnoEconomico", AnoEconomico),
                 SQL.Parameter("MesInicial", MesInicial), SQL.Parameter("MesFinal", MesFinal));
 
             double amortCor = 0;
-            Dictionary<Tuple<int, int>, AmortizacaoCorrente> tmp2 = new Dictionary<Tuple<int, int>, AmortizacaoCorrente>();
+            Dictionary<Tuple<int, int>, AmortizacaoCorrente> dcAmortContabilidade = new Dictionary<Tuple<int, int>, AmortizacaoCorrente>();
             foreach (DataRow row in dt.Rows)
             {
                 var Ano = DataRows.Try(row, "Ano", 0);
@@ -174,24 +174,24 @@ namespace Dradetix.Services
                 {
                     temAmort = true;
                 }
-                Tuple<int, int> item2 = new Tuple<int, int>(FkInventario, Mes);
+                Tuple<int, int> chaveContab = new Tuple<int, int>(FkInventario, Mes);
                 // As for the register above, a key is listed once, at its first row.
-                if (!tmp2.ContainsKey(item2))
+                if (!dcAmortContabilidade.ContainsKey(chaveContab))
                 {
-                    tmp2.Add(item2, new AmortizacaoCorrente(FkInventario, NumInventario, MesCorrente, temAmort, Ano, Mes, "", ""));
-                    if (!tmp.ContainsKey(item2))
+                    dcAmortContabilidade.Add(chaveContab, new AmortizacaoCorrente(FkInventario, NumInventario, MesCorrente, temAmort, Ano, Mes, "", ""));
+                    if (!dcAmortInventario.ContainsKey(chaveContab))
                     {
-                        lstTuple.Add(item2);
+                        lstChaves.Add(chaveContab);
                     }
                 }
             }
 
-            foreach (var tuple in lstTuple)
+            foreach (var chave in lstChaves)
             {
-                double amortInReportCor = 0;
-                double amortCor2 = 0;
-                var fkInv = tuple.Item1;
-                var mes = tuple.Item2;
+                double amortContabilidade = 0;
+                double amortInventario = 0;
+                var fkInv = chave.Item1;
+                var mes = chave.Item2;
                 int numInv = 0;
                 string clPat = "";
                 string contaSNC = "";
@@ -199,32 +199,32 @@ namespace Dradetix.Services
                 // either side is therefore reported whenever the present value exceeds the
                 // tolerance. Classification and SNC account stay empty for keys found only in
                 // accounting.
-                if (tmp2.ContainsKey(tuple))
+                if (dcAmortContabilidade.ContainsKey(chave))
                 {
-                    amortInReportCor = tmp2[tuple].AmortCor;
-                    numInv = tmp2[tuple].NumInv;
+                    amortContabilidade = dcAmortContabilidade[chave].AmortCor;
+                    numInv = dcAmortContabilidade[chave].NumInv;
                 }
                 // The register's inventory number replaces the accounting one when both exist.
-                if (tmp.ContainsKey(tuple))
+                if (dcAmortInventario.ContainsKey(chave))
                 {
-                    amortCor2 = tmp[tuple].AmortCor;
-                    numInv = tmp[tuple].NumInv;
-                    clPat = tmp[tuple].Clpat;
-                    contaSNC = tmp[tuple].ContaSNC;
+                    amortInventario = dcAmortInventario[chave].AmortCor;
+                    numInv = dcAmortInventario[chave].NumInv;
+                    clPat = dcAmortInventario[chave].Clpat;
+                    contaSNC = dcAmortInventario[chave].ContaSNC;
                 }
 
                 // The tolerance is one cent. For example, 12.345 against 12.34 differs by 0.005
                 // and is not reported, while 12.36 against 12.34 differs by 0.02 and is.
-                if ((decimal)Math.Abs(amortInReportCor - amortCor2) > 0.01m)
+                if ((decimal)Math.Abs(amortContabilidade - amortInventario) > 0.01m)
                 {
                     // From 2018 the message names the SNC account; earlier years name the
                     // patrimonial classification.
                     if (AnoEconomico >= 2018)
                     {
-                        result.Add("Nº Inv. " + numInv + ", ano " + AnoEconomico + ", mês " + mes + ", Conta SNC: " + contaSNC + ", tem valor amortiz. " + amortCor2.ToString("0.0000") + ", e na contabilidade está como " + amortInReportCor.ToString("0.0000"));
+                        result.Add("Nº Inv. " + numInv + ", ano " + AnoEconomico + ", mês " + mes + ", Conta SNC: " + contaSNC + ", tem valor amortiz. " + amortInventario.ToString("0.0000") + ", e na contabilidade está como " + amortContabilidade.ToString("0.0000"));
                     } else
                     {
-                        result.Add("Nº Inv. " + numInv + ", ano " + AnoEconomico + ", mês " + mes + ", Cl. Patri: " + clPat + ", tem valor amortiz. " + amortCor2.ToString("0.0000") + ", e na contabilidade está como " + amortInReportCor.ToString("0.0000"));
+                        result.Add("Nº Inv. " + numInv + ", ano " + AnoEconomico + ", mês " + mes + ", Cl. Patri: " + clPat + ", tem valor amortiz. " + amortInventario.ToString("0.0000") + ", e na contabilidade está como " + amortContabilidade.ToString("0.0000"));
                     }
                     
                 }
@@ -380,7 +380,7 @@ namespace Dradetix.Services
             // covers months 9–12 and 2017 covers months 1–8.
             if (AnoEconomico == AnoLetivo)
             {
-                MesInicial = 9;
+                MesInicial = DefinicoesAnoLetivo.MES_INICIO;
                 MesFinal = 12;
             }
 
@@ -413,13 +413,13 @@ namespace Dradetix.Services
             var lstIdsAplicar = new List<int>();
 
 
-            var lstIdProd = DevIdsBensComCentroCustos(AnoLetivo, (string)itemC.ContaSubstituir);
+            var lstIdProd = DevIdsBensComCentroCustos(AnoLetivo, itemC.ContaSubstituir);
 
             // Both economic years are gathered, each combined with the ids from the first lookup.
             // Their union, without duplicates, is what the update applies to.
-            var lstIdAmortContabilidade = DevIdsBensComCentroCustosContabilidade(AnoLetivo, AnoLetivo, (string)itemC.ContaSubstituir);
+            var lstIdAmortContabilidade = DevIdsBensComCentroCustosContabilidade(AnoLetivo, AnoLetivo, itemC.ContaSubstituir);
             lstIdAmortContabilidade.AddRange(lstIdProd);
-            var lstIdAmortContabilidade2 = DevIdsBensComCentroCustosContabilidade(AnoLetivo + 1, AnoLetivo, (string)itemC.ContaSubstituir);
+            var lstIdAmortContabilidade2 = DevIdsBensComCentroCustosContabilidade(AnoLetivo + 1, AnoLetivo, itemC.ContaSubstituir);
             lstIdAmortContabilidade2.AddRange(lstIdProd);
 
 
@@ -443,21 +443,21 @@ namespace Dradetix.Services
 
             //alterar inventário (no inventario e no histórico)
             var conta = new ContabilidadeAnaliticaService();
-            var dic = new Dictionary<string, DTODadosAnalitica>();
+            var dcContasSubstituir = new Dictionary<string, DTODadosAnalitica>();
 
-            var contaCorrente = (ContasSubstituir)itemC;
-            var infoContaCorrente = (CDadosAnalitica)InfoConta2;
+            var contaCorrente = itemC;
+            var infoContaCorrente = InfoConta2;
 
             var TipoEnsino = infoContaCorrente.TipoEnsino;
             var NivelEnsino = infoContaCorrente.NivelEnsino;
 
             // Only rows still on the old account in that school year change. ModifiedBy gets a
             // fixed tag so these rows can be told apart from other edits.
-            var result = "UPDATE I_CentroCustos SET CodNivel1=@CodNivel1, CodNivel2=@CodNivel2, CodNivel3=@CodNivel3," +
+            var sql = "UPDATE I_CentroCustos SET CodNivel1=@CodNivel1, CodNivel2=@CodNivel2, CodNivel3=@CodNivel3," +
                 "CodNivel4=@CodNivel4, CodNivel5=@CodNivel5,IdEscola=@IdEscola, Nivel1=@Nivel1, Nivel2=@Nivel2," +
                 "Nivel3=@Nivel3, Nivel4=@Nivel4, Nivel5=@Nivel5, TipoEnsino=@TipoEnsino, NivelEnsino=@NivelEnsino," +
                 "ModifiedOn=GETDATE(),ModifiedBy='SUBS.C.A' WHERE CodNivel5=@ContaSubstituir AND AnoLetivo=@AnoLetivo AND FK_Inventario IN " + Utils.BuildIN(lstIdsAplicar) + "";
-            SQL.X(BdItem.Inventario, result,
+            SQL.X(BdItem.Inventario, sql,
                 SQL.Parameter("CodNivel1", infoContaCorrente.CodNivel1 ?? ""),
                 SQL.Parameter("CodNivel2", infoContaCorrente.CodNivel2 ?? ""),
                 SQL.Parameter("CodNivel3", infoContaCorrente.CodNivel3 ?? ""),
@@ -490,19 +490,19 @@ namespace Dradetix.Services
             analiticaDTO.Nivel5 = infoContaCorrente.Nivel5;
             analiticaDTO.TipoEnsino = ContabilidadeAnaliticaService.GetTipoEnsinoDescricao(infoContaCorrente.TipoEnsino);
             // The map is keyed by the old account and holds the analytic data that replaces it.
-            dic.Add(contaCorrente.ContaSubstituir, analiticaDTO);
+            dcContasSubstituir.Add(contaCorrente.ContaSubstituir, analiticaDTO);
 
             //contas refletidas das amortizações
             var lstIdAmortizacoes = GetIdsAmortizacoesContabilidade(AnoLetivo, AnoLetivo, lstIdAmortContabilidade);
             // Each economic year is handled with its own asset list, not the filtered
             // lstIdsAplicar.
-            CorrigeContasAnaliticaAmortizacoes(AnoLetivo, AnoLetivo, dic, lstIdAmortizacoes, lstIdAmortContabilidade, "");
+            CorrigeContasAnaliticaAmortizacoes(AnoLetivo, AnoLetivo, dcContasSubstituir, lstIdAmortizacoes, lstIdAmortContabilidade, "");
 
             lstIdAmortizacoes = GetIdsAmortizacoesContabilidade(AnoLetivo + 1, AnoLetivo, lstIdAmortContabilidade2);
-            CorrigeContasAnaliticaAmortizacoes(AnoLetivo + 1, AnoLetivo, dic, lstIdAmortizacoes, lstIdAmortContabilidade2, "");
+            CorrigeContasAnaliticaAmortizacoes(AnoLetivo + 1, AnoLetivo, dcContasSubstituir, lstIdAmortizacoes, lstIdAmortContabilidade2, "");
 
             int AnoEncAnalitica = AnoLetivo + 1;
-            CorrigeContasAnaliticaEncerramento(AnoEncAnalitica, dic, UtilizadorLOG);
+            CorrigeContasAnaliticaEncerramento(AnoEncAnalitica, dcContasSubstituir, UtilizadorLOG);
 
 
 
@@ -571,9 +571,8 @@ namespace Dradetix.Services
             bool IsReadOnly = false;
             bool IsAllowZero = true;
             
-            var dtoBalancete = new DTOBalancetePOC(PK_BalancetePOCValor, ContaPOC, Descricao, AnoAnteriorDebito, AnoAnteriorCredito, AcumuladoDebito, AcumuladoCredito,
+            return new DTOBalancetePOC(PK_BalancetePOCValor, ContaPOC, Descricao, AnoAnteriorDebito, AnoAnteriorCredito, AcumuladoDebito, AcumuladoCredito,
                                                 SaldoAnteriorDebito, SaldoAnteriorCredito, AtualDebito, AtualCredito, SaldoDebito, SaldoCredito, IsReadOnly, IsAllowZero);
-            return dtoBalancete;
         }
     }
 

@@ -95,26 +95,26 @@ namespace Dradetix.Services
                     continue;
                 }
 
-                DTOInventario dcBeminv = dcBensInd[IdInventario];
+                DTOInventario dtoBem = dcBensInd[IdInventario];
 
-                List<CDadosAnalitica> dcAnalitcasUmBem = dcCentroCustosEncontrados[IdInventario];
+                List<CDadosAnalitica> lstAnaliticasUmBem = dcCentroCustosEncontrados[IdInventario];
 
-                List<String> LstIdBensSemConta = new List<string>();
+                List<String> LstCodNivel5Bem = new List<string>();
 
-                foreach (CDadosAnalitica nivel in dcAnalitcasUmBem)
+                foreach (CDadosAnalitica nivel in lstAnaliticasUmBem)
                 {
                     // A code already seen for the same asset marks it invalid. Three equal codes
                     // add the same message twice, which the Distinct at the return collapses.
                     // Removing an id already removed from LstIdsValidos does nothing.
-                    if (LstIdBensSemConta.Contains(nivel.CodNivel5))
+                    if (LstCodNivel5Bem.Contains(nivel.CodNivel5))
                     {
                         LstIdsValidos.Remove(IdInventario);
-                        LstMsgDupla.Add($@"Não é possivel aplicar a conta no 'Bem' nº {dcBeminv.NumInventario} porque fica com a C.Custos {nivel.CodNivel5} repetido");
+                        LstMsgDupla.Add($@"Não é possivel aplicar a conta no 'Bem' nº {dtoBem.NumInventario} porque fica com a C.Custos {nivel.CodNivel5} repetido");
                     }
 
                     // Added after the check, so the first occurrence of a code never counts as a
                     // repeat.
-                    LstIdBensSemConta.Add(nivel.CodNivel5);
+                    LstCodNivel5Bem.Add(nivel.CodNivel5);
                 }
             }
 
@@ -141,16 +141,16 @@ namespace Dradetix.Services
             if (AnoLetivo >= 2019)
             {
                 var contasAnaliticas = new DadosAnaliticaService().GetContasAnalticaAtivas(1, AnoLetivo).Values.ToList().FindAll(x => Utils.StrRight(x.CodNivel5, 1) == "4");
-                Dictionary<string, DTODadosAnalitica> lstDados1 = new Dictionary<string, DTODadosAnalitica>();
+                Dictionary<string, DTODadosAnalitica> dcDadosAnaliticos = new Dictionary<string, DTODadosAnalitica>();
                 
                 foreach (var dadoAnalitico in contasAnaliticas)
                 {
                     // Several accounts may share a CodNivel5, and the first one in enumeration
                     // order is kept.
-                    if (!lstDados1.ContainsKey(dadoAnalitico.CodNivel5))
-                        lstDados1.Add(dadoAnalitico.CodNivel5,dadoAnalitico);
+                    if (!dcDadosAnaliticos.ContainsKey(dadoAnalitico.CodNivel5))
+                        dcDadosAnaliticos.Add(dadoAnalitico.CodNivel5,dadoAnalitico);
                 }
-                return lstDados1;
+                return dcDadosAnaliticos;
             }
             
             String URL = new InventarioService().CarregaConfiguracoes().EPointContab;
@@ -543,9 +543,7 @@ namespace Dradetix.Services
             if (!this.TemContabilidade())
                 return false;
 
-            bool r = DB.Select(D_AnoEconomico.Columns.Ano).From(D_AnoEconomico.Schema).Where(D_AnoEconomico.Columns.Ano).IsEqualTo(ano).ExecuteDataSet().Tables[0].Rows.Count > 0;
-
-            return r;
+            return DB.Select(D_AnoEconomico.Columns.Ano).From(D_AnoEconomico.Schema).Where(D_AnoEconomico.Columns.Ano).IsEqualTo(ano).ExecuteDataSet().Tables[0].Rows.Count > 0;
         }
     }
 }

@@ -123,30 +123,30 @@ namespace Dradetix.Services
             SQL.X(BdItem.Inventario, "DELETE FROM I_CentroCustos WHERE FK_Inventario = @Id AND AnoLetivo = @AnoLetivo",
                 SQL.Parameter("Id", IdInventario), SQL.Parameter("AnoLetivo", AnoLetivo));
             double valorAquisicao = new I_InventarioAquisicao(I_InventarioAquisicao.Columns.Fk_Inventario, IdInventario).Valor;
-            foreach (var l in Lst)
+            foreach (var linha in Lst)
             {
                 new I_CentroCustos
                 {
                     FK_Inventario = IdInventario,
                     AnoLetivo = AnoLetivo,
-                    Ano = l.Ano > 0 ? l.Ano : AnoLetivo,
-                    Percentagem = l.Percent,
-                    Valor = Utils.Arrendonda2casas(valorAquisicao * l.Percent / 100),
-                    CodNivel1 = l.CodNivel1 ?? "",
-                    CodNivel2 = l.CodNivel2 ?? "",
-                    CodNivel3 = l.CodNivel3 ?? "",
-                    CodNivel4 = l.CodNivel4 ?? "",
-                    CodNivel5 = l.CodNivel5 ?? "",
-                    Nivel1 = l.Nivel1 ?? "",
-                    Nivel2 = l.Nivel2 ?? "",
-                    Nivel3 = l.Nivel3 ?? "",
-                    Nivel4 = l.Nivel4 ?? "",
-                    Nivel5 = l.Nivel5 ?? "",
-                    NivelEnsino = l.NivelEnsino,
-                    IdEscola = l.IdEscola > 0 ? l.IdEscola : 1,
-                    TipoCusto = string.IsNullOrEmpty(l.TipoCusto) ? Utils.StrRight(l.CodNivel5, 1) : l.TipoCusto,
-                    TipoEnsino = l.TipoEnsino ?? "",
-                    CodigoEscola = l.CodigoEscola ?? ""
+                    Ano = linha.Ano > 0 ? linha.Ano : AnoLetivo,
+                    Percentagem = linha.Percent,
+                    Valor = Utils.Arrendonda2casas(valorAquisicao * linha.Percent / 100),
+                    CodNivel1 = linha.CodNivel1 ?? "",
+                    CodNivel2 = linha.CodNivel2 ?? "",
+                    CodNivel3 = linha.CodNivel3 ?? "",
+                    CodNivel4 = linha.CodNivel4 ?? "",
+                    CodNivel5 = linha.CodNivel5 ?? "",
+                    Nivel1 = linha.Nivel1 ?? "",
+                    Nivel2 = linha.Nivel2 ?? "",
+                    Nivel3 = linha.Nivel3 ?? "",
+                    Nivel4 = linha.Nivel4 ?? "",
+                    Nivel5 = linha.Nivel5 ?? "",
+                    NivelEnsino = linha.NivelEnsino,
+                    IdEscola = linha.IdEscola > 0 ? linha.IdEscola : 1,
+                    TipoCusto = string.IsNullOrEmpty(linha.TipoCusto) ? Utils.StrRight(linha.CodNivel5, 1) : linha.TipoCusto,
+                    TipoEnsino = linha.TipoEnsino ?? "",
+                    CodigoEscola = linha.CodigoEscola ?? ""
                 }.Save(Utilizador);
             }
             return true;

@@ -128,7 +128,7 @@ namespace Dradetix.Services
             int MesFinal = 8;
             if (AnoEconomico == AnoLetivo)
             {
-                MesInicial = 9;
+                MesInicial = DefinicoesAnoLetivo.MES_INICIO;
                 MesFinal = 12;
             }
             // Reads asset ids from the amortization values in the accounting database, not from
@@ -254,12 +254,12 @@ namespace Dradetix.Services
         /// </summary>
         public List<CDadosAnalitica> DevContasDistintasCentroCustos(int AnoLetivo)
         {
-            Dictionary<int, List<CDadosAnalitica>> DcCentroCustosInventarioLocal = DevContasCentroCustosGeral(AnoLetivo);
+            Dictionary<int, List<CDadosAnalitica>> DcCentroCustosInventario = DevContasCentroCustosGeral(AnoLetivo);
             List<CDadosAnalitica> listBensAmortizacao = new List<CDadosAnalitica>();
 
-            foreach (int IdInventario in DcCentroCustosInventarioLocal.Keys)
+            foreach (int IdInventario in DcCentroCustosInventario.Keys)
             {
-                List<CDadosAnalitica> bensAmortizar = DcCentroCustosInventarioLocal[IdInventario];
+                List<CDadosAnalitica> bensAmortizar = DcCentroCustosInventario[IdInventario];
                 listBensAmortizacao.AddRange(bensAmortizar);
             }
 
@@ -283,40 +283,40 @@ namespace Dradetix.Services
             int MesFinal = 8;
             if (AnoEconomico==AnoLetivo)
             {
-                MesInicial = 9;
+                MesInicial = DefinicoesAnoLetivo.MES_INICIO;
                 MesFinal = 12;
             }
             TabMLancPoc TBL = UtilsSNCService.GetTableNameLancamentosPOC(AnoEconomico);
             string Prefixo = TBL._NomeTabelaPCampos;
-            string SqlInventario = "SELECT " + Prefixo + "PK_LancamentoPOC," + Prefixo + "ContaPOC," + Prefixo + "AnulacaoDePK_LancamentoPOC ";
-            SqlInventario += "FROM " + TBL._NomeTabela + " ";
-            SqlInventario += "WHERE " + Prefixo + "FK_POCEAmortizacoes>0 ";
+            string SqlLancamentos = "SELECT " + Prefixo + "PK_LancamentoPOC," + Prefixo + "ContaPOC," + Prefixo + "AnulacaoDePK_LancamentoPOC ";
+            SqlLancamentos += "FROM " + TBL._NomeTabela + " ";
+            SqlLancamentos += "WHERE " + Prefixo + "FK_POCEAmortizacoes>0 ";
             // Only entries linked to an amortization run (FK_POCEAmortizacoes>0) are kept, and
             // only on accounts whose code starts with '9'.
-            SqlInventario += "AND " + Prefixo + "AnoEconomico={0} AND LEFT(" + Prefixo + "ContaPOC,1)='9' ";
-            SqlInventario += "AND MONTH(" + Prefixo + "DataLancamento) BETWEEN '{1}' AND '{2}'";
-            SqlInventario = string.Format(SqlInventario,  AnoEconomico, MesInicial, MesFinal);
-            DataTable DtLancamentos = SQL.Q(SQL.bdContab,SqlInventario, SQL.EmptyParam);
+            SqlLancamentos += "AND " + Prefixo + "AnoEconomico={0} AND LEFT(" + Prefixo + "ContaPOC,1)='9' ";
+            SqlLancamentos += "AND MONTH(" + Prefixo + "DataLancamento) BETWEEN '{1}' AND '{2}'";
+            SqlLancamentos = string.Format(SqlLancamentos,  AnoEconomico, MesInicial, MesFinal);
+            DataTable DtLancamentos = SQL.Q(SQL.bdContab,SqlLancamentos, SQL.EmptyParam);
             // AnulacaoDePK_LancamentoPOC is selected so that GetLancamentosSemAnulacoes receives
             // the annulment link of each entry.
             List<DTOLancamentoContaPOC> ItemsDtLancamentos = ContasService.GetLancamentosSemAnulacoes(new ContasService().BuildDTOLancamentoPOC_v2(new Dictionary<string, string> { }, DtLancamentos));
 
-            Dictionary<string, CDadosAnalitica> dictionary = new Dictionary<string, CDadosAnalitica>();
+            Dictionary<string, CDadosAnalitica> dcContasLancamentos = new Dictionary<string, CDadosAnalitica>();
             foreach (DTOLancamentoContaPOC drLancamento in ItemsDtLancamentos)
             {
                 // The first entry seen for an account wins, and later ones are ignored. Only Ano,
                 // AnoLetivo and CodNivel5 are filled, and here CodNivel5 holds the ledger account
                 // code rather than a cost-centre code.
-                if (!dictionary.ContainsKey(drLancamento._ContaPOC))
+                if (!dcContasLancamentos.ContainsKey(drLancamento._ContaPOC))
                 {
                     CDadosAnalitica LinhaCCAmortLancamentos = new CDadosAnalitica();
                     LinhaCCAmortLancamentos.Ano = AnoEconomico;
                     LinhaCCAmortLancamentos.AnoLetivo = AnoLetivo;
                     LinhaCCAmortLancamentos.CodNivel5 = drLancamento._ContaPOC;
-                    dictionary.Add(drLancamento._ContaPOC, LinhaCCAmortLancamentos);
+                    dcContasLancamentos.Add(drLancamento._ContaPOC, LinhaCCAmortLancamentos);
                 }
             }
-            return dictionary.Values.ToList();
+            return dcContasLancamentos.Values.ToList();
         }
 
         /// <summary>
