@@ -23,11 +23,11 @@ namespace Dradetix.Services
         /// </summary>
         public byte[] GetZipSIC_EstrDados(int Ano, int Mes)
         {
-            InvService is0 = new InvService();
+            InvService srvInv = new InvService();
             // Loads the inventory as it stands today. The cut to the chosen month is applied
             // afterwards, and only to the depreciation rows and the disposals at the next steps,
             // so every sheet built later sees the trimmed lists.
-            this.LstBens = is0.CarregaInventario(true, System.DateTime.Today, true, true, true, new List<int>(), false);
+            this.LstBens = srvInv.CarregaInventario(true, System.DateTime.Today, true, true, true, new List<int>(), false);
             // This is the last calendar day of the chosen month, so the whole month counts. For
             // example, 2024 and 2 give 29 Feb 2024. A month outside 1..12 makes DaysInMonth or the
             // DateTime constructor throw ArgumentOutOfRangeException before anything is exported.
@@ -48,9 +48,9 @@ namespace Dradetix.Services
             }
             // Both lookup tables must be loaded before the sheet methods run. Codes missing from
             // these tables are exported as empty text.
-            MapasService ms0 = new MapasService();
-            this.DcCodigoAquisicao = ms0.DevDcCodigoAquisicao();
-            this.DcCodigoAbate = ms0.DevDcCodigoAbate();
+            MapasService srvMapas = new MapasService();
+            this.DcCodigoAquisicao = srvMapas.DevDcCodigoAquisicao();
+            this.DcCodigoAbate = srvMapas.DevDcCodigoAbate();
             this._lstEdificios = new List<CInventario>();
             this._lstIncorporeos = new List<CInventario>();
             this._lstLivros = new List<CInventario>();
@@ -69,34 +69,34 @@ namespace Dradetix.Services
             // goes to vehicles.
             foreach (CInventario objInv in this.LstBens)
             {
-                string str = objInv.Classificacao;
+                string classificacao = objInv.Classificacao;
                 // A null classification is treated as movable goods, matching type 2 in
                 // GetTipoBemPorClassificacao.
-                if (str == null)
+                if (classificacao == null)
                 {
                     this._lstMoveis.Add(objInv);
                 }
-                else if (str.StartsWith("10102"))
+                else if (classificacao.StartsWith("10102"))
                 {
                     this._lstIncorporeos.Add(objInv);
                 }
-                else if (str.StartsWith("10605"))
+                else if (classificacao.StartsWith("10605"))
                 {
                     this._lstLivros.Add(objInv);
                 }
-                else if (str.StartsWith("2"))
+                else if (classificacao.StartsWith("2"))
                 {
                     this._lstViaturas.Add(objInv);
                 }
-                else if (Utils.StartsWithAny(str, lstClassificacoesTerrenos))
+                else if (Utils.StartsWithAny(classificacao, lstClassificacoesTerrenos))
                 {
                     this._lstTerrenos.Add(objInv);
                 }
-                else if (str.StartsWith("4"))
+                else if (classificacao.StartsWith("4"))
                 {
                     this._lstEdificios.Add(objInv);
                 }
-                else if (!Utils.StartsWithAny(str, lstClassifIgnorarMoveis))
+                else if (!Utils.StartsWithAny(classificacao, lstClassifIgnorarMoveis))
                 {
                     // Se não começa com nenhum desses, é móvel
                     this._lstMoveis.Add(objInv);
@@ -186,11 +186,11 @@ namespace Dradetix.Services
 
             // Only items whose disposal record exists and has a code above zero count. An item
             // with a null Abate or a code of 0 does not appear on this sheet.
-            var Lst = LstBens.FindAll(x => x.Abate != null && x.Abate.Fk_CodAbate > 0);
+            var lstAbatidos = LstBens.FindAll(x => x.Abate != null && x.Abate.Fk_CodAbate > 0);
 
             // The insurance value is always exported as 0.00.
             decimal ValorIndemnizacaoSeguro = 0;
-            foreach (CInventario inv in Lst)
+            foreach (CInventario inv in lstAbatidos)
             {
                 // Here the type is taken from Ceconomica, while the depreciation sheet takes it
                 // from Classificacao.
@@ -1672,8 +1672,7 @@ namespace Dradetix.Services
         /// </summary>
         private int GetTipoBemPorClassificacao(string IniciaisClassif)
         {
-            int num;
-            List<string> stringList = new List<string>()
+            List<string> lstPrefixosTerrenos = new List<string>()
             {
                 "40106",
                 "40107",
@@ -1682,28 +1681,23 @@ namespace Dradetix.Services
             IniciaisClassif = IniciaisClassif?.Replace(".", "");
             if (IniciaisClassif == null)
             {
-                num = 2;
-                return num;
+                return 2;
             }
             if (IniciaisClassif.StartsWith("10605"))
             {
-                num = 1;
-                return num;
+                return 1;
             }
             else if (IniciaisClassif.StartsWith("2"))
             {
-                num = 3;
-                return num;
+                return 3;
             }
             else if (IniciaisClassif.StartsWith("10102"))
             {
-                num = 5;
-                return num;
+                return 5;
             }
-            else if (IniciaisClassif.StartsWith("4") && !Utils.StartsWithAny(IniciaisClassif, stringList))
+            else if (IniciaisClassif.StartsWith("4") && !Utils.StartsWithAny(IniciaisClassif, lstPrefixosTerrenos))
             {
-                num = 8;
-                return num;
+                return 8;
             }
             if (Utils.StartsWithAny(IniciaisClassif, new List<string>()
             {
@@ -1713,14 +1707,13 @@ namespace Dradetix.Services
                 "40201"
             }))
             {
-                num = 9;
+                return 9;
             }
             else
             {
                 // Every classification not matched above is typed 2, the same type given to null.
-                num = 2;
+                return 2;
             }
-            return num;
         }
         #endregion
     }

@@ -84,8 +84,8 @@ namespace Dradetix.Services
             // null are not true.
             sqlstatement += "WHERE " + I_Inventario.Columns.ClassificacaoFuncional + "<>'2.1.3' AND " + I_Inventario.Columns.ClassificacaoFuncional + "<>'213' AND YEAR(" + I_Inventario.Columns.Data + ") <= 2020";
 
-            DataTable dt1 = SQL.Q(BdItem.SobIm, sqlstatement, SQL.EmptyParam);
-            int Cnt = dt1.Rows.Count;
+            DataTable dt = SQL.Q(BdItem.SobIm, sqlstatement, SQL.EmptyParam);
+            int Cnt = dt.Rows.Count;
             sqlstatement = DB.Select(I_Inventario.Columns.ClassificacaoFuncional)
                     .From(I_Inventario.Schema)
                     .BuildSqlStatement();
@@ -94,8 +94,8 @@ namespace Dradetix.Services
             // sum of both queries, for example 3 old plus 5 new gives 8.
             sqlstatement += "WHERE " + I_Inventario.Columns.ClassificacaoFuncional + "<>'0.9.5' AND " + I_Inventario.Columns.ClassificacaoFuncional + "<>'095' AND YEAR(" + I_Inventario.Columns.Data + ") >= 2021";
 
-            dt1 = SQL.Q(BdItem.SobIm, sqlstatement, SQL.EmptyParam);
-            Cnt += dt1.Rows.Count;
+            dt = SQL.Q(BdItem.SobIm, sqlstatement, SQL.EmptyParam);
+            Cnt += dt.Rows.Count;
 
             if (Cnt == 0)
                 return Lista;
@@ -384,16 +384,16 @@ namespace Dradetix.Services
                 
             }
                    
-            foreach (int I in Dc.Keys)
+            foreach (int NumInv in Dc.Keys)
             {
-                if (!DcTodos.ContainsKey(I))
+                if (!DcTodos.ContainsKey(NumInv))
                 {
-                    CFAmort x = Dc[I];
+                    CFAmort x = Dc[NumInv];
 
                     double AAInv = 0;
-                    if (DcAmortAntInv.ContainsKey(I))
+                    if (DcAmortAntInv.ContainsKey(NumInv))
                     {
-                        AAInv = DcAmortAntInv[I].AmortDoAno;
+                        AAInv = DcAmortAntInv[NumInv].AmortDoAno;
                     }
 
                     double AmortAcumulada = Utils.Arrendonda2casas(x.AmortDoAno - AAInv);
@@ -438,18 +438,18 @@ namespace Dradetix.Services
         {
             string Identificador = N.GetIdentificador();
 
-            DataTable sqlstatement = DB.Select(I_ConfigNotificacoes.Columns.Ativo)
+            DataTable dt = DB.Select(I_ConfigNotificacoes.Columns.Ativo)
                          .From(I_ConfigNotificacoes.Schema)
                          .Where(I_ConfigNotificacoes.Columns.TipoNotificacao).IsEqualTo(N.TipoNotificacao.ToString())
                          .And(I_ConfigNotificacoes.Columns.Identificador).IsEqualTo(Identificador)
                          .ExecuteDataSet().Tables[0];
 
-            if (sqlstatement.Rows.Count == 0)
+            if (dt.Rows.Count == 0)
             {
                 return true;
             }
 
-            if (sqlstatement.Rows[0].Try(I_ConfigNotificacoes.Columns.Ativo, false))
+            if (dt.Rows[0].Try(I_ConfigNotificacoes.Columns.Ativo, false))
             {
                 return true;
             }
@@ -489,18 +489,18 @@ namespace Dradetix.Services
 
         public int GetPkNotificacao(string Identificador)
         {
-            DataTable sqlstatement = DB.Select(I_ConfigNotificacoes.Columns.PK_ConfigNotificacoes)
+            DataTable dt = DB.Select(I_ConfigNotificacoes.Columns.PK_ConfigNotificacoes)
                          .From(I_ConfigNotificacoes.Schema)
                          .Where(I_ConfigNotificacoes.Columns.Identificador).IsEqualTo(Identificador)
                          .ExecuteDataSet().Tables[0];
 
             // 0 when no configuration row exists for the identifier.
-            if(sqlstatement.Rows.Count == 0)
+            if(dt.Rows.Count == 0)
             {
                 return 0;
             }
             
-            return sqlstatement.Rows[0].Try(I_ConfigNotificacoes.Columns.PK_ConfigNotificacoes, 0);
+            return dt.Rows[0].Try(I_ConfigNotificacoes.Columns.PK_ConfigNotificacoes, 0);
         }
 
         /// <summary>

@@ -154,10 +154,9 @@ namespace Dradetix.Services
             sql += "ORDER BY " + I_Ocorrencia.DataColumn.QualifiedName + " DESC";
             // Both parameters are always sent, even when their clause was not added. The search
             // values are wrapped in % for LIKE.
-            DataTable DtResult = SQL.Q(SQL.InvBD, sql,
+            return SQL.Q(SQL.InvBD, sql,
                                       SQL.Parameter("TextoProcura", "%" + Filtro.TextoProcura + "%"),
                                       SQL.Parameter("Local", "%" + Filtro.Local + "%"));
-            return DtResult;
         }
         /// <summary>
         /// Maps each manager who forwarded incidents to FkResponsavel to the widest period of those
@@ -336,14 +335,14 @@ namespace Dradetix.Services
         public List<Dradetix.Models.Ocorrencias.Detalhes> GetDetalhesOcorrencias(int FkOcorrencia)
         {
             List<Dradetix.Models.Ocorrencias.Detalhes> LstDetalhesOcorr = new List<Ocorrencias.Detalhes>();
-            DataTable sqlFull = DB.Select(new string[] {Tables.I_DetalhesOcorrencia+".*",
+            DataTable Dt = DB.Select(new string[] {Tables.I_DetalhesOcorrencia+".*",
                                                      I_Ocorrencia.Fk_EstadoColumn.QualifiedName,
                                                      I_Estado.SiglaColumn.QualifiedName})
                                                      .From(I_DetalhesOcorrencia.Schema)
                                                      .InnerJoin(I_Ocorrencia.PK_OcorrenciaColumn, I_DetalhesOcorrencia.FK_OcorrenciaColumn)
                                                      .LeftOuterJoin(I_Estado.PK_EstadoColumn, I_Ocorrencia.Fk_EstadoColumn)
                                                      .Where(I_DetalhesOcorrencia.Columns.FK_Ocorrencia).IsEqualTo(FkOcorrencia).ExecuteDataSet().Tables[0];
-            foreach (DataRow Row in sqlFull.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {
                 DateTime DataDetalhe = Row.Try(I_DetalhesOcorrencia.Columns.DataHora, DateTime.MinValue);
                 int PkDetalhe = Row.Try(I_DetalhesOcorrencia.Columns.PK_DetalhesOcorrencia, 0);
@@ -364,7 +363,7 @@ namespace Dradetix.Services
         {
             List<Dradetix.Models.OcorrenciaDetalhes> LstOcorr = new List<OcorrenciaDetalhes>();
 
-            DataTable sqlFull = DB.Select(new string[] {Tables.I_Ocorrencia+".*",
+            DataTable Dt = DB.Select(new string[] {Tables.I_Ocorrencia+".*",
                                                     I_OcorrenciaGestor.Fk_GestorColumn.QualifiedName,
                                                      I_Inventario.Columns.NumInventario,
                                                      I_Estado.Columns.Sigla,
@@ -393,7 +392,7 @@ namespace Dradetix.Services
 
             string NomeGestorEncaminhado = "";
             string NomeLocalizacao = "";
-            foreach (DataRow Row in sqlFull.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {
                 DateTime data = Row.Try(I_Ocorrencia.Columns.Data, DateTime.MinValue);
                 int PkOcorrencia = Row.Try(I_Ocorrencia.Columns.PK_Ocorrencia, 0);
@@ -439,7 +438,7 @@ namespace Dradetix.Services
         }
         public Dradetix.Models.Ocorrencias GetOcorrencia(int IdOcorrencia)
         {
-            DataTable sqlFull = DB.Select(new string[] {Tables.I_Ocorrencia+".*",
+            DataTable Dt = DB.Select(new string[] {Tables.I_Ocorrencia+".*",
                                                      I_OcorrenciaGestor.Fk_GestorColumn.QualifiedName,
                                                      I_Inventario.Columns.NumInventario,
                                                      I_Estado.Columns.Sigla,
@@ -456,12 +455,12 @@ namespace Dradetix.Services
                                         .Where(I_Ocorrencia.Columns.PK_Ocorrencia).IsEqualTo(IdOcorrencia).ExecuteDataSet().Tables[0];
             InvDAL.DAL.InventarioService ServiceInventario = new InvDAL.DAL.InventarioService();
             // Returns null when the incident does not exist.
-            if (sqlFull.Rows.Count == 0)
+            if (Dt.Rows.Count == 0)
             {
                 return null;
             }
            
-            DataRow Row = sqlFull.Rows[0];
+            DataRow Row = Dt.Rows[0];
                 DateTime data = Row.Try(I_Ocorrencia.Columns.Data, DateTime.MinValue);
                 int FkInv = Row.Try(I_Ocorrencia.Columns.FK_Inventario, 0);
                 string Descricao = Row.Try(I_Ocorrencia.Columns.Descricao, "");
@@ -487,8 +486,7 @@ namespace Dradetix.Services
                 I_Edificio Edificio = new I_Edificio(FkEdific);
                 I_Entidade ent = new I_Entidade(Edificio.Fk_Entidade);
                 string NomeLocalizacao = DTOInventario.ControiNomeLocalizacao(ent.NomeEntidade, Edificio.Descricao, NomePiso, NomeSala);
-                Dradetix.Models.Ocorrencias Ocor = new Ocorrencias(IdOcorrencia, data, FkInv, Ninv, Descricao, NomeLocalizacao, Fk_Estado, sigla, Fk_Resp, NomeGestor, FkGestor, DescEstado, NomeGestorEncaminhado);
-                return Ocor;
+                return new Ocorrencias(IdOcorrencia, data, FkInv, Ninv, Descricao, NomeLocalizacao, Fk_Estado, sigla, Fk_Resp, NomeGestor, FkGestor, DescEstado, NomeGestorEncaminhado);
         }
         public int SaveOcorrencia(Dradetix.Models.Ocorrencias Info,string Utilizador, int CreatedByIdUtilizador, string NomeUtilizador)
         {
@@ -562,26 +560,26 @@ namespace Dradetix.Services
         }
         public int GetPkOcorrenciaGestor(int IdOcorrencia, int IdGestor)
         {
-            DataTable sqlFull = DB.Select(new string[]{I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor
+            DataTable Dt = DB.Select(new string[]{I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor
             }).From(I_OcorrenciaGestor.Schema).Where(I_OcorrenciaGestor.Columns.Fk_Ocorrencia).IsEqualTo(IdOcorrencia)
                                .And(I_OcorrenciaGestor.Columns.Fk_Gestor).IsEqualTo(IdGestor)
                               .ExecuteDataSet().Tables[0];
-            if (sqlFull.Rows.Count == 0)
+            if (Dt.Rows.Count == 0)
             {
                 return 0;
             }
-            return sqlFull.Rows[0].Try(I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor, 0);
+            return Dt.Rows[0].Try(I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor, 0);
         }
         public int GetPkOcorrenciaGestor(int IdOcorrencia)
         {
-            DataTable sqlFull = DB.Select(new string[]{I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor
+            DataTable Dt = DB.Select(new string[]{I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor
             }).From(I_OcorrenciaGestor.Schema).Where(I_OcorrenciaGestor.Columns.Fk_Ocorrencia).IsEqualTo(IdOcorrencia)
                               .ExecuteDataSet().Tables[0];
-            if (sqlFull.Rows.Count == 0)
+            if (Dt.Rows.Count == 0)
             {
                 return 0;
             }
-            return sqlFull.Rows[0].Try(I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor, 0);
+            return Dt.Rows[0].Try(I_OcorrenciaGestor.Columns.PK_OcorrenciaGestor, 0);
         }
         public List<int> GetLstPkOcorrenciaGestor(int IdGestor)
         {
@@ -601,8 +599,8 @@ namespace Dradetix.Services
         public List<Dradetix.Models.EstadosOcorrencia> GetEstados()
         {
             List<Dradetix.Models.EstadosOcorrencia> LstEstados = new List<EstadosOcorrencia>();
-            DataTable sqlFull = DB.Select().From(I_Estado.Schema).ExecuteDataSet().Tables[0];
-            foreach (DataRow Row in sqlFull.Rows)
+            DataTable Dt = DB.Select().From(I_Estado.Schema).ExecuteDataSet().Tables[0];
+            foreach (DataRow Row in Dt.Rows)
             {
                 int IdEstado = Row.Try(I_Estado.Columns.PK_Estado, 0);
                 string sigla = Row.Try(I_Estado.Columns.Sigla, "");
@@ -1081,11 +1079,11 @@ namespace Dradetix.Services
         public List<Dradetix.Models.PlanoIntervencoes.DocumentoAnexo> GetListaAnexosIntervencao(int IdPlanoIntervencoes)
         {
             List<Models.PlanoIntervencoes.DocumentoAnexo> LstInfo = new List<PlanoIntervencoes.DocumentoAnexo>();
-            DataTable sql = DB.Select(new string[] {I_AnexoIntervencoes.Columns.PK_AnexoIntervencoes,
+            DataTable Dt = DB.Select(new string[] {I_AnexoIntervencoes.Columns.PK_AnexoIntervencoes,
                                                  I_AnexoIntervencoes.Columns.FK_PlanoManutIntervencoes,
                                                  I_AnexoIntervencoes.Columns.NomeFicheiro})
                 .From(I_AnexoIntervencoes.Schema).Where(I_AnexoIntervencoes.Columns.FK_PlanoManutIntervencoes).IsEqualTo(IdPlanoIntervencoes).ExecuteDataSet().Tables[0];
-            foreach (DataRow Row in sql.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {
                 int PkAnexo = Row.Try(I_AnexoIntervencoes.Columns.PK_AnexoIntervencoes, 0);
                 string NomeArquivo = Row.Try(I_AnexoIntervencoes.Columns.NomeFicheiro, "");
@@ -1183,14 +1181,14 @@ namespace Dradetix.Services
         public List<Dradetix.Models.Encaminhamento> GetEncaminhamentos()
         {
             List<Models.Encaminhamento> LstEncaminhamentos = new List<Encaminhamento>();
-            DataTable sqlFull = DB.Select().From(I_OcorrEncaminhamento.Schema).ExecuteDataSet().Tables[0];
+            DataTable Dt = DB.Select().From(I_OcorrEncaminhamento.Schema).ExecuteDataSet().Tables[0];
             Dictionary<int, string> DicIdGestorNome = new Dictionary<int, string>();
             // The name dictionary is loaded only when there are forwardings to name.
-            if (sqlFull.Rows.Count > 0)
+            if (Dt.Rows.Count > 0)
             {
                 DicIdGestorNome = new InvDAL.DAL.InventarioService().DevDcIdResponsavelNome();
             }
-            foreach (DataRow Row in sqlFull.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {               
                 int PkEncaminhamento = Row.Try(I_OcorrEncaminhamento.Columns.PK_OcorrEncaminhamento, 0);
                 DateTime DataInicio = Row.Try(I_OcorrEncaminhamento.Columns.DataInicio, DateTime.MinValue);
@@ -1221,8 +1219,8 @@ namespace Dradetix.Services
             // Only forwardings whose destination is this responsible. The name is the one of the
             // manager who forwarded.
             sql+="WHERE "+I_OcorrEncaminhamento.Columns.FK_ResponsavelDestino+"= @IdResponsavel ";
-            DataTable sqlFull = SQL.Q(SQL.InvBD,sql, SQL.Parameter("IdResponsavel", IdResponsavel));
-            foreach (DataRow Row in sqlFull.Rows)
+            DataTable Dt = SQL.Q(SQL.InvBD,sql, SQL.Parameter("IdResponsavel", IdResponsavel));
+            foreach (DataRow Row in Dt.Rows)
             {
                 int PkEncaminhamento = Row.Try(I_OcorrEncaminhamento.Columns.PK_OcorrEncaminhamento, 0);
                 DateTime DataInicio = Row.Try(I_OcorrEncaminhamento.Columns.DataInicio, DateTime.MinValue);
@@ -1342,12 +1340,12 @@ namespace Dradetix.Services
         public List<Dradetix.Models.PlanoIntervencoes.BensAssociados> GetBensAssociadosPlanoIntervencao(int IdPlanoManutIntervencoes)
         {
             List<Models.PlanoIntervencoes.BensAssociados> LstBens = new List<PlanoIntervencoes.BensAssociados>();
-            DataTable sql = DB.Select(new string[] {I_IntervencoesInventario.PK_IntervencoesInventarioColumn.QualifiedName,
+            DataTable Dt = DB.Select(new string[] {I_IntervencoesInventario.PK_IntervencoesInventarioColumn.QualifiedName,
                                                  I_IntervencoesInventario.Fk_InventarioColumn.QualifiedName,
                                                  I_Inventario.NumInventarioColumn.QualifiedName,I_Inventario.NomeColumn.QualifiedName})
                                         .From(I_IntervencoesInventario.Schema).InnerJoin(I_Inventario.Pk_InventarioColumn, I_IntervencoesInventario.Fk_InventarioColumn)
                                         .Where(I_IntervencoesInventario.Columns.Fk_PlanoManutIntervencoes).IsEqualTo(IdPlanoManutIntervencoes).ExecuteDataSet().Tables[0];
-            foreach (DataRow Row in sql.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {
                   int PkIntervencaoInventario = Row.Try(I_IntervencoesInventario.Columns.PK_IntervencoesInventario, 0);
                  int FkInv = Row.Try(I_IntervencoesInventario.Columns.Fk_Inventario, 0);
@@ -1378,14 +1376,14 @@ namespace Dradetix.Services
             {
                 return LstCompleta;
             }
-            DataTable sql = DB.Select(new string[] {I_IntervencoesInventario.Columns.PK_IntervencoesInventario,
+            DataTable Dt = DB.Select(new string[] {I_IntervencoesInventario.Columns.PK_IntervencoesInventario,
                                                  I_IntervencoesInventario.Fk_InventarioColumn.QualifiedName})
                                         .From(I_IntervencoesInventario.Schema)
                                         .InnerJoin(I_PlanoManutIntervencoes.PK_PlanoManutIntervencoesColumn,I_IntervencoesInventario.Fk_PlanoManutIntervencoesColumn)
                                         .Where(I_IntervencoesInventario.Columns.Fk_PlanoManutIntervencoes).IsEqualTo(IdPlanoManutIntervencoes)
                                         .And(I_PlanoManutIntervencoes.Columns.FK_PlanoManutencao).IsEqualTo(IdPlano).ExecuteDataSet().Tables[0];
             Dictionary<int,int> DicIdInvPkInterv = new Dictionary<int, int>();
-            foreach (DataRow Row in sql.Rows)
+            foreach (DataRow Row in Dt.Rows)
             {
                 int PkIntervencaoInventario = Row.Try(I_IntervencoesInventario.Columns.PK_IntervencoesInventario, 0);
                 int FkInv = Row.Try(I_IntervencoesInventario.Columns.Fk_Inventario, 0);
@@ -1425,7 +1423,7 @@ namespace Dradetix.Services
         }
         public bool PodeRemoverPlanoDeManutencaoIntervencao(int PkPlanoIntervencao)
         {
-            DataTable sql = DB.Select(new string[] { "TOP 1 " + I_PlanoManutencao.Columns.Finalizado })
+            DataTable Dt = DB.Select(new string[] { "TOP 1 " + I_PlanoManutencao.Columns.Finalizado })
                                          .From(I_PlanoManutencao.Schema)
                                          .InnerJoin(I_PlanoManutIntervencoes.FK_PlanoManutencaoColumn, I_PlanoManutencao.PK_PlanoManutencaoColumn)
                                          .Where(I_PlanoManutIntervencoes.Columns.PK_PlanoManutIntervencoes).IsEqualTo(PkPlanoIntervencao)
@@ -1433,7 +1431,7 @@ namespace Dradetix.Services
                                          .ExecuteDataSet().Tables[0];
             // True unless the intervention belongs to a finished plan. An unknown intervention id
             // also gives true.
-            return sql.Rows.Count == 0;
+            return Dt.Rows.Count == 0;
         }
         public void RemovePlanoDeManutencaoIntervencao(int PkPlanoIntervencao)
         {
