@@ -323,7 +323,7 @@ namespace Dradetix
                 try
                 {
                     InventarioService srv = new InventarioService();
-                    int NumInvLast = srv.CarregaUltimoNumEventario() + 1;
+                    int NumInvLast = srv.CarregaUltimoNumInventario() + 1;
                     string Erro = "";
 
                     if (EstaAUsarProgContabilidade && !srv.PodeAlterarUsarNumInventario(inv.Pk_Inventario, NumInvLast, ref Erro))

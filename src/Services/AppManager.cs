@@ -52,14 +52,14 @@ namespace Dradetix.Services {
                 return;
             }
             // When an app has several endpoint entries, Find takes only the first.
-            var appIndo = enderecosApps.Find(x => x.App == app);
-            if(appIndo == null || string.IsNullOrWhiteSpace(appIndo.URL)) {
+            var appInfo = enderecosApps.Find(x => x.App == app);
+            if(appInfo == null || string.IsNullOrWhiteSpace(appInfo.URL)) {
                 return;
             }
             apps.Add(new AppMenuItem(
                 app,
                 app.ToString(),
-                appIndo.URL,
+                appInfo.URL,
                 "../app/images/" + app.ToString() + ".png")
             );
         }
@@ -72,17 +72,17 @@ namespace Dradetix.Services {
             if(string.IsNullOrWhiteSpace(url)) {
                 return "";
             }
-            var httpnames = new Dictionary<string, string>();
+            var parametros = new Dictionary<string, string>();
             // A new session token is requested on every call, tied to both the user id and the
             // caller's IP.
             string token = new Service().GetSessionToken(idUtilizador, ip);
 
-            httpnames.Add("vwginstance", "1");
-            httpnames.Add(QueryParamName, token);
+            parametros.Add("vwginstance", "1");
+            parametros.Add(QueryParamName, token);
 
             url = url + "post.inicial.wgx";
 
-            return Utils.AddOrUpdateParameters(new Uri(url), httpnames).ToString();
+            return Utils.AddOrUpdateParameters(new Uri(url), parametros).ToString();
         }
 
         public string NormalizeUrl(string url) {
@@ -94,9 +94,9 @@ namespace Dradetix.Services {
             string urlNormalized = uri.GetLeftPart(UriPartial.Authority);
 
             var segments = uri.Segments;
-            var _ss = Array.FindAll(segments, x => x.EndsWith("/") || (!x.EndsWith(".wgx") && !x.EndsWith(".html")));
-            foreach(var s in _ss) {
-                urlNormalized = urlNormalized + s;
+            var segmentosSemPagina = Array.FindAll(segments, x => x.EndsWith("/") || (!x.EndsWith(".wgx") && !x.EndsWith(".html")));
+            foreach(var segmento in segmentosSemPagina) {
+                urlNormalized = urlNormalized + segmento;
             }
             // Forces exactly one trailing slash so that a page name can be appended directly.
             return urlNormalized.TrimEnd('/') + "/";

@@ -196,9 +196,9 @@ namespace Dradetix.Services {
             if(dtResults.Rows.Count == 0) {
                 return result;
             }
-            var am = new Dradetix.Services.InvService();
+            var srv = new Dradetix.Services.InvService();
 
-            var dicInventarioAmortizacao = am.GetDicIdInvAmortizacaoAbate_Gravada();
+            var dicInventarioAmortizacao = srv.GetDicIdInvAmortizacaoAbate_Gravada();
 
 
             var dicResult = new Dictionary<string, ValorPorContaTipoAquisicaoAbate>();
@@ -213,12 +213,12 @@ namespace Dradetix.Services {
                 if(!dicInventarioAmortizacao.ContainsKey(id_inventario)) {
                     continue;
                 }
-                var ai = dicInventarioAmortizacao[id_inventario];
-                if(ai == null) {
+                var linhaAbate = dicInventarioAmortizacao[id_inventario];
+                if(linhaAbate == null) {
                     continue;
                 }
 
-                double valor = ai.ValorLiquido;
+                double valor = linhaAbate.ValorLiquido;
 
                 // The composite key separates account and code with #, e.g. "43#01", giving one
                 // entry per pair.
@@ -228,11 +228,11 @@ namespace Dradetix.Services {
                     continue;
                 }
 
-                var objValorABate = dicResult[key];
+                var acumulado = dicResult[key];
                 // Running totals are rounded to two decimals at each addition. For example, 10.005
                 // plus 0 gives the rounded value, not the raw sum. The first value is stored
                 // without rounding.
-                objValorABate.Valor = (objValorABate.Valor + valor).Arrendonda2casas();
+                acumulado.Valor = (acumulado.Valor + valor).Arrendonda2casas();
             }
             return dicResult.Values.ToList();
         }

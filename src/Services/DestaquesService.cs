@@ -91,12 +91,12 @@ namespace Dradetix.Services
 
             // The row is read directly through the entity here, not through Try, so the values
             // come as the entity exposes them, with no fallback defaults.
-            var destaques = new I_Destaques(Id);
-            destaque.Id = destaques.PK_Destaques;
-            destaque.Data = destaques.Data;
-            destaque.Mostrar = destaques.Mostrar;
-            destaque.Conteudo = destaques.Conteudo;
-            destaque.Titulo = destaques.Titulo;
+            var iDestaque = new I_Destaques(Id);
+            destaque.Id = iDestaque.PK_Destaques;
+            destaque.Data = iDestaque.Data;
+            destaque.Mostrar = iDestaque.Mostrar;
+            destaque.Conteudo = iDestaque.Conteudo;
+            destaque.Titulo = iDestaque.Titulo;
 
             if (destaque.Data != dataMin)
             {
@@ -116,14 +116,14 @@ namespace Dradetix.Services
             var sanitizer = new HtmlSanitizer();
             // The initializer runs after the constructor has loaded the row for Info.Id, so these
             // four fields overwrite the stored values before Save.
-            var mydestaque = new I_Destaques(Info.Id)
+            var iDestaque = new I_Destaques(Info.Id)
             {
                 Data = Info.Data,
                 Mostrar = Info.Mostrar,
                 Conteudo = sanitizer.Sanitize(Info.Conteudo),
                 Titulo = Info.Titulo
             };
-            mydestaque.Save();
+            iDestaque.Save();
         }
 
         /// <summary>

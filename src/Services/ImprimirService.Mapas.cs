@@ -105,12 +105,12 @@ namespace Dradetix.Services
             rel.AdicionaCampo("Classificação", inv.Classificacao ?? "");
             rel.AdicionaCampo("Cl. Patrimonial", inv.Cpatrimonial ?? "");
             rel.AdicionaCampo("Conta SNC", inv.ContaSNC ?? "");
-            rel.AdicionaCampo("Localização", DTOInventarioLocal(inv));
+            rel.AdicionaCampo("Localização", NomeLocalizacao(inv));
             rel.AdicionaCampo("Data de Aquisição", inv.Data.ToString("dd-MM-yyyy"));
             rel.AdicionaCampo("Valor de Aquisição", Valor(inv.Aquisicao.Valor));
         }
 
-        private static string DTOInventarioLocal(CInventario inv)
+        private static string NomeLocalizacao(CInventario inv)
         {
             return InvDAL.Dto.DTOInventario.ControiNomeLocalizacao(inv.NomeEntidade, inv.NomeEdificio, inv.NomePiso, inv.NomeSala);
         }

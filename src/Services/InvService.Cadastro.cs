@@ -313,11 +313,11 @@ namespace Dradetix.Services
         {
             Func<CAmortizacaoInventario, string> chave = x => x.Data.Date.ToString("yyyyMMdd") + x.TipoInfo;
             var porChave = calculadas.GroupBy(chave).ToDictionary(g => g.Key, g => g.First());
-            var g1 = gravadas.FirstOrDefault(g => g.Data < desde && !g.AlteracaoManual && (!porChave.ContainsKey(chave(g))
+            var gravadaDiferente = gravadas.FirstOrDefault(g => g.Data < desde && !g.AlteracaoManual && (!porChave.ContainsKey(chave(g))
                 || porChave[chave(g)].ValorAmortizacao != g.ValorAmortizacao || porChave[chave(g)].ValorLiquido != g.ValorLiquido));
             var chavesGravadas = new HashSet<string>(gravadas.Select(chave));
-            var c1 = calculadas.FirstOrDefault(c => c.Data < desde && !chavesGravadas.Contains(chave(c)));
-            foreach (var d in new[] { g1, c1 }.Where(x => x != null))
+            var calculadaEmFalta = calculadas.FirstOrDefault(c => c.Data < desde && !chavesGravadas.Contains(chave(c)));
+            foreach (var d in new[] { gravadaDiferente, calculadaEmFalta }.Where(x => x != null))
                 if (d.Data < desde)
                     desde = d.Data;
             return desde;
@@ -392,23 +392,23 @@ namespace Dradetix.Services
         /// </summary>
         public bool DuplicaInventario(int pk, int qt, int fkEdificio, int fkPiso, int fkSala, int vidaUtil, List<CAmortizacaoInventario> linhas, string utilizador)
         {
-            var o = new I_Inventario(pk);
-            if (o.IsNew || qt <= 0)
+            var original = new I_Inventario(pk);
+            if (original.IsNew || qt <= 0)
                 return false;
             var srv = new InventarioService();
             var aq = srv.CarregaInventarioAquisicao(pk);
             var ab = srv.CarregaInventarioAbate(pk);
             bool comLinhas = linhas != null && linhas.Count > 0;
-            int vida = comLinhas ? vidaUtil : DevAmortizacaoInventario(pk, o.Data).Vida;
+            int vida = comLinhas ? vidaUtil : DevAmortizacaoInventario(pk, original.Data).Vida;
             for (int i = 0; i < qt; i++)
             {
                 string erro = "";
-                var novo = srv.GravaInventario(0, srv.CarregaUltimoNumEventario() + 1, o.Designacao, o.Fk_ClassificacaoInventario, o.Fk_Local, o.Data,
-                    o.NumRequisicaoOficial, o.Fk_Actividade, o.ClassificacaoEconomica, o.ClassificacaoPatrimonial, o.ClassificacaoFuncional, o.RefMarca,
-                    o.Modelo, o.Cor, o.Comprimento, o.Largura, o.Altura, o.Observacao, o.Fk_Fornecedor, o.FK_Imagem, fkSala, fkEdificio, fkPiso,
-                    o.Nome, o.NumFactura, o.Fk_Responsavel, o.OutroNumInventario, ref erro, utilizador, o.OutrosElementos, o.NotasAdicionais,
-                    aq.Valor, ab.Fk_MotivoAbate, o.ContaSNC, aq.Fk_CodAquisicao, o.RDF, aq.Fk_TipoDespesaAquisicao,
-                    o.DataAmortizTotalHasValue ? o.DataAmortizTotal : (DateTime?)null, o.NSerie);
+                var novo = srv.GravaInventario(0, srv.CarregaUltimoNumInventario() + 1, original.Designacao, original.Fk_ClassificacaoInventario, original.Fk_Local, original.Data,
+                    original.NumRequisicaoOficial, original.Fk_Actividade, original.ClassificacaoEconomica, original.ClassificacaoPatrimonial, original.ClassificacaoFuncional, original.RefMarca,
+                    original.Modelo, original.Cor, original.Comprimento, original.Largura, original.Altura, original.Observacao, original.Fk_Fornecedor, original.FK_Imagem, fkSala, fkEdificio, fkPiso,
+                    original.Nome, original.NumFactura, original.Fk_Responsavel, original.OutroNumInventario, ref erro, utilizador, original.OutrosElementos, original.NotasAdicionais,
+                    aq.Valor, ab.Fk_MotivoAbate, original.ContaSNC, aq.Fk_CodAquisicao, original.RDF, aq.Fk_TipoDespesaAquisicao,
+                    original.DataAmortizTotalHasValue ? original.DataAmortizTotal : (DateTime?)null, original.NSerie);
                 if (novo == null)
                     throw new DradetixAppException(Nancy.HttpStatusCode.BadRequest, erro);
                 srv.GravaInventarioAquisicao(0, novo.Pk_Inventario, aq.Fk_CodAquisicao, aq.Fk_TipoDespesaAquisicao, aq.Valor, aq.ValorContrato,
@@ -418,7 +418,7 @@ namespace Dradetix.Services
                     GravaLinhas(novo.Pk_Inventario, linhas, Inicio, Fim, utilizador);
                 else
                     Recalcula(novo.Pk_Inventario, DateTime.Today, Inicio, Fim, utilizador);
-                new ServicoLog().RegistarLog("INVENTARIO DUPLICADO", novo.Pk_Inventario, "NumInventario:" + novo.NumInventario + ", Original:" + o.NumInventario, "", utilizador);
+                new ServicoLog().RegistarLog("INVENTARIO DUPLICADO", novo.Pk_Inventario, "NumInventario:" + novo.NumInventario + ", Original:" + original.NumInventario, "", utilizador);
             }
             return true;
         }

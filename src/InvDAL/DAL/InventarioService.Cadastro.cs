@@ -104,7 +104,7 @@ namespace InvDAL.DAL
         }
 
         /// <summary>The highest inventory number in use, 0 when there is none.</summary>
-        public int CarregaUltimoNumEventario()
+        public int CarregaUltimoNumInventario()
         {
             var dt = SQL.Q(BdItem.InventarioBd, "SELECT COALESCE(MAX(NumInventario), 0) FROM I_Inventario");
             return Convert.ToInt32(dt.Rows[0][0]);
@@ -122,8 +122,8 @@ namespace InvDAL.DAL
                 SQL.Parameter("Num", numInv), SQL.Parameter("Pk", pk));
             foreach (DataRow r in dt.Rows)
             {
-                int fk = r.Try("FkInventario", 0), num = r.Try("NumInventario", 0);
-                if ((num == numInv && fk != pk) || (pk > 0 && fk == pk && num != numInv))
+                int fkInventario = r.Try("FkInventario", 0), numInventario = r.Try("NumInventario", 0);
+                if ((numInventario == numInv && fkInventario != pk) || (pk > 0 && fkInventario == pk && numInventario != numInv))
                     return false;
             }
             return true;
