@@ -238,8 +238,8 @@ namespace Dradetix.Models
             AlteradoEm = Row.Try<DateTime>(InvDAL.DAL.I_Inventario.Columns.ModifiedOn, new DateTime(1900, 1, 1));
             // Both DateTime.MinValue and 1 January 1900 are treated as no full write-down date,
             // leaving DataAmortizTotal null.
-            DateTime? aux = Row.Try<DateTime>(InvDAL.DAL.I_Inventario.Columns.DataAmortizTotal, DateTime.MinValue);
-            if (aux != DateTime.MinValue && aux != new DateTime(1900, 1, 1)) { DataAmortizTotal = aux; }
+            DateTime? DtAmortizTotal = Row.Try<DateTime>(InvDAL.DAL.I_Inventario.Columns.DataAmortizTotal, DateTime.MinValue);
+            if (DtAmortizTotal != DateTime.MinValue && DtAmortizTotal != new DateTime(1900, 1, 1)) { DataAmortizTotal = DtAmortizTotal; }
             DataGravAmortiz = "";
             PodeMexer = true;
             LstAmortizacao = new List<CAmortizacaoInventario>();
@@ -378,11 +378,11 @@ namespace Dradetix.Models
 
             InventarioService invSer = new InventarioService(); 
             List<CAmortizacaoInventario> Res = new List<CAmortizacaoInventario>();
-            String COdigoAlteracao = DcCodigosAlteracao.Try(Alteracao.Fk_CodAlteracao, "");
+            String CodigoAlteracao = DcCodigosAlteracao.Try(Alteracao.Fk_CodAlteracao, "");
             DateTime DataAlt = Alteracao.Data;
             DateTime DataFimAncora = new DateTime(DataAlt.Year, 12, 31);
             
-            double Taxa = 100;
+            double TaxaTotal = 100;
             int powtax = 1;
             // Code 3 subtracts both the changed amount and the life it carries. Every other code
             // adds them.
@@ -416,13 +416,12 @@ namespace Dradetix.Models
             }
             var AuxDataAtualDataNova = new DateTime(AnoEconomico, mes, DiaCalc);
 
-            int VidaUtil2 = VidaUtil;
             // Linha alteração
             double TaxaEscalonada = 0;
             // A life of 0 leaves the rate at 0 to avoid dividing by zero.
-            if (VidaUtil2 != 0)
+            if (VidaUtil != 0)
             {
-                TaxaEscalonada = Taxa / VidaUtil2;
+                TaxaEscalonada = TaxaTotal / VidaUtil;
             }
             
             for (int i = 0; i < VidaUtil+1; i++)
@@ -439,9 +438,9 @@ namespace Dradetix.Models
                     o.Data = DataFimAncora.AddYears(i - 1);
                     o.Tipo = "";
                 }
-                o.CodigoAlteracao = COdigoAlteracao;
+                o.CodigoAlteracao = CodigoAlteracao;
                 o.TipoInfo = "Alteracao";
-                o.VidaUtil = VidaUtil2 - (o.Data.Year - Alteracao.Data.Year);
+                o.VidaUtil = VidaUtil - (o.Data.Year - Alteracao.Data.Year);
                 o.Taxa = TaxaEscalonada;
                 double bruto = Vliquido;
                 // The absolute value is applied to the gross amount, so for code 3 the sign comes
@@ -478,10 +477,10 @@ namespace Dradetix.Models
 
                 // This is the same overshoot clamp as in ProcessaAmortizacao: the final charge
                 // absorbs the rounding so the net value stops at 0.
-                double aux = Dradetix.Services.Utils.Arrendonda2casas( o.ValorBruto - valorAmortAcc);
-                if (aux < 0)
+                double valorRestante = Dradetix.Services.Utils.Arrendonda2casas( o.ValorBruto - valorAmortAcc);
+                if (valorRestante < 0)
                 {
-                    o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(o.ValorAmortizacao + aux);
+                    o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(o.ValorAmortizacao + valorRestante);
                     valorAmortAcc = o.ValorBruto;
                     o.ValorLiquido = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto - valorAmortAcc);
                 }
@@ -518,7 +517,7 @@ namespace Dradetix.Models
             Aquisicao = AquisicaoDoBem;
             Aquisicao.Valor = Dradetix.Services.Utils.Arrendonda2casas(Aquisicao.Valor);
             Abate = AbateDoBem;
-            double Taxa = 100;
+            double TaxaTotal = 100;
             if (LstAlteracao != null)
             {
                 // Value changes are sorted by date here because the chaining in
@@ -531,7 +530,7 @@ namespace Dradetix.Models
             // already on Am is kept.
             if (Am.Vida > 0)
             {
-                Am.Taxa = Taxa / Am.Vida;
+                Am.Taxa = TaxaTotal / Am.Vida;
             }
 
             // The schedule is rebuilt from scratch on every call, so rows from an earlier run
@@ -588,7 +587,7 @@ namespace Dradetix.Models
                 o.Taxa = Am.Taxa;
                 // The charge is computed on every row so the accumulated amount can be derived as
                 // charge × i. It is zeroed afterwards on row 0 only.
-                o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(Aquisicao.Valor * (o.Taxa / Taxa));
+                o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(Aquisicao.Valor * (o.Taxa / TaxaTotal));
                 double valorAmortAcc = Dradetix.Services.Utils.Arrendonda2casas(o.ValorAmortizacao * i);
                 if (i == 0)
                 {
@@ -601,12 +600,12 @@ namespace Dradetix.Models
 
                 // Rounding the yearly charge can push the accumulated amount past the gross value.
                 // For example, 1000 over 6 years gives 166.67 a year, and 166.67 × 6 = 1000.02, so
-                // aux is -0.02. The last charge then becomes 166.65 and the net value is set to
+                // valorRestante is -0.02. The last charge then becomes 166.65 and the net value is set to
                 // exactly 0.
-                double aux = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto - valorAmortAcc);
-                if (aux < 0)
+                double valorRestante = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto - valorAmortAcc);
+                if (valorRestante < 0)
                 {
-                    o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(o.ValorAmortizacao + aux);
+                    o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(o.ValorAmortizacao + valorRestante);
                     valorAmortAcc = o.ValorBruto;
                     o.ValorLiquido = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto - valorAmortAcc);
                 }
@@ -742,20 +741,20 @@ namespace Dradetix.Models
             var DataUlt = new DateTime(Ano,12,31);
             if (Tipo == 2)
             {
-                List<CInventarioAlteracao> CA = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
-                Valor = CA.Sum(x => x.ValorAlteracao);
+                List<CInventarioAlteracao> LstDiminuicoes = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
+                Valor = LstDiminuicoes.Sum(x => x.ValorAlteracao);
  
             }
             else if(Tipo == 1)
             {
-                List<CInventarioAlteracao> CA = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
-                Valor = CA.Sum(x => x.ValorAlteracao);
+                List<CInventarioAlteracao> LstAcrescimos = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
+                Valor = LstAcrescimos.Sum(x => x.ValorAlteracao);
             }
             else
             {
-                List<CInventarioAlteracao> CA = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
-                List<CInventarioAlteracao> CA2 = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
-                Valor = CA2.Sum(x => x.ValorAlteracao) - CA.Sum(x => x.ValorAlteracao);
+                List<CInventarioAlteracao> LstDiminuicoes = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
+                List<CInventarioAlteracao> LstAcrescimos = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
+                Valor = LstAcrescimos.Sum(x => x.ValorAlteracao) - LstDiminuicoes.Sum(x => x.ValorAlteracao);
             }
             return Valor;
         }
@@ -774,19 +773,19 @@ namespace Dradetix.Models
             var DataUlt = new DateTime(Ano, Mes, DiasNoMes);
             if (Tipo == 2)
             {
-                var LstA = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
-                Valor = LstA.Sum(x => (decimal)x.ValorAlteracao);
+                var LstDiminuicoes = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
+                Valor = LstDiminuicoes.Sum(x => (decimal)x.ValorAlteracao);
             }
             else if (Tipo == 1)
             {
-                var LstA = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
-                Valor = LstA.Sum(x => (decimal)x.ValorAlteracao);
+                var LstAcrescimos = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
+                Valor = LstAcrescimos.Sum(x => (decimal)x.ValorAlteracao);
             }
             else
             {
-                var LstA = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
-                var LstA2 = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
-                Valor = LstA2.Sum(x => (decimal)x.ValorAlteracao) - LstA.Sum(x => (decimal)x.ValorAlteracao);
+                var LstDiminuicoes = LstAlteracao.FindAll(x => x.CodigoAlteracao == "DE" && ToDate(x.Data) <= DataUlt);
+                var LstAcrescimos = LstAlteracao.FindAll(x => x.CodigoAlteracao.IsIn("AV", "GR", "VE") && ToDate(x.Data) <= DataUlt);
+                Valor = LstAcrescimos.Sum(x => (decimal)x.ValorAlteracao) - LstDiminuicoes.Sum(x => (decimal)x.ValorAlteracao);
             }
             return Valor.Arrendonda2casas();
         }
@@ -895,9 +894,9 @@ namespace Dradetix.Models
 
                 if (UltAbate != null)
                 {
-                    Amortizacoes.Amortizacao AmTemp2 = new Amortizacoes.Amortizacao();
-                    var AbateX = AmSer.CreateLinhaAbate(AmTemp2, Am, UltAbate.Data, UltAbate.DescricaoCodigo);
-                    LstAmortizacao.Add(CAmortizacaoInventario.ToCAmortizacao(AbateX, 0, Pk_Inventario, Aquisicao.Fk_CodAquisicao));
+                    Amortizacoes.Amortizacao AmAbate = new Amortizacoes.Amortizacao();
+                    var LinhaAbate = AmSer.CreateLinhaAbate(AmAbate, Am, UltAbate.Data, UltAbate.DescricaoCodigo);
+                    LstAmortizacao.Add(CAmortizacaoInventario.ToCAmortizacao(LinhaAbate, 0, Pk_Inventario, Aquisicao.Fk_CodAquisicao));
                 }
             }
         }
@@ -948,14 +947,14 @@ namespace Dradetix.Models
                 ProcessaAmortizacao(2016, Am, DcCodigosAlteracao, DcCodigosAbate, DcCodigosAq, LstAlteracaoDoBem, AbateDoBem, AquisicaoDoBem);
                 if (LstAmortizacao.Count > 0)
                 {
-                    foreach (CAmortizacaoInventario auxA in LstAmortizacao)
+                    foreach (CAmortizacaoInventario linha in LstAmortizacao)
                     {
-                        auxA.Fk_Iventario = AquisicaoDoBem.Fk_Inventario;
+                        linha.Fk_Iventario = AquisicaoDoBem.Fk_Inventario;
                     }
-                    var LstMax = LstAmortizacao.LastOrDefault();
+                    var UltLinha = LstAmortizacao.LastOrDefault();
                     // A disposal row with a negative net value ends processing with the pre-2016
                     // schedule as it stands.
-                    if (LstMax.Tipo == "Abate" && LstMax.ValorLiquido < 0)
+                    if (UltLinha.Tipo == "Abate" && UltLinha.ValorLiquido < 0)
                     {
                         return;
                     }
@@ -988,16 +987,16 @@ namespace Dradetix.Models
             // year-end row already exists.
             if (LstAmortizacaoTemp.Count > 0)
             {
-                var LstMax = LstAmortizacaoTemp.LastOrDefault();
-                Valor = LstMax.ValorLiquido;
-                VidaUtil = LstMax.VidaUtil;
-                ValorBruto = LstMax.ValorBruto;
-                Taxa = LstMax.Taxa;
-                if (LstMax.Data < new DateTime(2016, 1, 1))
+                var UltLinha = LstAmortizacaoTemp.LastOrDefault();
+                Valor = UltLinha.ValorLiquido;
+                VidaUtil = UltLinha.VidaUtil;
+                ValorBruto = UltLinha.ValorBruto;
+                Taxa = UltLinha.Taxa;
+                if (UltLinha.Data < new DateTime(2016, 1, 1))
                 {
                     DataInicio = new DateTime(2016, 1, 1);
                     PrimeiraPara2016 = true;
-                    VidaUtil = LstMax.VidaUtil - 1;
+                    VidaUtil = UltLinha.VidaUtil - 1;
                 }
             }
             AmortizacaoService Amser = new AmortizacaoService();
@@ -1022,14 +1021,14 @@ namespace Dradetix.Models
             // Only changes dated in 2016 or later are passed on, since earlier ones are already
             // reflected in the carried-over values.
             var LstAlt = LstAlteracaoDoBem.FindAll(x => x.Data.Year >= 2016);
-            foreach (var alt in LstAlt)
+            foreach (var alteracaoDoBem in LstAlt)
             {
                 Alteracao Alt = new Alteracao();
-                Alt.CodTipoAlt = DcCodigosAlteracao.Try(alt.Fk_CodAlteracao, "");
-                Alt.Data = ToDate(alt.Data);
-                Alt.Taxa = (decimal)alt.TaxaAmortisacao;
-                Alt.Valor = (decimal)alt.ValorAlteracao;
-                Alt.VidaUtil = alt.VidaUtil;
+                Alt.CodTipoAlt = DcCodigosAlteracao.Try(alteracaoDoBem.Fk_CodAlteracao, "");
+                Alt.Data = ToDate(alteracaoDoBem.Data);
+                Alt.Taxa = (decimal)alteracaoDoBem.TaxaAmortisacao;
+                Alt.Valor = (decimal)alteracaoDoBem.ValorAlteracao;
+                Alt.VidaUtil = alteracaoDoBem.VidaUtil;
                 Alt.Diminuicao = false;
                 if (Alt.CodTipoAlt == "DE")
                 {
@@ -1062,27 +1061,27 @@ namespace Dradetix.Models
                 LstAmortizado.RemoveAt(0);
             }
             List<CAmortizacaoInventario> LstAuxAmort = new List<CAmortizacaoInventario>();
-            foreach (var Am1 in LstAmortizado)
+            foreach (var linhaAmortizada in LstAmortizado)
             {
                 CAmortizacaoInventario o = new CAmortizacaoInventario();
-                o.AnosRestantes = Am1.VidaUtil;
-                o.CodigoAlteracao = Am1.CodTipo;
-                o.CodigoAquisicao = Am1.CodTipo;
-                o.Data = Am1.Data;
+                o.AnosRestantes = linhaAmortizada.VidaUtil;
+                o.CodigoAlteracao = linhaAmortizada.CodTipo;
+                o.CodigoAquisicao = linhaAmortizada.CodTipo;
+                o.Data = linhaAmortizada.Data;
                 o.Fk_Iventario = AquisicaoDoBem.Fk_Inventario;
                 o.Pk_AmortizacaoInventario = Am.Pk_amortizacao;
-                o.Taxa = (double)Am1.Taxa;
-                o.TaxaStr = Am1.Taxa.ToString("0.00");
-                o.Tipo = Am1.TipoVisivel;
-                o.TipoInfo = Am1.Tipo;
-                o.TipoStr = Am1.TipoVisivel;
-                o.ValorAmortizacao = (double)Am1.ValorAmortizacao;
-                o.ValorBruto = (double)Am1.ValorBruto;
-                o.ValorBrutoStr = Am1.ValorBruto.ToString("0.00");
-                o.ValorLiquido = (double)Am1.ValorLiquido;
-                o.ValorVariacao = (double)Am1.ValorVariacao;
-                o.VidaUtil = Am1.VidaUtil;
-                o.VidaUtilStr = Am1.VidaUtil.ToString();
+                o.Taxa = (double)linhaAmortizada.Taxa;
+                o.TaxaStr = linhaAmortizada.Taxa.ToString("0.00");
+                o.Tipo = linhaAmortizada.TipoVisivel;
+                o.TipoInfo = linhaAmortizada.Tipo;
+                o.TipoStr = linhaAmortizada.TipoVisivel;
+                o.ValorAmortizacao = (double)linhaAmortizada.ValorAmortizacao;
+                o.ValorBruto = (double)linhaAmortizada.ValorBruto;
+                o.ValorBrutoStr = linhaAmortizada.ValorBruto.ToString("0.00");
+                o.ValorLiquido = (double)linhaAmortizada.ValorLiquido;
+                o.ValorVariacao = (double)linhaAmortizada.ValorVariacao;
+                o.VidaUtil = linhaAmortizada.VidaUtil;
+                o.VidaUtilStr = linhaAmortizada.VidaUtil.ToString();
                 LstAuxAmort.Add(o);
             }
             LstAmortizacao.AddRange(LstAuxAmort);
