@@ -83,7 +83,7 @@ namespace InvDAL.DAL
         public string ModifiedBy { get { return GetColumnValue<string>(Columns.ModifiedBy); } set { SetColumnValue(Columns.ModifiedBy, value); } }
         public DateTime? ModifiedOn { get { return GetColumnValue<DateTime?>(Columns.ModifiedOn); } set { SetColumnValue(Columns.ModifiedOn, value); } }
 
-        /// <summary>EndPointContab under the name ContabilidadeService.8.cs reads it by.</summary>
+        /// <summary>EndPointContab under the name ContabilidadeService.GetEndPointContabilidade reads it by.</summary>
         public string EPointContab { get { return EndPointContab; } set { EndPointContab = value; } }
     }
 }

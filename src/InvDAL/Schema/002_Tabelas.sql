@@ -360,7 +360,7 @@ INSERT INTO I_CodAlteracao (Pk_CodAlteracao, Codigo, Designacao) VALUES
     (4, 'VE', 'Acréscimo (VE)')
 ON CONFLICT DO NOTHING;
 
--- Acquisition codes '01'…'09' (AtivosFixosService, ContabilidadeService.7).
+-- Acquisition codes '01'…'09' (AtivosFixosService, ContabilidadeService.Comparacoes).
 INSERT INTO I_CodAquisicao (Pk_CodAquisicao, Codigo, Designacao) VALUES
     (1, '01', 'Tipo de aquisição 01'),
     (2, '02', 'Tipo de aquisição 02'),
@@ -373,7 +373,7 @@ INSERT INTO I_CodAquisicao (Pk_CodAquisicao, Codigo, Designacao) VALUES
     (9, '09', 'Tipo de aquisição 09')
 ON CONFLICT DO NOTHING;
 
--- Write-off codes '01'…'08' (CadastroController's import, AtivosFixosService, ContabilidadeService.4).
+-- Write-off codes '01'…'08' (CadastroController's import, AtivosFixosService, ContabilidadeService.AbatesBensPorRegistar).
 INSERT INTO I_CodAbate (Pk_CodAbate, Codigo, Designacao) VALUES
     (1, '01', 'Tipo de abate 01'),
     (2, '02', 'Tipo de abate 02'),
