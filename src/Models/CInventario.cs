@@ -376,7 +376,6 @@ namespace Dradetix.Models
         {
             if (Alteracao == null) { return null; }
 
-            InventarioService invSer = new InventarioService(); 
             List<CAmortizacaoInventario> Res = new List<CAmortizacaoInventario>();
             String CodigoAlteracao = DcCodigosAlteracao.Try(Alteracao.Fk_CodAlteracao, "");
             DateTime DataAlt = Alteracao.Data;
@@ -460,7 +459,6 @@ namespace Dradetix.Models
                 o.Fk_Iventario = Alteracao.Fk_Inventario;
                 
                
-                o.Taxa = o.Taxa;
                 o.ValorAmortizacao = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto * (o.Taxa / 100));
                 double valorAmortAcc= 0.0;
 
@@ -468,10 +466,6 @@ namespace Dradetix.Models
                 if (i == 0)
                 {
                     o.ValorAmortizacao = 0;
-                }
-                else
-                {
-                    o.ValorAmortizacao = o.ValorAmortizacao;
                 }
                 o.ValorLiquido = Dradetix.Services.Utils.Arrendonda2casas(o.ValorBruto - valorAmortAcc);
 
@@ -543,7 +537,6 @@ namespace Dradetix.Models
             int AnoAbate = 0;
             if (Abate != null)
             {
-                string CodigoAbate = DcCodigosAbate.Try(Abate.Fk_CodAbate, "");
                 CodAbateGlobal = Abate.Fk_CodAbate;
                 AnoAbate = Abate.Data.Year;
             }
@@ -622,7 +615,6 @@ namespace Dradetix.Models
                 if (LstAlteracao != null && LstAlteracao.Count > 0)
                 {
                     DateTime DataPrimeiraAlt = LstAlteracao[0].Data;
-                    var DataFimMesAnterior = Dradetix.Services.Utils.DevDataFinalMesAnterior(DataPrimeiraAlt.Year, DataPrimeiraAlt.Month);
                     int MesesAteAlteracao = Dradetix.Services.Utils.GetMonthsBetween(o.Data, DataPrimeiraAlt);
                     if (MesesAteAlteracao < 0)
                     {

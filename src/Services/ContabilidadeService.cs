@@ -62,7 +62,6 @@ namespace Dradetix.Services
 
                 // Centros de Custos do ano letivo atual (para saber a conta antiga do bem na altura)
                 DataTable DtCentroCustos = SQL.Q(SQL.bdParsoft, sqlCentroCustos, SQL.Parameter("AnoLetivo", AnoLetivo));
-                List<int> ids_teste = new List<int>();
                 foreach (DataRow DrCentroCustos in DtCentroCustos.Rows)
                 {
                     int FkInventario = DrCentroCustos.Try(I_CentroCustos.Columns.FK_Inventario, 0);
@@ -103,7 +102,6 @@ namespace Dradetix.Services
 
                     DcContasCC[FkInventario].Add(LinhaCC);
 
-                    ids_teste.Add(FkInventario);
                 }
 
             }
@@ -152,13 +150,11 @@ namespace Dradetix.Services
         /// </summary>
         public List<int> DevIdsBensComCentroCustos(int AnoLetivo, string CentroCustos)
         {
-            var serv = new InventarioService();
             List<int> listIds = new List<int>();
             string SqlCentroCustos = DB.Select("DISTINCT " + I_CentroCustos.Columns.FK_Inventario).From(I_CentroCustos.Schema).BuildSqlStatement();
             SqlCentroCustos += "WHERE " + I_CentroCustos.Columns.AnoLetivo + "=@AnoLetivo ";
             SqlCentroCustos += "AND " + I_CentroCustos.Columns.CodNivel5 + "=@CentroCustos ";
             DataTable dtCentroCustos = SQL.Q(SQL.bdParsoft, SqlCentroCustos, SQL.Parameter("AnoLetivo", AnoLetivo), SQL.Parameter("CentroCustos", CentroCustos));
-            List<int> listidstest = new List<int>();
             foreach (DataRow drCentroCustos in dtCentroCustos.Rows)
             {
                 int FkInventario = drCentroCustos.Try(I_CentroCustos.Columns.FK_Inventario, 0);
@@ -174,13 +170,11 @@ namespace Dradetix.Services
         /// </summary>
         public Dictionary<int, List<CDadosAnalitica>> DevContasCentroCustosGeral(int AnoLetivo)
         {
-            var serv = new InventarioService();
             Dictionary<int, List<CDadosAnalitica>> dcContasCC = new Dictionary<int, List<CDadosAnalitica>>();
             string SqlCentroCustos = DB.Select().From(I_CentroCustos.Schema).InnerJoin(I_Inventario.Pk_InventarioColumn, I_CentroCustos.FK_InventarioColumn).BuildSqlStatement();
             SqlCentroCustos += "WHERE " + I_CentroCustos.Columns.AnoLetivo + "=@AnoLetivo ";
             // Centros de Custos do ano letivo atual (para saber a conta antiga do bem na altura)
             DataTable dtCentroCustos = SQL.Q(SQL.bdParsoft, SqlCentroCustos, SQL.Parameter("AnoLetivo", AnoLetivo));
-            List<int> listidstest = new List<int>();
             foreach (DataRow drCentroCustos in dtCentroCustos.Rows)
             {
                 int FkInventario = drCentroCustos.Try(I_CentroCustos.Columns.FK_Inventario, 0);
@@ -216,7 +210,6 @@ namespace Dradetix.Services
                 dcContasCC[FkInventario].Add(LinhaCC);
                 
 
-                listidstest.Add(FkInventario);
             }
 
             return dcContasCC;

@@ -595,7 +595,6 @@ namespace Dradetix.Services
                 {
                     CInventarioAlteracao UltimaAlteracao = invE.LstAlteracao.Last();
                     DataUltimaAlteracao = UltimaAlteracao.Data.ToString("yyyy-MM-dd");
-                    String TipoAlteracao = UltimaAlteracao.CodigoAlteracao;
                 }
                 int TipoValor = 1; // 1 - Valor de aquisição
                 string TipoAquisicao = "";
@@ -892,7 +891,6 @@ namespace Dradetix.Services
                 {
                     CInventarioAlteracao UltimaAlteracao = invL.LstAlteracao.Last();
                     UltimaAlteracao.Data.ToString("yyyy-MM-dd");
-                    String TipoAlteracao = UltimaAlteracao.CodigoAlteracao;
                 }
                 int TipoValor = 1; // 1 - Valor de aquisição
                 string TipoAquisicao = "";

@@ -526,7 +526,7 @@ namespace Dradetix.Services
             // once.
             string sql = $"UPDATE {Tables.I_ConfigNotificacoes} SET {I_ConfigNotificacoes.Columns.Ativo}= 1, ";
                   sql += $"{I_ConfigNotificacoes.Columns.ModifiedOn}=GETDATE(), {I_ConfigNotificacoes.Columns.ModifiedBy} = @UtilizadorLOG ";
-            int Res = SQL.X(BdItem.SobIm, sql, SQL.Parameter<string>("UtilizadorLOG", UtilizadorLOG));
+            SQL.X(BdItem.SobIm, sql, SQL.Parameter<string>("UtilizadorLOG", UtilizadorLOG));
         }
 
         public List<CNotificacoes> GetAlertasDiaManutencao(FiltroPesquisa Filtro, int IdUtilizador)

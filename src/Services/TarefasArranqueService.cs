@@ -70,7 +70,6 @@ namespace Dradetix.Services
                 // Instancia classe que processa tarefas corridas no arranque da aplicação                                  
                 ContabilidadeSNC ctSNC = new ContabilidadeSNC();
                 ServicoLog log = new ServicoLog();
-                AuxiliosService Serv = new AuxiliosService();
 
                 // Processa eqivalências das referências DRADETIX para SNC A000001
                 string NomeTarefa = "DRADETIX_SNC_2017_2018_V4";
