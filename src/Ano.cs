@@ -19,7 +19,6 @@ public class Ano : SecureNancyModule
     {
         Get["api/ano"] = x =>
         {
-            var user = this.Context.CurrentUser;
             return Response.AsJson<List<CAno>>(GetAnos());
         };
 
@@ -46,7 +45,6 @@ public class Ano : SecureNancyModule
 
         Get["api/ano/ativo"] = x =>
         {
-            var user = this.Context.CurrentUser;
             return Response.AsJson<CAno>(GetAnoAtivo());
         };
     }
@@ -54,10 +52,10 @@ public class Ano : SecureNancyModule
     public List<CAno> GetAnos()
     {
         InventarioService invBD = new InventarioService();
-        List<DTOAno> data = invBD.CarregaVerificaAnos();
+        List<DTOAno> dtoAnos = invBD.CarregaVerificaAnos();
 
         List<CAno> lstAnos = new List<CAno>();
-        foreach (var item in data)
+        foreach (var item in dtoAnos)
             lstAnos.Add(new CAno(item));
 
         // Years are returned newest first.
@@ -73,18 +71,18 @@ public class Ano : SecureNancyModule
             if (InfoAno == null)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Valor Nulo",null, Nancy.HttpStatusCode.BadRequest);
             var login = new CLogin();
-            CLogin lerciAtual = login.Valido(this.Context);
+            CLogin utilizadorAtual = login.Valido(this.Context);
 
             // This returns a plain string with status 200, not an error response.
-            if (lerciAtual == null)
+            if (utilizadorAtual == null)
                 return "Utilizador inválido";
 
-            login.PK_Utilizador = lerciAtual.PK_Utilizador;
-            var lstGruposPerfisAcessos = login.GetPerfisAcessos(lerciAtual);
+            login.PK_Utilizador = utilizadorAtual.PK_Utilizador;
+            var lstGruposPerfisAcessos = login.GetPerfisAcessos(utilizadorAtual);
             // The profile name is compared ignoring case, so "Supervisor" and "SUPERVISOR" both
             // pass.
-            var gp = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
-            if (!gp)
+            var temPerfilSupervisor = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
+            if (!temPerfilSupervisor)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Só utilizadores com perfil Supervisor é que podem encerrar o ano", null, Nancy.HttpStatusCode.BadRequest);
 
             try
@@ -113,15 +111,15 @@ public class Ano : SecureNancyModule
             if (InfoAno == null)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Valor Nulo",null, Nancy.HttpStatusCode.BadRequest);
             var login = new CLogin();
-            CLogin lerciAtual = login.Valido(this.Context);
+            CLogin utilizadorAtual = login.Valido(this.Context);
 
-            if (lerciAtual == null)
+            if (utilizadorAtual == null)
                 return "Utilizador inválido";
 
-            login.PK_Utilizador = lerciAtual.PK_Utilizador;
-            var lstGruposPerfisAcessos = login.GetPerfisAcessos(lerciAtual);
-            var gp = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
-            if (!gp)
+            login.PK_Utilizador = utilizadorAtual.PK_Utilizador;
+            var lstGruposPerfisAcessos = login.GetPerfisAcessos(utilizadorAtual);
+            var temPerfilSupervisor = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
+            if (!temPerfilSupervisor)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Só utilizadores com perfil Supervisor é que podem Ativar o ano", null, Nancy.HttpStatusCode.BadRequest);
 
             InventarioService invBD = new InventarioService();
@@ -153,15 +151,15 @@ public class Ano : SecureNancyModule
             if (InfoAno == null)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Valor Nulo", null, Nancy.HttpStatusCode.BadRequest);
             var login = new CLogin();
-            CLogin lerciAtual = login.Valido(this.Context);
+            CLogin utilizadorAtual = login.Valido(this.Context);
 
-            if (lerciAtual == null)
+            if (utilizadorAtual == null)
                 return "Utilizador inválido";
 
-            login.PK_Utilizador = lerciAtual.PK_Utilizador;
-            var lstGruposPerfisAcessos = login.GetPerfisAcessos(lerciAtual);
-            var gp = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
-            if (!gp)
+            login.PK_Utilizador = utilizadorAtual.PK_Utilizador;
+            var lstGruposPerfisAcessos = login.GetPerfisAcessos(utilizadorAtual);
+            var temPerfilSupervisor = lstGruposPerfisAcessos.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
+            if (!temPerfilSupervisor)
                 return Dradetix.Services.Utils.EnviarMensagemErro("Só utilizadores com perfil Supervisor é que podem adicionar novo ano", null, Nancy.HttpStatusCode.BadRequest);
 
             try
@@ -185,9 +183,7 @@ public class Ano : SecureNancyModule
         InventarioService invBD = new InventarioService();
         // The selected year is wrapped without a null check, so the CAno constructor fails if no
         // year is selected.
-        CAno item = new CAno(invBD.CarregaAnoSelecionado());
-
-        return item;
+        return new CAno(invBD.CarregaAnoSelecionado());
     }
 
 }

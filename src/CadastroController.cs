@@ -22,14 +22,12 @@ namespace Dradetix
         {
             Get["api/cadastro"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response.AsJson(GetCadastro());
             };
 
 
             Get["api/cadastro/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 int id = (int)x.id;
                 return Response.AsJson(GetCadastroId(id));
             };
@@ -50,7 +48,6 @@ namespace Dradetix
 
             Delete["api/cadastro/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 int id = (int)x.id;
                 return Apagar(id);
             };
@@ -114,7 +111,6 @@ namespace Dradetix
 
             Delete["api/cadastro/apagaAmortizacao/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 int id = (int)x.id;
                 return ApagarAmortizacao(id);
             };
@@ -337,7 +333,7 @@ namespace Dradetix
                     {
                         inv.Aquisicao.Fk_CodAquisicao = 1;
                     }
-                    I_Inventario ret = srv.GravaInventario(0, NumInvLast,
+                    I_Inventario invGravado = srv.GravaInventario(0, NumInvLast,
                         inv.Classificacao,
                         inv.Fk_ClassificacaoInventario,
                         inv.Fk_Local,
@@ -363,7 +359,7 @@ namespace Dradetix
              inv.ContaSNC,
              inv.Aquisicao.Fk_CodAquisicao, inv.RDF, inv.Aquisicao.Fk_TipoDespesaAquisicao, inv.DataAmortizTotal,inv.NSerie);
 
-                    if (ret == null)
+                    if (invGravado == null)
                     {
                         return Utils.EnviarMensagemErro(Erro, null, HttpStatusCode.BadRequest);
                     }
@@ -371,7 +367,7 @@ namespace Dradetix
 
                     var srvInv = new InvService();
                     // carrega as amortizacoes existentes para obter a vida util que foi aplicada na Snc 
-                    inv.LstAmortizacao = srvInv.GetAmortizacoes(ret.Pk_Inventario, true);
+                    inv.LstAmortizacao = srvInv.GetAmortizacoes(invGravado.Pk_Inventario, true);
 
                     var VidaUtil = 0;
                     // caso existam amortizacoes grava as amortizacoes
@@ -381,25 +377,25 @@ namespace Dradetix
                         if (ProximaAmortizacao.VidaUtil >= 0 && ProximaAmortizacao.VidaUtil <= 100)
                         {
                             VidaUtil = ProximaAmortizacao.VidaUtil;
-                            srvInv.SaveVidaUtilInventario(ret.Pk_Inventario, ProximaAmortizacao.VidaUtil, Context.CurrentUser.UserName);
+                            srvInv.SaveVidaUtilInventario(invGravado.Pk_Inventario, ProximaAmortizacao.VidaUtil, Context.CurrentUser.UserName);
                             srvInv.GravarAmortizacoes(Context.CurrentUser.UserName, inv.LstAmortizacao, null);
                         }
                     }
 
                     // Duplica
-                    string nInvInicio = Context.Request.Query["n"];
-                    if (nInvInicio != null && ret.Pk_Inventario > 0)
+                    string qtDuplicarStr = Context.Request.Query["n"];
+                    if (qtDuplicarStr != null && invGravado.Pk_Inventario > 0)
                     {
-                        int numInvInicio = 0;
-                        if (Utils.IsDigit(nInvInicio))
+                        int qtDuplicar = 0;
+                        if (Utils.IsDigit(qtDuplicarStr))
                         {
-                            numInvInicio = Convert.ToInt32(nInvInicio);
+                            qtDuplicar = Convert.ToInt32(qtDuplicarStr);
                         }
-                        if (numInvInicio > 0)
+                        if (qtDuplicar > 0)
                         {
                             try
                             {
-                                srvInv.DuplicaInventario(ret.Pk_Inventario, numInvInicio, ret.FK_Edificio, ret.FK_Piso, ret.FK_Sala, VidaUtil, inv.LstAmortizacao, Context.CurrentUser.UserName);
+                                srvInv.DuplicaInventario(invGravado.Pk_Inventario, qtDuplicar, invGravado.FK_Edificio, invGravado.FK_Piso, invGravado.FK_Sala, VidaUtil, inv.LstAmortizacao, Context.CurrentUser.UserName);
                                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
                             }
                             catch (Exception ex)
@@ -681,10 +677,10 @@ namespace Dradetix
                 invService.ApagarInventario(id);
 
                 var objLog = new ServicoLog();
-                string Data = "NumInventario:" + numInventario + ", Nome:" + nome + ", Classificacao:" + classificacao + ", Data: " +
+                string DadosLog = "NumInventario:" + numInventario + ", Nome:" + nome + ", Classificacao:" + classificacao + ", Data: " +
                               invInventario.Data.ToString("dd-MM-yyyy") + ", Valor: " + invAquisicao.Valor.ToString().Replace(",", ".")
                               + ", ContaSNC: " + invInventario.ContaSNC;
-                objLog.RegistarLog("INVENTARIO REMOVIDO", id, Data, "", Context.CurrentUser.UserName);
+                objLog.RegistarLog("INVENTARIO REMOVIDO", id, DadosLog, "", Context.CurrentUser.UserName);
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
@@ -755,15 +751,15 @@ namespace Dradetix
                 return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -802,15 +798,15 @@ namespace Dradetix
             }
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -842,15 +838,15 @@ namespace Dradetix
             }
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -912,15 +908,15 @@ namespace Dradetix
                 return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -956,15 +952,15 @@ namespace Dradetix
                 return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -997,8 +993,8 @@ namespace Dradetix
                 srv.AplicaResponsavelAosBensNoLocal(Dados.IdResponsavel,Dados.IdEdificio, Dados.IdPiso, Dados.IdSala, false, Context.CurrentUser.UserName);
                
                 var objLog = new ServicoLog();
-                string Data = "IdResp:" + Dados.IdResponsavel + ", IdEd:" + Dados.IdEdificio + ", IdPiso:" + Dados.IdPiso + ", IdSala:" + Dados.IdSala;
-                objLog.RegistarLog("APLICOU RESP. AO LOCAL", 0, "", Data, Context.CurrentUser.UserName);
+                string DadosLog = "IdResp:" + Dados.IdResponsavel + ", IdEd:" + Dados.IdEdificio + ", IdPiso:" + Dados.IdPiso + ", IdSala:" + Dados.IdSala;
+                objLog.RegistarLog("APLICOU RESP. AO LOCAL", 0, "", DadosLog, Context.CurrentUser.UserName);
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
@@ -1039,8 +1035,6 @@ namespace Dradetix
                 var srv = new InvService();
                 srv.AplicaResponsavelAosBens(Dados.IdResponsavel, Dados.LstIdsInv, Context.CurrentUser.UserName);
 
-                var objLog = new ServicoLog();
-
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
             catch (Exception ex)
@@ -1066,15 +1060,15 @@ namespace Dradetix
                 return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -1143,9 +1137,9 @@ namespace Dradetix
                 return Resultado;
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
                 Resultado.Dados = Dados;
                 Resultado.Success = false;
@@ -1153,8 +1147,8 @@ namespace Dradetix
                 return Resultado;
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -1310,8 +1304,8 @@ namespace Dradetix
                 var invInventario = new InventarioService().CarregaInventarioPorPk(invAmortizacao.FkInventario);
                 objInventarioService.DeleteAmorticacao(id);
                 var objLog = new ServicoLog();
-                string Data = "NumInventario:" + invInventario.NumInventario + ", Nome:" + invInventario.Nome + ", valor am.:" + invAmortizacao.ValorAmortizacao + ", Data am.: " + invAmortizacao.Data.ToString("dd-MM-yyyy");
-                objLog.RegistarLog("AMORT. REMOVIDO", id, Data, "", Context.CurrentUser.UserName);
+                string DadosLog = "NumInventario:" + invInventario.NumInventario + ", Nome:" + invInventario.Nome + ", valor am.:" + invAmortizacao.ValorAmortizacao + ", Data am.: " + invAmortizacao.Data.ToString("dd-MM-yyyy");
+                objLog.RegistarLog("AMORT. REMOVIDO", id, DadosLog, "", Context.CurrentUser.UserName);
 
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
@@ -1361,18 +1355,18 @@ namespace Dradetix
                 var objInventarioService = new InvService();
                 var objLog = new ServicoLog();
                 string Strkey = "LstIds";                
-                List<long> LstIdsStr = new List<long>();
+                List<long> LstIds = new List<long>();
 
                 foreach (var am in lstAm)
                 {
                     am.AlteracaoManual = marcarComoAlteracaoManual;
                     
                     am.Pk_Amortizacao = objInventarioService.SaveAmortizacao(am, Context.CurrentUser.UserName);
-                    LstIdsStr.Add(am.Pk_Amortizacao);
+                    LstIds.Add(am.Pk_Amortizacao);
                 }                
-                if (LstIdsStr.Count > 0)
+                if (LstIds.Count > 0)
                 {
-                    string STRValor = "[" + string.Join(",", LstIdsStr) + "]";
+                    string STRValor = "[" + string.Join(",", LstIds) + "]";
                     objLog.RegistarLog(0, "LOG_ALTEROU_LINHA_AMORTIZACAO", 0, Strkey, STRValor, Context.CurrentUser.UserName);
                 }
 
@@ -1387,21 +1381,21 @@ namespace Dradetix
         public APIResponse<List<InventarioErrosAmortizacao>> GetValidacaoErrosAbatesAmortizacoes()
         {
             APIResponse<List<InventarioErrosAmortizacao>> Resultado = new APIResponse<List<InventarioErrosAmortizacao>>();
-            var ret = new List<InventarioErrosAmortizacao>();
+            var ListaVazia = new List<InventarioErrosAmortizacao>();
             UserIdentity user = (UserIdentity)Context.CurrentUser;
             if (user.TipoUtilizador != "Inovar")
             {
-                Resultado.Dados = ret;
+                Resultado.Dados = ListaVazia;
                 Resultado.Success = false;
                 Resultado.Message = "Não tem permisões para executar esta operação";
                 return Resultado;
             }
 
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
-            if (User == null)
+            var UtilizadorAtual = objLogin.Valido(Context);
+            if (UtilizadorAtual == null)
             {
-                Resultado.Dados = ret;
+                Resultado.Dados = ListaVazia;
                 Resultado.Success = false;
                 Resultado.Message = "Utilizador inválido";
                 return Resultado;
@@ -1417,7 +1411,7 @@ namespace Dradetix
             }
             catch (Exception ex)
             {
-                Resultado.Dados = ret;
+                Resultado.Dados = ListaVazia;
                 Resultado.Success = false;
                 Resultado.Message = ex.Message;
                 return Resultado;
@@ -1438,9 +1432,9 @@ namespace Dradetix
                 return Resultado;
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
                 Resultado.Dados = Dados;
                 Resultado.Success = false;
@@ -1448,8 +1442,8 @@ namespace Dradetix
                 return Resultado;
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
@@ -1509,11 +1503,11 @@ namespace Dradetix
             
             
             InvService srv = new InvService();
-            Dictionary<int, CInventario> DicIid = new Dictionary<int, CInventario>();
+            Dictionary<int, CInventario> DicInvPorNumero = new Dictionary<int, CInventario>();
            foreach (var item in srv.CarregaInventario(false, DateTime.Today, false, false, false,new List<int>(),true))
             {
                
-                DicIid[item.NumInventario] = item;
+                DicInvPorNumero[item.NumInventario] = item;
             }
             HashSet<string> CodigosAbates = new HashSet<string>();
 
@@ -1533,13 +1527,13 @@ namespace Dradetix
                 if (sheet.GetRow(row) != null) 
                 {
                     DataFormatter dataFormatter = new DataFormatter();
-                    ICell NumInventarioStr = sheet.GetRow(row).GetCell(0);
-                    ICell DataAbateStr = sheet.GetRow(row).GetCell(1);
-                    ICell CodAbateStr = sheet.GetRow(row).GetCell(2);
+                    ICell CelNumInventario = sheet.GetRow(row).GetCell(0);
+                    ICell CelDataAbate = sheet.GetRow(row).GetCell(1);
+                    ICell CelCodAbate = sheet.GetRow(row).GetCell(2);
                     
-                    var NumInv = dataFormatter.FormatCellValue(NumInventarioStr);
-                    var DataAbate = dataFormatter.FormatCellValue(DataAbateStr);
-                    var CodAbate = dataFormatter.FormatCellValue(CodAbateStr);
+                    var NumInv = dataFormatter.FormatCellValue(CelNumInventario);
+                    var DataAbate = dataFormatter.FormatCellValue(CelDataAbate);
+                    var CodAbate = dataFormatter.FormatCellValue(CelCodAbate);
 
                     if (!Utils.IsNumber(NumInv))
                     {
@@ -1560,7 +1554,7 @@ namespace Dradetix
                     int NumInvInt = Convert.ToInt32(NumInv);
                     DateTime DateAbate = DataAbate.getDataFromYYYY_MM_dd();
 
-                    if (!DicIid.ContainsKey(NumInvInt))
+                    if (!DicInvPorNumero.ContainsKey(NumInvInt))
                     {
                         Erro = "A estrutura do ficheiro não é válida. O Bem nº" + NumInvInt + " não existe.";
                         break;
@@ -1570,7 +1564,7 @@ namespace Dradetix
                         Erro = "O Bem nº" + NumInvInt + " tem código de abate inválido.";
                         break;
                     }
-                    var iInv = DicIid[NumInvInt];
+                    var iInv = DicInvPorNumero[NumInvInt];
                     if (iInv.Abate != null && iInv.Abate.Fk_CodAbate > 0)
                     {
                         Erro = "O Bem nº" + NumInvInt + " já tem abate.";
@@ -1614,22 +1608,22 @@ namespace Dradetix
                 return Utils.EnviarMensagemErro("Não tem permisões para executar esta operação", null, HttpStatusCode.BadRequest);
             }
             var objLogin = new CLogin();
-            var User = objLogin.Valido(Context);
+            var UtilizadorAtual = objLogin.Valido(Context);
 
-            if (User == null)
+            if (UtilizadorAtual == null)
             {
-                return (Response)"Utilizador inválido";
+                return "Utilizador inválido";
             }
 
-            objLogin.PK_Utilizador = User.PK_Utilizador;
-            var LstPerfisAcesso = objLogin.GetPerfisAcessos(User);
+            objLogin.PK_Utilizador = UtilizadorAtual.PK_Utilizador;
+            var LstPerfisAcesso = objLogin.GetPerfisAcessos(UtilizadorAtual);
             var TemPermissoes = LstPerfisAcesso.Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR");
             if (!TemPermissoes)
             {
                 return Utils.EnviarMensagemErro("Só utilizadores com perfil Supervisor é que podem executar esta tarefa", null, HttpStatusCode.BadRequest);
             }
             var invSrv = new InventarioService();
-            var invSrv2 = new InvService();
+            var srvInv = new InvService();
             var LstCodAbates = invSrv.CarregaCodigoAbate();
             // ****
             Dictionary<string, int> dicCodAbates = new Dictionary<string, int>();
@@ -1647,7 +1641,7 @@ namespace Dradetix
                     {
                         DateTime DataAbateDate = item.DataAbateStr.getDataFromYYYY_MM_dd();
 
-                        var iInv = invSrv2.CarregaInventario(item.IdInventario,false, DateTime.Today, true);
+                        var iInv = srvInv.CarregaInventario(item.IdInventario,false, DateTime.Today, true);
                         if (iInv.Abate != null && iInv.Abate.Fk_CodAbate <=0 && iInv.Data <= DataAbateDate && dicCodAbates.ContainsKey(item.CodAbate))
                         {
                             iInv.Abate.Fk_CodAbate = dicCodAbates[item.CodAbate];
@@ -1656,7 +1650,7 @@ namespace Dradetix
 
                             invSrv.GravaInventarioAbate(iInv.Abate.Pk_InventarioAbate, iInv.Pk_Inventario, iInv.Abate.Fk_CodAbate,
                                iInv.Abate.Data, iInv.Abate.Receita, iInv.Abate.ClassificacaoReceita, iInv.Abate.Fk_MotivoAbate, "");
-                            invSrv2.GravaNovasAmortizacoes(DateTime.Today.Year, DateTime.Today.Month, iInv.Pk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_ABATES_POR_EXCEL", new DateTime(1900, 1, 1));
+                            srvInv.GravaNovasAmortizacoes(DateTime.Today.Year, DateTime.Today.Month, iInv.Pk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_ABATES_POR_EXCEL", new DateTime(1900, 1, 1));
                         }
                     }      
                 }

@@ -13,14 +13,14 @@ namespace Dradetix.Controllers
         {
             Get["api/abate"] = x =>
             {
-                var listaLocal = GetAb();
-                return Response.AsJson(listaLocal);
+                var listaAbates = GetAb();
+                return Response.AsJson(listaAbates);
             };
 
             Get["api/abate/motivoabate"] = x =>
             {
-                var mot = GetMotivosAbate();
-                return Response.AsJson(mot);
+                var motivos = GetMotivosAbate();
+                return Response.AsJson(motivos);
             };
         }
 
@@ -31,14 +31,14 @@ namespace Dradetix.Controllers
         public List<CAbate> GetAb()
         {
             var invService = new InventarioService();
-            var i = invService.CarregaCodigoAbate();
+            var colCodAbate = invService.CarregaCodigoAbate();
 
-            List<I_CodAbate> l = i.GetList();
+            List<I_CodAbate> lstCodAbate = colCodAbate.GetList();
             List<CAbate> listaRetorno = new List<CAbate>();
 
-            foreach (var it in l)
+            foreach (var codAbate in lstCodAbate)
             {
-                var item = new CAbate(it);
+                var item = new CAbate(codAbate);
                 listaRetorno.Add(item);
             }
             return listaRetorno;

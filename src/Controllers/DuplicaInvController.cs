@@ -47,22 +47,22 @@ namespace Dradetix.Controllers
                     return Utils.EnviarMensagemErro("Valor Nulo");
 
 
-                CLogin u = new CLogin();
+                CLogin login = new CLogin();
 
-                if (!u.TemAcessoMenu(this.Context, "Menu Cadastro", "PCriar"))
+                if (!login.TemAcessoMenu(this.Context, "Menu Cadastro", "PCriar"))
                     return Utils.EnviarMensagemErro("Não tem permissões");
 
                 Int32 qt = 0;
 
-                string str = Request.Query["n"];
-                if (str == null)
+                string qtStr = Request.Query["n"];
+                if (qtStr == null)
                 {
                     return Utils.EnviarMensagemErro("Nenhum registo duplicado");
                 }
                 else
                 {
-                    if (Utils.IsDigit(str))
-                        qt = Convert.ToInt32(str);
+                    if (Utils.IsDigit(qtStr))
+                        qt = Convert.ToInt32(qtStr);
                 }
 
                 if (qt == 0)
@@ -77,20 +77,20 @@ namespace Dradetix.Controllers
                 try
                 {
 
-                    InvService s = new InvService();
+                    InvService servInv = new InvService();
                     // verificar os anos de vida util
                     Int32 anoVidaUtil = 0;
                     if (inv.LstAmortizacao.Count > 0)
                     {
-                        CAmortizacaoInventario amor = inv.LstAmortizacao.First<CAmortizacaoInventario>();
-                        if (amor.VidaUtil >= 0 && amor.VidaUtil <= 100)
+                        CAmortizacaoInventario amortizacao = inv.LstAmortizacao.First<CAmortizacaoInventario>();
+                        if (amortizacao.VidaUtil >= 0 && amortizacao.VidaUtil <= 100)
                         {
-                            anoVidaUtil = amor.VidaUtil;
+                            anoVidaUtil = amortizacao.VidaUtil;
                         }
                     }
 
 
-                    if (!s.DuplicaInventario(inv.Pk_Inventario, qt, inv.FK_Edificio,inv.FK_Piso,inv.FK_Sala,anoVidaUtil, inv.LstAmortizacao, Context.CurrentUser.UserName))
+                    if (!servInv.DuplicaInventario(inv.Pk_Inventario, qt, inv.FK_Edificio,inv.FK_Piso,inv.FK_Sala,anoVidaUtil, inv.LstAmortizacao, Context.CurrentUser.UserName))
                         return Utils.EnviarMensagemErro("Item Removido ou não existente");
 
                     return Utils.EnviarMensagemSucesso("Processado com Sucesso");

@@ -16,16 +16,13 @@ namespace Dradetix.Controllers
         {
             Get["api/inventarioabate/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response.AsJson(GetA((int)x.id), HttpStatusCode.OK);
             };
 
             Put["api/inventarioabate/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
-
-                var val = this.Bind<CInventarioAbate>();
-                return Actualizar(val);
+                var inventarioAbate = this.Bind<CInventarioAbate>();
+                return Actualizar(inventarioAbate);
             };
         }
 
@@ -47,8 +44,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Valor Nulo", null, HttpStatusCode.BadRequest);
             }
-            Dradetix.Models.CLogin log = new CLogin();
-            if (!log.TemAcessoMenu(Context, "Menu Valorização", "PEditar"))
+            Dradetix.Models.CLogin login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Valorização", "PEditar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -100,10 +97,10 @@ namespace Dradetix.Controllers
 
                 serv.GravaInventarioAbate(inv.Pk_InventarioAbate, inv.Fk_Inventario, inv.Fk_CodAbate, Utils.ToDate(inv.Data), inv.Receita, inv.ClassificacaoReceita, inv.Fk_MotivoAbate, Context.CurrentUser.UserName);
 
-                InvService serv1 = new InvService();
+                InvService servRecalculo = new InvService();
                 // Recalculation runs from the current year and month, using the write-off date
                 // captured before saving.
-                serv1.GravaNovasAmortizacoes(DateTime.Today.Year, DateTime.Today.Month, inv.Fk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_AMORTIZACOES_ABATES", dataOriginal);//vai recalcular este e os posteriores
+                servRecalculo.GravaNovasAmortizacoes(DateTime.Today.Year, DateTime.Today.Month, inv.Fk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_AMORTIZACOES_ABATES", dataOriginal);//vai recalcular este e os posteriores
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }

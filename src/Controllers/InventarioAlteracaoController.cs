@@ -20,27 +20,23 @@ namespace Dradetix.Controllers {
 
             Get["api/inventarioalteracao/{id}"] = x => {
 
-                var user = Context.CurrentUser;
-
                 int id = x.id;
                 return Response.AsJson(GetA(id));
             };
 
             Put["api/inventarioalteracao/{id}"] = x => {
-                var d = this.Bind<CInventarioAlteracao>();
-                return Actualizar(d);
+                var alteracao = this.Bind<CInventarioAlteracao>();
+                return Actualizar(alteracao);
             };
 
             Post["api/inventarioalteracao"] = x => {
-                var d = this.Bind<CInventarioAlteracao>();
-                return Novo(d);
+                var alteracao = this.Bind<CInventarioAlteracao>();
+                return Novo(alteracao);
             };
 
             Delete["api/inventarioalteracao/{id}"] = x => {
-                var user = Context.CurrentUser;
-
-                int idinv = x.id;
-                return Apagar(idinv);
+                int id = x.id;
+                return Apagar(id);
             };
         }
 
@@ -51,22 +47,22 @@ namespace Dradetix.Controllers {
         /// </summary>
         public List<CInventarioAlteracao> GetA(int id) {
             InventarioService serv = new InventarioService();
-            List<I_InventarioAlteracao> lst = serv.CarregaInventarioAlteracao(id).GetList();
+            List<I_InventarioAlteracao> lstAlteracoes = serv.CarregaInventarioAlteracao(id).GetList();
             List<I_CodAlteracao> lstcod = serv.CarregaCodigoAlteracao().GetList();
             Dictionary<int, string> diccod = new Dictionary<int, string>();
 
-            foreach (var c in lstcod) {
-                diccod.Add(c.Pk_CodAlteracao, c.Codigo);
+            foreach (var cod in lstcod) {
+                diccod.Add(cod.Pk_CodAlteracao, cod.Codigo);
             }
             var result = new List<CInventarioAlteracao>();
-            foreach (var i in lst) {
-                CInventarioAlteracao c = new CInventarioAlteracao(i);
-                if (diccod.ContainsKey(c.Fk_CodAlteracao)) {
-                    c.CodigoAlteracao = diccod[c.Fk_CodAlteracao];
+            foreach (var iAlteracao in lstAlteracoes) {
+                CInventarioAlteracao alteracao = new CInventarioAlteracao(iAlteracao);
+                if (diccod.ContainsKey(alteracao.Fk_CodAlteracao)) {
+                    alteracao.CodigoAlteracao = diccod[alteracao.Fk_CodAlteracao];
                 } else {
-                    c.CodigoAlteracao = "";
+                    alteracao.CodigoAlteracao = "";
                 }
-                result.Add(c);
+                result.Add(alteracao);
             }
             return result;
         }
@@ -82,8 +78,8 @@ namespace Dradetix.Controllers {
                 return Utils.EnviarMensagemErro("Valor Nulo");
             }
 
-            var l = new CLogin();
-            if (!l.TemAcessoMenu(Context, "Menu Valorização", "PCriar")) {
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Valorização", "PCriar")) {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
 
@@ -94,14 +90,14 @@ namespace Dradetix.Controllers {
             try {
                 InventarioService servdal = new InventarioService();
                 // buscar anoatual
-                DTOAno ac = servdal.CarregaAnoSelecionado();
-                if (ac == null) {
+                DTOAno anoAtual = servdal.CarregaAnoSelecionado();
+                if (anoAtual == null) {
                     return Utils.EnviarMensagemErro("Não há informação relativa ao Ano Civil");
                 }
 
                 // Only changes dated in the active fiscal year are accepted, e.g. with 2023 active
                 // a change dated in 2022 is refused.
-                if (ac.Ano != inv.Data.Year) {
+                if (anoAtual.Ano != inv.Data.Year) {
                     return Utils.EnviarMensagemErro("A Ano da Alteração deve ser igual ao Ano Civil Ativo");
                 }
                 // GRAVAR ALTERAÇÃO
@@ -113,13 +109,13 @@ namespace Dradetix.Controllers {
                 // Takes the last depreciation dated strictly before the change. This relies on
                 // GetAmortizacoes returning rows in ascending date order; LastOrDefault gives null
                 // when none precede it.
-                CAmortizacaoInventario lastok = lstamort.FindAll(x => x.Data < Utils.ToDate( inv.Data )).LastOrDefault();
+                CAmortizacaoInventario ultimaAmortAnterior = lstamort.FindAll(x => x.Data < Utils.ToDate( inv.Data )).LastOrDefault();
 
                 // Code 3 is a decrease. It may not take the net value below zero, e.g. a net value
                 // of 100.00 with a change of 100.01 is refused. Rounding to 6 places keeps
                 // floating-point residue from tripping the check.
-                if (lastok != null && inv.Fk_CodAlteracao == 3  // 3 - diminuição
-                    && Math.Round(lastok.ValorLiquido - inv.ValorAlteracao, 6) < 0) {
+                if (ultimaAmortAnterior != null && inv.Fk_CodAlteracao == 3  // 3 - diminuição
+                    && Math.Round(ultimaAmortAnterior.ValorLiquido - inv.ValorAlteracao, 6) < 0) {
                     // erro , o valor ficará negativo
                     return Dradetix.Services.Utils.EnviarMensagemErro("O valor da alteração é inválido, pois o valor ficará negativo.");
                 }
@@ -148,7 +144,6 @@ namespace Dradetix.Controllers {
 
 
                 if (inventario.DataAmortizTotalHasValue) {
-                    DateTime dtc = inventario.DataAmortizTotal;
                     if (inv.Data >= inventario.DataAmortizTotal) {
                         return Dradetix.Services.Utils.EnviarMensagemErro("A Data de Alteração deve ser inferior à Data de Amortização do valor total");
                     }
@@ -194,8 +189,8 @@ namespace Dradetix.Controllers {
                 return Utils.EnviarMensagemErro("Valor Nulo");
             }
 
-            var l = new CLogin();
-            if (!l.TemAcessoMenu(Context, "Menu Valorização", "PEditar")) {
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Valorização", "PEditar")) {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
 
@@ -209,16 +204,16 @@ namespace Dradetix.Controllers {
                 inv.ValorAlteracao = Utils.Arrendonda2casas(Math.Abs(inv.ValorAlteracao));
                 // buscar as amortizações deste inventário
                 var lstamort = serv.GetAmortizacoes(inv.Fk_Inventario, false);
-                var lastok = lstamort.FindAll(x => x.Data < Utils.ToDate(inv.Data)).LastOrDefault();
+                var ultimaAmortAnterior = lstamort.FindAll(x => x.Data < Utils.ToDate(inv.Data)).LastOrDefault();
 
-                if (lastok != null && inv.Fk_CodAlteracao == 3  // 3 - diminuição
-                    && Math.Round(lastok.ValorLiquido - inv.ValorAlteracao, 6) < 0) {
+                if (ultimaAmortAnterior != null && inv.Fk_CodAlteracao == 3  // 3 - diminuição
+                    && Math.Round(ultimaAmortAnterior.ValorLiquido - inv.ValorAlteracao, 6) < 0) {
                     // erro , o valor ficará negativo
                     return Dradetix.Services.Utils.EnviarMensagemErro("O valor da alteração é inválido, pois o valor bruto ficará a negativo.");
                 }
 
-                var sss = new InventarioService();
-                I_Inventario inventario = sss.CarregaInventarioPorPk(inv.Fk_Inventario);
+                var servdal = new InventarioService();
+                I_Inventario inventario = servdal.CarregaInventarioPorPk(inv.Fk_Inventario);
                 DateTime? data = inv.Data;
 
                 // se existirem datas depois de amortizações infor então erro
@@ -239,7 +234,6 @@ namespace Dradetix.Controllers {
                 }
 
                 if (inventario.DataAmortizTotalHasValue) {
-                    DateTime dtc = inventario.DataAmortizTotal;
                     if (inv.Data >= inventario.DataAmortizTotal) {
                         return Dradetix.Services.Utils.EnviarMensagemErro("A Data de Alteração deve ser inferior à Data de Amortização do valor total");
                     }
@@ -257,7 +251,7 @@ namespace Dradetix.Controllers {
                 }
 
                 // A nonzero Pk_InventarioAlteracao updates that row.
-                sss.GravaInventarioAlteracao(inv.Pk_InventarioAlteracao, inv.Fk_Inventario, inv.Fk_CodAlteracao, Utils.ToDate(inv.Data),
+                servdal.GravaInventarioAlteracao(inv.Pk_InventarioAlteracao, inv.Fk_Inventario, inv.Fk_CodAlteracao, Utils.ToDate(inv.Data),
                     inv.ValorAlteracao, inv.VidaUtil, inv.TaxaAmortisacao, Context.CurrentUser.UserName); // Pk_Novo
 
                 var mes = DateTime.Today.Month;
@@ -275,13 +269,13 @@ namespace Dradetix.Controllers {
         /// value is used only in the log text and falls back to a fixed message when absent.
         /// </summary>
         public Response Apagar(int id) {
-            var l = new CLogin();
-            if (!l.TemAcessoMenu(Context, "Menu Valorização", "PApagar")) {
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Valorização", "PApagar")) {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
-            string msg = Context.Request.Query.idinv;
-            if (msg == null) {
-                msg = "Parametro inválido";
+            string idInv = Context.Request.Query.idinv;
+            if (idInv == null) {
+                idInv = "Parametro inválido";
             }
             try {
                 var serv = new InvDAL.DAL.InventarioService();
@@ -300,14 +294,14 @@ namespace Dradetix.Controllers {
                     //ok verificar se existem alterações de valorização e gerar reclauclo de valores amortizados
                     DateTime? data = Utils.ToDate(inv.Data);
 
-                    var serv2 = new InvService();
+                    var servInv = new InvService();
                     var mes = DateTime.Today.Month;
                     var ano = DateTime.Today.Year;
-                    serv2.GravaNovasAmortizacoes(ano, mes, inv.Fk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_AMORTIZACOES_ALTERACAO_PAT", data);
+                    servInv.GravaNovasAmortizacoes(ano, mes, inv.Fk_Inventario, Context.CurrentUser.UserName, "LOG_RECALCULO_AMORTIZACOES_ALTERACAO_PAT", data);
                 }
 
                 var log = new InvDAL.DAL.ServicoLog();
-                log.RegistarLog("INVENTARIO LINHA ALTERACAO", id, "[{IdInventario:" + msg + "}]", "", Context.CurrentUser.UserName);
+                log.RegistarLog("INVENTARIO LINHA ALTERACAO", id, "[{IdInventario:" + idInv + "}]", "", Context.CurrentUser.UserName);
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }
