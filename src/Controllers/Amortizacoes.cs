@@ -226,7 +226,7 @@ namespace Dradetix.Controllers
 
                 foreach (AmortCentroCustosSimplificado amort in listAmortizacoesMensais)
                 {
-                    CAmortCentroCustosReduzido listAmortClone = new CAmortCentroCustosReduzido(
+                    CAmortCentroCustosReduzido amortReduzida = new CAmortCentroCustosReduzido(
                         amort.Valor,
                         amort.IdInv,
                         amort.AmMesCorr,
@@ -237,7 +237,7 @@ namespace Dradetix.Controllers
                         amort.AnoLetivo
                     );
 
-                    lstAmortizacoes.Add(listAmortClone);
+                    lstAmortizacoes.Add(amortReduzida);
                 }
 
             }
@@ -249,16 +249,16 @@ namespace Dradetix.Controllers
 
         public APIResponse<Dictionary<int, string>> GetBensComCentroCustosInvalidos(int Ano, int Mes)
         {
-            string strMesInicial = Context.Request.Query.mesLancamento;
-            int MesInicial = 0;
-            if (Dradetix.Services.Utils.IsNumber(strMesInicial))
+            string strMesLancamento = Context.Request.Query.mesLancamento;
+            int MesLancamento = 0;
+            if (Dradetix.Services.Utils.IsNumber(strMesLancamento))
             {
-                MesInicial = Convert.ToInt16(strMesInicial);
+                MesLancamento = Convert.ToInt16(strMesLancamento);
             }
 
-            if (MesInicial == 0)
+            if (MesLancamento == 0)
             {
-                MesInicial = Mes;
+                MesLancamento = Mes;
             }
 
             if (Ano >= 2018)
@@ -267,7 +267,7 @@ namespace Dradetix.Controllers
 
                 Dictionary<int, DateTime> dicDatasLancamento = new Dictionary<int, DateTime>();
 
-                dicDatasLancamento.Add(Mes, new DateTime(Ano,MesInicial,1));
+                dicDatasLancamento.Add(Mes, new DateTime(Ano,MesLancamento,1));
 
                 return new APIResponse<Dictionary<int, string>>(_cs.GetBensComCentroCustosInvalidosV2(Ano, Mes, Mes, dicDatasLancamento), true, "", "", System.Net.HttpStatusCode.OK);
             }
@@ -279,7 +279,7 @@ namespace Dradetix.Controllers
             listaInv = _invService.CarregaInventario(true, DateTime.Today, false, false, false, new List<int>());
 
 
-            return new APIResponse<Dictionary<int, string>>(cs.GetBensComCentroCustosInvalidos(Ano, Mes, MesInicial, listaInv), true, "", "", System.Net.HttpStatusCode.OK);
+            return new APIResponse<Dictionary<int, string>>(cs.GetBensComCentroCustosInvalidos(Ano, Mes, MesLancamento, listaInv), true, "", "", System.Net.HttpStatusCode.OK);
         }
 
         public APIResponse<Dictionary<int, string>> GetBensComCentroCustosInvalidos(int Ano, int MesInicial, int MesFinal)
@@ -301,13 +301,13 @@ namespace Dradetix.Controllers
 
             Dictionary<int, string> bensInvalidos = new Dictionary<int, string>();
 
-            for (int MesInDoWhile = MesInicial; MesInDoWhile <= MesFinal; MesInDoWhile++)
+            for (int mes = MesInicial; mes <= MesFinal; mes++)
             {
-                int MesLancamento = MesInDoWhile;
+                int MesLancamento = mes;
 
-                if (dicDatasLancamento.ContainsKey(MesInDoWhile))
+                if (dicDatasLancamento.ContainsKey(mes))
                 {
-                    DateTime dtLeg = dicDatasLancamento[MesInDoWhile];
+                    DateTime dtLeg = dicDatasLancamento[mes];
                     if (dtLeg != DateTime.MinValue)
                     {
                         MesLancamento = dtLeg.Month;
@@ -315,13 +315,13 @@ namespace Dradetix.Controllers
                 }
 
 
-                Dictionary<int, string> dicBensInvalidosMensais = cs.GetBensComCentroCustosInvalidos(Ano, MesInDoWhile, MesLancamento, listaInv);
+                Dictionary<int, string> dicBensInvalidosMensais = cs.GetBensComCentroCustosInvalidos(Ano, mes, MesLancamento, listaInv);
 
-                foreach (int bme in dicBensInvalidosMensais.Keys)
+                foreach (int idBem in dicBensInvalidosMensais.Keys)
                 {
-                    if (!bensInvalidos.ContainsKey(bme))
+                    if (!bensInvalidos.ContainsKey(idBem))
                     {
-                        bensInvalidos.Add(bme, dicBensInvalidosMensais[bme]);
+                        bensInvalidos.Add(idBem, dicBensInvalidosMensais[idBem]);
                     }
                 }
             }

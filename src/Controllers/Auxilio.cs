@@ -115,8 +115,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -167,17 +167,17 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
             try
             {
-                var Inv = new InvDAL.DAL.InventarioService();
+                var inventarioService = new InvDAL.DAL.InventarioService();
                 // Disposals are corrected before acquisitions. Keep this order when adding steps.
-                Inv.CorrigeAbatesRepetidos(user.UserName);
-                Inv.CorrigeAquisicoesRepetidas(user.UserName);
+                inventarioService.CorrigeAbatesRepetidos(user.UserName);
+                inventarioService.CorrigeAquisicoesRepetidas(user.UserName);
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
             catch (Exception ex)
@@ -193,8 +193,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -204,15 +204,15 @@ namespace Dradetix.Controllers
                 var Aux = new AuxiliosService();
                 // The duplicated years are deleted and captured first. Removing excess years and
                 // then filling in missing ones works on the already deduplicated set.
-                var A = Aux.ApagaDevolveAnosDuplicados();
+                var anosDuplicados = Aux.ApagaDevolveAnosDuplicados();
                 Aux.RetiraAnosEmExcesso();
                 Aux.RetificaAnosEmFalta();
                 // An empty list gives an empty string inside "Lista()" in the log.
-                var Str = string.Join(",", A);
-                new InvDAL.DAL.ServicoLog().RegistarLog("Corrigir Anos Civis Duplicados", 0, "", "Apagados anos Civis Duplicados. Lista(" + Str + ")", user.UserName);
+                var listaAnos = string.Join(",", anosDuplicados);
+                new InvDAL.DAL.ServicoLog().RegistarLog("Corrigir Anos Civis Duplicados", 0, "", "Apagados anos Civis Duplicados. Lista(" + listaAnos + ")", user.UserName);
                 // The count reported covers only the deleted duplicates, not the years removed or
                 // filled in by the two later steps.
-                return Utils.EnviarMensagemSucesso("Foram Removidos " + A.Count + " Anos Duplicados", HttpStatusCode.OK);
+                return Utils.EnviarMensagemSucesso("Foram Removidos " + anosDuplicados.Count + " Anos Duplicados", HttpStatusCode.OK);
             }
             catch (Exception ex)
             {
@@ -222,7 +222,7 @@ namespace Dradetix.Controllers
 
         public string DevTotalIguais(CInventario Inv)
         {
-            var Aux = new InvDAL.DAL.InventarioService();
+            var inventarioService = new InvDAL.DAL.InventarioService();
             // The fields copied here define which assets count as identical. Keep this list in
             // step with the one in Actualizar.
             var invDTO = new InvDAL.Dto.DTOInventario()
@@ -252,7 +252,7 @@ namespace Dradetix.Controllers
                 Pk_Inventario = Inv.Pk_Inventario
             };
             // The count is returned as plain text, not JSON.
-            return Aux.DevTotalInventariosIguais(invDTO).ToString();
+            return inventarioService.DevTotalInventariosIguais(invDTO).ToString();
         }
 
         public Response Actualizar(CInventario Inv)
@@ -260,13 +260,13 @@ namespace Dradetix.Controllers
             // The ndata query value may arrive JSON-quoted or with a time part. Quotes are
             // stripped and the value is cut to 10 characters, so "\"2020-01-05T00:00:00\"" becomes
             // "2020-01-05" before the yyyy-MM-dd check.
-            var x = (string)Context.Request.Query.ndata;
-            x = x.Replace("\"", "");
-            if (x.Length > 10)
+            var novaData = (string)Context.Request.Query.ndata;
+            novaData = novaData.Replace("\"", "");
+            if (novaData.Length > 10)
             {
-                x = x.Substring(0, 10);
+                novaData = novaData.Substring(0, 10);
             }
-            if (!x.IsDate("yyyy-MM-dd"))
+            if (!novaData.IsDate("yyyy-MM-dd"))
             {
                 return Utils.EnviarMensagemErro("Data Inválida");
             }
@@ -274,8 +274,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Inventário Nulo");
             }
-            var ClsUtils = new CLogin();
-            if (!ClsUtils.TemAcessoMenu(Context, "Menu Cadastro", "PEditar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PEditar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -321,12 +321,12 @@ namespace Dradetix.Controllers
             {
 
 
-                var Aux = new InvDAL.DAL.InventarioService();
+                var inventarioService = new InvDAL.DAL.InventarioService();
                 var Erro = "";
 
                 // On failure the service fills Erro by reference, and that text is returned to the
                 // caller as is.
-                if (!Aux.AtualizaDataInventariosIguais(invDTO, x, Context.CurrentUser.UserName, ref Erro))
+                if (!inventarioService.AtualizaDataInventariosIguais(invDTO, novaData, Context.CurrentUser.UserName, ref Erro))
                 {
                     return Utils.EnviarMensagemErro(Erro);
                 }
@@ -352,8 +352,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -375,8 +375,8 @@ namespace Dradetix.Controllers
         public Response CorrigeClFuncionalInvalidas()
         {
             var user = (UserIdentity)Context.CurrentUser;
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -396,8 +396,8 @@ namespace Dradetix.Controllers
         public Response TrataDaNotificacao(CNotificacoes N)
         {
             var user = (UserIdentity)Context.CurrentUser;
-            var L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
+            var login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
@@ -492,12 +492,12 @@ namespace Dradetix.Controllers
             // Each distinct school year is corrected on its own, and the messages from all years
             // are concatenated in year order as read.
             var anos = dtAnos.Distinct(InvDAL.DAL.I_CentroCustos.Columns.AnoLetivo).ToList();
-            var Str = new List<string>();
+            var mensagens = new List<string>();
             foreach (var ano in anos)
             {
-                Str.AddRange(Aux.CorrigirCentroCustosDuplicadosNosBens(ano, user.UserName));
+                mensagens.AddRange(Aux.CorrigirCentroCustosDuplicadosNosBens(ano, user.UserName));
             }
-            return Str;
+            return mensagens;
         }
 
         public Response AlteraContaPatrimonial(string ContaInicial,string ContaFinal)

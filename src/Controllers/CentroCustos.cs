@@ -98,7 +98,6 @@ namespace Dradetix.Controllers
         public CDadosCentroCustos GetContas(int IdInv, int AnoEconomico, int AnoLetivo)
         {
             ContabilidadeService Bll = new ContabilidadeService();
-            InventarioService invService = new InventarioService();
 
             var dados = Bll.GetDadosCentroCustos(AnoEconomico, AnoLetivo);
             var aSel = Bll.DevContasCentroCustos(IdInv, AnoLetivo);
@@ -113,10 +112,10 @@ namespace Dradetix.Controllers
             {
                 try
                 {
-                    List<CDadosAnalitica> d = Dados.Lst;
+                    List<CDadosAnalitica> lstContas = Dados.Lst;
                     // At most 10 accounts per save; checked before the accounting lookup so large
                     // requests fail early.
-                    if (d.Count > 10)
+                    if (lstContas.Count > 10)
                     {
                         return Utils.EnviarMensagemErro(@"O máximo de contas permitido é de 10");
                     }
@@ -131,7 +130,7 @@ namespace Dradetix.Controllers
                     }
                     // Every code absent from the accounting dictionary is collected, so duplicates
                     // in the request appear once per occurrence in the error file.
-                    List<string> LstContasInvalidas = d.FindAll(x => !DcContasValidas.ContainsKey(x.CodNivel5)).Select(y => y.CodNivel5).ToList();
+                    List<string> LstContasInvalidas = lstContas.FindAll(x => !DcContasValidas.ContainsKey(x.CodNivel5)).Select(y => y.CodNivel5).ToList();
                     if (LstContasInvalidas.Count > 0)
                     {
                         EscreveFicheiro("ListaContasInvalidas.txt", LstContasInvalidas);
@@ -157,16 +156,16 @@ namespace Dradetix.Controllers
                     // Rounding to 3 decimals absorbs binary floating error before the exact
                     // compare: 33.333+33.333+33.334 may sum to 99.99999999999999, which rounds to
                     // 100.0 and passes.
-                    double SomaPercentFinal = Math.Round(d.Sum(x => x.Percent), 3); //3 casas decimais e atenção que é double por isso é preciso arredondar
+                    double SomaPercentFinal = Math.Round(lstContas.Sum(x => x.Percent), 3); //3 casas decimais e atenção que é double por isso é preciso arredondar
                     // An empty list skips the 100 rule, so saving zero accounts is allowed and
                     // reaches the service with an empty list.
-                    if (SomaPercentFinal != 100 && d.Count > 0)
+                    if (SomaPercentFinal != 100 && lstContas.Count > 0)
                     {
                         return Utils.EnviarMensagemErro(@"A soma da percentagem deve ser igual a 100");
                     }
                     ContabilidadeService ServContabilidade = new ContabilidadeService();
                     string StrErro = "";
-                    if (!ServContabilidade.GravaCentrosCustosBensLocal(d, Dados.AnoLetivo, Dados.IdEdificio, Dados.IdPiso, Dados.IdSala, Context.CurrentUser.UserName, ref StrErro))
+                    if (!ServContabilidade.GravaCentrosCustosBensLocal(lstContas, Dados.AnoLetivo, Dados.IdEdificio, Dados.IdPiso, Dados.IdSala, Context.CurrentUser.UserName, ref StrErro))
                     {
                         return Utils.EnviarMensagemErro(StrErro);
                     }
@@ -188,10 +187,10 @@ namespace Dradetix.Controllers
             {
                 try
                 {
-                    List<CDadosAnalitica> d = Dados.Lst;
+                    List<CDadosAnalitica> lstContas = Dados.Lst;
                     // At most 10 accounts per save; checked before the accounting lookup so large
                     // requests fail early.
-                    if (d.Count > 10)
+                    if (lstContas.Count > 10)
                     {
                         return Utils.EnviarMensagemErro(@"O máximo de contas permitido é de 10");
                     }
@@ -204,7 +203,7 @@ namespace Dradetix.Controllers
                     {
                         return Utils.EnviarMensagemErro(@"Não é possivel gravar pois o programa não conseguiu validar contas. Verifique o EndPoint da contabilidade em menu Diversos->Configurações");
                     }
-                    List<string> LstContasInvalidas = d.FindAll(x => !DcContasValidas.ContainsKey(x.CodNivel5)).Select(y => y.CodNivel5).ToList();
+                    List<string> LstContasInvalidas = lstContas.FindAll(x => !DcContasValidas.ContainsKey(x.CodNivel5)).Select(y => y.CodNivel5).ToList();
                     if (LstContasInvalidas.Count > 0)
                     {
                         EscreveFicheiro("ListaContasInvalidas.txt", LstContasInvalidas);
@@ -228,10 +227,10 @@ namespace Dradetix.Controllers
                     // Rounding to 3 decimals absorbs binary floating error before the exact
                     // compare: 33.333+33.333+33.334 may sum to 99.99999999999999, which rounds to
                     // 100.0 and passes.
-                    double SomaPercentFinal = Math.Round(d.Sum(x => x.Percent), 3); //3 casas decimais e atenção que é double por isso é preciso arredondar
+                    double SomaPercentFinal = Math.Round(lstContas.Sum(x => x.Percent), 3); //3 casas decimais e atenção que é double por isso é preciso arredondar
                     // An empty list skips the 100 rule, so saving zero accounts is allowed and
                     // reaches the service with an empty list.
-                    if (SomaPercentFinal != 100 && d.Count > 0)
+                    if (SomaPercentFinal != 100 && lstContas.Count > 0)
                     {
                         return Utils.EnviarMensagemErro(@"A soma da percentagem deve ser igual a 100");
                     }
@@ -248,15 +247,15 @@ namespace Dradetix.Controllers
 
         public CDadosCentroCustos DevContasAnalitica(int AnoEconomico, int AnoLetivo)
         {
-            string Strid = Request.Query.edificio;
+            string StrIdEdificio = Request.Query.edificio;
             string StrIdPiso = Request.Query.piso;
             string StrIdSala = Request.Query.sala;
-            int id = 0;
+            int IdEdificio = 0;
             int IdPiso = 0;
             int IdSala = 0;
-            if (Utils.IsNumber(Strid))
+            if (Utils.IsNumber(StrIdEdificio))
             {
-                id = Convert.ToInt32(Strid);
+                IdEdificio = Convert.ToInt32(StrIdEdificio);
             }
             if (Utils.IsNumber(StrIdPiso))
             {
@@ -267,10 +266,9 @@ namespace Dradetix.Controllers
                 IdSala = Convert.ToInt32(StrIdSala);
             }
             ContabilidadeService Bll = new ContabilidadeService();
-            InventarioService invService = new InventarioService();
             var dados = Bll.GetDadosCentroCustos(AnoEconomico, AnoLetivo);
 
-            var aSel = Bll.DevContasDistintasCentroCustosLocal(id, IdPiso, IdSala, AnoLetivo);
+            var aSel = Bll.DevContasDistintasCentroCustosLocal(IdEdificio, IdPiso, IdSala, AnoLetivo);
             dados.ListaSelecionados = aSel;
             return dados;
         }
@@ -278,7 +276,6 @@ namespace Dradetix.Controllers
         public CDadosCentroCustos DevContasAnaliticaInvalidas(int AnoEconomico, int AnoLetivo)
         {
             ContabilidadeService Bll = new ContabilidadeService();
-            InventarioService invService = new InventarioService();
 
             ContabilidadeService Service = new ContabilidadeService();
             CDadosCentroCustos dados = new CDadosCentroCustos();
@@ -338,7 +335,6 @@ namespace Dradetix.Controllers
                     return Utils.EnviarMensagemErro(@"A conta para substituir não pode ser vazia");
                 }
                 ContabilidadeService Service = new ContabilidadeService();
-                InventarioService invService = new InventarioService();
 
                 // The replacement must exist in the chart fetched with economic year AnoLetivo +
                 // 1, e.g. school year 2020 looks it up in 2021.

@@ -204,10 +204,10 @@ namespace Dradetix.Controllers
                 var mesLancamento = mes;
                 if (dcMeses.ContainsKey(mes))
                 {
-                    var mm = dcMeses[mes];
-                    if (mm != DateTime.MinValue)
+                    var dataLancamento = dcMeses[mes];
+                    if (dataLancamento != DateTime.MinValue)
                     {
-                        mesLancamento = mm.Month;
+                        mesLancamento = dataLancamento.Month;
                     }
                 }
                 res.AddRange(contabilidadeService.DevValorLiquidoAbateBensCentroCustosMensal(ano, mes,
@@ -262,8 +262,8 @@ namespace Dradetix.Controllers
         public List<CInfo> GetBensComClassPatrimonialInvalidas()
         {
             ContabilidadeService contabilidadeService=new ContabilidadeService();
-            var seq= contabilidadeService.GetBensComClassPatrimonialInvalidas();
-            return seq.FindAll(x => x.Msg.Contains("inválida"));
+            var lstInfo= contabilidadeService.GetBensComClassPatrimonialInvalidas();
+            return lstInfo.FindAll(x => x.Msg.Contains("inválida"));
         }
 
         public APIResponse<List<ValorAlterPatrimoniaisPorConta>> GetValorAcrescimosPorConta(int ano)
@@ -343,8 +343,8 @@ namespace Dradetix.Controllers
                 return new APIResponse<List<string>> (new List<string>(), false, "Requer autenticação", "",
                     System.Net.HttpStatusCode.Unauthorized);
             ContabilidadeSNC cs=new ContabilidadeSNC();
-            var dcbj= cs.AbateDiferenteUltimaAmortizacao(ano);
-            return new APIResponse<List<string>>(dcbj.SelectMany(x=>x.Value).ToList(), true, "","",System.Net.HttpStatusCode.OK);
+            var dcAbates= cs.AbateDiferenteUltimaAmortizacao(ano);
+            return new APIResponse<List<string>>(dcAbates.SelectMany(x=>x.Value).ToList(), true, "","",System.Net.HttpStatusCode.OK);
         }
         #endregion
     }

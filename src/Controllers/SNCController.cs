@@ -79,8 +79,8 @@ namespace Dradetix.Controllers
 
             Post["api/SNC/contabilidade/plano/gravarConta"] = x =>
             {
-                PlanoSNC bp = this.Bind<PlanoSNC>();
-                return GravaConta(bp);
+                PlanoSNC dadosConta = this.Bind<PlanoSNC>();
+                return GravaConta(dadosConta);
             };
         }
 
