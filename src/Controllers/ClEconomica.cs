@@ -17,22 +17,21 @@ namespace Dradetix.Controllers
         {
             Get["api/cleconomica"] = x =>
             {
-                var login = Context.CurrentUser as UserIdentity;
                 return Response.AsJson(GetCl(), HttpStatusCode.OK);
             };
 
             Post["api/cleconomica/gravar"] = x =>
             {
-                Classificacao c = this.Bind();
-                return GravaClassificacao(c);
+                Classificacao dados = this.Bind();
+                return GravaClassificacao(dados);
             };
 
         }
 
         public List<Classificacao> GetCl()
         {
-            ClassificacoesService dalAmortiza = new ClassificacoesService();
-            List<Classificacao> listaE = dalAmortiza.LoadClassificacoes();
+            ClassificacoesService dalClassificacoes = new ClassificacoesService();
+            List<Classificacao> listaE = dalClassificacoes.LoadClassificacoes();
             List<Classificacao> listaR = new List<Classificacao>();
             bool usaContabilidade = ApplicationHelper.UsaProgramaContabilidade();
 

@@ -13,7 +13,6 @@ namespace Dradetix.Controllers
         {
             Get["api/clpatrimonial"] = x =>
             {
-                var x1 = this.Context.CurrentUser;
                 return Response.AsJson<List<DTOContas>>(GetCl());
             };
         }
@@ -21,10 +20,10 @@ namespace Dradetix.Controllers
 
         public List<DTOContas> GetCl()
         {
-            ClassificacoesService KS = new ClassificacoesService();
-            List<DTOContas> LD = KS.LoadClassificacoesPatrimoniais();
-            List<string> Lc = new List<string> { "431", "4321", "4322", "433", "435" };
-            return LD.FindAll(x => (Utils.StrLeft(x._CodigoConta, 2) == "42" || Lc.Contains(x._CodigoConta)) && x._ContaAtiva == true);
+            ClassificacoesService servClassificacoes = new ClassificacoesService();
+            List<DTOContas> lstContas = servClassificacoes.LoadClassificacoesPatrimoniais();
+            List<string> lstContas43 = new List<string> { "431", "4321", "4322", "433", "435" };
+            return lstContas.FindAll(x => (Utils.StrLeft(x._CodigoConta, 2) == "42" || lstContas43.Contains(x._CodigoConta)) && x._ContaAtiva == true);
         }
 
     }

@@ -13,8 +13,6 @@ namespace Dradetix.Controllers
         {
             Get["api/classificacao"] = x =>
             {
-                var login = Context.CurrentUser as UserIdentity;
-
                 List<CClassificacao> lista = GetCl();
 
                 return Response.AsJson(lista, HttpStatusCode.OK);
@@ -22,13 +20,11 @@ namespace Dradetix.Controllers
 
             Get["api/classificacao/{id}"] = x =>
             {
-                var login = Context.CurrentUser as UserIdentity;
                 return Response.AsJson(GetClId((int)x.id), HttpStatusCode.OK);
             };
 
             Get["api/classificacao/funcional/idInv/{id}"] = x =>
             {
-                var login = Context.CurrentUser as UserIdentity;
                 int idInv = x.id;
 
                 return Response.AsJson(GetClassificacaoFuncionalInv(idInv), HttpStatusCode.OK);
@@ -36,7 +32,6 @@ namespace Dradetix.Controllers
 
             Get["api/classificacao/funcional/ano/{ano}"] = x =>
             {
-                var login = Context.CurrentUser as UserIdentity;
                 int idAno = x.ano;
 
                 return Response.AsJson(GetClassificacaoFuncional(idAno), HttpStatusCode.OK);
@@ -57,10 +52,10 @@ namespace Dradetix.Controllers
                 {
                     SecCatModBF.Add(c.Classe, c.Designacao);
                 }
-                string val = c.Tipo + " " + c.Classe;
-                if (!CatModBF.ContainsKey(val))
+                string chaveTipo = c.Tipo + " " + c.Classe;
+                if (!CatModBF.ContainsKey(chaveTipo))
                 {
-                    CatModBF.Add(val, c.Designacao);
+                    CatModBF.Add(chaveTipo, c.Designacao);
                 }
 
                 if (c.Tipo != "0" && c.Tipo != "00")
@@ -69,7 +64,7 @@ namespace Dradetix.Controllers
 
                     if (c.Bem != "0" && c.Bem != "00")
                     {
-                        cls.DescricaoFinal = c.Classe + "." + c.Tipo + "." + c.Bem + " - " + SecCatModBF[c.Classe] + " " + CatModBF[val] + " " + c.Designacao;
+                        cls.DescricaoFinal = c.Classe + "." + c.Tipo + "." + c.Bem + " - " + SecCatModBF[c.Classe] + " " + CatModBF[chaveTipo] + " " + c.Designacao;
                     }
                     else
                     {
@@ -90,9 +85,7 @@ namespace Dradetix.Controllers
             InventarioService service = new InventarioService();
             I_ClassificacaoInventario ci = service.CarregaClassificacao(id);
 
-            CClassificacao cls = new CClassificacao(ci);
-
-            return cls;
+            return new CClassificacao(ci);
         }
 
         public List<ClFuncional> GetClassificacaoFuncional(int ano)

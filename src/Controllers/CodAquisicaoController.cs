@@ -13,20 +13,19 @@ namespace Dradetix.Controllers
         {
             Get["api/codaquisicao"] = x =>
             {
-                var x1 = this.Context.CurrentUser;
                 return Response.AsJson<List<CCodAquisicao>>(GetCod());
             };
         }
 
         public List<CCodAquisicao> GetCod()
         {
-            List<I_CodAquisicao> L = ((BindingListEx<I_CodAquisicao>)new InventarioService().CarregaCodigoAquisicao()).GetList();
-            List<CCodAquisicao> LL = new List<CCodAquisicao>();
-            foreach(I_CodAquisicao LA in L)
+            List<I_CodAquisicao> lstCodigos = new InventarioService().CarregaCodigoAquisicao().GetList();
+            List<CCodAquisicao> lstCodAquisicao = new List<CCodAquisicao>();
+            foreach(I_CodAquisicao codigo in lstCodigos)
             {
-                LL.Add(new CCodAquisicao(LA));
+                lstCodAquisicao.Add(new CCodAquisicao(codigo));
             }
-            return LL;
+            return lstCodAquisicao;
         }
 
     }

@@ -13,20 +13,19 @@ namespace Dradetix.Controllers
         {
             Get["api/codalteracao"] = x =>
             {
-                var x1 = this.Context.CurrentUser;
                 return Response.AsJson<List<CCodAlteracao>>(GetL());
             };
         }
 
         public List<CCodAlteracao> GetL()
         {
-            List<I_CodAlteracao> L = ((BindingListEx<I_CodAlteracao>)new InventarioService().CarregaCodigoAlteracao()).GetList();
-            List<CCodAlteracao> LL = new List<CCodAlteracao>();
-            foreach (I_CodAlteracao LA in L)
+            List<I_CodAlteracao> lstCodigos = new InventarioService().CarregaCodigoAlteracao().GetList();
+            List<CCodAlteracao> lstCodAlteracao = new List<CCodAlteracao>();
+            foreach (I_CodAlteracao codigo in lstCodigos)
             {
-                LL.Add(new CCodAlteracao(LA));
+                lstCodAlteracao.Add(new CCodAlteracao(codigo));
             }
-            return LL;
+            return lstCodAlteracao;
         }
 
     }

@@ -66,8 +66,8 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Lista inválida", null, HttpStatusCode.BadRequest);
             }
             CLogin _clLogin = new CLogin();
-            CLogin LogAux = _clLogin.Valido(Context);
-            if (LogAux == null)
+            CLogin LoginValido = _clLogin.Valido(Context);
+            if (LoginValido == null)
             {
                 // An invalid login returns a plain-text body with status 200 rather than an error
                 // status.
@@ -75,10 +75,10 @@ namespace Dradetix.Controllers
             }
             else
             {
-                _clLogin.PK_Utilizador = LogAux.PK_Utilizador;
+                _clLogin.PK_Utilizador = LoginValido.PK_Utilizador;
             }
             //se não existir este perfil para o utilizador
-            if (!_clLogin.GetPerfisAcessos(LogAux).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
+            if (!_clLogin.GetPerfisAcessos(LoginValido).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
             {
                 return Utils.EnviarMensagemErro("Acesso apenas a utilizadores com perfil Supervisor", null, HttpStatusCode.BadRequest);
             }
@@ -87,8 +87,8 @@ namespace Dradetix.Controllers
             // The first line supplies the year, entity and location for the whole save; the other
             // lines only add their verification entries, so all lines are expected to belong to
             // the same room.
-            CLinhaConferencia l = Lst.FirstOrDefault();
-            if (l == null)
+            CLinhaConferencia PrimeiraLinha = Lst.FirstOrDefault();
+            if (PrimeiraLinha == null)
             {
                 return Utils.EnviarMensagemErro("Lista sem dados", null, HttpStatusCode.BadRequest);
             }
@@ -103,23 +103,23 @@ namespace Dradetix.Controllers
                 // verification list rather than merging with it.
                 string ListaVerificados = JsonConvert.SerializeObject(Verificacoes);
                 // A room without a log for the year gets a new one (key 0) when saved.
-                I_ConferenciasLog L = Ins.CarregaConferenciaLog(l.AnoCivil, l.FK_Entidade, l.FK_Edificio, l.FK_Piso, l.FK_Sala) ?? new I_ConferenciasLog();
+                I_ConferenciasLog cLog = Ins.CarregaConferenciaLog(PrimeiraLinha.AnoCivil, PrimeiraLinha.FK_Entidade, PrimeiraLinha.FK_Edificio, PrimeiraLinha.FK_Piso, PrimeiraLinha.FK_Sala) ?? new I_ConferenciasLog();
                 // A locked log is reported with a success status but nothing is saved, so callers
                 // must read the message to tell the two apart.
-                if (L.Trancado)
+                if (cLog.Trancado)
                 {
-                    return Utils.EnviarMensagemSucesso("Não pode guardar porque está bloqueado no Ano civil " + L.AnoCivil, HttpStatusCode.OK);
+                    return Utils.EnviarMensagemSucesso("Não pode guardar porque está bloqueado no Ano civil " + cLog.AnoCivil, HttpStatusCode.OK);
                 }
-                I_Edificio ei = Ins.DevolveEdificio(l.FK_Edificio);
-                I_Entidade en = Ins.CarregaEntidadePorPk(l.FK_Entidade);
+                I_Edificio ei = Ins.DevolveEdificio(PrimeiraLinha.FK_Edificio);
+                I_Entidade en = Ins.CarregaEntidadePorPk(PrimeiraLinha.FK_Entidade);
                 string NomeEdificio = ei.Descricao;
-                string NomePiso = Ins.DevolveNomePiso(l.FK_Piso);
-                string NomeSala = Ins.DevolveNomeSala(l.FK_Sala);
+                string NomePiso = Ins.DevolveNomePiso(PrimeiraLinha.FK_Piso);
+                string NomeSala = Ins.DevolveNomeSala(PrimeiraLinha.FK_Sala);
                 // The full location text is rebuilt from current names on each save, so renamed
                 // buildings, floors or rooms show up in the log.
-                l.SetCaminhoLocalCompleto(NomeEdificio, NomePiso, NomeSala, en.NomeEntidade);
-                L.Local = l.CaminhoLocalCompleto;
-                Ins.SaveConferenciaLog(L.PK_ConferenciasLog, l.AnoCivil, l.FK_Entidade, l.FK_Edificio, l.FK_Piso, l.FK_Sala, L.Local, ListaVerificados, Context.CurrentUser.UserName);
+                PrimeiraLinha.SetCaminhoLocalCompleto(NomeEdificio, NomePiso, NomeSala, en.NomeEntidade);
+                cLog.Local = PrimeiraLinha.CaminhoLocalCompleto;
+                Ins.SaveConferenciaLog(cLog.PK_ConferenciasLog, PrimeiraLinha.AnoCivil, PrimeiraLinha.FK_Entidade, PrimeiraLinha.FK_Edificio, PrimeiraLinha.FK_Piso, PrimeiraLinha.FK_Sala, cLog.Local, ListaVerificados, Context.CurrentUser.UserName);
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
             catch (Exception ex)
@@ -137,17 +137,17 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Registo inválido", null, HttpStatusCode.BadRequest);
             }
             CLogin _clLogin = new CLogin();
-            CLogin LogAux = _clLogin.Valido(Context);
-            if (LogAux == null)
+            CLogin LoginValido = _clLogin.Valido(Context);
+            if (LoginValido == null)
             {
                 return "Utilizador inválido";
             }
             else
             {
-                _clLogin.PK_Utilizador = LogAux.PK_Utilizador;
+                _clLogin.PK_Utilizador = LoginValido.PK_Utilizador;
             }
             //se não existir este perfil para o utilizador
-            if (!_clLogin.GetPerfisAcessos(LogAux).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
+            if (!_clLogin.GetPerfisAcessos(LoginValido).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
             {
                 return Utils.EnviarMensagemErro("Acesso apenas a utilizadores com perfil Supervisor", null, HttpStatusCode.BadRequest);
             }
@@ -173,17 +173,17 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Registo inválido", null, HttpStatusCode.BadRequest);
             }
             CLogin _clLogin = new CLogin();
-            CLogin LogAux = _clLogin.Valido(Context);
-            if (LogAux == null)
+            CLogin LoginValido = _clLogin.Valido(Context);
+            if (LoginValido == null)
             {
                 return "Utilizador inválido";
             }
             else
             {
-                _clLogin.PK_Utilizador = LogAux.PK_Utilizador;
+                _clLogin.PK_Utilizador = LoginValido.PK_Utilizador;
             }
             //se não existir este perfil para o utilizador
-            if (!_clLogin.GetPerfisAcessos(LogAux).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
+            if (!_clLogin.GetPerfisAcessos(LoginValido).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
             {
                 return Utils.EnviarMensagemErro("Acesso apenas a utilizadores com perfil Supervisor", null, HttpStatusCode.BadRequest);
             }
@@ -258,23 +258,23 @@ namespace Dradetix.Controllers
             // The check log is looked up by the room given in the query string (ed, pi, sa, ent),
             // not by where the asset is recorded; an unparsed or missing parameter stays 0 and is
             // searched as 0.
-            I_ConferenciasLog cl = Ins.CarregaConferenciaLog(Ano, Entidade, Edificio, Piso, Sala);
+            I_ConferenciasLog cLog = Ins.CarregaConferenciaLog(Ano, Entidade, Edificio, Piso, Sala);
             // With no log for the scanned room, the asset's data is returned without being
             // confirmed or logging any error.
-            if (cl == null)
+            if (cLog == null)
             {
                 return Linha;
             }
-            Linha.FkLog = cl.PK_ConferenciasLog;
+            Linha.FkLog = cLog.PK_ConferenciasLog;
             // A NumInventario of 0 is treated as "asset not found", so the error is logged against
             // the scanned room before the location comparison runs.
             if (oInventario.NumInventario == 0)
             {
-                Linha.FkLog = cl.PK_ConferenciasLog;
+                Linha.FkLog = cLog.PK_ConferenciasLog;
                 string Erro = "O Nº Inv:" + NumInv + " não existe";
                 Linha.Conferido = false;
                 Linha.ExisteErro = true;
-                Ins.SaveErrosConferenciaLog(0, Ano, Entidade, Edificio, Piso, Sala, oInventario.Nome, cl.PK_ConferenciasLog, Erro, oInventario.NumInventario, oInventario.Pk_Inventario, Context.CurrentUser.UserName);
+                Ins.SaveErrosConferenciaLog(0, Ano, Entidade, Edificio, Piso, Sala, oInventario.Nome, cLog.PK_ConferenciasLog, Erro, oInventario.NumInventario, oInventario.Pk_Inventario, Context.CurrentUser.UserName);
                 return Linha;
             }
             // Only building, floor and room are compared; the entity from the query string does
@@ -284,13 +284,13 @@ namespace Dradetix.Controllers
                 string ErroEds = "O NºInv " + oInventario.NumInventario + " existe, mas está situado em " + Linha.CaminhoLocalCompleto;
                 Linha.Conferido = false;
                 Linha.ExisteErro = true;
-                Ins.SaveErrosConferenciaLog(0, Ano, Entidade, Edificio, Piso, Sala, oInventario.Nome, cl.PK_ConferenciasLog, ErroEds, oInventario.NumInventario, oInventario.Pk_Inventario, Context.CurrentUser.UserName);
+                Ins.SaveErrosConferenciaLog(0, Ano, Entidade, Edificio, Piso, Sala, oInventario.Nome, cLog.PK_ConferenciasLog, ErroEds, oInventario.NumInventario, oInventario.Pk_Inventario, Context.CurrentUser.UserName);
                 return Linha;
             }
 
             // Verificacoes holds the JSON list that Guardar writes; an empty or null string
             // deserializes to null, which returns the asset as not confirmed.
-            List<CVerificadosConf> Verificados = JsonConvert.DeserializeObject<List<CVerificadosConf>>(cl.Verificacoes);
+            List<CVerificadosConf> Verificados = JsonConvert.DeserializeObject<List<CVerificadosConf>>(cLog.Verificacoes);
             if (Verificados == null)
             {
                 return Linha;
@@ -376,7 +376,7 @@ namespace Dradetix.Controllers
             {
                 foreach (DTOInventario Inv in Bens)
                 {
-                    CVerificadosConf Aux = Verificados.Find(x => x.NumInv == Inv.NumInventario);
+                    CVerificadosConf BemConf = Verificados.Find(x => x.NumInv == Inv.NumInventario);
                     CLinhaConferencia Linha = new CLinhaConferencia();
                     Linha.AnoCivil = cLog.AnoCivil;
                     Linha.FK_Entidade = cLog.FK_Entidade;
@@ -388,20 +388,20 @@ namespace Dradetix.Controllers
                     Linha.CaminhoLocalCompleto = cLog.Local;
                     Linha.FkLog = cLog.PK_ConferenciasLog;
                     Linha.NomeBem = Inv.Nome;
-                    if (Aux != null)
+                    if (BemConf != null)
                     {
-                        Linha.Conferido = Aux.Conf;
+                        Linha.Conferido = BemConf.Conf;
                         // The saved entry keeps its confirmation; entries added below for new
                         // assets exist only in memory and are not saved by this GET.
-                        Linha.NumInventario = Aux.NumInv;
+                        Linha.NumInventario = BemConf.NumInv;
                     }
                     else
                     {
-                        Aux = new CVerificadosConf();
-                        Aux.NumInv = Inv.NumInventario;
-                        Aux.Conf = false;
-                        Aux.Desc = Inv.Nome;
-                        Verificados.Add(Aux);
+                        BemConf = new CVerificadosConf();
+                        BemConf.NumInv = Inv.NumInventario;
+                        BemConf.Conf = false;
+                        BemConf.Desc = Inv.Nome;
+                        Verificados.Add(BemConf);
                     }
 
                     Lista.Add(Linha);
@@ -435,29 +435,29 @@ namespace Dradetix.Controllers
         {
             InventarioService Ins = new InventarioService();
             int Ano = Ins.CarregaAnoSelecionado().Ano;
-            List<DTOErrosConferencia> ler = Ins.CarregaErrosConferenciaLog(Ano);
+            List<DTOErrosConferencia> ListaErros = Ins.CarregaErrosConferenciaLog(Ano);
             // An empty list is returned instead of null so the JSON response is always an array.
-            if (ler == null)
+            if (ListaErros == null)
             {
-                ler = new List<DTOErrosConferencia> { };
+                ListaErros = new List<DTOErrosConferencia> { };
             }
-            return ler;
+            return ListaErros;
         }
 
         public Response RemoverErro(int Id)
         {
             CLogin _clLogin = new CLogin();
-            CLogin LogAux = _clLogin.Valido(Context);
-            if (LogAux == null)
+            CLogin LoginValido = _clLogin.Valido(Context);
+            if (LoginValido == null)
             {
                 return "Utilizador inválido";
             }
             else
             {
-                _clLogin.PK_Utilizador = LogAux.PK_Utilizador;
+                _clLogin.PK_Utilizador = LoginValido.PK_Utilizador;
             }
             //se não existir este perfil para o utilizador
-            if (!_clLogin.GetPerfisAcessos(LogAux).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
+            if (!_clLogin.GetPerfisAcessos(LoginValido).Exists(y => y.NomePerfil.ToUpper() == "SUPERVISOR"))
             {
                 return Utils.EnviarMensagemErro("Acesso apenas a utilizadores com perfil Supervisor", null, HttpStatusCode.BadRequest);
             }

@@ -20,22 +20,20 @@ namespace Dradetix.Controllers
         {
             Get["api/etiquetas"] = x =>
             {
-                var userName = this.Context.CurrentUser;
                 return GetEt();
             };
             
             Post["api/etiquetas"] = x =>
             {
-                var userName = this.Context.CurrentUser;
-                var file = Request;
+                var request = Request;
                 // The "data" form field carries the layout as JSON matching Config; the uploaded
                 // spreadsheets travel as files in the same request.
-                dynamic data = file.Form["data"];
+                dynamic data = request.Form["data"];
                 Config conf = JsonConvert.DeserializeObject<Config>(data);
 
                 List<Tuple<string, string>> data_etiquetas = new List<Tuple<string, string>>();
 
-                foreach (var f in file.Files)
+                foreach (var f in request.Files)
                 {   
                     FileInfo info = new FileInfo(f.Name);
                     byte[] bytes;
@@ -50,7 +48,6 @@ namespace Dradetix.Controllers
                     var stream = new MemoryStream(bytes);
 
                     ISheet sheet;
-                    sheet = null;
                     // Only the first sheet of each workbook is read. Rows from every uploaded file
                     // are appended to the same list, in upload order.
                     sheet = WorkbookFactory.Create(stream).GetSheetAt(0);
@@ -79,7 +76,6 @@ namespace Dradetix.Controllers
 
             Get["api/etiquetas/config"] = x =>
             {
-                var userName = this.Context.CurrentUser;
                 return Response.AsJson(GetConfiguracoesEtiquetas());
             };
 
@@ -294,16 +290,16 @@ namespace Dradetix.Controllers
 
 
 
-            // The defaults are a 50 mm horizontal spacing and a 3 mm vertical spacing. They are
+            // The defaults are a 50 mm page width and a 3 mm vertical spacing. They are
             // used when lp or ev is not numeric.
-            double espacamentoHorizontal = 50;
+            double larguraPagina = 50;
             double espacamentoVeretical = 3;
             bool todos = false;
             bool mostrarLocal = false;
 
             if (Utils.IsNumber(lp))
             {
-                espacamentoHorizontal = Convert.ToDouble(lp);
+                larguraPagina = Convert.ToDouble(lp);
             }
             if (Utils.IsNumber(ev))
             {
@@ -319,9 +315,9 @@ namespace Dradetix.Controllers
                 mostrarLocal = true;
             }
 
-            // lp (espacamentoHorizontal) is passed as the page-width argument. This means it must
+            // lp (larguraPagina) is passed as the page-width argument. This means it must
             // be between 40 and 270, and it must still leave 40 after both margins are taken off.
-            string erro = GetErros(NumInicial, NumFinal, nc, espacamentoHorizontal, altura, Margl, Margr, Margt, Margb, conf.TamanhoTexto_pt);
+            string erro = GetErros(NumInicial, NumFinal, nc, larguraPagina, altura, Margl, Margr, Margt, Margb, conf.TamanhoTexto_pt);
 
             if (erro != "")
             {
@@ -332,7 +328,7 @@ namespace Dradetix.Controllers
             // request.
             I_ConfigEtiquetas ce = new I_ConfigEtiquetas(1); // para ir buscar logotipo
             MapasService imp = new MapasService();
-            CConfigEtiquetas conf_etiquetas = new CConfigEtiquetas(1, altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, espacamentoHorizontal, espacamentoVeretical, todos, mostrarLocal, conf.TamanhoTexto_pt, ce.Logotipo, conf.EspacamentoHorizontal, conf.MostrarLocal);
+            CConfigEtiquetas conf_etiquetas = new CConfigEtiquetas(1, altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, larguraPagina, espacamentoVeretical, todos, mostrarLocal, conf.TamanhoTexto_pt, ce.Logotipo, conf.EspacamentoHorizontal, conf.MostrarLocal);
 
             // Settings are saved under the token's user before the PDF is generated, so they
             // persist even if generation fails afterwards.
@@ -344,11 +340,11 @@ namespace Dradetix.Controllers
             // by number range and the optional location filter.
             if (fromExcel)
             {
-                return Utils.SendFile(icp.GetEtiquetasByEcxel(altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, NumInicial, NumFinal, espacamentoHorizontal, espacamentoVeretical, todos, mostrarLocal, data, uep, conf.TamanhoTexto_pt, conf_etiquetas.Logotipo, conf.EspacamentoHorizontal), "Etiquetas.pdf", Utils.TipoFicheiro.PDF); 
+                return Utils.SendFile(icp.GetEtiquetasByEcxel(altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, NumInicial, NumFinal, larguraPagina, espacamentoVeretical, todos, mostrarLocal, data, uep, conf.TamanhoTexto_pt, conf_etiquetas.Logotipo, conf.EspacamentoHorizontal), "Etiquetas.pdf", Utils.TipoFicheiro.PDF); 
             }
             else
             {
-                return Utils.SendFile(icp.GetEtiquetas(altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, NumInicial, NumFinal, espacamentoHorizontal, espacamentoVeretical, todos, mostrarLocal, uep, idEdificioI, idPisoI, idSalaI, porcodigos, conf.TamanhoTexto_pt, conf.todos, conf_etiquetas.Logotipo, conf.EspacamentoHorizontal, conf.MostrarLocal), "Etiquetas.pdf", Utils.TipoFicheiro.PDF); 
+                return Utils.SendFile(icp.GetEtiquetas(altura, nc, Margl, Margr, Margt, Margb, legendaNoCodigo, NumInicial, NumFinal, larguraPagina, espacamentoVeretical, todos, mostrarLocal, uep, idEdificioI, idPisoI, idSalaI, porcodigos, conf.TamanhoTexto_pt, conf.todos, conf_etiquetas.Logotipo, conf.EspacamentoHorizontal, conf.MostrarLocal), "Etiquetas.pdf", Utils.TipoFicheiro.PDF); 
             }
 
         }

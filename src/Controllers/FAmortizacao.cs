@@ -146,10 +146,10 @@ namespace Dradetix.Controllers
             if (excel)
                 return CriarExcel(pFichasAmort);
 
-            string NEnt = Config.NomeEscola;
+            string nomeEntidade = Config.NomeEscola;
             if (Nent > 0)
             {
-                NEnt = invS.CarregaEntidadePorPk(Nent).NomeEntidade;
+                nomeEntidade = invS.CarregaEntidadePorPk(Nent).NomeEntidade;
             }
            
             rDados.Ano = ANO.ToString();
@@ -179,7 +179,7 @@ namespace Dradetix.Controllers
 
             rDados.Ministerio = "Educação e Ciência";
             rDados.OrganismoServico = Config.NomeEscola;
-            rDados.EntidadeAfetataria = NEnt;
+            rDados.EntidadeAfetataria = nomeEntidade;
 
 
             rDados.FatosPatrimoniaisAcrescimo = false;
@@ -247,12 +247,12 @@ namespace Dradetix.Controllers
 
             var maxOper = 1000;
             //calcular o numero de operacoes necessario
-            var numOp = (int)Math.Ceiling((decimal)pFichasAmort.Count / (decimal)(maxOper));
+            var numOp = (int)Math.Ceiling((decimal)pFichasAmort.Count / maxOper);
 
-            string NEnt = Config.NomeEscola;
+            string nomeEntidade = Config.NomeEscola;
             if (Nent > 0)
             {
-                NEnt = invS.CarregaEntidadePorPk(Nent).NomeEntidade;
+                nomeEntidade = invS.CarregaEntidadePorPk(Nent).NomeEntidade;
             }
 
             if (Config.CO1 == null)
@@ -295,7 +295,7 @@ namespace Dradetix.Controllers
 
                 rDados.Ministerio = "Educação e Ciência";
                 rDados.OrganismoServico = Config.NomeEscola;
-                rDados.EntidadeAfetataria = NEnt;
+                rDados.EntidadeAfetataria = nomeEntidade;
 
                 rDados.FatosPatrimoniaisAcrescimo = false;
                 rDados.FatosPatrimoniaisDiminuicao = false;

@@ -61,33 +61,33 @@ namespace Dradetix.Controllers
             if (IsDigit(_idPiso))
                 _Pk_Piso = Convert.ToInt32(_idPiso);
 
-            var _ano2 = 0;
+            var _anoNum = 0;
             if (IsDigit(_ano))
-                _ano2 = Convert.ToInt32(_ano);
+                _anoNum = Convert.ToInt32(_ano);
 
             // A sheet per asset of a location needs the year: with no asset id, a missing or
             // non-numeric year (zero here) is rejected.
-            if (_ano2 == 0 && _Pk_Inventario <= 0)
+            if (_anoNum == 0 && _Pk_Inventario <= 0)
             {
                 return Utils.EnviarMensagemErro("Erro. Ano Inválido", null, HttpStatusCode.BadRequest);
             }
 
-            byte[] ms = null;
+            byte[] ficheiro = null;
             // A positive inventory id builds a single-asset sheet, and any location filters are
             // ignored. Otherwise the sheet covers every asset matched by entity, building, floor,
             // room and year, where zero comes from a missing or non-numeric value.
             if (_Pk_Inventario > 0)
             {
-                ms = Processa(_Pk_Inventario);
+                ficheiro = Processa(_Pk_Inventario);
             }
             else
             {
-                ms = ProcessaPorLocalidade(_Pk_Entidade, _Pk_Edificio, _Pk_Piso, _Pk_Sala, _ano2);
+                ficheiro = ProcessaPorLocalidade(_Pk_Entidade, _Pk_Edificio, _Pk_Piso, _Pk_Sala, _anoNum);
             }
 
             // Null comes only from an empty location batch. The single-asset path always returns a
             // PDF.
-            if (ms == null) return Utils.EnviarMensagemErro("Nao ha registos para imprimir", null, HttpStatusCode.BadRequest);
+            if (ficheiro == null) return Utils.EnviarMensagemErro("Nao ha registos para imprimir", null, HttpStatusCode.BadRequest);
 
             var response = new Response();
             String nomeficheiro = "FID_Moveis.pdf";
@@ -99,7 +99,7 @@ namespace Dradetix.Controllers
             {
                 using (var writer = new BinaryWriter(stream))
                 {
-                    writer.Write(ms);
+                    writer.Write(ficheiro);
                 }
             };
             // AsAttachment also sets the attachment headers, so the file downloads as
@@ -116,7 +116,7 @@ namespace Dradetix.Controllers
         /// </summary>
         private byte[] Processa(int Pk_Inventario)
         {
-            var d = new Dados();
+            var dados = new Dados();
             var invS = new InventarioService();
             var config = invS.CarregaConfiguracoes();
             var inv = invS.CarregaInventarioPorPk(Pk_Inventario);
@@ -132,17 +132,17 @@ namespace Dradetix.Controllers
             var tipoaq = invS.DevolveNomeAquisicao(ia.Fk_CodAquisicao);
             var fornecedor = invS.DevolveNomeFornecedor(inv.Fk_Fornecedor);
             var dtoinv = invserv.DevAmortizacaoInventario(inv.Pk_Inventario, inv.Data);
-            var resp = invS.DevolveNomeResponsavel(inv.Fk_Responsavel);
+            var responsavel = invS.DevolveNomeResponsavel(inv.Fk_Responsavel);
             var iabate = invS.CarregaInventarioAbate(inv.Pk_Inventario);
             var abate = invS.DevolveNomeAbate(iabate.Fk_CodAbate);
 
 
             var serv = new MapasService();
-            var ents = serv.CarregaDadosParaAmortizacao(DateTime.Today);
-            var amortanual = ents.DicAmortizacoes.Try(inv.Pk_Inventario, null);
-            var lalte = ents.LstAlteracoes.FindAll(x => x.Fk_Inventario == inv.Pk_Inventario);
-            var lab = ents.LstAbates.FirstOrDefault(x => x.Fk_Inventario == inv.Pk_Inventario);
-            var ai = ents.DicAquisicao.Try(inv.Pk_Inventario, null);
+            var dadosAmort = serv.CarregaDadosParaAmortizacao(DateTime.Today);
+            var amortanual = dadosAmort.DicAmortizacoes.Try(inv.Pk_Inventario, null);
+            var lalte = dadosAmort.LstAlteracoes.FindAll(x => x.Fk_Inventario == inv.Pk_Inventario);
+            var lab = dadosAmort.LstAbates.FirstOrDefault(x => x.Fk_Inventario == inv.Pk_Inventario);
+            var ai = dadosAmort.DicAquisicao.Try(inv.Pk_Inventario, null);
 
 
             var item = new CInventario(inv);
@@ -155,13 +155,13 @@ namespace Dradetix.Controllers
             }
             else
             {
-                item.ProcessaAmortizacaoAnualComMensal(amortanual, ents.DicCodAl, ents.DicCodAbates, ents.DicCodAq, lalte, lab, ai, System.DateTime.Today);
+                item.ProcessaAmortizacaoAnualComMensal(amortanual, dadosAmort.DicCodAl, dadosAmort.DicCodAbates, dadosAmort.DicCodAq, lalte, lab, ai, System.DateTime.Today);
             }
 
             var conServ = new ContabilidadeService();
             int ano = conServ.GetUltimoAnoLetivoGravadoCentroCustos(Pk_Inventario);
             // Each cost-centre code is listed once, even when it appears in several accounts.
-            var t = conServ.DevContasCentroCustos(inv.Pk_Inventario, ano).Select(x => x.CodNivel5).Distinct().ToList();
+            var centrosCustos = conServ.DevContasCentroCustos(inv.Pk_Inventario, ano).Select(x => x.CodNivel5).Distinct().ToList();
 
             byte[] img = null;
 
@@ -174,35 +174,35 @@ namespace Dradetix.Controllers
             }
 
 
-            var lpvalor = "";
-            var mbvalor = "";
-            var mlvalor = "";
-            var mrvalor = "";
+            var valorAquisicao = "";
+            var valorProducao = "";
+            var valorJustoValor = "";
+            var valorDespesasCompra = "";
             // The acquisition value goes into exactly one valuation column, chosen by the expense
             // type. Types 0 and 1 both count as acquisition. Any other type leaves all four
             // columns empty.
             if (ia.Fk_TipoDespesaAquisicao == 1 || ia.Fk_TipoDespesaAquisicao == 0)
             {
-                lpvalor = ia.Valor + "";
+                valorAquisicao = ia.Valor + "";
             }
             if (ia.Fk_TipoDespesaAquisicao == 2)
             {
-                mbvalor = ia.Valor + "";
+                valorProducao = ia.Valor + "";
             }
             if (ia.Fk_TipoDespesaAquisicao == 3)
             {
-                mlvalor = ia.Valor + "";
+                valorJustoValor = ia.Valor + "";
             }
             if (ia.Fk_TipoDespesaAquisicao == 4)
             {
-                mrvalor = ia.Valor + "";
+                valorDespesasCompra = ia.Valor + "";
             }
-            var vexter = "Não";
+            var opcaoCompra = "Não";
             // OpcaoCompra is compared with true, so a null value, if the property allows one,
             // prints "Não" just like false.
             if (ia.OpcaoCompra == true)
             {
-                vexter = "Sim";
+                opcaoCompra = "Sim";
             }
 
             // Annual depreciation is the acquisition value times the rate as a percentage. For
@@ -220,73 +220,73 @@ namespace Dradetix.Controllers
 
             // The date 1900-01-01 marks an unset date. Every date field equal to it is printed as
             // an empty string, not as "01-01-1900".
-            DateTime dt = new DateTime(1900, 01, 01);
-            d.Ministerio = "Educação e Ciência";
-            d.IDENTIFICACAOENTIDADE_Proprietaria = entidade;
-            d.Organismo = config.NomeEscola;
-            d.IDENTIFICACAOBEM_DesignacaoReferenciaBem = inv.Nome;
-            d.IDENTIFICACAOBEM_ClassificacaoBem = cl.Designacao;
-            d.IDENTIFICACAOBEM_ClassificacaoBem_ClasseTipoSBEMAtividNumInventario = cl.Classe + " - " + cl.Tipo + " - " + cl.Bem + " - " + at.Actividade + " - " + inv.NumInventario;
-            d.IDENTIFICACAOBEM_Localizacao_edificioPisoSalaServico = locinv;
-            d.IDENTIFICACAOBEM_TipoAquisicao = tipoaq;
-            d.SecretariaEstado = "Geral do MEC";
-            d.IDENTIFICACAOBEM_DataAquisicao = inv.Data.ToString("dd-MM-yyyy");
-            if (inv.Data == dt)
-                d.IDENTIFICACAOBEM_DataAquisicao = "";
-            d.IDENTIFICACAOBEM_EntidadeFornecedora = fornecedor;
-            d.IDENTIFICACAOBEM_NumFatura = inv.NumFactura;
-            d.IDENTIFICACAOBEM_RequisicaoOficial = inv.NumRequisicaoOficial;
-            d.IDENTIFICACAOBEM_DataEntradaFuncionamento = inv.Data.ToString("dd-MM-yyyy");
-            if (inv.Data == dt)
-                d.IDENTIFICACAOBEM_DataEntradaFuncionamento = "";
-            d.IDENTIFICACAOBEM_VidaUtilEstimada = dtoinv.Vida + "";
-            d.IDENTIFICACAOBEM_TaxaAmortizacao = dtoinv.Taxa + "";
-            d.DESCRICAO_Referencia1Marca = inv.RefMarca;
-            d.DESCRICAO_Referencia2Modelo = inv.Modelo;
-            d.DESCRICAO_Referencia3Cor = inv.Cor;
-            d.DESCRICAO_Comprimento = inv.Comprimento + "";
-            d.DESCRICAO_Largura = inv.Largura + "";
-            d.DESCRICAO_Altura = inv.Altura + "";
-            d.VALORIZACAOREGISTO_Aquisicao = lpvalor;
-            d.VALORIZACAOREGISTO_Producao = mbvalor;
-            d.VALORIZACAOREGISTO_JustoValor = mlvalor;
-            d.VALORIZACAOREGISTO_DespesasCompraIncluidas = mrvalor;
-            d.VALORIZACAOREGISTO_ValorTotal = ia.ValorContrato + "";
-            d.VALORIZACAOREGISTO_NumRendas = ia.NumeroRendas + "";
-            d.VALORIZACAOREGISTO_ValorRendas = ia.ValorRenda + "";
-            d.Capitulo = config.CO3;
-            d.Divisao = config.CO4;
-            d.SDivisao = config.CO5;
-            d.IDENTIFICACAOBEM_RequisicaoOficial_Livro = inv.NumRequisicaoOficial;
-            d.OUTROSELEMENTOS_contratosAssistencia = inv.OutrosElementos;
-            d.NOTASADICIONAIS = inv.NotasAdicionais;
-            d.VALORIZACAOREGISTO_Inicio = ia.DataInicio.ToString("dd-MM-yyyy");
-            if (ia.DataInicio == dt)
-                d.VALORIZACAOREGISTO_Inicio = "";
-            d.VALORIZACAOREGISTO_Termo = ia.DataTermo.ToString("dd-MM-yyyy");
-            if (ia.DataTermo == dt)
-                d.VALORIZACAOREGISTO_Termo = "";
-            d.VALORIZACAOREGISTO_ValorResidual = ia.ValorResidual + "";
-            d.VALORIZACAOREGISTO_OpcaoCompra = vexter;
-            d.VALORIZACAOREGISTO_EconomicaOrcamental = inv.ClassificacaoEconomica;
-            d.VALORIZACAOREGISTO_Patrimonial = inv.ClassificacaoPatrimonial;
-            d.VALORIZACAOREGISTO_Funcional = inv.ClassificacaoFuncional;
-            d.VALORIZACAOREGISTO_AmortizacaoAnual = amortval + "";
+            DateTime dataVazia = new DateTime(1900, 01, 01);
+            dados.Ministerio = "Educação e Ciência";
+            dados.IDENTIFICACAOENTIDADE_Proprietaria = entidade;
+            dados.Organismo = config.NomeEscola;
+            dados.IDENTIFICACAOBEM_DesignacaoReferenciaBem = inv.Nome;
+            dados.IDENTIFICACAOBEM_ClassificacaoBem = cl.Designacao;
+            dados.IDENTIFICACAOBEM_ClassificacaoBem_ClasseTipoSBEMAtividNumInventario = cl.Classe + " - " + cl.Tipo + " - " + cl.Bem + " - " + at.Actividade + " - " + inv.NumInventario;
+            dados.IDENTIFICACAOBEM_Localizacao_edificioPisoSalaServico = locinv;
+            dados.IDENTIFICACAOBEM_TipoAquisicao = tipoaq;
+            dados.SecretariaEstado = "Geral do MEC";
+            dados.IDENTIFICACAOBEM_DataAquisicao = inv.Data.ToString("dd-MM-yyyy");
+            if (inv.Data == dataVazia)
+                dados.IDENTIFICACAOBEM_DataAquisicao = "";
+            dados.IDENTIFICACAOBEM_EntidadeFornecedora = fornecedor;
+            dados.IDENTIFICACAOBEM_NumFatura = inv.NumFactura;
+            dados.IDENTIFICACAOBEM_RequisicaoOficial = inv.NumRequisicaoOficial;
+            dados.IDENTIFICACAOBEM_DataEntradaFuncionamento = inv.Data.ToString("dd-MM-yyyy");
+            if (inv.Data == dataVazia)
+                dados.IDENTIFICACAOBEM_DataEntradaFuncionamento = "";
+            dados.IDENTIFICACAOBEM_VidaUtilEstimada = dtoinv.Vida + "";
+            dados.IDENTIFICACAOBEM_TaxaAmortizacao = dtoinv.Taxa + "";
+            dados.DESCRICAO_Referencia1Marca = inv.RefMarca;
+            dados.DESCRICAO_Referencia2Modelo = inv.Modelo;
+            dados.DESCRICAO_Referencia3Cor = inv.Cor;
+            dados.DESCRICAO_Comprimento = inv.Comprimento + "";
+            dados.DESCRICAO_Largura = inv.Largura + "";
+            dados.DESCRICAO_Altura = inv.Altura + "";
+            dados.VALORIZACAOREGISTO_Aquisicao = valorAquisicao;
+            dados.VALORIZACAOREGISTO_Producao = valorProducao;
+            dados.VALORIZACAOREGISTO_JustoValor = valorJustoValor;
+            dados.VALORIZACAOREGISTO_DespesasCompraIncluidas = valorDespesasCompra;
+            dados.VALORIZACAOREGISTO_ValorTotal = ia.ValorContrato + "";
+            dados.VALORIZACAOREGISTO_NumRendas = ia.NumeroRendas + "";
+            dados.VALORIZACAOREGISTO_ValorRendas = ia.ValorRenda + "";
+            dados.Capitulo = config.CO3;
+            dados.Divisao = config.CO4;
+            dados.SDivisao = config.CO5;
+            dados.IDENTIFICACAOBEM_RequisicaoOficial_Livro = inv.NumRequisicaoOficial;
+            dados.OUTROSELEMENTOS_contratosAssistencia = inv.OutrosElementos;
+            dados.NOTASADICIONAIS = inv.NotasAdicionais;
+            dados.VALORIZACAOREGISTO_Inicio = ia.DataInicio.ToString("dd-MM-yyyy");
+            if (ia.DataInicio == dataVazia)
+                dados.VALORIZACAOREGISTO_Inicio = "";
+            dados.VALORIZACAOREGISTO_Termo = ia.DataTermo.ToString("dd-MM-yyyy");
+            if (ia.DataTermo == dataVazia)
+                dados.VALORIZACAOREGISTO_Termo = "";
+            dados.VALORIZACAOREGISTO_ValorResidual = ia.ValorResidual + "";
+            dados.VALORIZACAOREGISTO_OpcaoCompra = opcaoCompra;
+            dados.VALORIZACAOREGISTO_EconomicaOrcamental = inv.ClassificacaoEconomica;
+            dados.VALORIZACAOREGISTO_Patrimonial = inv.ClassificacaoPatrimonial;
+            dados.VALORIZACAOREGISTO_Funcional = inv.ClassificacaoFuncional;
+            dados.VALORIZACAOREGISTO_AmortizacaoAnual = amortval + "";
             // Disposal fields are filled only when a disposal code above zero exists. Otherwise
             // they keep the defaults of Dados.
             if (iabate.Fk_CodAbate > 0)
             {
-                d.ABATE_tipoAbate = abate;
-                d.ABATE_receitaCobrada = iabate.Receita + "";
-                d.ABATE_classificacaoReceita = iabate.ClassificacaoReceita;
-                d.ABATE_classificacaoReceita_dataLancamento = iabate.Data.ToString("dd-MM-yyyy");
-                if (iabate.Data == dt)
-                    d.ABATE_classificacaoReceita_dataLancamento = "";
+                dados.ABATE_tipoAbate = abate;
+                dados.ABATE_receitaCobrada = iabate.Receita + "";
+                dados.ABATE_classificacaoReceita = iabate.ClassificacaoReceita;
+                dados.ABATE_classificacaoReceita_dataLancamento = iabate.Data.ToString("dd-MM-yyyy");
+                if (iabate.Data == dataVazia)
+                    dados.ABATE_classificacaoReceita_dataLancamento = "";
             }
-            d.OBSERVACOESESPECIAIS = inv.Observacao;
+            dados.OBSERVACOESESPECIAIS = inv.Observacao;
             if (img != null)
             {
-                d.OBSERVACOESESPECIAIS_fotografia = img;
+                dados.OBSERVACOESESPECIAIS_fotografia = img;
             }
 
             string altdatas = "";
@@ -301,7 +301,7 @@ namespace Dradetix.Controllers
                 if (aamortinv != null)
                 {
                     altdatas += Alt.Data.ToString("dd-MM-yyyy") + "\r\n";
-                    alttipos += ents.DicCodAl.Try(Alt.Fk_CodAlteracao, "") + "-" + Alt.ValorAlteracao.ToString("0.00") + "-" + Alt.VidaUtil + "-" + aamortinv.ValorLiquido.ToString("0.00") + "\r\n";
+                    alttipos += dadosAmort.DicCodAl.Try(Alt.Fk_CodAlteracao, "") + "-" + Alt.ValorAlteracao.ToString("0.00") + "-" + Alt.VidaUtil + "-" + aamortinv.ValorLiquido.ToString("0.00") + "\r\n";
                     // When several changes have code 2, each one overwrites the previous, so the
                     // last in list order is shown. For example, "15-03-2020 - 120.00".
                     if (Alt.Fk_CodAlteracao == 2)
@@ -311,33 +311,33 @@ namespace Dradetix.Controllers
                 }
             }
 
-            d.VALORIZACAOREGISTO_AlteracoesPatrimoniais = altdatas;
-            d.VALORIZACAOREGISTO_AlteracoesPatrimoniais_TipoValorVidaUtilMesAnoValorAtual = alttipos;
-            d.OUTROSELEMENTOS_ConservacaoReparacoesRelevantes = ultalt;
-            d.AFETACAO_funcionario = resp;
+            dados.VALORIZACAOREGISTO_AlteracoesPatrimoniais = altdatas;
+            dados.VALORIZACAOREGISTO_AlteracoesPatrimoniais_TipoValorVidaUtilMesAnoValorAtual = alttipos;
+            dados.OUTROSELEMENTOS_ConservacaoReparacoesRelevantes = ultalt;
+            dados.AFETACAO_funcionario = responsavel;
 
             // With more than nine distinct cost-centre codes, only the first two are shown,
             // followed by "...". With nine or fewer, all codes are joined with commas, and an
             // empty list gives an empty string.
-            if (t.Count > 9)
+            if (centrosCustos.Count > 9)
             {
-                d.AFETACAO_centroCustos = string.Join(",", t[0], t[1]) + "...";
+                dados.AFETACAO_centroCustos = string.Join(",", centrosCustos[0], centrosCustos[1]) + "...";
             }
             else
             {
-                d.AFETACAO_centroCustos = string.Join(",", t);
+                dados.AFETACAO_centroCustos = string.Join(",", centrosCustos);
             }
 
             var ultimacontrolo = "";
-            var t1 = invserv.GetUltimaDataControlo(inv.NumInventario);
+            var dataUltimoControlo = invserv.GetUltimaDataControlo(inv.NumInventario);
             // DateTime.MinValue means no check was found, so the field stays empty.
-            if (t1 != DateTime.MinValue)
+            if (dataUltimoControlo != DateTime.MinValue)
             {
-                ultimacontrolo = t1.ToString("dd-MM-yyyy");
+                ultimacontrolo = dataUltimoControlo.ToString("dd-MM-yyyy");
             }
-            d.CONTROLOPATRIMONIAL_DataUltimoControlo = ultimacontrolo;
+            dados.CONTROLOPATRIMONIAL_DataUltimoControlo = ultimacontrolo;
 
-            var rep = new FichaIdMoveis(d);
+            var rep = new FichaIdMoveis(dados);
             return rep.ToPDF();
 
 
@@ -383,34 +383,33 @@ namespace Dradetix.Controllers
             // them by key. Missing keys fall back to empty strings or new default objects, so one
             // incomplete asset does not stop the batch.
             var lstinv = serv.DevInventarioLocalizacao(IdEntidade, IdEdificio, IdPiso, IdSala, Ano);
-            var lstimgs = new List<Stream>();
 
 
-            var d1 = serv.CarregaClassificacaoInventario();
-            var d2 = invserv.DevDcAmortizacoes();
+            var dcClassificacoes = serv.CarregaClassificacaoInventario();
+            var dcAmortizacoes = invserv.DevDcAmortizacoes();
 
-            var d6 = serv.DevDcNomesAquisicao();
-            var d7 = serv.DevDcNomesFornecedores();
-            var d8 = serv.DevDcNomesAtividades();
-            var d8a = serv.DevDcInventarioAbate();
-            var d9 = serv.DevDcNomesAbate();
-            var d11 = serv.DevDcNomesEdificios();
-            var d12 = serv.DevDcNomesPisos();
-            var d13 = serv.DevDcNomesSalas();
-            var d14 = serv.DevDcNomesEntidades();
-            var d21 = invS.DevDcIdResponsavelNome();
-            var ents = serv.CarregaDadosParaAmortizacao(DateTime.Today);
+            var dcNomesAquisicao = serv.DevDcNomesAquisicao();
+            var dcNomesFornecedores = serv.DevDcNomesFornecedores();
+            var dcNomesAtividades = serv.DevDcNomesAtividades();
+            var dcInventarioAbate = serv.DevDcInventarioAbate();
+            var dcNomesAbate = serv.DevDcNomesAbate();
+            var dcEdificios = serv.DevDcNomesEdificios();
+            var dcNomesPisos = serv.DevDcNomesPisos();
+            var dcNomesSalas = serv.DevDcNomesSalas();
+            var dcNomesEntidades = serv.DevDcNomesEntidades();
+            var dcNomesResponsaveis = invS.DevDcIdResponsavelNome();
+            var dadosAmort = serv.CarregaDadosParaAmortizacao(DateTime.Today);
 
             var conServ = new ContabilidadeService();
-            var d22 = conServ.DevDcContasCentroCustos();
+            var dcContasCentroCustos = conServ.DevDcContasCentroCustos();
 
 
-            var d20 = invserv.GetDcNumInvDatasControlo();
+            var dcDatasControlo = invserv.GetDcNumInvDatasControlo();
 
 
-            DateTime dt = new DateTime(1900, 01, 01);
+            DateTime dataVazia = new DateTime(1900, 01, 01);
 
-            Dictionary<int, List<CAmortizacaoInventario>> dicon = new Dictionary<int, List<CAmortizacaoInventario>>();
+            Dictionary<int, List<CAmortizacaoInventario>> dicgravada = new Dictionary<int, List<CAmortizacaoInventario>>();
             // Ids are passed in chunks of 2000 to GetDicIdInvAmortizacaoGravada. When an id
             // appears in more than one chunk's result, the first list found is kept, because a
             // later duplicate key is skipped.
@@ -419,23 +418,23 @@ namespace Dradetix.Controllers
                 var dicsplitado = invserv.GetDicIdInvAmortizacaoGravada(list2000);
                 foreach (var key in dicsplitado.Keys)
                 {
-                    if (!dicon.ContainsKey(key))
+                    if (!dicgravada.ContainsKey(key))
                     {
-                        dicon.Add(key, dicsplitado[key]);
+                        dicgravada.Add(key, dicsplitado[key]);
                     }
                 }
             }
 
             for (var i = 0; i < lstinv.Count; i++)
             {
-                var d = new Dados();
+                var dados = new Dados();
                 var inv = lstinv[i];
 
-                var act = d8.Try(inv.Fk_Actividade, "");
-                var ed = d11.Try(inv.FK_Edificio, new CEdificio());
+                var act = dcNomesAtividades.Try(inv.Fk_Actividade, "");
+                var ed = dcEdificios.Try(inv.FK_Edificio, new CEdificio());
                 var edificio = ed.Descricao;
-                var piso = d12.Try(inv.FK_Piso, "");
-                var sala = d13.Try(inv.FK_Sala, "");
+                var piso = dcNomesPisos.Try(inv.FK_Piso, "");
+                var sala = dcNomesSalas.Try(inv.FK_Sala, "");
                 var locinv = edificio + " - " + piso + " - " + sala;
                 var entidade = config.NomeEscola;
                 var ident = ed.FK_Entidade;
@@ -443,31 +442,31 @@ namespace Dradetix.Controllers
                 // the school name.
                 if (ident > 0)
                 {
-                    entidade = d14.Try(ident, "");
+                    entidade = dcNomesEntidades.Try(ident, "");
                 }
                 // The acquisition record defaults to a new, empty object so that reading its
                 // fields does not fail when an asset has no acquisition data.
-                var ai = ents.DicAquisicao.Try(inv.Pk_Inventario, new CInventarioAquisicao());
-                var tipoaq = d6.Try(ai.Fk_CodAquisicao, "");
-                var fornecedor = d7.Try(inv.Fk_Fornecedor, null);
-                var iabate = d8a.Try(inv.Pk_Inventario, new CInventarioAbate());
-                var abate = d9.Try(iabate.Fk_CodAbate, "");
+                var ai = dadosAmort.DicAquisicao.Try(inv.Pk_Inventario, new CInventarioAquisicao());
+                var tipoaq = dcNomesAquisicao.Try(ai.Fk_CodAquisicao, "");
+                var fornecedor = dcNomesFornecedores.Try(inv.Fk_Fornecedor, null);
+                var iabate = dcInventarioAbate.Try(inv.Pk_Inventario, new CInventarioAbate());
+                var abate = dcNomesAbate.Try(iabate.Fk_CodAbate, "");
 
 
-                var amortanual = ents.DicAmortizacoes.Try(inv.Pk_Inventario, null);
-                var lalte = ents.LstAlteracoes.FindAll(x => x.Fk_Inventario == inv.Pk_Inventario);
-                var lab = ents.LstAbates.FirstOrDefault(x => x.Fk_Inventario == inv.Pk_Inventario);
-                var aiquis = ents.DicAquisicao.Try(inv.Pk_Inventario, new CInventarioAquisicao());
+                var amortanual = dadosAmort.DicAmortizacoes.Try(inv.Pk_Inventario, null);
+                var lalte = dadosAmort.LstAlteracoes.FindAll(x => x.Fk_Inventario == inv.Pk_Inventario);
+                var lab = dadosAmort.LstAbates.FirstOrDefault(x => x.Fk_Inventario == inv.Pk_Inventario);
+                var aiquis = dadosAmort.DicAquisicao.Try(inv.Pk_Inventario, new CInventarioAquisicao());
                 // This uses the same rule as the single-asset sheet. Saved depreciation rows win,
                 // and the schedule is otherwise rebuilt as of today from the preloaded change,
                 // disposal and acquisition data.
-                if (dicon.ContainsKey(inv.Pk_Inventario))
+                if (dicgravada.ContainsKey(inv.Pk_Inventario))
                 {
-                    inv.LstAmortizacao = dicon[inv.Pk_Inventario];
+                    inv.LstAmortizacao = dicgravada[inv.Pk_Inventario];
                 }
                 else
                 {
-                    inv.ProcessaAmortizacaoAnualComMensal(amortanual, ents.DicCodAl, ents.DicCodAbates, ents.DicCodAq, lalte, lab, aiquis, System.DateTime.Today);
+                    inv.ProcessaAmortizacaoAnualComMensal(amortanual, dadosAmort.DicCodAl, dadosAmort.DicCodAbates, dadosAmort.DicCodAq, lalte, lab, aiquis, System.DateTime.Today);
                 }
 
 
@@ -476,101 +475,101 @@ namespace Dradetix.Controllers
                 // on these sheets.
                 byte[] img = null;
 
-                var lpvalor = "";
-                var mbvalor = "";
-                var mlvalor = "";
-                var mrvalor = "";
+                var valorAquisicao = "";
+                var valorProducao = "";
+                var valorJustoValor = "";
+                var valorDespesasCompra = "";
                 if (ai.Fk_TipoDespesaAquisicao == 1 || ai.Fk_TipoDespesaAquisicao == 0)
                 {
-                    lpvalor = ai.Valor + "";
+                    valorAquisicao = ai.Valor + "";
                 }
                 if (ai.Fk_TipoDespesaAquisicao == 2)
                 {
-                    mbvalor = ai.Valor + "";
+                    valorProducao = ai.Valor + "";
                 }
                 if (ai.Fk_TipoDespesaAquisicao == 3)
                 {
-                    mlvalor = ai.Valor + "";
+                    valorJustoValor = ai.Valor + "";
                 }
                 if (ai.Fk_TipoDespesaAquisicao == 4)
                 {
-                    mrvalor = ai.Valor + "";
+                    valorDespesasCompra = ai.Valor + "";
                 }
-                var vexter = "Não";
+                var opcaoCompra = "Não";
                 if (ai.OpcaoCompra == true)
                 {
-                    vexter = "Sim";
+                    opcaoCompra = "Sim";
                 }
 
                 // An asset with no depreciation entry gets a zeroed DTO. Its life and rate print
                 // as 0, so the annual depreciation becomes 0.
-                var dt1 = d2.Try(inv.Pk_Inventario, new DTOAmortizacao(0, 0, 0, new DateTime(1900, 01, 01), "", 0, 0, 0d, 0, 0));
-                var amortval = ai.Valor * (dt1.Taxa / 100);
-                var cl = d1.Try(inv.Fk_ClassificacaoInventario, new CClassificacao());
+                var dtoinv = dcAmortizacoes.Try(inv.Pk_Inventario, new DTOAmortizacao(0, 0, 0, new DateTime(1900, 01, 01), "", 0, 0, 0d, 0, 0));
+                var amortval = ai.Valor * (dtoinv.Taxa / 100);
+                var cl = dcClassificacoes.Try(inv.Fk_ClassificacaoInventario, new CClassificacao());
 
-                d.Ministerio = "Educação e Ciência";
-                d.IDENTIFICACAOENTIDADE_Proprietaria = entidade;
-                d.Organismo = config.NomeEscola;
-                d.IDENTIFICACAOBEM_DesignacaoReferenciaBem = inv.Nome;
-                d.IDENTIFICACAOBEM_ClassificacaoBem = cl.Designacao;
-                d.IDENTIFICACAOBEM_ClassificacaoBem_ClasseTipoSBEMAtividNumInventario = cl.Classe + " - " + cl.Tipo + " - " + cl.Bem + " - " + act + " - " + inv.NumInventario;
-                d.IDENTIFICACAOBEM_Localizacao_edificioPisoSalaServico = locinv;
-                d.IDENTIFICACAOBEM_TipoAquisicao = tipoaq;
-                d.SecretariaEstado = "Geral do MEC";
-                d.Capitulo = config.CO3;
-                d.Divisao = config.CO4;
-                d.SDivisao = config.CO5;
-                d.IDENTIFICACAOBEM_DataAquisicao = inv.Data.ToString("dd-MM-yyyy");
-                if (inv.Data == dt)
-                    d.IDENTIFICACAOBEM_DataAquisicao = "";
-                d.IDENTIFICACAOBEM_EntidadeFornecedora = fornecedor;
-                d.IDENTIFICACAOBEM_NumFatura = inv.NumFactura;
-                d.IDENTIFICACAOBEM_RequisicaoOficial_Livro = inv.NumRequisicaoOficial;
-                d.IDENTIFICACAOBEM_DataEntradaFuncionamento = inv.Data.ToString("dd-MM-yyyy");
-                if (inv.Data == dt)
-                    d.IDENTIFICACAOBEM_DataEntradaFuncionamento = "";
-                d.IDENTIFICACAOBEM_VidaUtilEstimada = dt1.Vida + "";
-                d.IDENTIFICACAOBEM_TaxaAmortizacao = dt1.Taxa + "";
-                d.DESCRICAO_Referencia1Marca = inv.RefMarca;
-                d.DESCRICAO_Referencia2Modelo = inv.Modelo;
-                d.DESCRICAO_Referencia3Cor = inv.Cor;
-                d.DESCRICAO_Comprimento = inv.Comprimento + "";
-                d.DESCRICAO_Largura = inv.Largura + "";
-                d.DESCRICAO_Altura = inv.Altura + "";
-                d.VALORIZACAOREGISTO_Aquisicao = lpvalor;
-                d.VALORIZACAOREGISTO_Producao = mbvalor;
-                d.VALORIZACAOREGISTO_JustoValor = mlvalor;
-                d.VALORIZACAOREGISTO_DespesasCompraIncluidas = mrvalor;
-                d.VALORIZACAOREGISTO_ValorTotal = ai.ValorContrato + "";
-                d.VALORIZACAOREGISTO_NumRendas = ai.NumeroRendas + "";
-                d.VALORIZACAOREGISTO_ValorRendas = ai.ValorRenda + "";
-                d.VALORIZACAOREGISTO_Inicio = ai.DataInicio.ToString("dd-MM-yyyy");
-                if (ai.DataInicio == dt)
-                    d.VALORIZACAOREGISTO_Inicio = "";
-                d.VALORIZACAOREGISTO_Termo = ai.DataTermo.ToString("dd-MM-yyyy");
-                if (ai.DataTermo == dt)
-                    d.VALORIZACAOREGISTO_Termo = "";
-                d.VALORIZACAOREGISTO_ValorResidual = ai.ValorResidual + "";
-                d.VALORIZACAOREGISTO_OpcaoCompra = vexter;
-                d.VALORIZACAOREGISTO_EconomicaOrcamental = inv.Ceconomica;
-                d.VALORIZACAOREGISTO_Patrimonial = inv.Cpatrimonial;
-                d.VALORIZACAOREGISTO_Funcional = inv.Cfuncional;
-                d.VALORIZACAOREGISTO_AmortizacaoAnual = amortval + "";
-                d.OUTROSELEMENTOS_contratosAssistencia = inv.OutrosElementos;
-                d.NOTASADICIONAIS = inv.NotasAdicionais;
+                dados.Ministerio = "Educação e Ciência";
+                dados.IDENTIFICACAOENTIDADE_Proprietaria = entidade;
+                dados.Organismo = config.NomeEscola;
+                dados.IDENTIFICACAOBEM_DesignacaoReferenciaBem = inv.Nome;
+                dados.IDENTIFICACAOBEM_ClassificacaoBem = cl.Designacao;
+                dados.IDENTIFICACAOBEM_ClassificacaoBem_ClasseTipoSBEMAtividNumInventario = cl.Classe + " - " + cl.Tipo + " - " + cl.Bem + " - " + act + " - " + inv.NumInventario;
+                dados.IDENTIFICACAOBEM_Localizacao_edificioPisoSalaServico = locinv;
+                dados.IDENTIFICACAOBEM_TipoAquisicao = tipoaq;
+                dados.SecretariaEstado = "Geral do MEC";
+                dados.Capitulo = config.CO3;
+                dados.Divisao = config.CO4;
+                dados.SDivisao = config.CO5;
+                dados.IDENTIFICACAOBEM_DataAquisicao = inv.Data.ToString("dd-MM-yyyy");
+                if (inv.Data == dataVazia)
+                    dados.IDENTIFICACAOBEM_DataAquisicao = "";
+                dados.IDENTIFICACAOBEM_EntidadeFornecedora = fornecedor;
+                dados.IDENTIFICACAOBEM_NumFatura = inv.NumFactura;
+                dados.IDENTIFICACAOBEM_RequisicaoOficial_Livro = inv.NumRequisicaoOficial;
+                dados.IDENTIFICACAOBEM_DataEntradaFuncionamento = inv.Data.ToString("dd-MM-yyyy");
+                if (inv.Data == dataVazia)
+                    dados.IDENTIFICACAOBEM_DataEntradaFuncionamento = "";
+                dados.IDENTIFICACAOBEM_VidaUtilEstimada = dtoinv.Vida + "";
+                dados.IDENTIFICACAOBEM_TaxaAmortizacao = dtoinv.Taxa + "";
+                dados.DESCRICAO_Referencia1Marca = inv.RefMarca;
+                dados.DESCRICAO_Referencia2Modelo = inv.Modelo;
+                dados.DESCRICAO_Referencia3Cor = inv.Cor;
+                dados.DESCRICAO_Comprimento = inv.Comprimento + "";
+                dados.DESCRICAO_Largura = inv.Largura + "";
+                dados.DESCRICAO_Altura = inv.Altura + "";
+                dados.VALORIZACAOREGISTO_Aquisicao = valorAquisicao;
+                dados.VALORIZACAOREGISTO_Producao = valorProducao;
+                dados.VALORIZACAOREGISTO_JustoValor = valorJustoValor;
+                dados.VALORIZACAOREGISTO_DespesasCompraIncluidas = valorDespesasCompra;
+                dados.VALORIZACAOREGISTO_ValorTotal = ai.ValorContrato + "";
+                dados.VALORIZACAOREGISTO_NumRendas = ai.NumeroRendas + "";
+                dados.VALORIZACAOREGISTO_ValorRendas = ai.ValorRenda + "";
+                dados.VALORIZACAOREGISTO_Inicio = ai.DataInicio.ToString("dd-MM-yyyy");
+                if (ai.DataInicio == dataVazia)
+                    dados.VALORIZACAOREGISTO_Inicio = "";
+                dados.VALORIZACAOREGISTO_Termo = ai.DataTermo.ToString("dd-MM-yyyy");
+                if (ai.DataTermo == dataVazia)
+                    dados.VALORIZACAOREGISTO_Termo = "";
+                dados.VALORIZACAOREGISTO_ValorResidual = ai.ValorResidual + "";
+                dados.VALORIZACAOREGISTO_OpcaoCompra = opcaoCompra;
+                dados.VALORIZACAOREGISTO_EconomicaOrcamental = inv.Ceconomica;
+                dados.VALORIZACAOREGISTO_Patrimonial = inv.Cpatrimonial;
+                dados.VALORIZACAOREGISTO_Funcional = inv.Cfuncional;
+                dados.VALORIZACAOREGISTO_AmortizacaoAnual = amortval + "";
+                dados.OUTROSELEMENTOS_contratosAssistencia = inv.OutrosElementos;
+                dados.NOTASADICIONAIS = inv.NotasAdicionais;
                 if (iabate.Fk_CodAbate > 0)
                 {
-                    d.ABATE_tipoAbate = abate;
-                    d.ABATE_receitaCobrada = iabate.Receita + "";
-                    d.ABATE_classificacaoReceita = iabate.ClassificacaoReceita;
-                    d.ABATE_classificacaoReceita_dataLancamento = iabate.Data.ToString("dd-MM-yyyy");
-                    if (iabate.Data == dt)
-                        d.ABATE_classificacaoReceita_dataLancamento = "";
+                    dados.ABATE_tipoAbate = abate;
+                    dados.ABATE_receitaCobrada = iabate.Receita + "";
+                    dados.ABATE_classificacaoReceita = iabate.ClassificacaoReceita;
+                    dados.ABATE_classificacaoReceita_dataLancamento = iabate.Data.ToString("dd-MM-yyyy");
+                    if (iabate.Data == dataVazia)
+                        dados.ABATE_classificacaoReceita_dataLancamento = "";
                 }
-                d.OBSERVACOESESPECIAIS = inv.Observacao;
+                dados.OBSERVACOESESPECIAIS = inv.Observacao;
                 if (img != null)
                 {
-                    d.OBSERVACOESESPECIAIS_fotografia = img;
+                    dados.OBSERVACOESESPECIAIS_fotografia = img;
                 }
                 string altdatas = "";
                 string alttipos = "";
@@ -581,7 +580,7 @@ namespace Dradetix.Controllers
                     if (aamortinv != null)
                     {
                         altdatas += Alt.Data.ToString("dd-MM-yyyy") + "\r\n";
-                        alttipos += ents.DicCodAl.Try(Alt.Fk_CodAlteracao, "") + "-" + Alt.ValorAlteracao.ToString("0.00") + "-" + Alt.VidaUtil + "-" + aamortinv.ValorLiquido.ToString("0.00") + "\r\n";
+                        alttipos += dadosAmort.DicCodAl.Try(Alt.Fk_CodAlteracao, "") + "-" + Alt.ValorAlteracao.ToString("0.00") + "-" + Alt.VidaUtil + "-" + aamortinv.ValorLiquido.ToString("0.00") + "\r\n";
                         if (Alt.Fk_CodAlteracao == 2)
                         {
                             ultalt = Alt.Data.ToString("dd-MM-yyyy") + " - " + Alt.ValorAlteracao.ToString("0.00");
@@ -589,39 +588,39 @@ namespace Dradetix.Controllers
                     }
                 }
 
-                d.VALORIZACAOREGISTO_AlteracoesPatrimoniais = altdatas;
-                d.VALORIZACAOREGISTO_AlteracoesPatrimoniais_TipoValorVidaUtilMesAnoValorAtual = alttipos;
-                d.OUTROSELEMENTOS_ConservacaoReparacoesRelevantes = ultalt;
-                d.AFETACAO_funcionario = d21.Try(inv.Fk_Responsavel, "");
-                if (d22.ContainsKey(inv.Pk_Inventario))
+                dados.VALORIZACAOREGISTO_AlteracoesPatrimoniais = altdatas;
+                dados.VALORIZACAOREGISTO_AlteracoesPatrimoniais_TipoValorVidaUtilMesAnoValorAtual = alttipos;
+                dados.OUTROSELEMENTOS_ConservacaoReparacoesRelevantes = ultalt;
+                dados.AFETACAO_funcionario = dcNomesResponsaveis.Try(inv.Fk_Responsavel, "");
+                if (dcContasCentroCustos.ContainsKey(inv.Pk_Inventario))
                 {
-                    var lstcontas = d22[inv.Pk_Inventario];
+                    var lstcontas = dcContasCentroCustos[inv.Pk_Inventario];
                     // Only the accounts of the latest school year recorded for this asset are
                     // used. This mirrors the single-asset path, which asks the service for the
                     // last saved year.
                     int AnoLetivo = lstcontas.Max(x => x.AnoLetivo);
-                    var t = lstcontas.FindAll(y => y.AnoLetivo == AnoLetivo).Select(x => x.CodNivel5).Distinct().ToList();
+                    var centrosCustos = lstcontas.FindAll(y => y.AnoLetivo == AnoLetivo).Select(x => x.CodNivel5).Distinct().ToList();
 
-                    if (t.Count > 9)
+                    if (centrosCustos.Count > 9)
                     {
-                        d.AFETACAO_centroCustos = string.Join(",", t[0], t[1]) + "...";
+                        dados.AFETACAO_centroCustos = string.Join(",", centrosCustos[0], centrosCustos[1]) + "...";
                     }
                     else
                     {
-                        d.AFETACAO_centroCustos = string.Join(",", t);
+                        dados.AFETACAO_centroCustos = string.Join(",", centrosCustos);
                     }
                 }
                 // Only the first date in the stored list for this inventory number is printed. An
                 // empty list or a missing key leaves the last-check field unset.
-                if (d20.ContainsKey(inv.NumInventario))
+                if (dcDatasControlo.ContainsKey(inv.NumInventario))
                 {
-                    var t = d20[inv.NumInventario];
-                    if (t.Count > 0)
+                    var datasControlo = dcDatasControlo[inv.NumInventario];
+                    if (datasControlo.Count > 0)
                     {
-                        d.CONTROLOPATRIMONIAL_DataUltimoControlo = t[0].ToString("dd-MM-yyyy");
+                        dados.CONTROLOPATRIMONIAL_DataUltimoControlo = datasControlo[0].ToString("dd-MM-yyyy");
                     }
                 }
-                list.Add(d);
+                list.Add(dados);
             }
 
             // An empty location selection returns null, which GetDoc turns into a 400 "no records"

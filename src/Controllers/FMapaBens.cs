@@ -64,7 +64,7 @@ namespace Dradetix.Controllers
             if (sExcel != null && sExcel == "1") bExcel2007 = true;
 
             bool bZip = false;
-            byte[] pdf = null;
+            byte[] ficheiro = null;
 
             List<byte[]> Lbytes = null;
             #region Sequencia
@@ -72,23 +72,23 @@ namespace Dradetix.Controllers
             // unzipped sheet.
             if (bExcel2007)
             {
-                pdf = CriarExcel(iANO);
+                ficheiro = CriarExcel(iANO);
             }
             else if (bNumInv)
             {
                 Lbytes = this.ProcessaComNumInv(iANO, false);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
+                ficheiro = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
                 bZip = true;
             }
             else
             {
                 Lbytes = this.Processa(iANO, false);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
+                ficheiro = Utils.ZipFiles(Lbytes, "FMapaBens", "pdf");
                 bZip = true;
             }
 
 
-            if (pdf == null)
+            if (ficheiro == null)
             {
                 return Utils.EnviarMensagemErro("Erro. Relatório Nulo", null, HttpStatusCode.BadRequest);
             }
@@ -117,7 +117,7 @@ namespace Dradetix.Controllers
             {
                 using (var writer = new BinaryWriter(stream))
                 {
-                    writer.Write(pdf);
+                    writer.Write(ficheiro);
                 }
             };
             response.AsAttachment(filename, response.ContentType);
@@ -171,25 +171,25 @@ namespace Dradetix.Controllers
             if (sImpWord != null && sImpWord == "1") bImpWord = true;
 
             bool bZip = false;
-            byte[] pdf = null;
+            byte[] ficheiro = null;
 
             List<byte[]> Lbytes = null;
             #region Sequencia
             if (bNumInv)
             {
                 Lbytes = ProcessaComNumInv(iANO, bImpWord);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
+                ficheiro = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
                 bZip = true;
             }
             else
             {
                 Lbytes = Processa(iANO, bImpWord);
-                pdf = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
+                ficheiro = Utils.ZipFiles(Lbytes, "FMapaBens", bImpWord ? "docx" : "pdf");
                 bZip = true;
             }
 
 
-            if (pdf == null)
+            if (ficheiro == null)
             {
                 return null;
             }
@@ -216,7 +216,7 @@ namespace Dradetix.Controllers
             {
                 using (var writer = new BinaryWriter(stream))
                 {
-                    writer.Write(pdf);
+                    writer.Write(ficheiro);
                 }
             };
             response.AsAttachment(filename, response.ContentType);
@@ -281,10 +281,10 @@ namespace Dradetix.Controllers
                 foreach (CFBensInv bInv in bensInv_pag)
                 {
                     RelatorioMapaBensInventariados_F4.Dados.Bem b = new RelatorioMapaBensInventariados_F4.Dados.Bem();
-                    string cE = bInv.Classe;
-                    string cF = bInv.TipoBem;
-                    string cC = bInv.Bem;
-                    b.classificacaoGeral_codigo = cE + " " + cF + " " + cC;
+                    string codClasse = bInv.Classe;
+                    string codTipoBem = bInv.TipoBem;
+                    string codBem = bInv.Bem;
+                    b.classificacaoGeral_codigo = codClasse + " " + codTipoBem + " " + codBem;
                     b.classificacaoGeral_designacaoBem = bInv.Descricao;
                     b.patrimonioInicial_bruto = bInv.PatrimonioInicialBruto;
                     b.patrimonioInicial_liquido = bInv.PatrimonioInicialLiquido;
@@ -372,10 +372,10 @@ namespace Dradetix.Controllers
                 foreach (CFBensInv bInv in bensInv_pag)
                 {
                     RelatorioMapaBensInventariados_F4_NumInv.Dados.Bem b = new RelatorioMapaBensInventariados_F4_NumInv.Dados.Bem();
-                    string cE = bInv.Classe;
-                    string cF = bInv.TipoBem;
-                    string cC = bInv.Bem;
-                    b.classificacaoGeral_codigo = cE + " " + cF + " " + cC;
+                    string codClasse = bInv.Classe;
+                    string codTipoBem = bInv.TipoBem;
+                    string codBem = bInv.Bem;
+                    b.classificacaoGeral_codigo = codClasse + " " + codTipoBem + " " + codBem;
                     b.classificacaoGeral_designacaoBem = bInv.Descricao;
                     b.NumInventario = bInv.NumInventario;
                     b.patrimonioInicial_bruto = bInv.PatrimonioInicialBruto;

@@ -45,9 +45,9 @@ namespace Dradetix.Controllers
 
             // A null result from the token check means the request is not authenticated, and
             // nothing is queried.
-            var data = Utils.VerificaAuthToken(tk);
+            var dadosToken = Utils.VerificaAuthToken(tk);
 
-            if (data == null)
+            if (dadosToken == null)
             {
                 return Utils.EnviarMensagemErro("Requer autenticação", null, HttpStatusCode.Unauthorized);
             }

@@ -20,28 +20,23 @@ namespace Dradetix.Controllers
             // delete.
             Get["api/fornecedor"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response.AsJson(GetFor(), HttpStatusCode.OK);
             };
 
             Post["api/fornecedor"] = x =>
             {
-                var user = this.Context.CurrentUser;
-                var val = this.Bind<CFornecedor>();
-                return Novo(val);
+                var forn = this.Bind<CFornecedor>();
+                return Novo(forn);
             };
 
             Put["api/fornecedor/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
-
-                var val = this.Bind<CFornecedor>();
-                return Actualizar(val);
+                var forn = this.Bind<CFornecedor>();
+                return Actualizar(forn);
             };
 
             Delete["api/fornecedor/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Apagar(x.id);
             };
 
@@ -50,9 +45,8 @@ namespace Dradetix.Controllers
             // supplier data.
             Post["api/fornecedor/RGPD"] = x =>
             {
-                var user = this.Context.CurrentUser;
-                var val = this.Bind<CFornecedor>();
-                return GravaLOGRGPD(val);
+                var forn = this.Bind<CFornecedor>();
+                return GravaLOGRGPD(forn);
             };
 
         }
@@ -64,12 +58,11 @@ namespace Dradetix.Controllers
         public List<CFornecedor> GetFor()
         {
             InvDAL.DAL.InventarioService serv = new InvDAL.DAL.InventarioService();
-            // The cast assumes CarregaFornecedor returns a SubSonic BindingListEx; any other type
-            // throws InvalidCastException.
-            List<InvDAL.DAL.I_Fornecedor> dt = ((SubSonic.BindingListEx<InvDAL.DAL.I_Fornecedor>)serv.CarregaFornecedor()).GetList();
+            // CarregaFornecedor returns an I_FornecedorCollection, a SubSonic BindingListEx.
+            List<InvDAL.DAL.I_Fornecedor> lstFornecedores = serv.CarregaFornecedor().GetList();
             List<CFornecedor> list = new List<CFornecedor>();
 
-            foreach (var item in dt)
+            foreach (var item in lstFornecedores)
             {
                 list.Add(new CFornecedor(item));
             }
@@ -186,10 +179,10 @@ namespace Dradetix.Controllers
                 string nifforn = Fornecedor.NIF;
                 serv.ApagarFornecedor(id);
 
-                InvDAL.DAL.ServicoLog log1 = new InvDAL.DAL.ServicoLog();
+                InvDAL.DAL.ServicoLog servLog = new InvDAL.DAL.ServicoLog();
                 // The ?? applies to the whole concatenation, which is never null, so it never
                 // substitutes "".
-                log1.RegistarLog("FORNECEDOR REMOVIDO", (int)id, "Nome:" + nomeforn + ", NIF:" + nifforn ?? "", "",  Context.CurrentUser.UserName);
+                servLog.RegistarLog("FORNECEDOR REMOVIDO", id, "Nome:" + nomeforn + ", NIF:" + nifforn ?? "", "",  Context.CurrentUser.UserName);
                 //ENVIA RESPOSTA
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }

@@ -132,12 +132,9 @@ namespace Dradetix.Controllers
             Post["api/mapas/aquisicaoBens"] = x =>
             {
 
-                var cu = Context.CurrentUser;
-                Nancy.Request request = Request;
-
-                var data = request.Form["data"];
-                var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<Models.AnoMes>(data);
-                return GetPdfMapaAquisicao(obj);
+                var data = Request.Form["data"];
+                var filtro = Newtonsoft.Json.JsonConvert.DeserializeObject<Models.AnoMes>(data);
+                return GetPdfMapaAquisicao(filtro);
 
             };
 
@@ -236,7 +233,6 @@ namespace Dradetix.Controllers
 
         public Response ImprimePropostaAbate(int IdInventario)
         {
-            ContabilidadeService cs = new ContabilidadeService();
             ImprimirService ims = new ImprimirService();
             byte[] relatorio = ims.ImprimePropostaAbate(IdInventario);
             return Utils.SendFile(relatorio, "PropostaAbate.pdf", Services.Utils.TipoFicheiro.PDF);
@@ -244,7 +240,6 @@ namespace Dradetix.Controllers
 
         public Response ImprimeAutoAbate(int IdInventario)
         {
-            ContabilidadeService cs = new ContabilidadeService();
             ImprimirService ims = new ImprimirService();
             byte[] relatorio = ims.ImprimeAutoAbate(IdInventario);
             return Utils.SendFile(relatorio, "AutoDeAbate.pdf", Services.Utils.TipoFicheiro.PDF);
@@ -254,7 +249,6 @@ namespace Dradetix.Controllers
         public Response ImprimeAutoAquisicao(int IdInventario)
         {
 
-            ContabilidadeService cs = new ContabilidadeService();
             ImprimirService ims = new ImprimirService();
             byte[] relatorio = ims.ImprimeAutoAquisicao(IdInventario);
             return Utils.SendFile(relatorio, "AutoDeAquisi.pdf", Services.Utils.TipoFicheiro.PDF);
@@ -318,8 +312,8 @@ namespace Dradetix.Controllers
         {
             UserIdentity ui = (UserIdentity)this.Context.CurrentUser;
 
-            ImprimirService ms = new ImprimirService();
-            byte[] relatorio = ms.GeraMapaAquisicao(filtro.Ano);
+            ImprimirService ims = new ImprimirService();
+            byte[] relatorio = ims.GeraMapaAquisicao(filtro.Ano);
             return Utils.SendFile(relatorio, "MapaAquisicao.pdf", Services.Utils.TipoFicheiro.PDF);
 
         }

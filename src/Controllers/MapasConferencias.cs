@@ -43,14 +43,14 @@ namespace Dradetix.Controllers
             ImprimirService imprimirSrv = new ImprimirService();
 
             byte[] report = null;
-            CInfoConferencia c = mapService.ImprimeMapaConferencias(Id);
+            CInfoConferencia infoConf = mapService.ImprimeMapaConferencias(Id);
             if (btExportarEmExcel)
             {
-                report = imprimirSrv.CriarExcelConferencias(c);
+                report = imprimirSrv.CriarExcelConferencias(infoConf);
             }
             else
             {
-                report = imprimirSrv.GeraMapaConf(c);
+                report = imprimirSrv.GeraMapaConf(infoConf);
 
             }
             // A null byte array from either generator is reported as BadRequest rather than sent
