@@ -22,23 +22,23 @@ namespace Amortizacoes.Services
     public class AmortizacaoService
     {
         /// <summary>
-        /// Fills tmp as the disposal row on data: the gross and net values, rate and life of last,
-        /// no charge. tmp keeps its own CodTipo and ValorVariacao (the disposal's code and revenue).
+        /// Fills linha as the disposal row on data: the gross and net values, rate and life of anterior,
+        /// no charge. linha keeps its own CodTipo and ValorVariacao (the disposal's code and revenue).
         /// </summary>
-        public Amortizacao CreateLinhaAbate(Amortizacao tmp, Amortizacao last, DateTime data, string descricaoCodigo)
+        public Amortizacao CreateLinhaAbate(Amortizacao linha, Amortizacao anterior, DateTime data, string descricaoCodigo)
         {
-            tmp.Data = data;
-            tmp.ValorBruto = last.ValorBruto;
-            tmp.ValorLiquido = last.ValorLiquido;
-            tmp.Taxa = last.Taxa;
-            tmp.VidaUtil = last.VidaUtil;
-            tmp.MesesRestantes = last.MesesRestantes;
-            tmp.ValorAmortizacao = 0;
-            tmp.Tipo = "Abate";
-            tmp.TipoVisivel = "Abate";
-            tmp.Descricao = descricaoCodigo ?? "";
-            if (tmp.CodTipo == null) tmp.CodTipo = "";
-            return tmp;
+            linha.Data = data;
+            linha.ValorBruto = anterior.ValorBruto;
+            linha.ValorLiquido = anterior.ValorLiquido;
+            linha.Taxa = anterior.Taxa;
+            linha.VidaUtil = anterior.VidaUtil;
+            linha.MesesRestantes = anterior.MesesRestantes;
+            linha.ValorAmortizacao = 0;
+            linha.Tipo = "Abate";
+            linha.TipoVisivel = "Abate";
+            linha.Descricao = descricaoCodigo ?? "";
+            if (linha.CodTipo == null) linha.CodTipo = "";
+            return linha;
         }
 
         /// <summary>The schedule of inv from inv.Data up to the month of dataFinal (see the top of the file).</summary>
@@ -51,7 +51,7 @@ namespace Amortizacoes.Services
             int meses = inv.VidaUtil > 0 ? inv.VidaUtil * 12 : -1;
             string cod = inv.CodigoTipoAq ?? "";
             bool temAbate = inv.Abate != null && !string.IsNullOrEmpty(inv.Abate.CodTipoAbate);
-            DateTime? total = inv.DataAmortizTotal.HasValue && inv.DataAmortizTotal.Value.Date >= inicio ? inv.DataAmortizTotal.Value.Date : (DateTime?)null;
+            DateTime? dataTotal = inv.DataAmortizTotal.HasValue && inv.DataAmortizTotal.Value.Date >= inicio ? inv.DataAmortizTotal.Value.Date : (DateTime?)null;
 
             lst.Add(new Amortizacao(inicio, bruto, liquido, taxa, inv.VidaUtil, cod, "Normal", 0, variacao, "",
                 inicio == inv.DataAquisicao.Date ? "Aquisição" : "", meses));
@@ -60,7 +60,7 @@ namespace Amortizacoes.Services
                 return lst;
 
             var alts = (inv.LstAlteracao ?? new List<Alteracao>())
-                .Where(a => a.Data.Date >= inicio && (!total.HasValue || a.Data.Date < total.Value) && (!temAbate || a.Data.Date < inv.Abate.Data.Date))
+                .Where(a => a.Data.Date >= inicio && (!dataTotal.HasValue || a.Data.Date < dataTotal.Value) && (!temAbate || a.Data.Date < inv.Abate.Data.Date))
                 .OrderBy(a => a.Data).ToList();
             int ia = 0;
             DateTime mes = new DateTime(inicio.Year, inicio.Month, 1);
@@ -79,12 +79,12 @@ namespace Amortizacoes.Services
                     variacao = a.Valor;
                     lst.Add(new Amortizacao(a.Data.Date, bruto, liquido, taxa, Anos(meses), cod, "Alteracao", 0, variacao, "", "Alteração", meses));
                 }
-                if (total.HasValue && total.Value < fimMes)
+                if (dataTotal.HasValue && dataTotal.Value < fimMes)
                 {
-                    lst.Add(new Amortizacao(total.Value, bruto, 0, 100, 0, cod, "Normal", liquido, inv.ValorBruto, "", "Amort. valor total", 0));
+                    lst.Add(new Amortizacao(dataTotal.Value, bruto, 0, 100, 0, cod, "Normal", liquido, inv.ValorBruto, "", "Amort. valor total", 0));
                     liquido = 0;
                     meses = 0;
-                    total = null;
+                    dataTotal = null;
                 }
                 if (temAbate && inv.Abate.Data.Date <= fimMes)
                     break;
@@ -97,11 +97,11 @@ namespace Amortizacoes.Services
                     if (meses > 0) meses--;
                     lst.Add(new Amortizacao(fimMes, bruto, liquido, taxa, Anos(antes), cod, "Normal", valor, variacao, "", "", meses));
                 }
-                else if (ia >= alts.Count && !total.HasValue && !temAbate)
+                else if (ia >= alts.Count && !dataTotal.HasValue && !temAbate)
                     break;
             }
-            if (total.HasValue && total.Value <= dataFinal.Date)
-                lst.Add(new Amortizacao(total.Value, bruto, 0, 100, 0, cod, "Normal", liquido, inv.ValorBruto, "", "Amort. valor total", 0));
+            if (dataTotal.HasValue && dataTotal.Value <= dataFinal.Date)
+                lst.Add(new Amortizacao(dataTotal.Value, bruto, 0, 100, 0, cod, "Normal", liquido, inv.ValorBruto, "", "Amort. valor total", 0));
             if (temAbate)
                 lst.Add(CreateLinhaAbate(new Amortizacao { CodTipo = inv.Abate.CodTipoAbate, ValorVariacao = inv.Abate.ValorAbate }, lst.Last(), inv.Abate.Data.Date, ""));
             return lst;

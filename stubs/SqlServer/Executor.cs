@@ -191,7 +191,7 @@ namespace SqlServer
                     if (j < 0 || !tk[j].Is("TOP")) continue;
                     int n = Next(tk, j) ?? -1, last = n;
                     if (n < 0) continue;
-                    if (tk[n].Text == "(") { last = n; while (last < tk.Count && tk[last].Text != ")") last++; }
+                    if (tk[n].Text == "(") { while (last < tk.Count && tk[last].Text != ")") last++; }
                     else if (tk[n].Kind != K.Number && !(tk[n].Kind == K.Word && tk[n].Text.StartsWith("@"))) continue;
                     if (last >= tk.Count || Next(tk, last) is int after && tk[after].Is("PERCENT")) continue;
                     string count = string.Concat(tk.Skip(n).Take(last - n + 1).Select(x => x.Text));
