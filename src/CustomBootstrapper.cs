@@ -61,33 +61,33 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
         string os = Dradetix.Services.Utils.GetOSInfo();
         string type = ex.GetType().FullName;
         string fulltext = "Type = " + type + Environment.NewLine;
-        Exception s = ex;
+        Exception excAtual = ex;
         // Walks from the outer exception inward, so the text lists the outermost exception first.
         // Each entry records the outer exception's type, not its own.
-        while (s != null)
+        while (excAtual != null)
         {
             i9.Telemetry.KeenIO.AppError.Info item = new i9.Telemetry.KeenIO.AppError.Info();
             item.OSInfo = os;
             item.NIF = NIF;
             item.NomeEscola = Nomeescola;
             item.Type = type;
-            item.StackTrace = s.Message + Environment.NewLine + s.StackTrace;
+            item.StackTrace = excAtual.Message + Environment.NewLine + excAtual.StackTrace;
             fulltext += item.StackTrace + Environment.NewLine;
-            if (s.Data != null)
+            if (excAtual.Data != null)
             {
-                foreach (var key in s.Data.Keys)
+                foreach (var key in excAtual.Data.Keys)
                 {
-                    item.Data += key + ": " + s.Data[key] + Environment.NewLine;
+                    item.Data += key + ": " + excAtual.Data[key] + Environment.NewLine;
                 }
                 fulltext += "Data: " + Environment.NewLine + item.Data;
             }
-            item.Source = s.Source;
+            item.Source = excAtual.Source;
             // An exception that was never thrown, or comes from a method with no declaring type,
             // leaves that part empty.
-            item.Target = s.TargetSite?.DeclaringType?.FullName + " / " + s.TargetSite?.MetadataToken.ToString();
-            fulltext += "Source: " + s.Source + Environment.NewLine;
+            item.Target = excAtual.TargetSite?.DeclaringType?.FullName + " / " + excAtual.TargetSite?.MetadataToken.ToString();
+            fulltext += "Source: " + excAtual.Source + Environment.NewLine;
             fulltext += "Target: " + item.Target + Environment.NewLine;
-            s = s.InnerException;
+            excAtual = excAtual.InnerException;
             Erros.Add(item);
         }
         // A failure to write the event log is swallowed, for example when the event source is
@@ -126,7 +126,7 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
         try
         {
             // Use TLS 1.2 up to TLS 1.3
-            System.Net.ServicePointManager.SecurityProtocol = (SecurityProtocolType)(0xc00 | 0x3000);
+            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13;
         }
         catch
         {
@@ -220,9 +220,9 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
 
         if (!string.IsNullOrEmpty(AutToken))
         {
-            var newValue = Utils.VerificaAuthToken(AutToken);
-            if (newValue != null)
-                return new UserIdentity { UserName = newValue.Utilizador, TipoUtilizador = newValue.TipoUt };
+            var dadosToken = Utils.VerificaAuthToken(AutToken);
+            if (dadosToken != null)
+                return new UserIdentity { UserName = dadosToken.Utilizador, TipoUtilizador = dadosToken.TipoUt };
             else
                 return null;
         }
@@ -243,7 +243,6 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
 
         var username = paramDecoded[0];
         var password = paramDecoded[1];
-        string strTipoUtilizador = "";
 
         DTOLoginUtilizador Utilizador = InovarMembership.GetUser(username);
         
@@ -256,7 +255,7 @@ public partial class CustomBootstrapper : DefaultNancyBootstrapper
         
         // A Basic-authenticated identity always carries an empty TipoUtilizador. Only token logins
         // fill it in.
-        return new UserIdentity { UserName = username, TipoUtilizador = strTipoUtilizador };
+        return new UserIdentity { UserName = username, TipoUtilizador = "" };
     }
 
     private static IServiceProvider ElmahServiceProviderQueryHandler(object context)

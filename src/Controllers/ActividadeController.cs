@@ -14,8 +14,8 @@ namespace Dradetix.Controllers
         {
             Get["api/actividade"] = x =>
             {
-                var listaLocal = GetA();
-                return Response.AsJson(listaLocal);
+                var listaActividades = GetA();
+                return Response.AsJson(listaActividades);
             };
         }
 
@@ -28,11 +28,11 @@ namespace Dradetix.Controllers
             var invService = new InventarioService();
             var actividades = invService.CarregaActividades();
             // OrderBy is a stable sort, so rows with the same Actividade keep their loaded order.
-            List<I_Actividade> l = actividades.GetList().OrderBy(x => x.Actividade).ToList();
+            List<I_Actividade> listaOrdenada = actividades.GetList().OrderBy(x => x.Actividade).ToList();
 
             List<CActividade> listaRetorno = new List<CActividade>();
 
-            foreach (var it in l)
+            foreach (var it in listaOrdenada)
             {
                 var item = new CActividade(it);
                 listaRetorno.Add(item);

@@ -21,8 +21,8 @@ namespace Dradetix.Controllers
 
             Post["api/alertas/ignora"] = x =>
             {
-                CNotificacoes na = this.Bind();
-                return GravaIgnoraNotificacao(na);
+                CNotificacoes notificacao = this.Bind();
+                return GravaIgnoraNotificacao(notificacao);
             };
 
             Post["api/alertas/reativar"] = x =>
@@ -36,24 +36,24 @@ namespace Dradetix.Controllers
         /// </summary>
         public List<CNotificacoes> GetNotificacoes()
         {
-            var us = (UserIdentity)this.Context.CurrentUser;
+            var utilizador = (UserIdentity)this.Context.CurrentUser;
             CLogin ln = new CLogin();
-            var ls = ln.Valido(this.Context);
-            if (ls == null)
+            var loginValido = ln.Valido(this.Context);
+            if (loginValido == null)
             {
                 return new List<CNotificacoes>();
             }
             // Sets the user key from the validated login before profiles and notifications are
             // looked up.
-            ln.PK_Utilizador = ls.PK_Utilizador;
+            ln.PK_Utilizador = loginValido.PK_Utilizador;
 
             // Profile names are upper-cased so the service can compare them without regard to
             // case.
-            List<string> listaPerfilresultado = ln.GetPerfisAcessos(ls).Select(x => x.NomePerfil.ToUpper()).ToList();
+            List<string> listaPerfilresultado = ln.GetPerfisAcessos(loginValido).Select(x => x.NomePerfil.ToUpper()).ToList();
 
             var s = new NotificacoesService();
             // Filters by the identity's user type, the upper-cased profile names and the user key.
-            return s.GetNotificacoes(us.TipoUtilizador, listaPerfilresultado, ln.PK_Utilizador);
+            return s.GetNotificacoes(utilizador.TipoUtilizador, listaPerfilresultado, ln.PK_Utilizador);
         }
 
         /// <summary>
@@ -79,9 +79,9 @@ namespace Dradetix.Controllers
             {
                 // Restores every dismissed notification, of all users; the identity's user name
                 // is recorded as who did it.
-                var N = (UserIdentity)this.Context.CurrentUser;
+                var utilizador = (UserIdentity)this.Context.CurrentUser;
                 var s = new NotificacoesService();
-                s.ReativarNotificacoesIgnoradas(N.UserName);
+                s.ReativarNotificacoesIgnoradas(utilizador.UserName);
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }
             catch (Exception e)

@@ -12,7 +12,7 @@ namespace Dradetix.Controllers
         {
             Get["api/application/apps"] = x =>
             {
-                return Response.AsJson<List<AppMenuItem>>(GetVersao(), HttpStatusCode.OK);
+                return Response.AsJson<List<AppMenuItem>>(GetApps(), HttpStatusCode.OK);
             };
 
             Post["api/application/apps/redirectUrl"] = x =>
@@ -22,7 +22,7 @@ namespace Dradetix.Controllers
             };
         }
 
-        public List<AppMenuItem> GetVersao()
+        public List<AppMenuItem> GetApps()
         {
             AppManager appMgr = new AppManager();
             return appMgr.GetApps();

@@ -27,49 +27,49 @@ namespace Dradetix.Controllers
 
         public List<DTOInventario> GetL()
         {
-            string strOrdered = Context.Request.Query.ed;
-            string strPage = Context.Request.Query.pi;
-            string strRegistosPP = Context.Request.Query.sa;
-            string strFiltro = Context.Request.Query.lcomp;
-            string strPesquisa = Context.Request.Query.pos;
-            string strNome = Context.Request.Query.n;
+            string strEdificio = Context.Request.Query.ed;
+            string strPiso = Context.Request.Query.pi;
+            string strSala = Context.Request.Query.sa;
+            string strLocalCompleto = Context.Request.Query.lcomp;
+            string strAbate = Context.Request.Query.pos;
+            string strAquisicao = Context.Request.Query.n;
 
-            int inOrdered = 0, inPage = 0, inRegistosPP = 0;
-            bool boAll = true;
-            int idEdificio = -1, idPiso = 0;
+            int idEdificio = 0, idPiso = 0, idSala = 0;
+            bool localCompleto = true;
+            int aquisicao = -1, abate = 0;
 
-            if (Utils.IsDigit(strNome))
+            if (Utils.IsDigit(strAquisicao))
             {
-                idEdificio = Convert.ToInt32(strNome);
+                aquisicao = Convert.ToInt32(strAquisicao);
             }
 
-            if (Utils.IsDigit(strPesquisa))
+            if (Utils.IsDigit(strAbate))
             {
-                idPiso = Convert.ToInt32(strPesquisa);
+                abate = Convert.ToInt32(strAbate);
             }
-            if (Utils.IsDigit(strOrdered))
+            if (Utils.IsDigit(strEdificio))
             {
-                inOrdered = Convert.ToInt32(strOrdered);
-            }
-
-            if (Utils.IsDigit(strPage))
-            {
-                inPage = Convert.ToInt32(strPage);
+                idEdificio = Convert.ToInt32(strEdificio);
             }
 
-            if (Utils.IsDigit(strRegistosPP))
+            if (Utils.IsDigit(strPiso))
             {
-                inRegistosPP = Convert.ToInt32(strRegistosPP);
+                idPiso = Convert.ToInt32(strPiso);
             }
 
-            if (Utils.IsBoolean(strFiltro))
+            if (Utils.IsDigit(strSala))
             {
-                boAll = Convert.ToBoolean(strFiltro);
+                idSala = Convert.ToInt32(strSala);
             }
 
-            InventarioService fs = new InventarioService();
+            if (Utils.IsBoolean(strLocalCompleto))
+            {
+                localCompleto = Convert.ToBoolean(strLocalCompleto);
+            }
 
-            return fs.ListarInventarioLocalizacao(inOrdered, inPage, inRegistosPP, boAll, idEdificio, idPiso);
+            InventarioService invService = new InventarioService();
+
+            return invService.ListarInventarioLocalizacao(idEdificio, idPiso, idSala, localCompleto, aquisicao, abate);
         }
         public Response MudarLocal(InfoLocal inv)
         {

@@ -14,7 +14,6 @@ namespace Dradetix.Controllers
         {
             Get["api/configuracao"] = x =>
             {
-                var x1 = this.Context.CurrentUser;
                 return Response.AsJson<CConfiguracao>(GetEscola());
             };
 
@@ -30,7 +29,6 @@ namespace Dradetix.Controllers
 
             Get["api/configuracao/anoletivo"] = x =>
             {
-                var x1 = this.Context.CurrentUser;
                 return Response.AsJson<DefinicoesAnoLetivo>(GetConfigAnoLetivo());
             };
         }
@@ -47,8 +45,8 @@ namespace Dradetix.Controllers
             {
                 return Utils.EnviarMensagemErro("Valor Nulo", null, HttpStatusCode.BadRequest);
             }
-            CLogin L = new CLogin();
-            if (!L.TemAcessoMenu(Context, "Menu Configurações", "PEditar")) { return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest); }
+            CLogin login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Configurações", "PEditar")) { return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest); }
 
             if (C.RespostaErro() != "")
             {
@@ -58,8 +56,8 @@ namespace Dradetix.Controllers
             try
             {
                 InventarioService IS = new InventarioService();
-                string[] V_Final = { C.Co1, C.Co2, C.Co3, C.Co4, C.Co5 };
-                IS.GravaConfiguracoes(C.Pk_Configuaracao, C.NomeEscola, C.CodEscola, C.Director, C.CoordenadorTecnico, C.Indice100, C.Fk_Ano, C.Morada, C.Telefone, C.FAX, C.EMail, this.Context.CurrentUser.UserName, V_Final, C.EndPointContab, C.AnoLetivo, C.NIF);
+                string[] valoresCo = { C.Co1, C.Co2, C.Co3, C.Co4, C.Co5 };
+                IS.GravaConfiguracoes(C.Pk_Configuaracao, C.NomeEscola, C.CodEscola, C.Director, C.CoordenadorTecnico, C.Indice100, C.Fk_Ano, C.Morada, C.Telefone, C.FAX, C.EMail, this.Context.CurrentUser.UserName, valoresCo, C.EndPointContab, C.AnoLetivo, C.NIF);
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso", HttpStatusCode.OK);
             }
             catch (Exception ex)

@@ -17,7 +17,6 @@ namespace Dradetix.Controllers
         {
             Get["api/destaques"] = p =>
             {
-                var currentUser = this.Context.CurrentUser;
                 return Response.AsJson(GetDestaques());
 
             };
@@ -31,7 +30,6 @@ namespace Dradetix.Controllers
             };
             Get["api/destaques/mostrar/ativos"] = p =>
             {
-                var currentUser = this.Context.CurrentUser;
                 return Response.AsJson(GetDestaquesMostrar());
 
             };

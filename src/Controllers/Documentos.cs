@@ -49,12 +49,11 @@ namespace Dradetix.Controllers
             if (Id == null)
                 return null;
             int IdP = 0;
-            string parteinv = Parte;
             // A non-numeric Id leaves IdP at 0, and the lookup still runs with that value.
             if (Dradetix.Services.Utils.IsDigit(Id))
                 IdP = Convert.ToInt32(Id);
 
-            List<I_Documento> Lista = ((SubSonic.BindingListEx<I_Documento>)new InventarioService().DaDocumentos(IdP, parteinv)).GetList();
+            List<I_Documento> Lista = new InventarioService().DaDocumentos(IdP, Parte).GetList();
             List<CDocumentos> HListagemDocs = new List<CDocumentos>();
             foreach (I_Documento doc in Lista)
             {
@@ -98,13 +97,13 @@ namespace Dradetix.Controllers
             }
 
             List<string> estado = new List<string>();
-            foreach (var ST in request.Files)
+            foreach (var ficheiro in request.Files)
             {
-                FileInfo f = new FileInfo(ST.Name);
-                long l = ST.Value.Length;
+                FileInfo f = new FileInfo(ficheiro.Name);
+                long tamanho = ficheiro.Value.Length;
                 // Integer division rounds the size down to whole KB. 4096 KB is 4 MB, so 4,195,327
                 // bytes (4096 KB) passes and 4,195,328 bytes (4097 KB) is rejected.
-                long lkb = l / 1024;
+                long lkb = tamanho / 1024;
                 int kb = 4096;
                 if (lkb > kb)
                 {
@@ -117,11 +116,11 @@ namespace Dradetix.Controllers
                 }
                 else
                 {
-                    BinaryReader breader = new BinaryReader(ST.Value);
+                    BinaryReader breader = new BinaryReader(ficheiro.Value);
                     // The cast to int cannot overflow here because the size check above caps the
                     // length near 4 MB.
-                    var B = breader.ReadBytes((int)l);
-                    if (GuardarDocumento(iid, B, ST.Name, parte))
+                    var B = breader.ReadBytes((int)tamanho);
+                    if (GuardarDocumento(iid, B, ficheiro.Name, parte))
                     {
                         estado.Add(f.Name + " - Processado");
                         continue;
@@ -190,8 +189,8 @@ namespace Dradetix.Controllers
             var file = request.Files.First();
 
             FileInfo f = new FileInfo(file.Name);
-            long l = ((System.IO.Stream)file.Value).Length;
-            long lkb = l / 1024;
+            long tamanho = file.Value.Length;
+            long lkb = tamanho / 1024;
             int kb = 4096;
             if (lkb > kb)
             {
@@ -206,7 +205,7 @@ namespace Dradetix.Controllers
             string nomefichitf8 = Encoding.UTF8.GetString(itemBytes);
 
             BinaryReader breader = new BinaryReader(file.Value);
-            var B = breader.ReadBytes((int)l);
+            var B = breader.ReadBytes((int)tamanho);
 
             DocumentoAnexo Anexo = GuardarDocumentoAnexoIntervencao(iidintervencao, B, nomefichitf8);
 
@@ -235,9 +234,9 @@ namespace Dradetix.Controllers
                 InventarioService isrv = new InventarioService();
                 // The record is loaded before deleting so its name and part can still be written
                 // to the log. A failed load aborts before anything is deleted.
-                var d =  isrv.CarregaDocumentoPk(id);
-                string nome = d.NomeDocumento;
-                string parte = d.SubParteInventario;
+                var doc =  isrv.CarregaDocumentoPk(id);
+                string nome = doc.NomeDocumento;
+                string parte = doc.SubParteInventario;
                 isrv.ApagaDocumento(id);
                 ServicoLog logServ = new ServicoLog();
                 logServ.RegistarLog("DOCUMENTO REMOVIDO", id , $"Documento:{nome}, Parte:{parte??""}", "", Context.CurrentUser.UserName);

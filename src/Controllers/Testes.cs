@@ -21,12 +21,12 @@ namespace Dradetix.Controllers
         public CVersao GetVersao()
         { 
 
-            Assembly caller = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
 
             return new CVersao()
             {
 
-                Versao = caller.GetName().Version.ToString(),
+                Versao = assembly.GetName().Version.ToString(),
                 Company = "Softexemplo",
                 Titulo = "Softexemplo Inventário"
 
