@@ -18,25 +18,21 @@ namespace Dradetix.Controllers
         {
             Get["api/edificio"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response
                     .AsJson(GetEd(), HttpStatusCode.OK);
             };
             Post["api/edificio"] = x =>
             {
-                var user = this.Context.CurrentUser;
-                var obj = this.Bind<CEdificio>();
-                return Response.AsJson(NovoEd(obj), HttpStatusCode.OK);
+                var edificio = this.Bind<CEdificio>();
+                return Response.AsJson(NovoEd(edificio), HttpStatusCode.OK);
             };
             Put["api/edificio/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
-                var obj = this.Bind<CEdificio>();
-                return Actualizar(obj);
+                var edificio = this.Bind<CEdificio>();
+                return Actualizar(edificio);
             };
             Delete["api/edificio/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Apagar(x.id);
             };
         }

@@ -27,13 +27,13 @@ namespace Dradetix.Controllers
             };
             Post["api/entidade"] = x =>
             {
-                var obj = this.Bind<CEntidade>();
-                return Novo(obj);
+                var entidade = this.Bind<CEntidade>();
+                return Novo(entidade);
             };
             Put["api/entidade/{id}"] = x =>
             {
-                var obj = this.Bind<CEntidade>();
-                return Actualizar(obj);
+                var entidade = this.Bind<CEntidade>();
+                return Actualizar(entidade);
             };
             Delete["api/entidade/{id}"] = x =>
             {
@@ -61,13 +61,13 @@ namespace Dradetix.Controllers
         public CEntidade GetEntidade(int id)
         {
             InventarioService iS = new InventarioService();
-            I_Entidade i = iS.CarregaEntidadePorPk(id);
+            I_Entidade entidade = iS.CarregaEntidadePorPk(id);
             I_Configuracao ic = iS.DaConfiguracao();
-            if (string.IsNullOrWhiteSpace(i.NomeEntidade))
+            if (string.IsNullOrWhiteSpace(entidade.NomeEntidade))
             {
-                i.NomeEntidade = ic.NomeEscola;
+                entidade.NomeEntidade = ic.NomeEscola;
             }
-            return new CEntidade( i);
+            return new CEntidade( entidade);
         }
         public Response Novo(CEntidade ent)
         {

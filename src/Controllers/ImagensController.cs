@@ -14,8 +14,6 @@ namespace Dradetix.Controllers
             // an image by id.
             Get["api/imagens/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
-
                 return Response.AsJson(GetImg((int)x.id), HttpStatusCode.OK);
             };
         }

@@ -75,22 +75,22 @@ namespace Dradetix.Controllers
                     // stays 150.
                     var bytes = InovarMais.Core.Extensions.Images.ResizeAs(postedFile.Value, Math.Min(200, img.Width));
 
-                    string str = "";
-                    if (GuardarImagem(bytes, postedFile.Name, DcNumeros, ref str))
+                    string msg = "";
+                    if (GuardarImagem(bytes, postedFile.Name, DcNumeros, ref msg))
                     {
-                        if (str == "")
+                        if (msg == "")
                         {
-                            str = "Processado";
+                            msg = "Processado";
                         }
-                        listaresp.Add(fi.Name + " - " + str);
+                        listaresp.Add(fi.Name + " - " + msg);
                     }
                     else
                     {
-                        if (str == "")
+                        if (msg == "")
                         {
-                            str = "Erro ao processar imagem";
+                            msg = "Erro ao processar imagem";
                         }
-                        listaresp.Add(fi.Name + " - " + str);
+                        listaresp.Add(fi.Name + " - " + msg);
                     }
 
                 }

@@ -21,8 +21,6 @@ namespace Dradetix.Controllers
             // wins.
             Get["api/login"] = x =>
             {
-                var currentUser = Context.CurrentUser;
-
                 // A null result here means no usable single-session code, so the next method is
                 // tried rather than failing.
                 CLogin login = CheckIfSingleSessionAndTryLogin(Context, Context.Request.UserHostAddress, TryLoginByIdUtilizador);
@@ -38,7 +36,6 @@ namespace Dradetix.Controllers
             };            
             Get["api/login/ldap"] = x =>
             {
-                var currentUser = Context.CurrentUser;
                 return Response.AsJson<bool>(IsLAP(), HttpStatusCode.OK);
             };          
             Get["api/logout"] = x =>
@@ -97,14 +94,13 @@ namespace Dradetix.Controllers
 
         private CLogin verificarPass(string userName, string userPassword)
         {
-            string encriptedPassword = userPassword;
             CLogin l = new CLogin();
             l.Autenticado = false;
 
             //Verfica se utiliza Login Inovar
             InvDAL.InovarLoginManager.ValidationStatus validateInovar = InvDAL.InovarLoginManager.Validate(userName, userPassword, InovarMais.Core.Shared.AppItem.DRADETIX);
             if (validateInovar.Valid)
-                return AutenticaUtilizadorInovar(userName, encriptedPassword, validateInovar.UserName);
+                return AutenticaUtilizadorInovar(userName, userPassword, validateInovar.UserName);
             else
             {
                 if (!InvDAL.InovarMembership.ValidateUser(userName, userPassword))
@@ -199,9 +195,7 @@ namespace Dradetix.Controllers
                 return new CLogin(0, "", false, "Username ou Utilizador Inválido");
             }
 
-            var login = verificarPass(credSplit[0], credSplit[1]);
-
-            return login;
+            return verificarPass(credSplit[0], credSplit[1]);
         }
 
         public CLogin Exists()
@@ -214,8 +208,7 @@ namespace Dradetix.Controllers
                 throw new DradetixAppException(HttpStatusCode.Forbidden, "Dados de autenticação em falta");
             }
 
-            var login = Autenticacao(authorization.Replace("Basic ", ""));
-            return login;
+            return Autenticacao(authorization.Replace("Basic ", ""));
         }
 
         public bool IsLAP()
@@ -253,7 +246,6 @@ namespace Dradetix.Controllers
             if (!idUserNullable.HasValue || idUserNullable.Value == 0)
                 return null;
 
-            var loginByIdUserActionParameters = new CLogin(idUserNullable.Value, "", false, "");            
             return loginByIdUserAction(idUserNullable.Value);
         }
 

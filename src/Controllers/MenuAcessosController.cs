@@ -32,8 +32,8 @@ namespace Dradetix.Controllers
 
             Put["api/menuacessos"] = x =>
             {
-                List<CTipoPerfil> menuteste = this.Bind<List<CTipoPerfil>>();
-                return Actualizar(menuteste);
+                List<CTipoPerfil> perfis = this.Bind<List<CTipoPerfil>>();
+                return Actualizar(perfis);
             };
 
             Post["api/menuacessos"] = x =>
@@ -44,8 +44,7 @@ namespace Dradetix.Controllers
 
             Delete["api/menuacessos/{id}"] = x =>
             {
-                var result = Apagar((int)x.id);
-                return result;
+                return Apagar((int)x.id);
             };
 
 
@@ -61,9 +60,9 @@ namespace Dradetix.Controllers
                 // The POST body is form-encoded with the filter as a JSON string in "data", not a
                 // JSON body, so it is deserialised by hand instead of with Bind.
                 var dados = Request.Form["data"];
-                var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<CInfo>(dados);
+                var filtro = Newtonsoft.Json.JsonConvert.DeserializeObject<CInfo>(dados);
 
-                return ExportaAcessosUtilizadorExcel(obj);
+                return ExportaAcessosUtilizadorExcel(filtro);
             };
 
         }
@@ -90,8 +89,8 @@ namespace Dradetix.Controllers
                     // unmatched.
                     if (acessol.NomePerfil.Equals(cPerfil.NomePerfil, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        CConfiguracaoAcesso menuteste = new CConfiguracaoAcesso(acessol);
-                        cPerfil.Acessos.Add(menuteste);
+                        CConfiguracaoAcesso configAcesso = new CConfiguracaoAcesso(acessol);
+                        cPerfil.Acessos.Add(configAcesso);
                     }
                 }
                 // Nine is taken as the full set of menu entries: a profile that comes back from
@@ -122,8 +121,8 @@ namespace Dradetix.Controllers
                 {
                     if (acessol.NomePerfil.Equals(cPerfil.NomePerfil, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        CConfiguracaoAcesso menuteste = new CConfiguracaoAcesso(acessol);
-                        cPerfil.Acessos.Add(menuteste);
+                        CConfiguracaoAcesso configAcesso = new CConfiguracaoAcesso(acessol);
+                        cPerfil.Acessos.Add(configAcesso);
                     }
                 }
                 // Same nine-entry rule as in GetA, so a single profile and the full list show the
@@ -381,15 +380,15 @@ namespace Dradetix.Controllers
 
             }
 
-            DateTime Dt1 = Services.Utils.getDataFromYYYY_MM_dd(dataStr);
+            DateTime desde = Services.Utils.getDataFromYYYY_MM_dd(dataStr);
 
             // Whether the caller's TipoUtilizador equals "Inovar" is passed on to the listing as a
             // flag.
-            bool valido = ((UserIdentity)Context.CurrentUser).TipoUtilizador == "Inovar";
+            bool chamadorInovar = ((UserIdentity)Context.CurrentUser).TipoUtilizador == "Inovar";
 
 
 
-            return Services.Utils.GetListagemAcessos(Dt1, valido);
+            return Services.Utils.GetListagemAcessos(desde, chamadorInovar);
             
         }
 
@@ -438,11 +437,11 @@ namespace Dradetix.Controllers
 
             }
 
-            var Dt1 = Services.Utils.getDataFromYYYY_MM_dd(dataStr);
-            bool valido = ((UserIdentity)Context.CurrentUser).TipoUtilizador == "Inovar";
+            var desde = Services.Utils.getDataFromYYYY_MM_dd(dataStr);
+            bool chamadorInovar = ((UserIdentity)Context.CurrentUser).TipoUtilizador == "Inovar";
 
 
-            string caminho = Services.Utils.GetListagemAcessosUtilizadoresExcel(Dt1, valido);
+            string caminho = Services.Utils.GetListagemAcessosUtilizadoresExcel(desde, chamadorInovar);
 
 
             return Services.Utils.SendFile(caminho, "AcessosUtilizadores.xls", Services.Utils.TipoFicheiro.Excel);

@@ -152,7 +152,7 @@ namespace Dradetix.Controllers
         {
             OcorrenciasService s = new OcorrenciasService();
             CLogin p = new CLogin();
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
             if (l == null)
                 return new List<Ocorrencias>();
             p.PK_Utilizador = l.PK_Utilizador;
@@ -211,7 +211,7 @@ namespace Dradetix.Controllers
         {
             OcorrenciasService s = new OcorrenciasService();
             CLogin p = new CLogin();
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
             if (l == null)
                 return new List<PlanoManutencao>();
 
@@ -247,7 +247,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -336,7 +336,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -399,7 +399,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -476,7 +476,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -549,7 +549,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -591,8 +591,7 @@ namespace Dradetix.Controllers
                 {
                     return Utils.EnviarMensagemErro("Data inválida", null, HttpStatusCode.BadRequest);
                 }
-                DateTime Data =  Utils.getDataFromYYYY_MM_dd(Info.DataStr);
-                Info.Data = Data;
+                Info.Data = Utils.getDataFromYYYY_MM_dd(Info.DataStr);
                 if (Info.lstInvIntervencao == null)
                 {
                     return Utils.EnviarMensagemErro("Indique o(s) ben(s) que pretende associar a esta intervenção", null, HttpStatusCode.BadRequest);
@@ -630,7 +629,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -706,7 +705,7 @@ namespace Dradetix.Controllers
         {
             CLogin p = new CLogin();
 
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
             if (l == null)
                 return new List<Encaminhamento>();
 
@@ -745,7 +744,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -786,7 +785,7 @@ namespace Dradetix.Controllers
                 CLogin p = new CLogin();
 
 
-                CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+                CLogin l = p.Valido(this.Context);
 
                 if (l == null)
                     return "Utilizador inválido";
@@ -825,7 +824,7 @@ namespace Dradetix.Controllers
         public Response EncerraOcorrencia (Ocorrencias.Detalhes Dados)
         {
             CLogin p = new CLogin();
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
             if (l == null)
                 return "Utilizador inválido";
             p.PK_Utilizador = l.PK_Utilizador;
@@ -872,7 +871,7 @@ namespace Dradetix.Controllers
             CLogin p = new CLogin();
 
 
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
 
             if (l == null)
                 return "Utilizador inválido";
@@ -914,7 +913,7 @@ namespace Dradetix.Controllers
             CLogin p = new CLogin();
 
 
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
 
             if (l == null)
                 return "Utilizador inválido";
@@ -952,7 +951,7 @@ namespace Dradetix.Controllers
             CLogin p = new CLogin();
 
 
-            CLogin l = p.Valido((Nancy.NancyContext)this.Context);
+            CLogin l = p.Valido(this.Context);
 
             if (l == null)
                 return "Utilizador inválido";

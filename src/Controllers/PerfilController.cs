@@ -17,19 +17,16 @@ namespace Dradetix.Controllers
         {
             Get["api/perfil"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Response.AsJson(GetL(), HttpStatusCode.OK);
             };
 
             Get["api/perfil/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Response.AsJson(GetLID((int)x.id), HttpStatusCode.OK);
             };
 
             Put["api/perfil"] = x =>
             {
-                var user = Context.CurrentUser;
                 CTipoPerfil perfil = this.Bind();
                 return Actualizar(perfil);
             };

@@ -17,35 +17,30 @@ namespace Dradetix.Controllers
         {
             Get["api/piso"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Response.AsJson(GetL(), HttpStatusCode.OK);
             };
 
             Get["api/piso/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Response.AsJson(GetLID((int)x.id), HttpStatusCode.OK);
             };
 
             Post["api/piso"] = x =>
             {
-                var user = Context.CurrentUser;
                 // The create endpoint always answers 200; success or failure is carried in the
                 // CResposta Status and Msg fields.
-                CPiso tabm = this.Bind();
-                return Response.AsJson(Novo(tabm), HttpStatusCode.OK);
+                CPiso piso = this.Bind();
+                return Response.AsJson(Novo(piso), HttpStatusCode.OK);
             };
 
             Put["api/piso/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
-                CPiso tabm = this.Bind();
-                return Actualizar(tabm);
+                CPiso piso = this.Bind();
+                return Actualizar(piso);
             };
 
             Delete["api/piso/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
                 // x.id is dynamic and is converted to int at the call; a non-numeric id fails
                 // before Apagar runs.
                 return Apagar(x.id);
@@ -117,11 +112,11 @@ namespace Dradetix.Controllers
                 InvDAL.DAL.InventarioService invService = new InvDAL.DAL.InventarioService();
                 // Key 0 makes SavePiso insert a new floor. The saved record is returned so the
                 // caller learns the new key.
-                CPiso cgen1 = new CPiso(invService.SavePiso(0, piso.Descricao, piso.FK_Edificio, Context.CurrentUser.UserName));
+                CPiso pisoGravado = new CPiso(invService.SavePiso(0, piso.Descricao, piso.FK_Edificio, Context.CurrentUser.UserName));
 
                 resposta.Msg = "Processado com Sucesso";
                 resposta.Status = true;
-                resposta.Conteudo = cgen1;
+                resposta.Conteudo = pisoGravado;
                 return resposta;
             }
             catch
@@ -182,7 +177,7 @@ namespace Dradetix.Controllers
             {
                 InventarioService invService = new InventarioService();
                 string mensagem = "";
-                ServicoLog s = new ServicoLog();
+                ServicoLog servLog = new ServicoLog();
 
                 // PodeApagarPiso fills mensagem with the reason when a delete is refused, and that
                 // text is returned to the client.
@@ -198,7 +193,7 @@ namespace Dradetix.Controllers
                 // that succeeds.
                 invService.DeletePisoSalas(id);
 
-                s.RegistarLog("PISO REMOVIDO", id, "Piso:" + nomePiso, "", Context.CurrentUser.UserName);
+                servLog.RegistarLog("PISO REMOVIDO", id, "Piso:" + nomePiso, "", Context.CurrentUser.UserName);
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }

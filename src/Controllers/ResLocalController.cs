@@ -17,27 +17,23 @@ namespace Dradetix.Controllers
         {
             Get["api/reslocal"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Response.AsJson(GetR(), HttpStatusCode.OK);
             };
 
             Post["api/reslocal"] = x =>
             {
-                var user = Context.CurrentUser;
                 CResLocal item = this.Bind();
                 return Novo(item);
             };
 
             Put["api/reslocal/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
                 CResLocal item = this.Bind();
                 return Actualizar(item);
             };
 
             Delete["api/reslocal/{id}"] = x =>
             {
-                var user = Context.CurrentUser;
                 return Apagar(x.id);
             };
 
@@ -50,7 +46,7 @@ namespace Dradetix.Controllers
         public List<CResLocal> GetR()
         {
             InventarioService invService = new InventarioService();
-            List<I_Local> listTipos = invService.CarregaLocal().GetList();
+            List<I_Local> listLocais = invService.CarregaLocal().GetList();
             List<I_Responsavel> listResponsaveis = invService.CarregaResponsavel().GetList();
             Dictionary<int, string> dcAux = new Dictionary<int, string>();
 
@@ -63,7 +59,7 @@ namespace Dradetix.Controllers
 
             List<CResLocal> listGeral = new List<CResLocal>();
 
-            foreach (I_Local c in listTipos)
+            foreach (I_Local c in listLocais)
             {
                 CResLocal nova = new CResLocal(c);
 
@@ -171,10 +167,10 @@ namespace Dradetix.Controllers
                 // exception and becomes BadRequest.
                 invService.ApagarLocal(id);
 
-                ServicoLog s = new ServicoLog();
+                ServicoLog servLog = new ServicoLog();
                 // The log entry is written only after ApagarLocal returns, so a failed delete
                 // leaves no audit record.
-                s.RegistarLog("RESPONSAVEL LOCAL REMOVIDO", id, "", "", Context.CurrentUser.UserName);
+                servLog.RegistarLog("RESPONSAVEL LOCAL REMOVIDO", id, "", "", Context.CurrentUser.UserName);
 
                 return Utils.EnviarMensagemSucesso("Processado com Sucesso");
             }

@@ -35,32 +35,27 @@ namespace Dradetix.Controllers
         {
             Get["api/responsavel"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response.AsJson(GetR(), HttpStatusCode.OK);
             };
 
             Post["api/responsavel"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CResponsavel result = this.Bind();
                 return Novo(result);
             };
 
             Put["api/responsavel/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CResponsavel result = this.Bind();
                 return Actualizar(result);
             };
             Delete["api/responsavel/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Apagar(x.id);
             };
 
             Post["api/responsavel/RGPD"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CResponsavel Resp = this.Bind();
                 return GravaLOGRGPD(Resp);
             };
@@ -68,7 +63,6 @@ namespace Dradetix.Controllers
             // AssociaResponsavelComoUtilizador enforces this.
             Post["api/responsavel/utilizador/associa"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CResponsavel Resp = this.Bind();
                 return AssociaResponsavelComoUtilizador(Resp);
             };
@@ -89,13 +83,12 @@ namespace Dradetix.Controllers
             I_ResponsavelCollection coll = new InventarioService().CarregaResponsavel();
             List<I_Responsavel> LResp = coll.GetList();
 
-            var aux = LResp.Select(x => x.Fk_Utilizador).ToList();
-            List<CResponsavel> l = new List<CResponsavel>();
+            List<CResponsavel> listaRetorno = new List<CResponsavel>();
             foreach (I_Responsavel resp in LResp) {
-                l.Add(new CResponsavel(resp));
+                listaRetorno.Add(new CResponsavel(resp));
             }
 
-            return l;
+            return listaRetorno;
         }
 
         /// <summary>
@@ -194,10 +187,10 @@ namespace Dradetix.Controllers
 
             try
             {
-                ResponsaveisService a = new ResponsaveisService();
+                ResponsaveisService servResp = new ResponsaveisService();
                 // tem que verificar se o gestor tem registos associados, artigos, tipos de abate, estudos, etc
                 // retorna erro caso tenha registos associados.
-                if(!a.PodeApagarResponsavel(id))
+                if(!servResp.PodeApagarResponsavel(id))
                 { 
                     return Utils.EnviarMensagemErro("Não pode apagar este registo. O gestor tem registos associados");
                 }
@@ -306,7 +299,7 @@ namespace Dradetix.Controllers
 
             login.PK_Utilizador = auxLogin.PK_Utilizador;
             // Built-in and administrator accounts are never tied to a manager record.
-            if(auxLogin.TipoUt== "Inovar" || auxLogin.PK_Utilizador== 5 || auxLogin.Username== "admin") return value;//se users do inovar ou administrador
+            if(auxLogin.TipoUt== "Inovar" || auxLogin.PK_Utilizador== InovarMembership.PK_ADMIN || auxLogin.Username== "admin") return value;//se users do inovar ou administrador
 
             // validar se utilizador tem perfil de Gestor
             List<CTipoPerfil> Perfis = login.GetPerfisAcessos(auxLogin);

@@ -21,26 +21,22 @@ namespace Dradetix.Controllers
         {
             Get["api/sala"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Response.AsJson(GetL(), HttpStatusCode.OK);
             };
 
             Post["api/sala"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CSala result = this.Bind();
                 // The status is always OK. Success or failure is carried in CResposta.Status.
                 return Response.AsJson(Novo(result), HttpStatusCode.OK);
             };
             Put["api/sala/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 CSala result = this.Bind();
                 return Actualizar(result);
             };
             Delete["api/sala/{id}"] = x =>
             {
-                var user = this.Context.CurrentUser;
                 return Apagar(x.id);
             };
         }
@@ -48,9 +44,9 @@ namespace Dradetix.Controllers
         public List<CSala> GetL()
         {
             InventarioService svc = new InventarioService();
-            List<I_Sala> Sala = svc.CarregaSala();
+            List<I_Sala> lstSalas = svc.CarregaSala();
             List<CSala> lista = new List<CSala>();
-            foreach (I_Sala sala in Sala)
+            foreach (I_Sala sala in lstSalas)
             {
                 lista.Add(new CSala(sala));
             }
@@ -89,11 +85,11 @@ namespace Dradetix.Controllers
                 InventarioService invService = new InventarioService();
                 // Pk 0 inserts. The saved entity is returned, so the client gets the new PK_Sala
                 // in Conteudo.
-                I_Sala obj = invService.SaveSala(0, sala.Descricao, sala.FK_Piso, this.Context.CurrentUser.UserName);
+                I_Sala salaGravada = invService.SaveSala(0, sala.Descricao, sala.FK_Piso, this.Context.CurrentUser.UserName);
 
                 resp.Msg = "Processado com Sucesso";
                 resp.Status = true;
-                resp.Conteudo = new CSala(obj);
+                resp.Conteudo = new CSala(salaGravada);
 
                 return resp;
             }

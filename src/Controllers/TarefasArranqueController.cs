@@ -18,8 +18,8 @@ namespace Dradetix.Controllers
         public Response ExecutaTarefasArranque()
         {
             string Login = Context.CurrentUser.UserName;
-            TarefasArranqueService tmb = new TarefasArranqueService();
-            tmb.ProcessaTarefas(Login);
+            TarefasArranqueService servTarefas = new TarefasArranqueService();
+            servTarefas.ProcessaTarefas(Login);
             return Utils.EnviarMensagemSucesso("", HttpStatusCode.OK);
         }
     }

@@ -27,18 +27,18 @@ namespace Dradetix.Controllers
         public Response Novo()
         {
 
-            CLogin bd = new CLogin();
-            if (!bd.TemAcessoMenu(this.Context, "Menu Cadastro", "PCriar"))
+            CLogin login = new CLogin();
+            if (!login.TemAcessoMenu(this.Context, "Menu Cadastro", "PCriar"))
             {
                 return Utils.EnviarMensagemErro("Não tem permissões");
             }
 
             var req = Request;
-            string strI = req.Form.Inv;
-            string strT = req.Form.Imagem;
+            string strInv = req.Form.Inv;
+            string strImagem = req.Form.Imagem;
 
-            int Inv = Convert.ToInt32(strI);
-            int Imagem = Convert.ToInt32(strT);
+            int Inv = Convert.ToInt32(strInv);
+            int Imagem = Convert.ToInt32(strImagem);
 
             if (req.Files.Count() == 0)
             {

@@ -21,24 +21,20 @@ namespace Dradetix.Controllers
         {
             Get["api/utilizador"] = x =>
             {
-                var u = Context.CurrentUser;
                 return Response.AsJson(GetUt(), HttpStatusCode.OK);
             };
             Post["api/utilizador"] = x =>
                                          {
-                                             var u = Context.CurrentUser;
                                              var ut = this.Bind<CUtilizador>();
                                              return Novo(ut);
                                          };
              Put["api/utilizador/{id}"] = x =>
                                          {
-                                             var u = Context.CurrentUser;
                                              var ut = this.Bind<CUtilizador>();
                                              return Actualizar(ut);
                                          }; 
              Delete["api/utilizador/{id}"] = x =>
                                          {
-                                             var u = Context.CurrentUser;
                                              return Apagar(x.id);
                                          }; 
            
@@ -51,7 +47,7 @@ namespace Dradetix.Controllers
             var todosUt = InovarMembership.GetAllUsers();
             var todosNomes = InovarMembership.GetAllUserNames();
             var perfis = new AcessoMenus().ConstroiDCPerfis("DRADETIX");
-            List<CUtilizador> l = new List<CUtilizador>();
+            List<CUtilizador> listaRetorno = new List<CUtilizador>();
             var utilPerfis = InovarMembership.GetPerfisUtilizadoresAplicacao("DRADETIX");
             CLogin lg = new CLogin();
             var util = lg.Valido(Context);
@@ -78,7 +74,7 @@ namespace Dradetix.Controllers
             {
                 CUtilizador c = new CUtilizador(todosNomes, u);
 
-                if ((util.PK_Utilizador == 5 && username == "admin")
+                if ((util.PK_Utilizador == InovarMembership.PK_ADMIN && username == "admin")
                     || (util.UtilizadorInovar || logadoIsSupervisor || c.PK_Utilizador == util.PK_Utilizador)) //Caso seja o proprio ou um supervisor
                 {
                     foreach (var v in utilPerfis)
@@ -104,11 +100,11 @@ namespace Dradetix.Controllers
                         if (ultimaVirgula > 0)
                             c.NomesPerfisAssociados = c.NomesPerfisAssociados.Substring(0, ultimaVirgula);
                     }
-                    l.Add(c);
+                    listaRetorno.Add(c);
                 }
             }
 
-            return l;
+            return listaRetorno;
         }
 
         public Response Novo(CUtilizador ut)
@@ -123,8 +119,8 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Valor Nulo", null, HttpStatusCode.BadRequest);
 
 
-            CLogin l = new CLogin();
-            if (!l.TemAcessoMenu(Context, "Menu Utilizadores", "PCriar"))
+            CLogin login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Utilizadores", "PCriar"))
                 return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest);
 
             if (ut.RespostaErro() != "")
@@ -164,12 +160,12 @@ namespace Dradetix.Controllers
                 return Utils.EnviarMensagemErro("Valor Nulo", null, HttpStatusCode.BadRequest);
 
 
-            CLogin u = new CLogin();
-            CLogin ul = u.Valido(Context);
+            CLogin login = new CLogin();
+            CLogin ul = login.Valido(Context);
 
-            u.PK_Utilizador = ut.PK_Utilizador;
-            bool logadoIsSupervisor = u.GetPerfisAcessos(ul).Exists(x => x.NomePerfil.ToUpper() == "SUPERVISOR");
-            bool logadoIsAdmin = ul.PK_Utilizador == 5 || ul.Username == "admin" || ul.UtilizadorInovar || logadoIsSupervisor
+            login.PK_Utilizador = ut.PK_Utilizador;
+            bool logadoIsSupervisor = login.GetPerfisAcessos(ul).Exists(x => x.NomePerfil.ToUpper() == "SUPERVISOR");
+            bool logadoIsAdmin = ul.PK_Utilizador == InovarMembership.PK_ADMIN || ul.Username == "admin" || ul.UtilizadorInovar || logadoIsSupervisor
                 ;
             if (!logadoIsAdmin && ut.PK_Utilizador != ul.PK_Utilizador)
                 return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest); 
@@ -230,11 +226,11 @@ namespace Dradetix.Controllers
             if (!us.CanEditCredentials())
                 return Utils.EnviarMensagemErro("Não pode remover o Utilizador porque usa o LDAP", null, HttpStatusCode.BadRequest);
             
-            CLogin u = new CLogin();
-            if (!u.TemAcessoMenu(Context, "Menu Utilizadores", "PApagar"))
+            CLogin login = new CLogin();
+            if (!login.TemAcessoMenu(Context, "Menu Utilizadores", "PApagar"))
                 return Utils.EnviarMensagemErro("Não tem permissões", null, HttpStatusCode.BadRequest); 
 
-            if (u.Valido(Context).PK_Utilizador == id)
+            if (login.Valido(Context).PK_Utilizador == id)
                 return Utils.EnviarMensagemErro("Não Pode Remover o seu Próprio Utilizador", null, HttpStatusCode.BadRequest);
 
             try
